@@ -1,0 +1,9 @@
+namespace VelraNia.FeatureFlags
+{
+    public enum FeatureState
+    {
+        Disabled,
+        Enabled,
+        Unknown
+    }
+}

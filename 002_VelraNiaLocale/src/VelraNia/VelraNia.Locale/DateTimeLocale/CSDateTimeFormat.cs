@@ -1,0 +1,8 @@
+namespace VelraNia.Locale.DateTimeLocale {
+    public enum CSDateTimeFormat {
+        MDY,
+        DMY,
+        YMD
+    }
+
+}

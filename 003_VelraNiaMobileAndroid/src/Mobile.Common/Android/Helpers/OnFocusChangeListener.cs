@@ -1,0 +1,21 @@
+using System;
+using Android.Views;
+using Java.Lang;
+
+namespace VelraNia.Mobile.Droid.Common
+{
+    public class OnFocusChangeListener : Java.Lang.Object, View.IOnFocusChangeListener
+    {
+        readonly Action<View, bool> _action;
+
+        public OnFocusChangeListener(Action<View, bool> action)
+        {
+            _action = action;
+        }
+
+        public void OnFocusChange(View v, bool hasFocus)
+        {
+            _action(v, hasFocus);
+        }
+    }
+}

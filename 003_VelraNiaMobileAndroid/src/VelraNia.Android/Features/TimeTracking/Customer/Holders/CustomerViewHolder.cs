@@ -1,0 +1,17 @@
+using Android.Views;
+using Android.Widget;
+using AndroidX.RecyclerView.Widget;
+using VelraNia.Mobile.Domain;
+
+namespace VelraNia.Mobile.Droid.Features.TimeTracking
+{
+    internal abstract class CustomerViewHolder : RecyclerView.ViewHolder
+    {
+        public TextView NameTextView { get; protected set; }
+        public TextView IconTextView { get; protected set; }
+
+        protected CustomerViewHolder(View view) : base(view) { }
+
+        public abstract void Bind(Customer customer, string name);
+    }
+}

@@ -1,0 +1,15 @@
+using Android.OS;
+using VelraNia.Support.Droid.Navigation;
+using Plugin.CurrentActivity;
+
+namespace VelraNia.Mobile.Droid.Implementations
+{
+	public class NavigationFactory : IAndroidNavigationFactory
+	{
+		IActivityNavigation IAndroidNavigationFactory.GetNavigation()
+		{
+			var currentActivity = CrossCurrentActivity.Current.Activity as MainActivity;
+			return currentActivity;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace VelraNia.Mobile.Domain
+{
+    public enum CommentMessagePartType
+    {
+        TEXT = 1,
+        MENTION = 2,
+        ORDERED_LIST = 3,
+        UNORDERED_LIST = 4
+    }
+}

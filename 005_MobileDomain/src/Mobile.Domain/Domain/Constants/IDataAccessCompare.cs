@@ -1,0 +1,7 @@
+namespace VelraNia.Mobile.Domain
+{
+    public interface IDataAccessCompare<T>
+    {
+        bool AreDifferent(T data);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace VelraNia.Mobile.Domain
+{
+    public class ValidationException : Exception
+    {
+		public ValidationException (string error) : base (error)
+		{
+		}
+    }
+}

@@ -1,0 +1,8 @@
+namespace VelraNia.Mobile.Domains
+{
+    public enum RecentActivityDateTimeType : byte
+    {
+        VIEWED = 1,
+        USED = 2
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+
+namespace VelraNia.Mobile.Domain
+{
+    public class JobAddress : IDataAccessCompare<JobAddress>
+    {
+        private string? _citStateZip = null;
+
+        [PrimaryKey]
+        [AutoIncrement]
+        public int JobAddressId { get; set; }
+        public int JobId { get; set; }
+        public string? Street { get; set; }
+        public string? City { get; set; }
+        public string? State { get; set; }
+        public string? PostalCode { get; set; }
+        public string? Country { get; set; }
+        
+        [Ignore]
+        public string? Address => (Street + " " + City + " " + State + " " + PostalCode + " " + Country).Replace(Constants.Common.NewLine, Constants.Common.Space).Trim();
+        
+        [Ignore]
+        public string? StreetDisplay {
+            get
+            {
+                if (!string.IsNullOrWhiteSpace(Street))
+                    return Street!.Replace(Constants.Common.NewLine, Constants.Common.Space).Trim();
+                return string.Empty;
+            }
+        }
+        
+        [Ignore]
+        public string? CountryDisplay 
+        {
+            get
+            {
+                if (!string.IsNullOrWhiteSpace(Country))
+                    return Country!.Replace(Constants.Common.NewLine, Constants.Common.Space).Trim();
+                return string.Empty;
+            }
+        }
+        
+        [Ignore]
+        public string? CityStateZip
+        {
+            get
+            {
+                if (_citStateZip is null)
+                {
+                    var list = new List<string>();
+                    var list2 = new List<string>();
+                    if (!string.IsNullOrWhiteSpace(City))
+                        list.Add(City!.Trim());
+                    
+                    if (!string.IsNullOrWhiteSpace(State))
+                        list2.Add(State!.Trim());
+                    
+                    if (!string.IsNullOrWhiteSpace(PostalCode))
+                        list2.Add(PostalCode!.Trim());
+                    
+                    if(list2.Count > 0)
+                        list.Add(string.Join(Constants.Common.Space, list2));
+                    
+                    _citStateZip = string.Join(Constants.Common.CommaSpace, list);
+                }
+                return _citStateZip;
+            }
+        }
+
+        public bool AreDifferent(JobAddress data)
+        {
+            return Street != data.Street ||
+                   City != data.City ||
+                   State != data.State ||
+                   PostalCode != data.PostalCode ||
+                   Country != data.Country;
+        }
+    }
+}

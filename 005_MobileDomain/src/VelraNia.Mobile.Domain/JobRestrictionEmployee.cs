@@ -1,0 +1,11 @@
+namespace VelraNia.Mobile.Domain
+{
+    public class JobRestrictionEmployee
+    {
+        [PrimaryKey]
+        [AutoIncrement]
+        public int JobRestrictionEmployeeId { get; set; }
+        public int JobId { get; set; }
+        public int EmployeeId { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using VelraNia.Mobile.Storage;
+
+namespace VelraNia.Mobile.Domain
+{
+    public class EmployeePermissionRestrictionGroup
+    {
+        [PrimaryKey, AutoIncrement]
+        public int EmployeePermissionRestrictionGroupId { get; set; }
+
+        public int EmployeeId { get; set; }
+
+        public int GroupId { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace VelraNia.Mobile.Domain
+{
+    public class GeocoderException : Exception
+    {
+        public GeocoderException(string message) : base(message) { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VelraNia.Mobile.FileResolution
+{
+    public interface IFileResolver
+    {
+        FileSelectionResult GetFile();
+    }
+}

@@ -1,0 +1,10 @@
+namespace VelraNia.Mobile.Geofencing
+{
+	public enum CSTransitionType
+	{
+		Enter,
+		Exit,
+		Dwell,
+		Unknown
+	}
+}

@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+
+namespace VelraNia.Mobile.Models.Attestation
+{
+    public enum QuestionResponseType
+    {
+        None,
+        MultipleChoice,
+        Text
+    }
+}

@@ -1,0 +1,8 @@
+namespace VelraNia.Mobile.Models
+{
+	public enum CSApprovalResult : byte
+	{
+		OK = 0,
+		ERROR = 1,
+	}
+}

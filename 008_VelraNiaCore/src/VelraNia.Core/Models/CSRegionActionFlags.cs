@@ -1,0 +1,11 @@
+using System;
+
+namespace VelraNia.Mobile.Models
+{
+	[Flags]
+	public enum CSRegionActionFlags
+	{
+		None = 0,
+		RemindEmployee = 1
+	}
+}

@@ -1,0 +1,8 @@
+namespace VelraNia.Mobile.Models
+{
+	public enum CSTimeOffAccrualMethod : byte
+	{
+		ByPayPeriod = 0,
+		AtOneTime = 1,
+	}
+}

@@ -1,0 +1,10 @@
+namespace VelraNia.Mobile.Models
+{
+	public enum CSTimeOffRequestStatus : byte
+	{
+		Pending = 0,
+		Approved = 1,
+		Declined = 2,
+		Taken = 3,
+	}
+}

@@ -1,0 +1,27 @@
+using System;
+
+namespace VelraNia.Mobile.Models
+{
+	public class TimeOffPolicyModel
+	{
+		public int TimeOffPolicyId { get; set; }
+
+		public int CompanyId { get; set; }
+
+		public CSTimeOffPolicyType Type { get; set; }
+
+		public string PolicyName { get; set; }
+
+		public decimal? AccrualHours { get; set; }
+
+		public CSTimeOffAccrualMethod AccrualMethod { get; set; }
+
+		public int? WaitingPeriodDays { get; set; }
+
+		public decimal? MaxCarryoverHours { get; set; }
+
+		public decimal MaxBalanceHours { get; set; }
+
+		public DateTime DateCreated { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace VelraNia.Mobile.Models
+{
+    public class ClockEventAttatchmentModel
+    {
+        public int ClockEventId { get; set; }
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace VelraNia.Shared.Models
+{
+    public enum CSTimeOffAccrualMethod : byte
+    {
+        ByPayPeriod = 0,
+        AtOneTime = 1
+    }
+}

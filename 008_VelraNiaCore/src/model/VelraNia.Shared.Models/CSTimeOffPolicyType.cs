@@ -1,0 +1,10 @@
+namespace VelraNia.Shared.Models
+{
+    public enum CSTimeOffPolicyType : byte
+    {
+        PTO = 0,
+        Sick = 1,
+        Unpaid = 2,
+        Holiday = 3
+    }
+}

@@ -1,0 +1,7 @@
+namespace VelraNia.Mobile.Services
+{
+    public interface ILocalizedStrings
+    {
+        string GetStringFromResource(string name);
+    }
+}

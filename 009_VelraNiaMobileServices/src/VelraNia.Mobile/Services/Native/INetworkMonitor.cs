@@ -1,0 +1,10 @@
+using VelraNia.Mobile.Domain;
+using System;
+
+namespace VelraNia.Mobile.Services.Native
+{
+    public interface INetworkMonitor : IObservable<NetworkStatus>
+    {
+        NetworkStatus CurrentStatus { get; }
+    }
+}

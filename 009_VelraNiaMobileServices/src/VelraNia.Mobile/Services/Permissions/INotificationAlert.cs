@@ -1,0 +1,9 @@
+using System;
+
+namespace VelraNia.Mobile.Services.Permissions
+{
+    public interface INotificationAlert
+    {
+        IObservable<bool> NotificationAlertObs { get; }
+    }
+}

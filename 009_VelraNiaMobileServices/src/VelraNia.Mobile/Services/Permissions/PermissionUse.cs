@@ -1,0 +1,9 @@
+namespace VelraNia.Mobile.Services.Permissions
+{
+    public enum PermissionUse
+    {
+        Locations,
+        Camera,
+        Storage
+    }
+}

@@ -1,0 +1,11 @@
+using VelraNia.Mobile.Domain.Authentication;
+
+namespace VelraNia.Mobile.Services.Support
+{
+    public interface ISupportService
+    {
+        bool OpenSupportPhoneCall();
+        bool OpenSupportEmail();
+        IChatLauncher GetChatLauncher();
+    }
+}

@@ -1,0 +1,8 @@
+namespace VelraNia.Mobile.Services.Synchronization
+{
+    public interface ISyncScope<T>
+    {
+        void Wait();
+        void Release();
+    }
+}

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using VelraNia.Mobile.Domain;
+using VelraNia.Mobile.Models;
+using VelraNia.Mobile.Services.Jobs;
+
+namespace VelraNia.Mobile.Services.Tasks
+{
+    public interface ITaskService
+    {
+        TaskCode GetTaskById(int id);
+        Task<TaskCode> RequestTaskFromServer(int taskId);
+        bool SaveTask(TaskCode tc);
+        void SyncronizeTasks(SyncPackage<TaskModel> package);
+        Task<List<TaskCode>> GetTasksAsync();
+        Task<(IEnumerable<TaskCode> recentTasks, IEnumerable<TaskCode> allOtherTasks)> GetSortedTasksForEmployeeAndJob(
+            int currentEmployeeId, Job job, int[] employeeIdList, EmployeeJobInclusion employeeJobInclusion);
+        Task<(IEnumerable<TaskCode> recentTasks, IEnumerable<TaskCode> allOtherTasks)> GetSortedTasksForEmployeeAndJob(
+            int currentEmployeeId, Job job, int[] employeeIdList);
+        Task<(IEnumerable<TaskCode> recentTasks, IEnumerable<TaskCode> allOtherTasks)> GetSortedTasksForEmployeeAndJob(
+            int currentEmployeeId, Job job);
+        Task<(IEnumerable<TaskCode> recentTasks, IEnumerable<TaskCode> allOtherTasks)> GetSortedTasksAvailableForJob(int jobId);
+        (IEnumerable<TaskCode> recentTasks, IEnumerable<TaskCode> allOtherTasks) ApplySortingToTasks(IEnumerable<TaskCode> tasks);
+        Task<List<TaskCode>> GetTasksAvailableForJob(Job job);
+        Task<List<TaskCode>> GetTasksAvailableForJob(int jobId);
+        Task<IEnumerable<TaskCode>> EmployeesHaveAccessToXTasks(Job job, int[] employeeIdList, int count, EmployeeJobInclusion employeeJobInclusion = EmployeeJobInclusion.All);
+        Task<IEnumerable<TaskCode>> GetTasksAvailableForJobAndEmployees(Job job, int[] employeeIdList,
+            EmployeeJobInclusion employeeJobInclusion);
+        Task<IEnumerable<TaskCode>> GetTasksAvailableForJobAndEmployees(Job job, int[] employeeIdList);
+        Task<IEnumerable<TaskCode>> GetTasksAvailableForJobAndEmployee(int employeeId, Job job);
+        Task<IEnumerable<TaskCode>> GetTasksAvailableForJobAndEmployee(int employeeId, int jobId);
+    }
+}

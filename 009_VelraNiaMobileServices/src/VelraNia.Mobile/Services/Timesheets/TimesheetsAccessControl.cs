@@ -1,0 +1,12 @@
+using System;
+
+namespace VelraNia.Mobile.Services.Timesheets
+{
+    [Flags]
+    public enum TimesheetsAccessControl
+    {
+        None = 1 << 0,
+        All = 1 << 1,
+        Notes = 1 << 2
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace VelraNia.Mobile.Services.Versioning
+{
+    public interface IVersionService
+    {
+        Task<VersionCompareResult> CompareVersionInfo(int thisAppVersionCode);
+    }
+}

@@ -1,0 +1,10 @@
+namespace VelraNia.Mobile.Services.Versioning
+{
+    public enum VersionCompareResult
+    {
+        NoActionNeeded,
+        NewVersionNeedsAcknowledged,
+        VersionNotSupported,
+        Unknown
+    }
+}

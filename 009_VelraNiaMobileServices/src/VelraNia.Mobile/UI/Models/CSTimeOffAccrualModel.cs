@@ -1,0 +1,8 @@
+namespace VelraNia.Mobile.UI.Models
+{
+    public enum CSTimeOffAccrualMethod
+    {
+        ByPayPeriod,
+        AtOneTime
+    }
+}

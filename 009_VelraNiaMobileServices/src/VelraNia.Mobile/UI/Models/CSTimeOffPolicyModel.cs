@@ -1,0 +1,9 @@
+namespace VelraNia.Mobile.UI.Models
+{
+    public enum CSTimeOffPolicyType
+    {
+        PTO,
+        Sick,
+        Unpaid
+    }
+}

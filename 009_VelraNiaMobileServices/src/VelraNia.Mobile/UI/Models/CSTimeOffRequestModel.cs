@@ -1,0 +1,10 @@
+namespace VelraNia.Mobile.UI.Models
+{
+    public enum CSTimeOffRequestStatus
+    {
+        Pending,
+        Approved,
+        Declined,
+        Taken
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+
+namespace VelraNia.Mobile.UI.Models
+{
+    [Flags]
+    public enum RepeatDaysFlags
+    {
+
+        Sun = 1 << 0,
+        Mon = 1 << 1,
+        Tue = 1 << 2,
+        Wed = 1 << 3,
+        Thu = 1 << 4,
+        Fri = 1 << 5,
+        Sat = 1 << 6
+    }
+
+    public enum RepeatCycle
+    {
+        Daily = 1,
+        Weekly = 2,
+        BiWeekly = 2 << 5,
+        Weekdays = 2 << 4,
+        Monthly = 2 << 1
+    }
+}

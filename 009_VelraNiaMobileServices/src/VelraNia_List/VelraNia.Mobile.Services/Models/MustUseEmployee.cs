@@ -1,0 +1,10 @@
+namespace VelraNia.Mobile.Services.Models
+{
+    public enum MustUseEmployee
+    {
+        NA,
+        ONLY_USER,
+        NOT_USER,
+        ALL
+    }
+}

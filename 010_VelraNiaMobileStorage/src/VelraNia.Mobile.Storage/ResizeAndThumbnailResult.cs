@@ -1,0 +1,9 @@
+namespace VelraNia.Mobile.Storage
+{
+    public class ResizeAndThumbnailResult
+    {
+        public byte[] FullSize { get; set; }
+
+        public byte[] ThumbnailSize { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace VelraNia.Mobile.UI
+{
+    using Autofac;
+
+    public abstract class AutoRegisterModule : Module
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace VelraNia.Mobile.UI.Comments
+{
+    public interface ICommunicationChildView
+    {
+        bool SelectElement(object record);
+
+        bool RefreshData();
+
+        void DismissKeyboard();
+    }
+}

@@ -1,0 +1,12 @@
+namespace VelraNia.Mobile.UI.Customers
+{
+    public class ContactDetailsItem
+    {
+        public ContactDetailsItemType Type { get; }
+
+        public ContactDetailsItem(ContactDetailsItemType type)
+        {
+            Type = type;
+        }
+    }
+}

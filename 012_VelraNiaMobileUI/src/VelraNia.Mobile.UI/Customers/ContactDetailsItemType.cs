@@ -1,0 +1,10 @@
+namespace VelraNia.Mobile.UI.Customers
+{
+    public enum ContactDetailsItemType
+    {
+        Header,
+        Notes,
+        Phone,
+        Email,
+    }
+}

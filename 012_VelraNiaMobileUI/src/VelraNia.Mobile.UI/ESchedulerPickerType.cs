@@ -1,0 +1,8 @@
+namespace VelraNia.Mobile.UI
+{
+    public enum SchedulerPickerType
+    {
+        EMPLOYEE,
+        JOB
+    }
+}

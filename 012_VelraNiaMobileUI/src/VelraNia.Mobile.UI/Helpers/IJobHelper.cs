@@ -1,0 +1,11 @@
+using VelraNia.Mobile.Domain;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace VelraNia.Mobile.UI.Helpers
+{
+    public interface IJobHelper
+    {
+        Task<(IEnumerable<Job> Nearby, IEnumerable<Job> Recent, IEnumerable<Job> Other)> GetGroupedJobsForEmployee();
+    }
+}

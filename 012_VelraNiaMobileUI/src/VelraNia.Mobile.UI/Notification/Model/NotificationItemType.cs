@@ -1,0 +1,10 @@
+namespace VelraNia.Mobile.UI.Notification.Model
+{
+    public enum NotificationItemType
+    {
+        TaggedComment,
+        FollowJob,
+        Header,
+        FollowCustomer
+    }
+}

@@ -1,0 +1,10 @@
+namespace VelraNia.Mobile.UI.Quotes
+{
+    public enum QuoteDetailsOptions
+    {
+        UpdateStatus,
+        CreateJob,
+        SendQuote,
+        EditQuote
+    }
+}

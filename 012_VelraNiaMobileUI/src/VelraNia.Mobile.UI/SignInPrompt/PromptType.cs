@@ -1,0 +1,8 @@
+namespace VelraNia.Mobile.UI.SignInPrompt
+{
+    public enum PromptType
+    {
+        Location,
+        Notification
+    }
+}

@@ -1,0 +1,10 @@
+namespace VelraNia.Mobile.UI.TimeTracking.Attachments.Models
+{
+    public enum AttachmentSourceType
+    {
+        ClockAttachment,
+        CommentAttachment,
+        CrewAttachment,
+        QuoteAttachment,
+    }
+}

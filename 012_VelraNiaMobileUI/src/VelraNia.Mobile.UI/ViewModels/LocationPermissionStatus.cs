@@ -1,0 +1,9 @@
+namespace VelraNia.Mobile.UI.ViewModels
+{
+    public enum LocationPermissionStatus
+    {
+        Granted,
+        NotGranted,
+        NotAvailable
+    }
+}

@@ -1,0 +1,9 @@
+namespace VelraNia.Mobile
+{
+	public enum CrewMemberStatus
+	{
+		ClockedIn,
+		ClockedOut,
+		OnBreak,
+	}
+}

@@ -1,0 +1,8 @@
+namespace VelraNia.Mobile.UI.TimeTracking
+{
+    public enum JobTaskPickerType
+    {
+        Job,
+        Task
+    }
+}

@@ -1,0 +1,9 @@
+namespace VelraNia.Mobile.UI.TimeTracking.Models
+{
+    public enum JobTaskGroupType
+    {
+        Nearby,
+        RecentlyUsed,
+        All
+    }
+}

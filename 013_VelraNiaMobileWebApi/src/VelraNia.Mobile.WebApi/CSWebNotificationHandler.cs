@@ -1,0 +1,4 @@
+namespace VelraNia.Mobile.WebApi
+{
+  public delegate void CSWebNotification(string message);
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace VelraNia.Mobile.WebApi
+{
+    public interface IFeedbackScoreApi
+	{
+        Task PostFeedbackScore(int Score);
+	}
+}

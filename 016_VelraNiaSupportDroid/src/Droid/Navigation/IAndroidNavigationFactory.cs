@@ -1,0 +1,7 @@
+namespace VelraNia.Support.Droid.Navigation
+{
+	public interface IAndroidNavigationFactory
+	{
+		IActivityNavigation GetNavigation();
+	}
+}

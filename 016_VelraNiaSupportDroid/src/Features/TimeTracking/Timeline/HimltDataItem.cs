@@ -1,0 +1,10 @@
+namespace VelraNia.Support.Droid.Features.TimeTracking.Timeline
+{
+    internal class HimltDataItem : TimelineBaseDataItem
+    {
+        public HimltDataItem() : base(CellType.Himlt)
+        {
+
+        }
+    }
+}

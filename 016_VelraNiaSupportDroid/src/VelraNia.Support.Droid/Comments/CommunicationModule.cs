@@ -1,0 +1,32 @@
+using Autofac;
+using VelraNia.Mobile.UI.Comments;
+using VelraNia.Support.Droid.Customer;
+
+namespace VelraNia.Support.Droid.Comments
+{
+    public class CommunicationModule : Module
+    {
+        protected override void Load(ContainerBuilder builder)
+        {
+            builder
+                .RegisterType<CommunicationIndexFragment>()
+                .As<ICommunicationIndexView>()
+                .ExternallyOwned();
+            
+            builder
+                .RegisterType<CommentIndexFragment>()
+                .As<ICommentIndexView>()
+                .ExternallyOwned();
+            
+            builder
+                .RegisterType<CommentAttachmentIndexFragment>()
+                .As<ICommentAttachmentIndexView>()
+                .ExternallyOwned();
+            
+            builder
+                .RegisterType<ContactListFragment>()
+                .As<IContactsListView>()
+                .ExternallyOwned();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Autofac;
+using VelraNia.Mobile.UI.Notification;
+
+namespace VelraNia.Support.Droid.Features.Notifications
+{
+    public class NotificationNativeModule : Module
+    {
+        protected override void Load(ContainerBuilder builder)
+        {
+            builder.RegisterType<NotificationIndexFragment>().As<INotificationView>().ExternallyOwned();
+            builder.RegisterType<EmailSettingsFragment>().As<IEmailSettingsView>().ExternallyOwned();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using VelraNia.Mobile.UI.TimeTracking.Timeline;
+
+namespace VelraNia.Support.Droid.Features.TimeTracking.Timeline
+{
+    internal class ClockCellDataItem : TimelineBaseDataItem
+    {
+        public ClockCellDataItem(TimelineDataItem item) : base(CellType.ClockEvent)
+        {
+            DataItem = item;
+        }
+
+        public TimelineDataItem DataItem { get; }
+    }
+}

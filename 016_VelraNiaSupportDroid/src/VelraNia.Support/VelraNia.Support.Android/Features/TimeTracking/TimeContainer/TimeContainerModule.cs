@@ -1,0 +1,13 @@
+using Autofac;
+using VelraNia.Mobile.UI.TimeTracking.TimeContainer.View;
+
+namespace VelraNia.Support.Droid.Features.TimeTracking.TimeContainer
+{
+    public class TimeContainerModule : Module
+    {
+        protected override void Load(ContainerBuilder builder)
+        {
+            builder.RegisterType<TimeContainerFragment>().As<ITimeContainerView>().ExternallyOwned();
+        }
+    }
+}
