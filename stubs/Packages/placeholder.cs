@@ -1,0 +1,1 @@
+namespace SQLite.Net.Attributes { }
