@@ -130,8 +130,8 @@ namespace VelraNia.Mobile.Geofencing
 
 			return incoming.Join(
 				existing,
-				i => i.Identifier,
-				e => e.Identifier,
+				i => i,
+				e => e,
 				(i, e) => new GeofenceModel { Identifier = i.Identifier, EnterActions = i.EnterActions, ExitActions = i.ExitActions, Latitude = i.Latitude, Longitude = i.Longitude, Radius = i.Radius },
 				equality)
 				.Union(newFences, equality)

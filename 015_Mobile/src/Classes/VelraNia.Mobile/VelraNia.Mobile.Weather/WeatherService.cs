@@ -14,7 +14,14 @@ namespace VelraNia.Mobile.Weather
         private const string Key = "YOUR_DARKSKY_API_KEY";
         private const string Route = "https://api.darksky.net/forecast/";           
 
+        private readonly string _route;
+
         #endregion
+
+        public WeatherService(string route = Route)
+        {
+            _route = route;
+        }
 
         #region IWeatherService Methods
         
@@ -25,7 +32,7 @@ namespace VelraNia.Mobile.Weather
                 using (var handler = new HttpClientHandler { AutomaticDecompression = System.Net.DecompressionMethods.Deflate | System.Net.DecompressionMethods.GZip })
                 using (var client = new HttpClient(new RetryDelegatingHandler(handler), disposeHandler: true))
                 {
-                    var uri = FormattableString.Invariant($"{Route}{Key}/{lat},{lon}?exclude=flags,alerts,minutely,currently");
+                    var uri = FormattableString.Invariant($"{_route}{Key}/{lat},{lon}?exclude=flags,alerts,minutely,currently");
                     
                     string contents = await client.GetStringAsync(uri);
 
