@@ -1,0 +1,291 @@
+// Stand-in for the Android host: Android.Text and Android.Util. Spannable strings keep their text and spans; text
+// watchers and input filters are the interfaces TextView calls; the display is 1080x1920 at density 1.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Views;
+using Android.Widget;
+
+namespace Android.Text
+{
+	public interface IEditable : Java.Lang.ICharSequence
+	{
+		void Clear();
+		IEditable Append(string text);
+		IEditable Replace(int st, int en, string text);
+		IEditable Insert(int where, string text);
+		IEditable Delete(int st, int en);
+		IInputFilter[] GetFilters();
+		void SetFilters(IInputFilter[] filters);
+	}
+
+	public interface ITextWatcher
+	{
+		void AfterTextChanged(IEditable s);
+		void BeforeTextChanged(Java.Lang.ICharSequence s, int start, int count, int after);
+		void OnTextChanged(Java.Lang.ICharSequence s, int start, int before, int count);
+	}
+
+	public interface IInputFilter
+	{
+	}
+
+	/// <summary>Text longer than Max is cut by TextView.</summary>
+	public class InputFilterLengthFilter : Java.Lang.Object, IInputFilter
+	{
+		public InputFilterLengthFilter(int max) { Max = max; }
+
+		public int Max { get; }
+	}
+
+	public class TextChangedEventArgs : EventArgs
+	{
+		public TextChangedEventArgs(IEnumerable<char> text, int start, int beforeCount, int afterCount)
+		{
+			Text = text;
+			Start = start;
+			BeforeCount = beforeCount;
+			AfterCount = afterCount;
+		}
+
+		public IEnumerable<char> Text { get; }
+		public int Start { get; }
+		public int BeforeCount { get; }
+		public int AfterCount { get; }
+	}
+
+	public class AfterTextChangedEventArgs : EventArgs
+	{
+		public AfterTextChangedEventArgs(IEditable editable) { Editable = editable; }
+
+		public IEditable Editable { get; }
+	}
+
+	[Flags]
+	public enum InputTypes
+	{
+		Null = 0,
+		ClassText = 1,
+		ClassNumber = 2,
+		ClassPhone = 3,
+		TextFlagCapSentences = 0x4000,
+		TextFlagMultiLine = 0x20000,
+		TextVariationPassword = 0x80,
+		NumberFlagDecimal = 0x2000,
+	}
+
+	[Flags]
+	public enum SpanTypes
+	{
+		InclusiveExclusive = 17,
+		InclusiveInclusive = 18,
+		ExclusiveExclusive = 33,
+		ExclusiveInclusive = 34,
+	}
+
+	/// <summary>A string with the spans (style, colour, link ...) set on ranges of it.</summary>
+	public class SpannableString : Java.Lang.Object, Java.Lang.ICharSequence
+	{
+		private readonly List<(Java.Lang.Object What, int Start, int End, SpanTypes Flags)> _spans = new List<(Java.Lang.Object, int, int, SpanTypes)>();
+
+		public SpannableString(string source) { Value = source ?? string.Empty; }
+		public SpannableString(Java.Lang.ICharSequence source) { Value = source?.ToString() ?? string.Empty; }
+
+		protected string Value { get; set; }
+		public IReadOnlyList<(Java.Lang.Object What, int Start, int End, SpanTypes Flags)> Spans => _spans;
+
+		public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) => _spans.Add((what, start, end, flags));
+		public void RemoveSpan(Java.Lang.Object what) => _spans.RemoveAll(s => s.What == what);
+		public int Length() => Value.Length;
+		public char CharAt(int index) => Value[index];
+		public override string ToString() => Value;
+		public IEnumerator<char> GetEnumerator() => Value.GetEnumerator();
+		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+		protected void AddSpans(SpannableString other, int offset)
+		{
+			foreach (var span in other._spans)
+				_spans.Add((span.What, span.Start + offset, span.End + offset, span.Flags));
+		}
+	}
+
+	public class SpannableStringBuilder : SpannableString, IEditable
+	{
+		public SpannableStringBuilder() : base(string.Empty) { }
+		public SpannableStringBuilder(string text) : base(text) { }
+		public SpannableStringBuilder(Java.Lang.ICharSequence text) : base(text) { }
+
+		public SpannableStringBuilder Append(Java.Lang.ICharSequence text)
+		{
+			var offset = Value.Length;
+			Value += text?.ToString();
+			if (text is SpannableString spanned)
+				AddSpans(spanned, offset);
+			return this;
+		}
+
+		public SpannableStringBuilder Append(string text)
+		{
+			Value += text;
+			return this;
+		}
+
+		public SpannableStringBuilder Append(char text)
+		{
+			Value += text;
+			return this;
+		}
+
+		public void Clear() => Value = string.Empty;
+		IEditable IEditable.Append(string text) => Append(text);
+		public IEditable Replace(int st, int en, string text) { Value = Value.Substring(0, st) + text + Value.Substring(en); return this; }
+		public IEditable Insert(int where, string text) => Replace(where, where, text);
+		public IEditable Delete(int st, int en) => Replace(st, en, string.Empty);
+		public IInputFilter[] GetFilters() => new IInputFilter[0];
+		public void SetFilters(IInputFilter[] filters) { }
+	}
+}
+
+namespace Android.Text.Method
+{
+	public interface IMovementMethod
+	{
+	}
+
+	public class LinkMovementMethod : Java.Lang.Object, IMovementMethod
+	{
+		public static LinkMovementMethod Instance { get; } = new LinkMovementMethod();
+	}
+}
+
+namespace Android.Text.Style
+{
+	public class StyleSpan : Java.Lang.Object
+	{
+		public StyleSpan(Android.Graphics.TypefaceStyle style) { Style = style; }
+
+		public Android.Graphics.TypefaceStyle Style { get; }
+	}
+
+	public class ForegroundColorSpan : Java.Lang.Object
+	{
+		public ForegroundColorSpan(Android.Graphics.Color color) { ForegroundColor = color; }
+		public ForegroundColorSpan(int color) { ForegroundColor = new Android.Graphics.Color(color); }
+
+		public Android.Graphics.Color ForegroundColor { get; }
+	}
+
+	public class AbsoluteSizeSpan : Java.Lang.Object
+	{
+		public AbsoluteSizeSpan(int size) { Size = size; }
+		public AbsoluteSizeSpan(int size, bool dip) { Size = size; }
+
+		public int Size { get; }
+	}
+
+	public class RelativeSizeSpan : Java.Lang.Object
+	{
+		public RelativeSizeSpan(float proportion) { SizeChange = proportion; }
+
+		public float SizeChange { get; }
+	}
+
+	public class BulletSpan : Java.Lang.Object
+	{
+		public BulletSpan() { }
+		public BulletSpan(int gapWidth) { }
+	}
+
+	public class LeadingMarginSpanStandard : Java.Lang.Object
+	{
+		public LeadingMarginSpanStandard(int every) { First = Rest = every; }
+		public LeadingMarginSpanStandard(int first, int rest) { First = first; Rest = rest; }
+
+		public int First { get; }
+		public int Rest { get; }
+	}
+
+	public class URLSpan : Java.Lang.Object
+	{
+		public URLSpan(string url) { URL = url; }
+
+		public string URL { get; }
+	}
+
+	public class UnderlineSpan : Java.Lang.Object
+	{
+	}
+
+	public abstract class ClickableSpan : Java.Lang.Object
+	{
+		public abstract void OnClick(View widget);
+		public virtual void UpdateDrawState(Android.Text.TextPaint ds) { }
+	}
+}
+
+namespace Android.Text
+{
+	public class TextPaint : Android.Graphics.Paint
+	{
+		public bool UnderlineText { get; set; }
+	}
+}
+
+namespace Android.Text.Util
+{
+	[Flags]
+	public enum MatchOptions
+	{
+		WebUrls = 1,
+		EmailAddresses = 2,
+		PhoneNumbers = 4,
+		MapAddresses = 8,
+		All = 15,
+	}
+
+	/// <summary>Links are not drawn; the text stays as it is.</summary>
+	public static class Linkify
+	{
+		public static bool AddLinks(TextView text, MatchOptions mask)
+		{
+			text.AutoLinkMask = mask;
+			return true;
+		}
+	}
+}
+
+namespace Android.Util
+{
+	public enum ComplexUnitType
+	{
+		Px = 0,
+		Dip = 1,
+		Sp = 2,
+	}
+
+	public class DisplayMetrics : Java.Lang.Object
+	{
+		public float Density { get; set; } = 1;
+		public int DensityDpi { get; set; } = 160;
+		public float ScaledDensity { get; set; } = 1;
+		public int WidthPixels { get; set; } = 1080;
+		public int HeightPixels { get; set; } = 1920;
+		public float Xdpi { get; set; } = 160;
+		public float Ydpi { get; set; } = 160;
+	}
+
+	public static class TypedValue
+	{
+		public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics) => unit == ComplexUnitType.Px ? value : value * metrics.Density;
+	}
+
+	/// <summary>The attributes of an element of a layout file.</summary>
+	public interface IAttributeSet
+	{
+		int AttributeCount { get; }
+		string GetAttributeName(int index);
+		string GetAttributeValue(int index);
+		string GetAttributeValue(string namespaceUri, string name);
+	}
+}

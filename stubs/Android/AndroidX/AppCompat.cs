@@ -1,0 +1,339 @@
+// Stand-in for the Android host: AndroidX.AppCompat. An AppCompatActivity has a support action bar (title, up button)
+// tied to its Toolbar; Toolbar and SearchView keep what is set on them and raise their events when invoked
+// (PerformNavigationClick, SetQuery).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.Graphics.Drawables;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+using AndroidX.DrawerLayout.Widget;
+
+namespace AndroidX.AppCompat.App
+{
+	public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity
+	{
+		private ActionBar _actionBar;
+
+		public AppCompatActivity() { }
+		public AppCompatActivity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+
+		public ActionBar SupportActionBar => _actionBar ?? (_actionBar = new ActionBar(null));
+
+		public void SetSupportActionBar(AndroidX.AppCompat.Widget.Toolbar toolbar) => _actionBar = new ActionBar(toolbar);
+
+		public void SupportInvalidateOptionsMenu() => InvalidateOptionsMenu();
+
+		/// <summary>Up: finishes when the activity names a parent activity.</summary>
+		public virtual bool OnSupportNavigateUp()
+		{
+			var attribute = (ActivityAttribute)Attribute.GetCustomAttribute(GetType(), typeof(ActivityAttribute));
+			if (attribute?.ParentActivity == null)
+				return false;
+			Finish();
+			return true;
+		}
+	}
+
+	public class ActionBar : Java.Lang.Object
+	{
+		private string _title;
+
+		internal ActionBar(AndroidX.AppCompat.Widget.Toolbar toolbar) { Toolbar = toolbar; }
+
+		/// <summary>The toolbar standing as the action bar, if any.</summary>
+		public AndroidX.AppCompat.Widget.Toolbar Toolbar { get; }
+
+		public string Title
+		{
+			get => Toolbar != null ? Toolbar.Title : _title;
+			set
+			{
+				_title = value;
+				if (Toolbar != null)
+					Toolbar.Title = value;
+			}
+		}
+
+		public string Subtitle
+		{
+			get => Toolbar?.Subtitle;
+			set
+			{
+				if (Toolbar != null)
+					Toolbar.Subtitle = value;
+			}
+		}
+
+		public bool IsShowing { get; private set; } = true;
+		public bool DisplayHomeAsUpEnabled { get; private set; }
+		public bool DisplayShowTitleEnabled { get; private set; } = true;
+		public float Elevation { get; set; }
+
+		public void Show()
+		{
+			IsShowing = true;
+			if (Toolbar != null)
+				Toolbar.Visibility = ViewStates.Visible;
+		}
+
+		public void Hide()
+		{
+			IsShowing = false;
+			if (Toolbar != null)
+				Toolbar.Visibility = ViewStates.Gone;
+		}
+
+		public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => DisplayHomeAsUpEnabled = showHomeAsUp;
+		public void SetDisplayShowHomeEnabled(bool showHome) { }
+		public void SetDisplayShowTitleEnabled(bool showTitle) => DisplayShowTitleEnabled = showTitle;
+		public void SetHomeButtonEnabled(bool enabled) { }
+		public void SetHomeAsUpIndicator(int resId) { }
+		public void SetHomeAsUpIndicator(Drawable indicator) { }
+		public void SetBackgroundDrawable(Drawable d) { }
+		public void SetTitle(int resId) => Title = Application.Context.GetString(resId);
+	}
+
+	/// <summary>Ties the drawer to the toolbar's navigation button: a click opens or closes the drawer.</summary>
+	public class ActionBarDrawerToggle : Java.Lang.Object, DrawerLayout.Widget.DrawerLayout.IDrawerListener
+	{
+		private readonly DrawerLayout.Widget.DrawerLayout _drawer;
+
+		public ActionBarDrawerToggle(global::Android.App.Activity activity, DrawerLayout.Widget.DrawerLayout drawerLayout, AndroidX.AppCompat.Widget.Toolbar toolbar, int openDrawerContentDescRes, int closeDrawerContentDescRes)
+		{
+			_drawer = drawerLayout;
+			toolbar?.SetNavigationOnClickListener(new ToggleClick(this));
+		}
+
+		public bool DrawerIndicatorEnabled { get; set; } = true;
+
+		public void SyncState() { }
+
+		public bool OnOptionsItemSelected(IMenuItem item)
+		{
+			if (item?.ItemId != Android.Resource.Id.Home || !DrawerIndicatorEnabled)
+				return false;
+			Toggle();
+			return true;
+		}
+
+		private void Toggle()
+		{
+			if (_drawer.IsDrawerOpen((int)GravityFlags.Start))
+				_drawer.CloseDrawers();
+			else
+				_drawer.OpenDrawer((int)GravityFlags.Start);
+		}
+
+		public virtual void OnDrawerClosed(View drawerView) { }
+		public virtual void OnDrawerOpened(View drawerView) { }
+		public virtual void OnDrawerSlide(View drawerView, float slideOffset) { }
+		public virtual void OnDrawerStateChanged(int newState) { }
+
+		private sealed class ToggleClick : Java.Lang.Object, View.IOnClickListener
+		{
+			private readonly ActionBarDrawerToggle _toggle;
+
+			public ToggleClick(ActionBarDrawerToggle toggle) { _toggle = toggle; }
+
+			public void OnClick(View v)
+			{
+				if (_toggle.DrawerIndicatorEnabled)
+					_toggle.Toggle();
+			}
+		}
+	}
+}
+
+namespace AndroidX.AppCompat.Widget
+{
+	public class Toolbar : ViewGroup
+	{
+		private View.IOnClickListener _navigationListener;
+
+		public Toolbar(Context context) : base(context) { }
+		public Toolbar(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public Toolbar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+		public string Title { get; set; }
+		public string Subtitle { get; set; }
+		public Drawable NavigationIcon { get; set; }
+		public IMenu Menu { get; private set; }
+
+		public event EventHandler<NavigationClickEventArgs> NavigationClick;
+		public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
+
+		public void SetNavigationOnClickListener(View.IOnClickListener listener) => _navigationListener = listener;
+		public void SetNavigationIcon(int resId) => NavigationIcon = new Drawable { ResourceId = resId };
+		public void SetNavigationIcon(Drawable icon) => NavigationIcon = icon;
+		public void SetTitle(int resId) => Title = Context.GetString(resId);
+		public void SetTitleTextColor(Android.Graphics.Color color) { }
+
+		public void InflateMenu(int resId)
+		{
+			Menu = Menu ?? new Menu(Context);
+			new MenuInflater(Context).Inflate(resId, Menu);
+		}
+
+		/// <summary>True when the navigation (up/drawer) button does something.</summary>
+		public bool HasNavigationHandler => _navigationListener != null || NavigationClick != null;
+
+		/// <summary>A tap on the navigation button.</summary>
+		public void PerformNavigationClick()
+		{
+			_navigationListener?.OnClick(this);
+			NavigationClick?.Invoke(this, new NavigationClickEventArgs(this));
+		}
+
+		public bool PerformMenuItemClick(int itemId)
+		{
+			var item = Menu?.FindItem(itemId);
+			if (item == null)
+				return false;
+			var args = new MenuItemClickEventArgs(false, item);
+			MenuItemClick?.Invoke(this, args);
+			return args.Handled;
+		}
+
+		public class NavigationClickEventArgs : EventArgs
+		{
+			public NavigationClickEventArgs(View view) { View = view; }
+			public View View { get; }
+		}
+
+		public class MenuItemClickEventArgs : EventArgs
+		{
+			public MenuItemClickEventArgs(bool handled, IMenuItem item) { Handled = handled; Item = item; }
+			public bool Handled { get; set; }
+			public IMenuItem Item { get; }
+		}
+	}
+
+	/// <summary>SetQuery is typing into the search box: the query listener and events hear it.</summary>
+	public class SearchView : LinearLayout
+	{
+		private IOnQueryTextListener _queryListener;
+		private IOnCloseListener _closeListener;
+
+		public SearchView(Context context) : base(context) { }
+		public SearchView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+		public string Query { get; private set; } = string.Empty;
+		public string QueryHint { get; set; }
+		public bool Iconified { get; set; } = true;
+		public bool IsIconfiedByDefault { get; private set; } = true;
+		public int MaxWidth { get; set; }
+
+		public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
+		public event EventHandler<QueryTextSubmitEventArgs> QueryTextSubmit;
+		public event EventHandler<CloseEventArgs> Close;
+
+		public void SetOnQueryTextListener(IOnQueryTextListener listener) => _queryListener = listener;
+		public void SetOnCloseListener(IOnCloseListener listener) => _closeListener = listener;
+		public void SetIconifiedByDefault(bool iconified) { IsIconfiedByDefault = iconified; Iconified = iconified; }
+
+		public void SetQuery(string query, bool submit)
+		{
+			Query = query ?? string.Empty;
+			_queryListener?.OnQueryTextChange(Query);
+			QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(false, Query));
+			if (!submit)
+				return;
+			_queryListener?.OnQueryTextSubmit(Query);
+			QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(false, Query));
+		}
+
+		/// <summary>The close (x) button.</summary>
+		public void PerformClose()
+		{
+			if (_closeListener?.OnClose() == true)
+				return;
+			SetQuery(string.Empty, false);
+			Close?.Invoke(this, new CloseEventArgs(false));
+			Iconified = true;
+		}
+
+		public interface IOnQueryTextListener
+		{
+			bool OnQueryTextChange(string newText);
+			bool OnQueryTextSubmit(string query);
+		}
+
+		public interface IOnCloseListener
+		{
+			bool OnClose();
+		}
+
+		public class QueryTextChangeEventArgs : EventArgs
+		{
+			public QueryTextChangeEventArgs(bool handled, string newText) { Handled = handled; NewText = newText; }
+			public bool Handled { get; set; }
+			public string NewText { get; }
+		}
+
+		public class QueryTextSubmitEventArgs : EventArgs
+		{
+			public QueryTextSubmitEventArgs(bool handled, string query) { Handled = handled; Query = query; }
+			public bool Handled { get; set; }
+			public string Query { get; }
+		}
+
+		public class CloseEventArgs : EventArgs
+		{
+			public CloseEventArgs(bool handled) { Handled = handled; }
+			public bool Handled { get; set; }
+		}
+	}
+
+	public class AppCompatButton : Button
+	{
+		public AppCompatButton(Context context) : base(context) { }
+		public AppCompatButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+	}
+
+	public class AppCompatTextView : TextView
+	{
+		public AppCompatTextView(Context context) : base(context) { }
+		public AppCompatTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+	}
+
+	public class AppCompatEditText : EditText
+	{
+		public AppCompatEditText(Context context) : base(context) { }
+		public AppCompatEditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
+	}
+
+	public class AppCompatImageView : ImageView
+	{
+		public AppCompatImageView(Context context) : base(context) { }
+		public AppCompatImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+	}
+
+	public class AppCompatImageButton : ImageButton
+	{
+		public AppCompatImageButton(Context context) : base(context) { }
+		public AppCompatImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+	}
+
+	public class AppCompatCheckBox : CheckBox
+	{
+		public AppCompatCheckBox(Context context) : base(context) { }
+		public AppCompatCheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
+	}
+
+	public class SwitchCompat : CompoundButton
+	{
+		public SwitchCompat(Context context) : base(context) { }
+		public SwitchCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
+	}
+
+	public class LinearLayoutCompat : LinearLayout
+	{
+		public LinearLayoutCompat(Context context) : base(context) { }
+		public LinearLayoutCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
+	}
+}

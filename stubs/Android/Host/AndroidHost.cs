@@ -1,0 +1,382 @@
+// Stand-in for the Android host: the host's own state and entry points for the device program. It holds the
+// application, the activity stack, the shown dialogs and toasts, started services, registered receivers,
+// notifications and alarms, and runs activity starts and finishes (with their lifecycle) on the main looper.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+
+namespace Android.Runtime
+{
+	public static class AndroidHost
+	{
+		private static readonly List<Activity> _activities = new List<Activity>();
+		private static readonly List<Dialog> _dialogs = new List<Dialog>();
+		private static readonly List<Toast> _toasts = new List<Toast>();
+		private static readonly List<Intent> _externalIntents = new List<Intent>();
+		private static readonly Dictionary<Type, Service> _services = new Dictionary<Type, Service>();
+		private static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> _receivers = new List<(BroadcastReceiver, IntentFilter)>();
+		private static readonly Dictionary<string, Java.Lang.Object> _systemServices = new Dictionary<string, Java.Lang.Object>();
+		private static int _startId;
+
+		/// <summary>The app's package name (from the manifest), as Context.PackageName gives it.</summary>
+		public static string PackageName { get; set; } = "app";
+		public static string VersionName { get; set; } = "1.0";
+		public static int VersionCode { get; set; } = 1;
+
+		/// <summary>Where files, cache, external storage and shared preferences are kept.</summary>
+		public static string DataDirectory { get; set; } = Path.Combine(Path.GetTempPath(), "android-host");
+
+		/// <summary>Where the Android log sink writes (nothing by default).</summary>
+		public static TextWriter LogOutput { get; set; } = TextWriter.Null;
+
+		public static Application Application { get; private set; }
+
+		/// <summary>The activity stack, bottom first.</summary>
+		public static IReadOnlyList<Activity> Activities { get { lock (_activities) return _activities.ToList(); } }
+
+		/// <summary>The activity on top, not finishing.</summary>
+		public static Activity CurrentActivity { get { lock (_activities) return _activities.LastOrDefault(a => !a.IsFinishing) ?? _activities.LastOrDefault(); } }
+
+		/// <summary>The dialogs shown now, the top one last.</summary>
+		public static IReadOnlyList<Dialog> Dialogs { get { lock (_dialogs) return _dialogs.ToList(); } }
+
+		/// <summary>Every toast shown, the last one last.</summary>
+		public static IReadOnlyList<Toast> Toasts { get { lock (_toasts) return _toasts.ToList(); } }
+		public static string LastToast => Toasts.LastOrDefault()?.Text;
+
+		/// <summary>Intents started that name no class of the app (view a URL, dial, pick a file, ...).</summary>
+		public static IReadOnlyList<Intent> ExternalIntents { get { lock (_externalIntents) return _externalIntents.ToList(); } }
+
+		/// <summary>The popup menu shown now, if any.</summary>
+		public static PopupMenu ShownPopupMenu { get; internal set; }
+
+		public static IReadOnlyCollection<Service> Services { get { lock (_services) return _services.Values.ToList(); } }
+		public static Dictionary<int, Notification> Notifications { get; } = new Dictionary<int, Notification>();
+		public static Dictionary<string, NotificationChannel> NotificationChannels { get; } = new Dictionary<string, NotificationChannel>();
+		public static List<(AlarmType Type, long TriggerAt, long Interval, PendingIntent Operation)> Alarms { get; } = new List<(AlarmType, long, long, PendingIntent)>();
+
+		/// <summary>Makes the calling thread the main thread and creates the application (OnCreate runs now).</summary>
+		public static void Start(Application application)
+		{
+			Looper.PrepareMainLooper();
+			Directory.CreateDirectory(DataDirectory);
+			Application = application ?? new Application();
+			Application.Context = Application;
+			Application.OnCreate();
+		}
+
+		/// <summary>Starts an activity as the launcher does; it runs when the main looper is pumped.</summary>
+		public static void Launch(Type activityType)
+		{
+			var intent = new Intent(Application, activityType).SetAction(Intent.ActionMain).AddCategory(Intent.CategoryLauncher);
+			StartActivity(intent, null, -1, null);
+		}
+
+		/// <summary>Posts work to the main thread.</summary>
+		public static void Post(Action action) => Looper.MainLooper.Post(action);
+
+		/// <summary>Runs the main thread's due work; returns how many items ran.</summary>
+		public static int RunPending() => Looper.MainLooper.RunPending();
+
+		public static void StartActivity(Intent intent, Activity caller, int requestCode, Action<Result, Intent> onResult)
+		{
+			if (onResult == null && caller != null && requestCode >= 0)
+				onResult = (result, data) => caller.PerformActivityResult(requestCode, result, data);
+			if (intent.ComponentType == null || !typeof(Activity).IsAssignableFrom(intent.ComponentType))
+			{
+				lock (_externalIntents)
+					_externalIntents.Add(intent);
+				if (onResult != null)
+					Post(() => onResult(Result.Canceled, null));
+				return;
+			}
+			Post(() => LaunchNow(intent, onResult));
+		}
+
+		private static void LaunchNow(Intent intent, Action<Result, Intent> onResult)
+		{
+			var type = intent.ComponentType;
+			var attribute = type.GetCustomAttribute<ActivityAttribute>();
+			var top = CurrentActivity;
+			if (intent.Flags.HasFlag(ActivityFlags.ClearTask) && intent.Flags.HasFlag(ActivityFlags.NewTask))
+			{
+				foreach (var activity in Activities)
+					Destroy(activity, false);
+				top = null;
+			}
+			var existing = Activities.LastOrDefault(a => a.GetType() == type && !a.IsFinishing);
+			var singleTop = intent.Flags.HasFlag(ActivityFlags.SingleTop) || attribute?.LaunchMode == Content.PM.LaunchMode.SingleTop;
+			var reuse = existing != null && (existing == top && singleTop || intent.Flags.HasFlag(ActivityFlags.ClearTop)
+				|| attribute?.LaunchMode == Content.PM.LaunchMode.SingleTask || attribute?.LaunchMode == Content.PM.LaunchMode.SingleInstance);
+			if (reuse)
+			{
+				foreach (var above in Activities.SkipWhile(a => a != existing).Skip(1).Reverse())
+					Destroy(above, false);
+				existing.PerformNewIntent(intent);
+				if (existing.State != Activity.LifeState.Resumed)
+					Resume(existing, null);
+				return;
+			}
+			var created = (Activity)Activator.CreateInstance(type, true);
+			created.Intent = intent;
+			created.ResultTarget = onResult;
+			if (top != null && top.State == Activity.LifeState.Resumed)
+				top.PerformPause();
+			lock (_activities)
+				_activities.Add(created);
+			created.PerformCreate(null);
+			created.PerformStart();
+			created.PerformResume();
+			BuildOptionsMenu(created);
+			if (top != null && top.State == Activity.LifeState.Paused)
+			{
+				top.PerformStop();
+				if (top.Intent?.Flags.HasFlag(ActivityFlags.NoHistory) == true || top.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true)
+					Destroy(top, false);
+			}
+		}
+
+		public static void FinishActivity(Activity activity)
+		{
+			if (activity.IsFinishing)
+				return;
+			activity.IsFinishing = true;
+			Post(() => Destroy(activity, true));
+		}
+
+		public static void FinishAll()
+		{
+			foreach (var activity in Activities)
+				FinishActivity(activity);
+		}
+
+		private static void Destroy(Activity activity, bool resumeNext)
+		{
+			activity.IsFinishing = true;
+			if (activity.State == Activity.LifeState.Destroyed)
+				return;
+			if (activity.State == Activity.LifeState.Resumed)
+				activity.PerformPause();
+			if (activity.State == Activity.LifeState.Paused || activity.State == Activity.LifeState.Started)
+				activity.PerformStop();
+			activity.PerformDestroy();
+			lock (_activities)
+				_activities.Remove(activity);
+			lock (_dialogs)
+				_dialogs.RemoveAll(d => d.Context == activity);
+			var next = CurrentActivity;
+			Action deliver = () => activity.ResultTarget?.Invoke(activity.ResultCode, activity.ResultData);
+			if (resumeNext && next != null && next.State != Activity.LifeState.Resumed)
+				Resume(next, deliver);
+			else
+				deliver();
+		}
+
+		private static void Resume(Activity activity, Action beforeResume)
+		{
+			if (activity.State == Activity.LifeState.Stopped)
+			{
+				activity.PerformRestart();
+				activity.PerformStart();
+			}
+			beforeResume?.Invoke();
+			activity.PerformResume();
+			BuildOptionsMenu(activity);
+		}
+
+		/// <summary>Builds the activity's options menu: the activity's items, then those of its fragments.</summary>
+		public static void BuildOptionsMenu(Activity activity)
+		{
+			if (activity.State != Activity.LifeState.Resumed)
+				return;
+			var menu = new Menu(activity);
+			var show = activity.OnCreateOptionsMenu(menu);
+			activity.DispatchCreateOptionsMenu(menu);
+			activity.OnPrepareOptionsMenu(menu);
+			activity.OptionsMenu = show || menu.Size() > 0 ? menu : null;
+		}
+
+		/// <summary>Selects an item of the current activity's options menu, as a tap on it.</summary>
+		public static bool SelectMenuItem(int itemId)
+		{
+			var activity = CurrentActivity;
+			var item = activity?.OptionsMenu?.FindItem(itemId);
+			if (item == null || !item.IsEnabled)
+				return false;
+			return activity.OnOptionsItemSelected(item) || activity.DispatchOptionsItemSelected(item);
+		}
+
+		/// <summary>The up (home) button of the action bar.</summary>
+		public static bool NavigateUp()
+		{
+			var activity = CurrentActivity;
+			if (activity == null)
+				return false;
+			var home = new MenuItem(activity, Android.Resource.Id.Home, "home");
+			if (activity.OnOptionsItemSelected(home) || activity.DispatchOptionsItemSelected(home))
+				return true;
+			return activity is AndroidX.AppCompat.App.AppCompatActivity compat ? compat.OnSupportNavigateUp() : activity.OnNavigateUp();
+		}
+
+		/// <summary>The back key: the top dialog first, then the current activity.</summary>
+		public static void PressBack()
+		{
+			var dialog = Dialogs.LastOrDefault();
+			if (dialog != null)
+				dialog.PressBack();
+			else
+				CurrentActivity?.OnBackPressed();
+		}
+
+		internal static void AddDialog(Dialog dialog)
+		{
+			lock (_dialogs)
+				if (!_dialogs.Contains(dialog))
+					_dialogs.Add(dialog);
+		}
+
+		internal static void RemoveDialog(Dialog dialog)
+		{
+			lock (_dialogs)
+				_dialogs.Remove(dialog);
+		}
+
+		internal static void AddToast(Toast toast)
+		{
+			lock (_toasts)
+				_toasts.Add(toast);
+		}
+
+		public static void ClearToasts()
+		{
+			lock (_toasts)
+				_toasts.Clear();
+		}
+
+		public static ComponentName StartService(Intent intent)
+		{
+			var type = intent.ComponentType;
+			if (type == null)
+				return null;
+			Post(() =>
+			{
+				Service service;
+				bool created = false;
+				lock (_services)
+				{
+					if (!_services.TryGetValue(type, out service))
+					{
+						_services[type] = service = (Service)Activator.CreateInstance(type, true);
+						created = true;
+					}
+				}
+				if (created)
+					service.OnCreate();
+				service.OnStartCommand(intent, 0, ++_startId);
+			});
+			return intent.Component;
+		}
+
+		public static bool StopService(Intent intent)
+		{
+			Service service;
+			lock (_services)
+				_services.TryGetValue(intent.ComponentType ?? typeof(void), out service);
+			if (service == null)
+				return false;
+			StopService(service);
+			return true;
+		}
+
+		internal static void StopService(Service service)
+		{
+			Post(() =>
+			{
+				lock (_services)
+					if (!_services.Remove(service.GetType()))
+						return;
+				service.OnDestroy();
+			});
+		}
+
+		public static Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
+		{
+			lock (_receivers)
+				_receivers.Add((receiver, filter));
+			return null;
+		}
+
+		public static void UnregisterReceiver(BroadcastReceiver receiver)
+		{
+			lock (_receivers)
+				_receivers.RemoveAll(r => r.Receiver == receiver);
+		}
+
+		/// <summary>Delivers a broadcast: to the class it names, else to the registered receivers and the app's
+		/// [BroadcastReceiver] classes whose [IntentFilter] has the action.</summary>
+		public static void SendBroadcast(Intent intent)
+		{
+			Post(() =>
+			{
+				var targets = new List<BroadcastReceiver>();
+				if (intent.ComponentType != null)
+					targets.Add((BroadcastReceiver)Activator.CreateInstance(intent.ComponentType, true));
+				else
+				{
+					lock (_receivers)
+						targets.AddRange(_receivers.Where(r => r.Filter.HasAction(intent.Action)).Select(r => r.Receiver));
+					var declared = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(SafeTypes)
+						.Where(t => typeof(BroadcastReceiver).IsAssignableFrom(t) && !t.IsAbstract
+							&& t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action)));
+					targets.AddRange(declared.Select(t => (BroadcastReceiver)Activator.CreateInstance(t, true)));
+				}
+				foreach (var receiver in targets)
+					receiver.OnReceive(Application, intent);
+			});
+		}
+
+		internal static IEnumerable<Type> SafeTypes(Assembly assembly)
+		{
+			try
+			{
+				return assembly.GetTypes();
+			}
+			catch (ReflectionTypeLoadException e)
+			{
+				return e.Types.Where(t => t != null);
+			}
+		}
+
+		internal static Java.Lang.Object GetSystemService(string name, Context context)
+		{
+			if (name == Context.LayoutInflaterService)
+				return new LayoutInflater(context);
+			lock (_systemServices)
+			{
+				if (_systemServices.TryGetValue(name, out var service))
+					return service;
+				switch (name)
+				{
+					case Context.InputMethodService: service = new Android.Views.InputMethods.InputMethodManager(); break;
+					case Context.NotificationService: service = new NotificationManager(); break;
+					case Context.AlarmService: service = new AlarmManager(); break;
+					case Context.LocationService: service = new Android.Locations.LocationManager(); break;
+					case Context.ConnectivityService: service = new Android.Net.ConnectivityManager(); break;
+					case Context.AudioService: service = new Android.Media.AudioManager(); break;
+					case Context.BatteryService: service = new BatteryManager(); break;
+					case Context.AccountService: service = new Android.Accounts.AccountManager(); break;
+				}
+				if (service != null)
+					_systemServices[name] = service;
+				return service;
+			}
+		}
+	}
+}
