@@ -158,6 +158,7 @@ namespace Android.App
 		public Dialog(Context context) { Context = context; }
 		public Dialog(Context context, int themeResId) { Context = context; }
 		public Dialog(Context context, bool cancelable, IDialogInterfaceOnCancelListener cancelListener) { Context = context; Cancelable = cancelable; _cancelListener = cancelListener; }
+		public Dialog(Context context, bool cancelable, EventHandler cancelHandler) { Context = context; Cancelable = cancelable; CancelEvent += cancelHandler; }
 		protected Dialog(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { Context = AndroidHost.CurrentActivity; }
 
 		public Context Context { get; }
@@ -259,13 +260,6 @@ namespace Android.App
 		}
 	}
 
-	public enum DialogButtonType
-	{
-		Positive = -1,
-		Negative = -2,
-		Neutral = -3,
-	}
-
 	/// <summary>Keeps its title, message, buttons and list items; a button or item "click" runs its handler and dismisses.</summary>
 	public class AlertDialog : Dialog
 	{
@@ -323,6 +317,7 @@ namespace Android.App
 			private readonly AlertDialog _dialog;
 
 			public Builder(Context context) { _dialog = new AlertDialog(context); }
+			protected Builder(AlertDialog dialog) { _dialog = dialog; }
 			public Builder(Context context, int themeResId) : this(context) { }
 
 			public Context Context => _dialog.Context;

@@ -448,6 +448,13 @@ namespace Android.Content
 		bool OnKey(IDialogInterface dialog, Android.Views.Keycode keyCode, Android.Views.KeyEvent e);
 	}
 
+	public enum DialogButtonType
+	{
+		Positive = -1,
+		Negative = -2,
+		Neutral = -3,
+	}
+
 	public class DialogClickEventArgs : EventArgs
 	{
 		public DialogClickEventArgs(int which) { Which = which; }

@@ -151,6 +151,9 @@ namespace Android.Locations
 		public double Latitude { get; set; }
 		public double Longitude { get; set; }
 		public string FeatureName { get; set; }
+		public string Thoroughfare { get; set; }
+		public string SubThoroughfare { get; set; }
+		public string AdminArea { get; set; }
 		public string Locality { get; set; }
 		public string CountryName { get; set; }
 		public string PostalCode { get; set; }
@@ -283,6 +286,10 @@ namespace Android.Provider
 		}
 	}
 
+	public static class ContactsContract
+	{
+	}
+
 	public static class OpenableColumns
 	{
 		public const string DisplayName = "_display_name";
@@ -367,9 +374,6 @@ namespace Android.Animation
 			void OnAnimationStart(Animator animation);
 		}
 
-		public interface IAnimatorUpdateListener
-		{
-		}
 	}
 
 	/// <summary>Jumps to the end value when started: one update, then the end.</summary>
@@ -393,13 +397,13 @@ namespace Android.Animation
 			foreach (var listener in _listeners)
 				listener.OnAnimationStart(this);
 			AnimatedValue = new Java.Lang.String(_values.LastOrDefault().ToString());
-			foreach (var listener in _updateListeners.OfType<IAnimatorUpdateListenerWithUpdate>())
+			foreach (var listener in _updateListeners)
 				listener.OnAnimationUpdate(this);
 			foreach (var listener in _listeners)
 				listener.OnAnimationEnd(this);
 		}
 
-		public interface IAnimatorUpdateListenerWithUpdate : IAnimatorUpdateListener
+		public interface IAnimatorUpdateListener
 		{
 			void OnAnimationUpdate(ValueAnimator animation);
 		}

@@ -9,7 +9,11 @@ using Android.Widget;
 
 namespace Android.Text
 {
-	public interface IEditable : Java.Lang.ICharSequence
+	public interface ISpannable : Java.Lang.ICharSequence
+	{
+	}
+
+	public interface IEditable : ISpannable
 	{
 		void Clear();
 		IEditable Append(string text);
@@ -85,7 +89,7 @@ namespace Android.Text
 	}
 
 	/// <summary>A string with the spans (style, colour, link ...) set on ranges of it.</summary>
-	public class SpannableString : Java.Lang.Object, Java.Lang.ICharSequence
+	public class SpannableString : Java.Lang.Object, ISpannable
 	{
 		private readonly List<(Java.Lang.Object What, int Start, int End, SpanTypes Flags)> _spans = new List<(Java.Lang.Object, int, int, SpanTypes)>();
 
@@ -252,6 +256,8 @@ namespace Android.Text.Util
 			text.AutoLinkMask = mask;
 			return true;
 		}
+
+		public static bool AddLinks(Android.Text.ISpannable text, MatchOptions mask) => true;
 	}
 }
 

@@ -1074,6 +1074,8 @@ namespace Android.Views.Animations
 
 		public long Duration { get; set; }
 		public bool FillAfter { get; set; }
+		public bool HasStarted { get; private set; }
+		public bool HasEnded { get; private set; }
 		public event EventHandler<AnimationEndEventArgs> AnimationEnd;
 		public event EventHandler<AnimationStartEventArgs> AnimationStart;
 
@@ -1081,10 +1083,13 @@ namespace Android.Views.Animations
 
 		internal void Run()
 		{
+			HasStarted = true;
+			HasEnded = false;
 			_listener?.OnAnimationStart(this);
 			AnimationStart?.Invoke(this, new AnimationStartEventArgs(this));
 			Android.OS.Looper.MainLooper.Post(() =>
 			{
+				HasEnded = true;
 				_listener?.OnAnimationEnd(this);
 				AnimationEnd?.Invoke(this, new AnimationEndEventArgs(this));
 			});

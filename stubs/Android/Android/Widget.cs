@@ -197,6 +197,7 @@ namespace Android.Widget
 
 		public int LineCount => _view.LineCount;
 		public int GetEllipsisCount(int line) => 0;
+		public int GetLineVisibleEnd(int line) => GetLineEnd(Math.Min(line, Math.Max(0, LineCount - 1)));
 		public int GetLineEnd(int line) => string.Join("\n", _view.Text.Split('\n').Take(line + 1)).Length;
 		public int GetLineStart(int line) => line == 0 ? 0 : GetLineEnd(line - 1) + 1;
 	}
@@ -303,6 +304,82 @@ namespace Android.Widget
 		public int CheckedRadioButtonId => Children.OfType<RadioButton>().FirstOrDefault(r => r.Checked)?.Id ?? -1;
 
 		public void Check(int id) => FindViewById<RadioButton>(id)?.Toggle();
+	}
+
+	/// <summary>The framework search box (files that use Android.Widget only). SetQuery is typing into it: the query listener and events hear it.</summary>
+	public class SearchView : LinearLayout
+	{
+		private IOnQueryTextListener _queryListener;
+		private IOnCloseListener _closeListener;
+
+		public SearchView(Context context) : base(context) { }
+		public SearchView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+		public string Query { get; private set; } = string.Empty;
+		public string QueryHint { get; set; }
+		public bool Iconified { get; set; } = true;
+		public bool IsIconfiedByDefault { get; private set; } = true;
+		public int MaxWidth { get; set; }
+
+		public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
+		public event EventHandler<QueryTextSubmitEventArgs> QueryTextSubmit;
+		public event EventHandler<CloseEventArgs> Close;
+
+		public void SetOnQueryTextListener(IOnQueryTextListener listener) => _queryListener = listener;
+		public void SetOnCloseListener(IOnCloseListener listener) => _closeListener = listener;
+		public void SetIconifiedByDefault(bool iconified) { IsIconfiedByDefault = iconified; Iconified = iconified; }
+
+		public void SetQuery(string query, bool submit)
+		{
+			Query = query ?? string.Empty;
+			_queryListener?.OnQueryTextChange(Query);
+			QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(false, Query));
+			if (!submit)
+				return;
+			_queryListener?.OnQueryTextSubmit(Query);
+			QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(false, Query));
+		}
+
+		/// <summary>The close (x) button.</summary>
+		public void PerformClose()
+		{
+			if (_closeListener?.OnClose() == true)
+				return;
+			SetQuery(string.Empty, false);
+			Close?.Invoke(this, new CloseEventArgs(false));
+			Iconified = true;
+		}
+
+		public interface IOnQueryTextListener
+		{
+			bool OnQueryTextChange(string newText);
+			bool OnQueryTextSubmit(string query);
+		}
+
+		public interface IOnCloseListener
+		{
+			bool OnClose();
+		}
+
+		public class QueryTextChangeEventArgs : EventArgs
+		{
+			public QueryTextChangeEventArgs(bool handled, string newText) { Handled = handled; NewText = newText; }
+			public bool Handled { get; set; }
+			public string NewText { get; }
+		}
+
+		public class QueryTextSubmitEventArgs : EventArgs
+		{
+			public QueryTextSubmitEventArgs(bool handled, string query) { Handled = handled; Query = query; }
+			public bool Handled { get; set; }
+			public string Query { get; }
+		}
+
+		public class CloseEventArgs : EventArgs
+		{
+			public CloseEventArgs(bool handled) { Handled = handled; }
+			public bool Handled { get; set; }
+		}
 	}
 
 	public class Switch : CompoundButton

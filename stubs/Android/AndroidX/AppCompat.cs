@@ -337,3 +337,45 @@ namespace AndroidX.AppCompat.Widget
 		public LinearLayoutCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 }
+
+namespace AndroidX.AppCompat.App
+{
+	/// <summary>The AppCompat alert dialog: the same dialog as Android.App.AlertDialog.</summary>
+	public class AlertDialog : global::Android.App.AlertDialog
+	{
+		protected AlertDialog(Context context) : base(context) { }
+
+		public new class Builder : global::Android.App.AlertDialog.Builder
+		{
+			public Builder(Context context) : base(new AlertDialog(context)) { }
+
+			public new AlertDialog Create() => (AlertDialog)base.Create();
+			public new AlertDialog Show() => (AlertDialog)base.Show();
+		}
+	}
+}
+
+namespace AndroidX.AppCompat.Widget
+{
+	/// <summary>The AppCompat popup menu: the same menu as Android.Widget.PopupMenu, with its own listener interface.</summary>
+	public class PopupMenu : global::Android.Widget.PopupMenu
+	{
+		public PopupMenu(Context context, View anchor) : base(context, anchor) { }
+
+		public void SetOnMenuItemClickListener(IOnMenuItemClickListener listener) => base.SetOnMenuItemClickListener(new Forward(listener));
+
+		public new interface IOnMenuItemClickListener
+		{
+			bool OnMenuItemClick(IMenuItem item);
+		}
+
+		private sealed class Forward : Java.Lang.Object, global::Android.Widget.PopupMenu.IOnMenuItemClickListener
+		{
+			private readonly IOnMenuItemClickListener _listener;
+
+			public Forward(IOnMenuItemClickListener listener) { _listener = listener; }
+
+			public bool OnMenuItemClick(IMenuItem item) => _listener.OnMenuItemClick(item);
+		}
+	}
+}

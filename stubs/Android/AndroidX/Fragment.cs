@@ -778,6 +778,9 @@ namespace AndroidX.Fragment.App
 
 	public abstract class FragmentStatePagerAdapter : AndroidX.ViewPager.Widget.PagerAdapter
 	{
+		public const int BehaviorSetUserVisibleHint = 0;
+		public const int BehaviorResumeOnlyCurrentFragment = 1;
+
 		protected FragmentStatePagerAdapter(FragmentManager fm) { Manager = fm; }
 		protected FragmentStatePagerAdapter(FragmentManager fm, int behavior) { Manager = fm; }
 

@@ -205,6 +205,9 @@ namespace AndroidX.RecyclerView.Widget
 
 		public abstract class ItemDecoration : Java.Lang.Object
 		{
+			protected ItemDecoration() { }
+			protected ItemDecoration(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+
 			public virtual void OnDraw(Canvas c, RecyclerView parent, State state) { }
 			public virtual void OnDrawOver(Canvas c, RecyclerView parent, State state) { }
 			public virtual void GetItemOffsets(Rect outRect, View view, RecyclerView parent, State state) => outRect.SetEmpty();
@@ -277,6 +280,7 @@ namespace AndroidX.RecyclerView.Widget
 		public const int Vertical = 1;
 
 		public DividerItemDecoration(Context context, int orientation) { }
+		protected DividerItemDecoration(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
 		public Drawable Drawable { get; set; }
 

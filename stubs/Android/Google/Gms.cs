@@ -16,6 +16,8 @@ using AndroidX.Fragment.App;
 
 namespace Android.Gms.Common
 {
+	using Android.App;
+
 	public static class ConnectionResult
 	{
 		public const int Success = 0;
@@ -28,6 +30,13 @@ namespace Android.Gms.Common
 
 		public int IsGooglePlayServicesAvailable(Context context) => ConnectionResult.Success;
 		public bool IsUserResolvableError(int errorCode) => false;
+		public string GetErrorString(int errorCode) => errorCode == ConnectionResult.Success ? "SUCCESS" : "SERVICE_MISSING";
+
+		public Dialog GetErrorDialog(Activity activity, int errorCode, int requestCode)
+		{
+			var dialog = new AlertDialog.Builder(activity).SetMessage(GetErrorString(errorCode)).Create();
+			return dialog;
+		}
 	}
 }
 

@@ -28,6 +28,13 @@ namespace Java.Lang
 		{
 			IsDisposed = true;
 		}
+
+		public static explicit operator int(Object value) => int.Parse(value.ToString(), System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	[AttributeUsage(AttributeTargets.All)]
+	public sealed class DeprecatedAttribute : Attribute
+	{
 	}
 
 	public interface ICharSequence : IEnumerable<char>, IJavaObject
