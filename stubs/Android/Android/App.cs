@@ -99,7 +99,7 @@ namespace Android.App
 		public virtual void Finish() => AndroidHost.FinishActivity(this);
 		public void FinishAffinity() => AndroidHost.FinishAll();
 
-		public void InvalidateOptionsMenu() => AndroidHost.BuildOptionsMenu(this);
+		public void InvalidateOptionsMenu() => Looper.MainLooper.Post(() => AndroidHost.BuildOptionsMenu(this));
 
 		protected virtual void OnCreate(Bundle savedInstanceState) { }
 		protected virtual void OnPostCreate(Bundle savedInstanceState) { }

@@ -81,6 +81,25 @@ namespace Android.OS
 			return count;
 		}
 
+		/// <summary>Waits until some work is due (true) or the time is up (false).</summary>
+		public bool WaitForWork(int millisecondsTimeout)
+		{
+			var end = System.Environment.TickCount64 + millisecondsTimeout;
+			lock (_lock)
+			{
+				while (true)
+				{
+					if (_queue.Any(m => m.Due <= System.Environment.TickCount64))
+						return true;
+					var left = end - System.Environment.TickCount64;
+					if (left <= 0)
+						return false;
+					var next = NextDueIn;
+					Monitor.Wait(_lock, (int)Math.Min(left, next < 0 ? left : Math.Max(1, next)));
+				}
+			}
+		}
+
 		/// <summary>Runs the posted work as it comes due, until Quit.</summary>
 		public void Loop()
 		{

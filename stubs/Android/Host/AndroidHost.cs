@@ -85,6 +85,20 @@ namespace Android.Runtime
 		/// <summary>Runs the main thread's due work; returns how many items ran.</summary>
 		public static int RunPending() => Looper.MainLooper.RunPending();
 
+		/// <summary>Runs the main thread's work until none has come due for quietMillis (or timeoutMillis have passed):
+		/// lets the app settle after a command, including awaited network calls.</summary>
+		public static void RunUntilIdle(int quietMillis = 300, int timeoutMillis = 10000)
+		{
+			var end = System.Environment.TickCount64 + timeoutMillis;
+			while (System.Environment.TickCount64 < end)
+			{
+				if (RunPending() > 0)
+					continue;
+				if (!Looper.MainLooper.WaitForWork((int)Math.Min(quietMillis, Math.Max(0, end - System.Environment.TickCount64))))
+					return;
+			}
+		}
+
 		public static void StartActivity(Intent intent, Activity caller, int requestCode, Action<Result, Intent> onResult)
 		{
 			if (onResult == null && caller != null && requestCode >= 0)
@@ -219,6 +233,12 @@ namespace Android.Runtime
 			var activity = CurrentActivity;
 			if (activity == null)
 				return false;
+			var toolbar = (activity as AndroidX.AppCompat.App.AppCompatActivity)?.SupportActionBar.Toolbar;
+			if (toolbar != null && toolbar.HasNavigationHandler)
+			{
+				toolbar.PerformNavigationClick();
+				return true;
+			}
 			var home = new MenuItem(activity, Android.Resource.Id.Home, "home");
 			if (activity.OnOptionsItemSelected(home) || activity.DispatchOptionsItemSelected(home))
 				return true;
