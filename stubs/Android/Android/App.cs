@@ -302,14 +302,33 @@ namespace Android.App
 
 		internal void AddButton(int which, string text, EventHandler<DialogClickEventArgs> handler)
 		{
-			var button = new Button(Context) { Text = text };
-			button.Click += (s, e) =>
+			var button = new DialogButton(Context) { Text = text };
+			button.DefaultAction = () =>
 			{
 				_handlers[which]?.Invoke(this, new DialogClickEventArgs(which));
 				Dismiss();
 			};
 			_buttons[which] = button;
 			_handlers[which] = handler;
+		}
+
+		/// <summary>A dialog button runs its handler and dismisses the dialog, unless the app has put its own click
+		/// listener on it (then only that runs, as on a device).</summary>
+		private sealed class DialogButton : Button
+		{
+			public DialogButton(Context context) : base(context) { }
+
+			public Action DefaultAction { get; set; }
+
+			public override bool PerformClick()
+			{
+				if (!Enabled)
+					return false;
+				if (HasClickHandlers)
+					return base.PerformClick();
+				DefaultAction?.Invoke();
+				return true;
+			}
 		}
 
 		public class Builder : Java.Lang.Object

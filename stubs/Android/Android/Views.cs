@@ -119,6 +119,9 @@ namespace Android.Views
 			return handled;
 		}
 
+		/// <summary>True when the app listens to taps on this view.</summary>
+		internal bool HasClickHandlers => Click != null || _clickListener != null;
+
 		/// <summary>What a tap changes before the listeners run (a checkbox toggles).</summary>
 		internal virtual void OnPerformClick() { }
 
@@ -453,10 +456,7 @@ namespace Android.Views
 
 		public View Inflate(int resource, ViewGroup root, bool attachToRoot)
 		{
-			var file = ResourceTable.FindFile(resource);
-			if (file == null)
-				throw new InflateException($"Binary XML file: no layout file for resource 0x{resource:x8} ({ResourceTable.GetName(resource) ?? "unknown"})");
-			var element = XDocument.Load(file).Root;
+			var element = Load(resource);
 			if (element.Name.LocalName == "merge")
 			{
 				if (root == null || !attachToRoot)
@@ -472,6 +472,21 @@ namespace Android.Views
 				return root;
 			}
 			return view;
+		}
+
+		private static readonly Dictionary<int, XElement> _layouts = new Dictionary<int, XElement>();
+
+		private static XElement Load(int resource)
+		{
+			lock (_layouts)
+			{
+				if (_layouts.TryGetValue(resource, out var cached))
+					return cached;
+				var file = ResourceTable.FindFile(resource);
+				if (file == null)
+					throw new InflateException($"Binary XML file: no layout file for resource 0x{resource:x8} ({ResourceTable.GetName(resource) ?? "unknown"})");
+				return _layouts[resource] = XDocument.Load(file).Root;
+			}
 		}
 
 		private void AddChild(ViewGroup parent, XElement element)
@@ -608,6 +623,17 @@ namespace Android.Views
 		/// <summary>Finds a class below baseType by a layout name: "TextView", "androidx.recyclerview.widget.RecyclerView",
 		/// "com.google.android.material...", or the app's own "namespace.ClassName" in any case.</summary>
 		internal static Type FindType(string name, Type baseType)
+		{
+			var type = FindTypeIn(name, baseType);
+			if (type == null && baseType == typeof(View) && name.Contains('.'))
+			{
+				_viewTypes = null;
+				type = FindTypeIn(name, baseType);
+			}
+			return type;
+		}
+
+		private static Type FindTypeIn(string name, Type baseType)
 		{
 			Index(baseType, out var byName, out var byShortName);
 			var key = name.ToLowerInvariant();

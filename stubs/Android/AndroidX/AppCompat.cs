@@ -22,9 +22,17 @@ namespace AndroidX.AppCompat.App
 		public AppCompatActivity() { }
 		public AppCompatActivity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
-		public ActionBar SupportActionBar => _actionBar ?? (_actionBar = new ActionBar(null));
+		public ActionBar SupportActionBar => _actionBar ?? (_actionBar = new ActionBar(null) { Title = Label });
 
-		public void SetSupportActionBar(AndroidX.AppCompat.Widget.Toolbar toolbar) => _actionBar = new ActionBar(toolbar);
+		public void SetSupportActionBar(AndroidX.AppCompat.Widget.Toolbar toolbar)
+		{
+			_actionBar = new ActionBar(toolbar);
+			if (toolbar != null && toolbar.Title == null)
+				toolbar.Title = Label;
+		}
+
+		/// <summary>The Label of the [Activity] attribute, the action bar's first title.</summary>
+		private string Label => ((ActivityAttribute)Attribute.GetCustomAttribute(GetType(), typeof(ActivityAttribute)))?.Label;
 
 		public void SupportInvalidateOptionsMenu() => InvalidateOptionsMenu();
 

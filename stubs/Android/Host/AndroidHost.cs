@@ -146,6 +146,8 @@ namespace Android.Runtime
 			lock (_activities)
 				_activities.Add(created);
 			created.PerformCreate(null);
+			if (created.IsFinishing)
+				return;
 			created.PerformStart();
 			created.PerformResume();
 			BuildOptionsMenu(created);
