@@ -30,6 +30,20 @@ namespace Java.Lang
 		}
 
 		public static explicit operator int(Object value) => int.Parse(value.ToString(), System.Globalization.CultureInfo.InvariantCulture);
+
+		public static implicit operator Object(int value) => new Boxed(value);
+
+		/// <summary>A .NET value handed where a Java object is expected (java.lang.Integer and the like).</summary>
+		private sealed class Boxed : Object
+		{
+			private readonly object _value;
+
+			public Boxed(object value) { _value = value; }
+
+			public override string ToString() => Convert.ToString(_value, System.Globalization.CultureInfo.InvariantCulture);
+			public override bool Equals(object obj) => obj is Boxed other && Equals(other._value, _value);
+			public override int GetHashCode() => _value.GetHashCode();
+		}
 	}
 
 	[AttributeUsage(AttributeTargets.All)]
