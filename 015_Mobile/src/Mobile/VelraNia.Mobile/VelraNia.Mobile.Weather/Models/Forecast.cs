@@ -20,7 +20,7 @@ namespace VelraNia.Mobile.Weather
         {
             var timeZoneOffset = TimeSpan.FromHours(model.Offset);
 
-            var baseUnix = new DateTimeOffset(1970, 1, 1, 0, 0, 0, timeZoneOffset);
+            var baseUnix = new DateTimeOffset(1970, 1, 1, 0, 0, 0, TimeSpan.Zero).ToOffset(timeZoneOffset);
 
             if (model.Hourly != null && model.Hourly.Data != null)            
                 Hourly = model.Hourly.Data.Select(x => new HourlyForecastData
