@@ -48,5 +48,40 @@ namespace VelraNia.Mobile.Extensions
             }
             return dictionary;
         }
+
+        public static Dictionary<TKey, T> ToNullSafeDictionary<T, TKey>(this IEnumerable<T> source, Func<T, TKey> keySelector)
+        {
+            return source.ToNullSafeDictionary(keySelector, a => a);
+        }
+
+        public static Dictionary<TKey, TValue> ToNullSafeDictionary<T, TKey, TValue>(this IEnumerable<T> source, Func<T, TKey> keySelector, Func<T, TValue> valueSelector)
+        {
+            return source.EmptyIfNull().ToDictionary(keySelector, valueSelector);
+        }
+
+        public static Dictionary<TKey, List<T>> ToSafeDictionaryOfLists<T, TKey>(this IEnumerable<T> source, Func<T, TKey> keySelector)
+        {
+            return source.ToSafeDictionaryOfLists(keySelector, a => a);
+        }
+
+        public static Dictionary<TKey, List<TValue>> ToSafeDictionaryOfLists<T, TKey, TValue>(this IEnumerable<T> source, Func<T, TKey> keySelector, Func<T, TValue> valueSelector)
+        {
+            var dictionary = new Dictionary<TKey, List<TValue>>();
+            foreach (var item in source.EmptyIfNull())
+            {
+                var key = keySelector(item);
+                if (key == null)
+                    continue;
+                if (!dictionary.TryGetValue(key, out var list))
+                    dictionary.Add(key, list = new List<TValue>());
+                list.Add(valueSelector(item));
+            }
+            return dictionary;
+        }
+
+        public static Dictionary<TKey, HashSet<TValue>> ToSafeDictionaryOfHashSet<T, TKey, TValue>(this IEnumerable<T> source, Func<T, TKey> keySelector, Func<T, TValue> valueSelector)
+        {
+            return source.ToSafeDictionaryOfLists(keySelector, valueSelector).ToDictionary(a => a.Key, a => a.Value.ToHashSet());
+        }
     }
 }
