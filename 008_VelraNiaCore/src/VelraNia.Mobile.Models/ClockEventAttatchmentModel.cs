@@ -1,8 +1,11 @@
+using System;
+
 namespace VelraNia.Mobile.Models
 {
-    public class ClockEventAttatchmentModel
+    public class ClockEventAttachmentModel
     {
         public int ClockEventId { get; set; }
         public string Name { get; set; }
+        public Guid AttachmentId { get; set; }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using VelraNia.Mobile.WebApi;
 
-namespace VelraNia.Mobile
+namespace VelraNia.Mobile.Models
 {
     public class AuditLogModel
     {

@@ -1,4 +1,5 @@
 using System;
+using VelraNia.Mobile.Models;
 
 namespace VelraNia.Mobile
 {

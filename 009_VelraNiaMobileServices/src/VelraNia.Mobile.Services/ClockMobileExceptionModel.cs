@@ -1,6 +1,6 @@
 using System;
 
-namespace VelraNia.Mobile
+namespace VelraNia.Mobile.Models
 {
     public class ClockExceptionModel
     {

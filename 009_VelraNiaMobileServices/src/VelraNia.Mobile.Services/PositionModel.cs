@@ -1,6 +1,6 @@
 using VelraNia.Mobile.Models;
 
-namespace VelraNia.Mobile
+namespace VelraNia.Mobile.Models
 {
     public class PositionModel
     {

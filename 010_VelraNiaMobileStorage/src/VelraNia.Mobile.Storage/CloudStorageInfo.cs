@@ -1,8 +1,8 @@
 using System;
 
-namespace VelraNia.Mobile.Storage
+namespace VelraNia.Mobile.Models
 {
-    public class CloudStorageInfo
+    public class CloudStorageInfoModel
     {
         /// <summary>
         /// The domain/container on which Azure storage can be reached.

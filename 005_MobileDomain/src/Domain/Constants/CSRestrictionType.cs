@@ -3,7 +3,10 @@ namespace VelraNia.Mobile.Domain
     public enum CSRestrictionType
     {
         None = 0,
-        Grant = 1,
-        Deny = 2
+        Restricted = 1,
+        Excluded = 2,
+        Unrestricted = None,
+        ListedGroups = Restricted,
+        NotListedGroups = Excluded
     }
 }

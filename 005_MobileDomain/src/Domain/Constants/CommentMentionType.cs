@@ -2,7 +2,7 @@ namespace VelraNia.Mobile.Domain
 {
     public enum CommentMentionType : byte
     {
-        EMPLOYEE = 1,
-        CUSTOMER = 2
+        Employee = 1,
+        Client = 2
     }
 }

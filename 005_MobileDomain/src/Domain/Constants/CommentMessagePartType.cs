@@ -5,6 +5,11 @@ namespace VelraNia.Mobile.Domain
         TEXT = 1,
         MENTION = 2,
         ORDERED_LIST = 3,
-        UNORDERED_LIST = 4
+        UNORDERED_LIST = 4,
+        PlainText = TEXT,
+        Text = TEXT,
+        Mention = MENTION,
+        OrderedTextBullet = ORDERED_LIST,
+        UnorderedTextBullet = UNORDERED_LIST
     }
 }

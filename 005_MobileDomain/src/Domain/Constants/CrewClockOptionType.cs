@@ -3,10 +3,10 @@ namespace VelraNia.Mobile.Domain
     public enum CrewClockOptionType
     {
         None = 0,
-        ClockCrewIn = 1,
+        ClockIn = 1,
         SwitchCrew = 2,
-        StartCrewBreak = 3,
-        EndCrewBreak = 4,
-        ClockCrewOut = 5
+        StartBreak = 3,
+        EndBreak = 4,
+        ClockOut = 5
     }
 }

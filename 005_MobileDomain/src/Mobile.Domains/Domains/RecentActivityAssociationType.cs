@@ -2,12 +2,12 @@ namespace VelraNia.Mobile.Domains
 {
     public enum RecentActivityAssociationType : byte
     {
-        JOB = 1,
-        TASK = 2,
-        COMMENT = 3,
-        CUSTOMER = 4,
-        CONTACT = 5,
-        EMPLOYEE = 6,
-        ATTACHMENT = 7
+        Job = 1,
+        Task = 2,
+        Comment = 3,
+        Customer = 4,
+        Contact = 5,
+        Employee = 6,
+        Attachment = 7
     }
 }

@@ -2,7 +2,7 @@ namespace VelraNia.Mobile.Domains
 {
     public enum RecentActivityDateTimeType : byte
     {
-        VIEWED = 1,
-        USED = 2
+        Viewed = 1,
+        Used = 2
     }
 }

@@ -53,18 +53,19 @@ namespace VelraNia.Mobile.Domain
 
     #region SQLite Attributes
     [System.AttributeUsage(System.AttributeTargets.Property)]
-    public class PrimaryKeyAttribute : Attribute
+    public class IgnoreAttribute : SQLite.IgnoreAttribute
     {
     }
 
-    [System.AttributeUsage(System.AttributeTargets.Property)]
-    public class AutoIncrementAttribute : Attribute
+    public class IndexedAttribute : SQLite.IndexedAttribute
     {
     }
 
-    [System.AttributeUsage(System.AttributeTargets.Property)]
-    public class IgnoreAttribute : Attribute
+    public class TableAttribute : SQLite.TableAttribute
     {
+        public TableAttribute(string name) : base(name)
+        {
+        }
     }
 
     [System.AttributeUsage(System.AttributeTargets.Property)]

@@ -6,6 +6,7 @@ namespace VelraNia.Mobile.Models
 	public enum CSRegionActionFlags
 	{
 		None = 0,
-		RemindEmployee = 1
+		RemindEmployee = 1,
+		HasNotification = RemindEmployee
 	}
 }

@@ -80,7 +80,7 @@ namespace VelraNia.Locale.DateTimeLocale {
         /// <param name="format">The format for which to display the time in.</param>
         /// <param name="twoDigit">If set to <c>true</c> two digit. Includes double 0 digits, useful for logs.</param>
         /// <param name="showSeconds">If set to <c>true</c> show seconds.</param>
-        public CSDateTimeLocale(DateTime localDateTime, CSDateTimeFormat format, bool twoDigit=false, bool showSeconds =false) {
+        public CSDateTimeLocale(DateTime localDateTime, CSDateTimeFormat format = CSDateTimeFormat.MDY, bool twoDigit=false, bool showSeconds =false) {
             LocalDateTime = localDateTime;
             DateTimeFormat = format;
             TwoDigit = twoDigit;

@@ -31,5 +31,15 @@ namespace VelraNia.Mobile.Domain
         public const int EditInvoices = 13;
 
         public const int EditCustomers = 14;
+
+        public const int EditNotes = 15;
+
+        public const int View = ViewTime;
+
+        public const int Edit = EditTime;
+
+        public const int View_Schedule = ViewSchedule;
+
+        public const int Edit_Schedule = EditSchedule;
     }
 }

@@ -3,10 +3,12 @@ namespace VelraNia.Mobile.Domain
     public enum ClockAction
     {
         None = 0,
-        In = 1,
-        Out = 2,
+        ClockIn = 1,
+        ClockOut = 2,
         Switch = 3,
-        Break = 4,
-        FinishBreak = 5
+        StartBreak = 4,
+        EndBreak = 5,
+        Start = 6,
+        Stop = 7
     }
 }

@@ -5,6 +5,10 @@ namespace VelraNia.Mobile.Domain
         NameAscending = 0,
         NameDescending = 1,
         CodeAscending = 2,
-        CodeDescending = 3
+        CodeDescending = 3,
+        NameAlphabetical = NameAscending,
+        NameIsReverseAlphabetical = NameDescending,
+        CodeAlphabetical = CodeAscending,
+        CodeIsReverseAlphabetical = CodeDescending
     }
 }

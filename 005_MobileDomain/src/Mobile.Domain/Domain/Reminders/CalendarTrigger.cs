@@ -35,7 +35,16 @@ namespace VelraNia.Mobile.Domain.Reminders
         Wed = 8,
         Thu = 16,
         Fri = 32,
-        Sat = 64
+        Sat = 64,
+        None = 0,
+        Sunday = Sun,
+        Monday = Mon,
+        Tuesday = Tue,
+        Wednesday = Wed,
+        Thursday = Thu,
+        Friday = Fri,
+        Saturday = Sat,
+        Weekdays = Mon | Tue | Wed | Thu | Fri
     }
     
     [Flags]
@@ -44,6 +53,7 @@ namespace VelraNia.Mobile.Domain.Reminders
         None = 0,
         ClockedIn = 1,
         OnBreak = 2,
-        ClockedOut = 4
+        ClockedOut = 4,
+        Clock = ClockedIn | ClockedOut
     }
 }

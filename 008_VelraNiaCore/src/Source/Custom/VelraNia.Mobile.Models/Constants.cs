@@ -13,29 +13,36 @@ namespace VelraNia.Mobile.Models {
     }
 
     public enum CommentAssociationType : byte {
-        JOB = 1,
-        CUSTOMER = 2,
-        QUOTE = 3,
-        INVOICE = 4
+        Job = 1,
+        Customer = 2,
+        Quote = 3,
+        Invoice = 4,
+        Equipment = 5,
+        Note = 6,
+        Proposal = 7
     }
 
     public enum ContactPhoneType : byte {
-        WORK = 0,
-        MOBILE = 1,
-        HOME = 2,
-        OTHER = 3,
-        FAX = 4
+        Work = 0,
+        Mobile = 1,
+        Home = 2,
+        Other = 3,
+        Fax = 4
     }
 
     public enum CustomerType : byte {
-        INDIVIDUAL = 0,
-        BUSINESS = 1
+        Individual = 0,
+        Business = 1,
+        Personal = Individual,
+        Company = Business
     }
 
     public enum EmailNotificationType : byte {
         Never = 0,
         Individual = 1,
-        Summary = 2
+        Summary = 2,
+        Individually = Individual,
+        Daily = Summary
     }
 
     public enum NotificationEntityType {
@@ -52,14 +59,23 @@ namespace VelraNia.Mobile.Models {
         NotPermitted,
         NotEnabled,
         NotAvailable,
-        MockLocationDetected
+        MockLocationDetected,
+        NotSupported,
+        Error,
+        FromCache,
+        NotCollected,
+        Unavailable,
+        Valid,
+        Pending,
+        PositionFound
     }
 
     public enum PostStatus {
-        OK,
-        VALIDATION_ERROR,
-        ERROR,
-        FORBIDDEN
+        Success,
+        ValidationError,
+        ServerError,
+        Forbidden,
+        Warning
     }
 
     public static class InvoiceDiscountType {
@@ -102,17 +118,18 @@ namespace VelraNia.Mobile.Models {
     public enum QuoteDiscountType : byte {
         None = 0,
         Percentage = 1,
-        Flat = 2
+        FixedAmount = 2
     }
 
     [Flags]
     public enum QuoteStatusType : byte {
         Draft = 1,
         Pending = 2,
-        ChangeRequested = 1 << 2,
+        ChangesRequested = 1 << 2,
         Accepted = 1 << 3,
         NotAccepted = 1 << 4,
-        Canceled = 1 << 5
+        Canceled = 1 << 5,
+        Sent = 1 << 6
     }
 
     #endregion

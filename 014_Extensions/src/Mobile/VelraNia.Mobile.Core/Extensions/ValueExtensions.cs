@@ -15,6 +15,11 @@ namespace VelraNia.Mobile.Extensions
             return new DateTime(value.Ticks - (value.Ticks % TimeSpan.TicksPerSecond), value.Kind);
         }
 
+        public static DateTime? WithoutMilliSeconds(this DateTime? value)
+        {
+            return value?.WithoutMilliSeconds();
+        }
+
         public static TimeSpan RoundTo(this TimeSpan value, int minutes)
         {
             var step = TimeSpan.FromMinutes(minutes).Ticks;

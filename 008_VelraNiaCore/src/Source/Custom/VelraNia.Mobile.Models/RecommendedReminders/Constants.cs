@@ -6,13 +6,14 @@ namespace VelraNia.Mobile.Models.RecommendedReminders
     [Flags]
     public enum DayOfWeekFlags
     {
-        Sun = 1,
-        Mon = 2,
-        Tue = 4,
-        Wed = 8,
-        Thu = 16,
-        Fri = 32,
-        Sat = 64
+        Sunday = 1,
+        Monday = 2,
+        Tuesday = 4,
+        Wednesday = 8,
+        Thursday = 16,
+        Friday = 32,
+        Saturday = 64,
+        AllDays = 127
     }
 
     public enum TriggerState

@@ -1,0 +1,6 @@
+namespace VelraNia.Mobile.Models
+{
+	public class DeviceClockChangeModel
+	{
+	}
+}

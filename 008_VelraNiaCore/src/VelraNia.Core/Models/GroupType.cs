@@ -1,0 +1,7 @@
+namespace VelraNia.Mobile.Models
+{
+	public enum GroupType : byte
+	{
+		Default = 0
+	}
+}
