@@ -7,6 +7,8 @@ using VelraNia.Mobile.Storage;
 
 namespace VelraNia.Mobile.Core.Jobs
 {
+    using AttachmentModel = VelraNia.Mobile.Models.AttachmentModel;
+
     public class JobDomainMapper : IDomainMapper<Job, JobModel>
     {
         private readonly IDomainMapper<JobAddress, JobAddressModel> _jobAddressDomainMapper;

@@ -4,6 +4,8 @@ using VelraNia.Mobile.Services.Mapping;
 
 namespace VelraNia.Mobile.Core
 {
+    using AttachmentModel = VelraNia.Mobile.Models.AttachmentModel;
+
     public class QuoteAttachmentDomainMapper : IDomainMapper<QuoteAttachment, QuoteAttachmentModel>
     {
         private readonly IDomainMapper<Attachment, AttachmentModel> _attachmentDomainMapper;

@@ -37,6 +37,6 @@ namespace VelraNia.Mobile.Models
 
 		public GeofenceModel Geofence { get; set; }
 
-		public List<AttachmentModel> Attachments { get; set; }
+		public IEnumerable<AttachmentModel> Attachments { get; set; }
 	}
 }

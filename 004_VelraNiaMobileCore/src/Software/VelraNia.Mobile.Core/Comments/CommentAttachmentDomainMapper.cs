@@ -4,6 +4,8 @@ using VelraNia.Mobile.Services.Mapping;
 
 namespace VelraNia.Mobile.Core.Comments
 {
+    using AttachmentModel = VelraNia.Mobile.Models.AttachmentModel;
+
     public class CommentAttachmentDomainMapper : IDomainMapper<CommentAttachment, CommentAttachmentModel>
     {
         private readonly IDomainMapper<Attachment, AttachmentModel> _attModelDomainMapper;

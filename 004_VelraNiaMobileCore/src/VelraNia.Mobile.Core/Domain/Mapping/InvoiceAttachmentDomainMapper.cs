@@ -4,6 +4,8 @@ using VelraNia.Mobile.Services.Mapping;
 
 namespace VelraNia.Mobile.Core
 {
+    using AttachmentModel = VelraNia.Mobile.Models.AttachmentModel;
+
     public class InvoiceAttachmentDomainMapper : IDomainMapper<InvoiceAttachment, InvoiceAttachmentModel>
     {
         private readonly IDomainMapper<Attachment, AttachmentModel> _attachmentDomainMapper;

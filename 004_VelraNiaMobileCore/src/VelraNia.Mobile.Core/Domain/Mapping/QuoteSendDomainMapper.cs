@@ -6,6 +6,8 @@ using System.Linq;
 
 namespace VelraNia.Mobile.Core
 {
+    using AttachmentModel = VelraNia.Mobile.Models.AttachmentModel;
+
     public class QuoteSendDomainMapper : IDomainMapper<QuoteSend, QuoteSendModel>
     {
         private readonly IDomainMapper<Attachment, AttachmentModel> _attachmentDomainMapper;

@@ -5,6 +5,8 @@ using System.Linq;
 
 namespace VelraNia.Mobile.Core
 {
+    using AttachmentModel = VelraNia.Mobile.Models.AttachmentModel;
+
     public class InvoiceSendDomainMapper : IDomainMapper<InvoiceSend, InvoiceSendModel>
     {
         private readonly IDomainMapper<Attachment, AttachmentModel> _attachmentDomainMapper;
