@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using VelraNia.Mobile.Core;
 using VelraNia.Mobile.Domain;
-using Mono.Data.Sqlite;
 using SQLite;
 
 namespace VelraNia.Mobile.Data

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using VelraNia.Mobile.Core.Helpers;
-using VelraNia.Mobile.Core.Logging;
 using VelraNia.Mobile.Data;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Services.DataPersistence;

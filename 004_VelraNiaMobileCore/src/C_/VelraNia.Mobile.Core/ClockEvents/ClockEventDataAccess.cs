@@ -6,7 +6,6 @@ using VelraNia.Mobile.Data;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Domain.Attestation;
-using VelraNia.Mobile.Services.Log;
 
 namespace VelraNia.Mobile.Core.ClockEvents
 {

@@ -3,7 +3,6 @@ using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Domain.Jobs;
 using VelraNia.Mobile.Extensions;
 using VelraNia.Mobile.Services.DataPersistence;
-using VelraNia.Mobile.Services.DataPersistence.Criteria;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using VelraNia.Mobile.Data;
+using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.Domain;
 
 namespace VelraNia.Mobile.Core.ClockEvents
