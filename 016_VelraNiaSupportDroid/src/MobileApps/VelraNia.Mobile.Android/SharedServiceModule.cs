@@ -1,4 +1,5 @@
 using Autofac;
+using VelraNia.Mobile.Core;
 using VelraNia.Mobile.Data;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.UI;
@@ -9,6 +10,7 @@ namespace VelraNia.Mobile
     {
         protected override void Load(ContainerBuilder builder)
         {
+            builder.Register(ctx => new DatabaseConfiguration(ctx.Resolve<PlatformInstallation>().DatabasePath)).AsSelf().SingleInstance();
             builder.RegisterType<VelraNiaDatabase>().AsSelf().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<KeyValueStore>().AsSelf().AsImplementedInterfaces().SingleInstance();
 
