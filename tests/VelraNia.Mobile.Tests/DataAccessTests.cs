@@ -217,4 +217,81 @@ namespace VelraNia.Mobile.Tests
             Assert.Empty(_db.LastUsed.Get(_ => _.EntityId == 205));
         }
     }
+
+    public class QuoteSectionDataAccessTests : IClassFixture<LocalDatabase>
+    {
+        private readonly LocalDatabase _db;
+        private readonly IDataAccess<QuoteLineItem> _lineItems;
+        private readonly IDataAccess<QuoteSection> _sections;
+
+        public QuoteSectionDataAccessTests(LocalDatabase db)
+        {
+            _db = db;
+            _lineItems = new QuoteLineItemDataAccess(db.Database, db.Plain<QuoteLineItemTax>(), db.Plain<QuoteLineItemClockEvent>());
+            _sections = new QuoteSectionDataAccess(db.Database, _lineItems);
+        }
+
+        private static QuoteSection Section(int localQuoteId, params string[] lineItems)
+        {
+            return new QuoteSection
+            {
+                LocalQuoteId = localQuoteId, Title = "Labour", DateCreated = DateTime.UtcNow,
+                LineItemList = lineItems.Select((t, i) => new QuoteLineItem { Title = t, Order = i, Total = 10, TaxList = new List<QuoteLineItemTax> { new QuoteLineItemTax { Description = "VAT", Rate = 0.2m } } }).ToList()
+            };
+        }
+
+        [Fact]
+        public void ASectionComesBackWithItsLineItemsAndTheirTaxes()
+        {
+            _sections.Insert(Section(301, "Framing", "Roofing"));
+
+            var section = _sections.Find(_ => _.LocalQuoteId == 301);
+
+            Assert.Equal(new[] { "Framing", "Roofing" }, section.LineItemList.Select(a => a.Title));
+            Assert.All(section.LineItemList, a => Assert.Equal(301, a.LocalQuoteId));
+            Assert.Equal(4m, section.TaxTotal);
+        }
+
+        [Fact]
+        public void SavingASectionDropsTheLineItemsNoLongerInIt()
+        {
+            var section = Section(302, "Framing", "Roofing");
+            _sections.Insert(section);
+
+            section.LineItemList.RemoveAt(0);
+            _sections.Update(section);
+
+            Assert.Equal("Roofing", Assert.Single(_lineItems.Get(_ => _.LocalSectionId == section.Id)).Title);
+        }
+
+        [Fact]
+        public void DeletingASectionAlsoDeletesItsLineItemsAndTheirTaxes()
+        {
+            var section = Section(303, "Framing");
+            _sections.Insert(section);
+            var lineItemId = section.LineItemList[0].Id;
+
+            _sections.Delete(section);
+
+            Assert.Empty(_lineItems.GetBase(_ => _.LocalSectionId == section.Id));
+            Assert.Empty(_db.Plain<QuoteLineItemTax>().Get(_ => _.LocalLineItemId == lineItemId));
+        }
+    }
+
+    public class VelraNiaDatabaseTests
+    {
+        [Fact]
+        public void DroppingAndCreatingAllTablesLeavesThemEmpty()
+        {
+            using (var db = new LocalDatabase())
+            {
+                db.Jobs.Insert(new Job { JobId = 401, Name = "Gate" });
+
+                db.Database.DropAllTables();
+                db.Database.CreateAllTables();
+
+                Assert.Empty(db.Jobs.Get());
+            }
+        }
+    }
 }
