@@ -10,6 +10,8 @@ using VelraNia.Mobile.Views;
 
 namespace VelraNia.Mobile.UI.Drivers
 {
+    using Locale = VelraNia.Mobile.UI;
+
     public class ReminderEditViewDriver : ContainingViewDriver<IReminderEditView>
     {
         private const string TriggerContainerKey = "trigger";
