@@ -12,39 +12,12 @@ namespace VelraNia.Mobile.UI.TimeTracking.Timeline
         StartBreak,
         EndBreak,
         Switch,
-        GpsTrakGroup
+        GpsTrakGroup,
+        NewTask
     }
 
-    public interface ITimelineView : IView
+    public partial interface ITimelineView : IView
     {
-        IObservable<TimelineDataItem> ItemTapped { get; }
-
-        IObservable<GpsTrakItem> GpsTrakItemTapped { get; }
-
-        IObservable<TimelineDataItem> GpsTrakSectionTapped { get; }
-
-        IObservable<object> BackTapped { get; }
-
-        IObservable<object> HIMLTTapped { get; }
-
-        IObservable<bool> MapReady { get; }
-
-        void SelectFirstItem();
-
-        void ShowLocationMissingView();
-
-        void SetLocationOnMap(ClockEventLocation location);
-
-        void DrawPathLine(TimelineDataItem sectionItem);
-
         void LoadData(IReadOnlyCollection<TimelineJobItem> data);
-
-        void ShowLoading();
-
-        void HideLoading();
-
-        void PopView();
-
-        void PushHIMLTView();
     }
 }

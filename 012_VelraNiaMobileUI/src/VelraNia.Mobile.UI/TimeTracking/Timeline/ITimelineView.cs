@@ -4,10 +4,8 @@ using VelraNia.Mobile.Domain;
 
 namespace VelraNia.Mobile.UI.TimeTracking.Timeline
 {
-	public interface ITimelineView
+	public partial interface ITimelineView
 	{
-		void LoadData(IEnumerable<TimelineJobItem> data);
-
 		void SetLocationOnMap(ClockEventLocation location);
 
 		IObservable<TimelineDataItem> ItemTapped { get; }
