@@ -19,7 +19,7 @@ using VelraNia.Mobile.Services.Attachments;
 using Domain = VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Interfaces;
 
-namespace VelraNia.Mobile.UI.Comment
+namespace VelraNia.Mobile.UI.Comments
 {
     public class CommentModule : AutoRegisterModule
     {
