@@ -1,0 +1,7 @@
+namespace VelraNia.Mobile.Domains
+{
+    public enum SyncQueueEventType
+    {
+        QueueCompleted
+    }
+}
