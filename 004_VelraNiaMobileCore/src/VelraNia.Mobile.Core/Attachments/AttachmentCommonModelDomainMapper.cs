@@ -3,10 +3,11 @@ using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Services.Mapping;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Storage;
-using VelraNia.Mobile.Domain.Enums;
 
 namespace VelraNia.Mobile.Core.Attachments
 {
+    using AttachmentModel = VelraNia.Mobile.Models.AttachmentModel;
+
     public class
         AttachmentCommonModelDomainMapper : IDomainMapper<Attachment, AttachmentModel>
     {

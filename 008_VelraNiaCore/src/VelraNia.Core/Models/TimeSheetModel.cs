@@ -23,6 +23,6 @@ namespace VelraNia.Mobile.Models
 
 		public List<ClockEventModel> ClockEvents { get; set; }
 
-		public List<TimeOffRequestModel> TimeOffRequests { get; set; }
+		public List<VelraNia.Shared.Models.TimeOffRequestModel> TimeOffRequests { get; set; }
 	}
 }

@@ -22,7 +22,7 @@ namespace VelraNia.Mobile.Core.Attestation
 			{
 				Id = model.Id,
 				DisplayText = model.DisplayText,
-				ResponseType = model.ResponseType,
+				ResponseType = (ResponseType)model.ResponseType,
 				Choices = model.Choices.IsNullOrEmpty() ? new List<Choice>() : model.Choices.Select(a => _choiceDomainMapper.MapToEntity(a)).EmptyIfNull().ToList()
 			};
 		}
@@ -33,7 +33,7 @@ namespace VelraNia.Mobile.Core.Attestation
 			{
 				Id = entity.Id,
 				DisplayText = entity.DisplayText,
-				ResponseType = entity.ResponseType,
+				ResponseType = (QuestionResponseType)entity.ResponseType,
 				Choices = entity.Choices.IsNullOrEmpty() ? null : entity.Choices.Select(a => _choiceDomainMapper.MapToModel(a))
 			};
 		}
