@@ -1,0 +1,8 @@
+using System;
+
+namespace VelraNia.Mobile.Models
+{
+	public class CSResponseErrorArgs : EventArgs
+	{
+	}
+}
