@@ -63,6 +63,8 @@ namespace VelraNia.Mobile.Models
 
 		public List<ClockEventTimeChangeModel> TimeChanges { get; set; }
 
+		public List<Mobile.ClockEventEdit> Edits { get; set; }
+
 		public List<Attestation.ResponseModel> AttestationResponses { get; set; }
 
 		public JobModel Job { get; set; }
