@@ -10,6 +10,8 @@ namespace VelraNia.Mobile.Domain
         Text = TEXT,
         Mention = MENTION,
         OrderedTextBullet = ORDERED_LIST,
-        UnorderedTextBullet = UNORDERED_LIST
+        UnorderedTextBullet = UNORDERED_LIST,
+        NumberedList = ORDERED_LIST,
+        BulletedList = UNORDERED_LIST
     }
 }

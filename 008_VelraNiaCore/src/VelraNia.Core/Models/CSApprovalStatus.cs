@@ -4,6 +4,7 @@ namespace VelraNia.Mobile.Models
 	{
 		Unknown = 0,
 		NotApproved = 1,
-		Approved = 2
+		Approved = 2,
+		Rejected = NotApproved
 	}
 }

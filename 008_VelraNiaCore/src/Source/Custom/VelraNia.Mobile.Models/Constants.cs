@@ -27,13 +27,15 @@ namespace VelraNia.Mobile.Models {
         Mobile = 1,
         Home = 2,
         Other = 3,
-        Fax = 4
+        Fax = 4,
+        Office = Work
     }
 
     public enum CustomerType : byte {
         Individual = 0,
         Business = 1,
         Personal = Individual,
+        Person = Individual,
         Company = Business
     }
 
@@ -42,7 +44,8 @@ namespace VelraNia.Mobile.Models {
         Individual = 1,
         Summary = 2,
         Individually = Individual,
-        Daily = Summary
+        Daily = Summary,
+        IndividualEmails = Individual
     }
 
     public enum NotificationEntityType {
@@ -67,7 +70,9 @@ namespace VelraNia.Mobile.Models {
         Unavailable,
         Valid,
         Pending,
-        PositionFound
+        PositionFound,
+        Available = Ok,
+        Mock = MockLocationDetected
     }
 
     public enum PostStatus {

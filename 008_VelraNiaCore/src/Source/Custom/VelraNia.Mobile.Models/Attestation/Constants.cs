@@ -6,6 +6,7 @@ namespace VelraNia.Mobile.Models.Attestation
     {
         None,
         MultipleChoice,
-        Text
+        Text,
+        SelectSingle = MultipleChoice
     }
 }
