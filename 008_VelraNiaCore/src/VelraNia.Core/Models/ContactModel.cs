@@ -7,7 +7,7 @@ namespace VelraNia.Mobile.Models
 	{
 		public int ContactId { get; set; }
 
-		public int? RemoteId { get; set; }
+		public int RemoteId { get; set; }
 
 		public int CustomerId { get; set; }
 
@@ -29,7 +29,7 @@ namespace VelraNia.Mobile.Models
 
 		public DateTime? DateDeleted { get; set; }
 
-		public List<ContactPhoneModel> Phones { get; set; }
+		public IEnumerable<ContactPhoneModel> Phones { get; set; }
 
 		public List<int> JobIds { get; set; }
 	}

@@ -7,7 +7,7 @@ namespace VelraNia.Mobile.Models
 	{
 		public int CustomerId { get; set; }
 
-		public int? RemoteId { get; set; }
+		public int RemoteId { get; set; }
 
 		public CustomerType Type { get; set; }
 
@@ -41,6 +41,6 @@ namespace VelraNia.Mobile.Models
 
 		public DateTime? DateDeleted { get; set; }
 
-		public List<ContactModel> Contacts { get; set; }
+		public IEnumerable<ContactModel> Contacts { get; set; }
 	}
 }
