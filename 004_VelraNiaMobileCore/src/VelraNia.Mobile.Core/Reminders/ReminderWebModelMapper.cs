@@ -53,7 +53,7 @@ namespace VelraNia.Mobile.Core.Reminders {
 
                 return new CalendarTrigger {
                     RecurrenceType = recurrenceType,
-                    RepeatDays = ct.TriggerDays,
+                    RepeatDays = (RepeatDaysFlags)ct.TriggerDays,
                     TriggerDate = DateTime.Now.Date.AddTicks(ct.Delay),
                     Enabled = ct.IsActive
                 };

@@ -73,7 +73,7 @@ namespace VelraNia.Mobile.Core.Reminders
                     return new CalendarTrigger
                     {
                         RecurrenceType = triggerType,
-                        RepeatDays = calendarModel.TriggerDays,
+                        RepeatDays = (RepeatDaysFlags)calendarModel.TriggerDays,
                         TriggerDate = DateTime.Now.Date.AddTicks(calendarModel.Delay),
                         Enabled = calendarModel.IsActive
                     };
