@@ -1,3 +1,4 @@
+using VelraNia.Shared.Models;
 using System;
 using System.Collections.Generic;
 
