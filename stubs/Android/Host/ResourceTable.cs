@@ -15,6 +15,7 @@ namespace Android.Runtime
 		private static readonly Dictionary<int, (string Type, string Name)> _byId = new Dictionary<int, (string, string)>();
 		private static readonly Dictionary<string, int> _byName = new Dictionary<string, int>();
 		private static Dictionary<string, XElement> _values;
+		private static readonly Dictionary<string, string> _files = new Dictionary<string, string>();
 
 		public static string ResourceDirectory { get; private set; }
 
@@ -23,6 +24,8 @@ namespace Android.Runtime
 		{
 			ResourceDirectory = resourceDirectory;
 			_values = null;
+			lock (_files)
+				_files.Clear();
 			foreach (var line in File.ReadLines(rTxtPath))
 			{
 				var parts = line.Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
@@ -69,23 +72,29 @@ namespace Android.Runtime
 			return GetId(type, body.Substring(slash + 1));
 		}
 
-		/// <summary>The file of a resource such as a layout or menu: res/&lt;type&gt;/&lt;name&gt;.xml, or any res/&lt;type&gt;-qualifier folder.</summary>
+		/// <summary>The file of a resource such as a layout or menu: res/&lt;type&gt;/&lt;name&gt;.xml, or any res/&lt;type&gt;-qualifier
+		/// folder; file names are matched without regard to case (aapt's names are lower case).</summary>
 		public static string FindFile(int id)
 		{
-			if (ResourceDirectory == null || !TryGet(id, out var type, out var name))
+			if (ResourceDirectory == null || !TryGet(id, out var type, out var name) || !Directory.Exists(ResourceDirectory))
 				return null;
-			var plain = Path.Combine(ResourceDirectory, type);
-			var folders = new[] { plain }.Concat(Directory.Exists(ResourceDirectory)
-				? Directory.GetDirectories(ResourceDirectory, type + "-*") : new string[0]);
-			foreach (var folder in folders)
+			lock (_files)
 			{
-				if (!Directory.Exists(folder))
-					continue;
-				var file = Directory.GetFiles(folder, name + ".*").FirstOrDefault();
-				if (file != null)
-					return file;
+				if (_files.Count == 0)
+				{
+					foreach (var folder in Directory.GetDirectories(ResourceDirectory).OrderBy(f => f.Length))
+					{
+						var folderType = Path.GetFileName(folder).Split('-')[0];
+						foreach (var file in Directory.GetFiles(folder))
+						{
+							var key = folderType + "/" + Path.GetFileNameWithoutExtension(file).ToLowerInvariant();
+							if (!_files.ContainsKey(key))
+								_files[key] = file;
+						}
+					}
+				}
+				return _files.TryGetValue(type + "/" + name.ToLowerInvariant(), out var path) ? path : null;
 			}
-			return null;
 		}
 
 		/// <summary>The element of res/values/*.xml that declares the value (string, color, dimen, string-array, ...).</summary>
