@@ -24,6 +24,20 @@ namespace Android.Text
 		void SetFilters(IInputFilter[] filters);
 	}
 
+	/// <summary>The text layout of a TextView: one line per line of text.</summary>
+	public class Layout : Java.Lang.Object
+	{
+		private readonly Android.Widget.TextView _view;
+
+		internal Layout(Android.Widget.TextView view) { _view = view; }
+
+		public int LineCount => _view.LineCount;
+		public int GetEllipsisCount(int line) => 0;
+		public int GetLineVisibleEnd(int line) => GetLineEnd(Math.Min(line, Math.Max(0, LineCount - 1)));
+		public int GetLineEnd(int line) => string.Join("\n", _view.Text.Split('\n').Take(line + 1)).Length;
+		public int GetLineStart(int line) => line == 0 ? 0 : GetLineEnd(line - 1) + 1;
+	}
+
 	public interface ITextWatcher
 	{
 		void AfterTextChanged(IEditable s);

@@ -63,7 +63,7 @@ namespace Android.Widget
 		public ColorStateList CompoundDrawableTintList { get; set; }
 		public int MaxLines { get; private set; } = int.MaxValue;
 		public int LineCount => string.IsNullOrEmpty(_text) ? 0 : Math.Min(MaxLines, _text.Split('\n').Length);
-		public Layout Layout => new Layout(this);
+		public Android.Text.Layout Layout => new Android.Text.Layout(this);
 		public IInputFilter[] Filters { get; private set; } = new IInputFilter[0];
 		public int SelectionStart { get; private set; }
 		public int SelectionEnd { get; private set; }
@@ -186,20 +186,6 @@ namespace Android.Widget
 			public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) { }
 			public void RemoveSpan(Java.Lang.Object what) { }
 		}
-	}
-
-	/// <summary>The text layout of a TextView: one line per line of text.</summary>
-	public class Layout : Java.Lang.Object
-	{
-		private readonly TextView _view;
-
-		internal Layout(TextView view) { _view = view; }
-
-		public int LineCount => _view.LineCount;
-		public int GetEllipsisCount(int line) => 0;
-		public int GetLineVisibleEnd(int line) => GetLineEnd(Math.Min(line, Math.Max(0, LineCount - 1)));
-		public int GetLineEnd(int line) => string.Join("\n", _view.Text.Split('\n').Take(line + 1)).Length;
-		public int GetLineStart(int line) => line == 0 ? 0 : GetLineEnd(line - 1) + 1;
 	}
 
 	public class EditText : TextView
