@@ -55,7 +55,6 @@ namespace Android.App
 		public bool IsFinishing { get; internal set; }
 		public bool IsDestroyed => State == LifeState.Destroyed;
 		public bool HasWindowFocus => State == LifeState.Resumed && AndroidHost.Dialogs.Count == 0;
-		public string Title { get; set; }
 
 		/// <summary>The options menu as last built (for the device program).</summary>
 		public IMenu Menu => OptionsMenu;
@@ -102,16 +101,12 @@ namespace Android.App
 		public void InvalidateOptionsMenu() => Looper.MainLooper.Post(() => AndroidHost.BuildOptionsMenu(this));
 
 		protected virtual void OnCreate(Bundle savedInstanceState) { }
-		protected virtual void OnPostCreate(Bundle savedInstanceState) { }
 		protected virtual void OnStart() { }
-		protected virtual void OnRestart() { }
 		protected virtual void OnResume() { }
-		protected virtual void OnPostResume() { }
 		protected virtual void OnPause() { }
 		protected virtual void OnStop() { }
 		protected virtual void OnDestroy() { }
 		protected virtual void OnNewIntent(Intent intent) { }
-		protected virtual void OnSaveInstanceState(Bundle outState) { }
 		protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
 
 		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
@@ -121,16 +116,11 @@ namespace Android.App
 		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 		public virtual bool OnNavigateUp() => false;
 		public virtual void OnLowMemory() { }
-		public virtual void OnWindowFocusChanged(bool hasFocus) { }
-		public virtual void OnUserInteraction() { }
-		public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
 		public virtual bool DispatchTouchEvent(MotionEvent ev) => false;
-		public virtual bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e) => false;
 
-		internal void PerformCreate(Bundle state) { OnCreate(state); State = LifeState.Created; OnPostCreate(state); DispatchHostState(); }
+		internal void PerformCreate(Bundle state) { OnCreate(state); State = LifeState.Created; DispatchHostState(); }
 		internal void PerformStart() { OnStart(); State = LifeState.Started; DispatchHostState(); }
-		internal void PerformRestart() => OnRestart();
-		internal void PerformResume() { OnResume(); State = LifeState.Resumed; DispatchHostState(); OnPostResume(); }
+		internal void PerformResume() { OnResume(); State = LifeState.Resumed; DispatchHostState(); }
 		internal void PerformPause() { State = LifeState.Paused; DispatchHostState(); OnPause(); }
 		internal void PerformStop() { State = LifeState.Stopped; DispatchHostState(); OnStop(); }
 		internal void PerformDestroy() { State = LifeState.Destroyed; DispatchHostState(); OnDestroy(); }
@@ -171,7 +161,6 @@ namespace Android.App
 
 		public event EventHandler DismissEvent;
 		public event EventHandler CancelEvent;
-		public event EventHandler ShowEvent;
 
 		public virtual void SetContentView(View view)
 		{
@@ -205,8 +194,6 @@ namespace Android.App
 		}
 
 		protected virtual void OnCreate(Bundle savedInstanceState) { }
-		protected virtual void OnStart() { }
-		protected virtual void OnStop() { }
 
 		public virtual void Show()
 		{
@@ -215,8 +202,6 @@ namespace Android.App
 				return;
 			IsShowing = true;
 			AndroidHost.AddDialog(this);
-			OnStart();
-			ShowEvent?.Invoke(this, EventArgs.Empty);
 		}
 
 		public virtual void Hide()
@@ -231,7 +216,6 @@ namespace Android.App
 				return;
 			IsShowing = false;
 			AndroidHost.RemoveDialog(this);
-			OnStop();
 			_dismissListener?.OnDismiss(this);
 			DismissEvent?.Invoke(this, EventArgs.Empty);
 		}
@@ -273,7 +257,6 @@ namespace Android.App
 		public string Message { get; private set; }
 		public View View { get; private set; }
 		public IListAdapter Adapter { get; private set; }
-		public string[] Items { get; private set; }
 		public IReadOnlyDictionary<int, Button> Buttons => _buttons;
 
 		public void SetMessage(string message) => Message = message;
@@ -286,7 +269,6 @@ namespace Android.App
 		public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) => AddButton(whichButton, text, handler);
 		public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) => AddButton((int)DialogButtonType.Positive, text, handler);
 		public void SetButton2(string text, EventHandler<DialogClickEventArgs> handler) => AddButton((int)DialogButtonType.Negative, text, handler);
-		public void SetButton3(string text, EventHandler<DialogClickEventArgs> handler) => AddButton((int)DialogButtonType.Neutral, text, handler);
 
 		public Button GetButton(int whichButton) => _buttons.TryGetValue(whichButton, out var button) ? button : null;
 
@@ -337,19 +319,11 @@ namespace Android.App
 
 			public Builder(Context context) { _dialog = new AlertDialog(context); }
 			protected Builder(AlertDialog dialog) { _dialog = dialog; }
-			public Builder(Context context, int themeResId) : this(context) { }
 
-			public Context Context => _dialog.Context;
 
 			public Builder SetTitle(string title) { _dialog.SetTitle(title); return this; }
-			public Builder SetTitle(int titleId) { _dialog.SetTitle(titleId); return this; }
 			public Builder SetMessage(string message) { _dialog.Message = message; return this; }
-			public Builder SetMessage(int messageId) { _dialog.Message = _dialog.Context.GetString(messageId); return this; }
-			public Builder SetView(View view) { _dialog.SetView(view); return this; }
-			public Builder SetView(int layoutResId) { _dialog.SetView(LayoutInflater.From(_dialog.Context).Inflate(layoutResId, null)); return this; }
 			public Builder SetCancelable(bool cancelable) { _dialog.SetCancelable(cancelable); return this; }
-			public Builder SetOnCancelListener(IDialogInterfaceOnCancelListener listener) { _dialog.SetOnCancelListener(listener); return this; }
-			public Builder SetOnDismissListener(IDialogInterfaceOnDismissListener listener) { _dialog.SetOnDismissListener(listener); return this; }
 
 			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialog.AddButton((int)DialogButtonType.Positive, text, handler); return this; }
 			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialog.AddButton((int)DialogButtonType.Negative, text, handler); return this; }
@@ -357,15 +331,6 @@ namespace Android.App
 			public Builder SetPositiveButton(string text, IDialogInterfaceOnClickListener listener) => SetPositiveButton(text, Wrap(listener));
 			public Builder SetNegativeButton(string text, IDialogInterfaceOnClickListener listener) => SetNegativeButton(text, Wrap(listener));
 			public Builder SetNeutralButton(string text, IDialogInterfaceOnClickListener listener) => SetNeutralButton(text, Wrap(listener));
-			public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(_dialog.Context.GetString(textId), handler);
-			public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(_dialog.Context.GetString(textId), handler);
-
-			public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler)
-			{
-				_dialog.Items = items;
-				_dialog._itemHandler = handler;
-				return this;
-			}
 
 			public Builder SetAdapter(IListAdapter adapter, EventHandler<DialogClickEventArgs> handler)
 			{
@@ -395,24 +360,8 @@ namespace Android.App
 	{
 		public ProgressDialog(Context context) : base(context) { }
 
-		public bool Indeterminate { get; set; }
 
-		public void SetProgressStyle(ProgressDialogStyle style) { }
 
-		public static ProgressDialog Show(Context context, string title, string message)
-		{
-			var dialog = new ProgressDialog(context);
-			dialog.SetTitle(title);
-			dialog.SetMessage(message);
-			dialog.Show();
-			return dialog;
-		}
-	}
-
-	public enum ProgressDialogStyle
-	{
-		Spinner = 0,
-		Horizontal = 1,
 	}
 
 	public enum StartCommandResult
@@ -450,9 +399,7 @@ namespace Android.App
 			AndroidHost.Notifications[id] = notification;
 		}
 
-		public void StopForeground(bool removeNotification) => ForegroundNotification = null;
 		public void StopSelf() => AndroidHost.StopService(this);
-		public void StopSelf(int startId) => StopSelf();
 	}
 
 	/// <summary>Handles each start on a worker thread, then stops.</summary>
@@ -598,15 +545,10 @@ namespace Android.App
 	public class AlarmManager : Java.Lang.Object
 	{
 		public const long IntervalDay = 86400000L;
-		public const long IntervalHour = 3600000L;
-		public const long IntervalFifteenMinutes = 900000L;
 
 		public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation) => Add(type, triggerAtMillis, 0, operation);
-		public void SetExact(AlarmType type, long triggerAtMillis, PendingIntent operation) => Add(type, triggerAtMillis, 0, operation);
 		public void SetExactAndAllowWhileIdle(AlarmType type, long triggerAtMillis, PendingIntent operation) => Add(type, triggerAtMillis, 0, operation);
 		public void SetRepeating(AlarmType type, long triggerAtMillis, long intervalMillis, PendingIntent operation) => Add(type, triggerAtMillis, intervalMillis, operation);
-		public void SetInexactRepeating(AlarmType type, long triggerAtMillis, long intervalMillis, PendingIntent operation) => Add(type, triggerAtMillis, intervalMillis, operation);
-		public bool CanScheduleExactAlarms() => true;
 
 		public void Cancel(PendingIntent operation)
 		{
@@ -629,11 +571,6 @@ namespace Android.App
 	{
 		public string Label { get; set; }
 		public string Theme { get; set; }
-		public string Name { get; set; }
-		public bool MainLauncher { get; set; }
-		public bool NoHistory { get; set; }
-		public bool Exported { get; set; }
-		public string Icon { get; set; }
 		public LaunchMode LaunchMode { get; set; }
 		public ScreenOrientation ScreenOrientation { get; set; }
 		public ConfigChanges ConfigurationChanges { get; set; }
@@ -646,18 +583,11 @@ namespace Android.App
 	{
 		public string Label { get; set; }
 		public string Theme { get; set; }
-		public string Icon { get; set; }
-		public bool AllowBackup { get; set; }
-		public bool Debuggable { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
 	public sealed class ServiceAttribute : Attribute
 	{
-		public string Name { get; set; }
-		public bool Exported { get; set; }
-		public bool Enabled { get; set; }
-		public string Permission { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -666,8 +596,6 @@ namespace Android.App
 		public IntentFilterAttribute(string[] actions) { Actions = actions; }
 
 		public string[] Actions { get; }
-		public string[] Categories { get; set; }
-		public int Priority { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly, AllowMultiple = true)]
@@ -677,7 +605,6 @@ namespace Android.App
 
 		public string Name { get; }
 		public string Resource { get; set; }
-		public string Value { get; set; }
 	}
 }
 
@@ -701,6 +628,5 @@ namespace Android.Content
 		public bool Exported { get; set; }
 		public bool GrantUriPermissions { get; set; }
 		public bool Syncable { get; set; }
-		public string Name { get; set; }
 	}
 }

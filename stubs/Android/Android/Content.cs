@@ -41,8 +41,6 @@ namespace Android.Content
 		public virtual ContentResolver ContentResolver => ContentResolver.Instance;
 		public virtual PackageManager PackageManager => PackageManager.Instance;
 		public virtual string PackageName => AndroidHost.PackageName;
-		public virtual Java.IO.File FilesDir => Folder("files");
-		public virtual Java.IO.File CacheDir => Folder("cache");
 
 		public virtual Java.Lang.Object GetSystemService(string name) => AndroidHost.GetSystemService(name, this);
 
@@ -97,7 +95,7 @@ namespace Android.Content
 		ClearTask = 0x8000,
 	}
 
-	public class Intent : Java.Lang.Object, IParcelable
+	public class Intent : Java.Lang.Object
 	{
 		public const string ActionBatteryChanged = "android.intent.action.BATTERY_CHANGED";
 		public const string ActionBootCompleted = "android.intent.action.BOOT_COMPLETED";
@@ -106,7 +104,6 @@ namespace Android.Content
 		public const string ActionGetContent = "android.intent.action.GET_CONTENT";
 		public const string ActionMain = "android.intent.action.MAIN";
 		public const string ActionPick = "android.intent.action.PICK";
-		public const string ActionSend = "android.intent.action.SEND";
 		public const string ActionSendto = "android.intent.action.SENDTO";
 		public const string ActionTimeChanged = "android.intent.action.TIME_SET";
 		public const string ActionTimezoneChanged = "android.intent.action.TIMEZONE_CHANGED";
@@ -117,7 +114,6 @@ namespace Android.Content
 		public const string ExtraEmail = "android.intent.extra.EMAIL";
 		public const string ExtraIntent = "android.intent.extra.INTENT";
 		public const string ExtraSubject = "android.intent.extra.SUBJECT";
-		public const string ExtraText = "android.intent.extra.TEXT";
 		public const string ExtraTitle = "android.intent.extra.TITLE";
 
 		private Bundle _extras;
@@ -147,12 +143,10 @@ namespace Android.Content
 		public ComponentName Component => ComponentType == null ? null : new ComponentName(AndroidHost.PackageName, ComponentType.FullName);
 		public string Action { get; set; }
 		public Android.Net.Uri Data { get; set; }
-		public string DataString => Data?.ToString();
 		public string Type { get; set; }
 		public ActivityFlags Flags { get; set; }
 		public string Package { get; set; }
 		public ClipData ClipData { get; set; }
-		public ICollection<string> Categories => _categories;
 		public Bundle Extras => _extras;
 
 		private Bundle ExtrasForWrite => _extras ?? (_extras = new Bundle());
@@ -166,7 +160,6 @@ namespace Android.Content
 		public Intent AddCategory(string category) { _categories.Add(category); return this; }
 		public Intent SetPackage(string packageName) { Package = packageName; return this; }
 		public Intent SetComponent(ComponentName component) { ComponentType = component?.Type; return this; }
-		public Intent SetClass(Context packageContext, Type type) { ComponentType = type; return this; }
 
 		public ComponentName ResolveActivity(PackageManager pm) => Component ?? new ComponentName(Package ?? "external", Action ?? "view");
 
@@ -189,17 +182,13 @@ namespace Android.Content
 		public Intent PutExtra(string name, Bundle value) { ExtrasForWrite.PutBundle(name, value); return this; }
 		public Intent PutExtra(string name, Java.Lang.Object value) { ExtrasForWrite.PutValue(name, value); return this; }
 		public Intent PutExtras(Bundle extras) { ExtrasForWrite.PutAll(extras); return this; }
-		public Intent PutStringArrayListExtra(string name, IList<string> value) { ExtrasForWrite.PutStringArrayList(name, value); return this; }
 
 		public bool HasExtra(string name) => _extras?.ContainsKey(name) == true;
 		public string GetStringExtra(string name) => _extras?.GetString(name);
 		public bool GetBooleanExtra(string name, bool defaultValue) => _extras == null ? defaultValue : _extras.GetBoolean(name, defaultValue);
 		public int GetIntExtra(string name, int defaultValue) => _extras == null ? defaultValue : _extras.GetInt(name, defaultValue);
-		public long GetLongExtra(string name, long defaultValue) => _extras == null ? defaultValue : _extras.GetLong(name, defaultValue);
-		public double GetDoubleExtra(string name, double defaultValue) => _extras?.GetValue(name) is double d ? d : defaultValue;
 		public int[] GetIntArrayExtra(string name) => _extras?.GetIntArray(name);
 		public string[] GetStringArrayExtra(string name) => _extras?.GetStringArray(name);
-		public IList<string> GetStringArrayListExtra(string name) => _extras?.GetStringArrayList(name);
 		public Bundle GetBundleExtra(string name) => _extras?.GetBundle(name);
 		public Java.Lang.Object GetParcelableExtra(string name) => _extras?.GetValue(name) as Java.Lang.Object;
 		public Java.Lang.Object GetParcelableExtra(string name, Java.Lang.Class clazz) => GetParcelableExtra(name);
@@ -216,7 +205,6 @@ namespace Android.Content
 		public IntentFilter() { }
 		public IntentFilter(string action) { _actions.Add(action); }
 
-		public IList<string> Actions => _actions;
 		public void AddAction(string action) => _actions.Add(action);
 		public bool HasAction(string action) => _actions.Contains(action);
 	}
@@ -240,7 +228,6 @@ namespace Android.Content
 
 		public int ItemCount => _items.Count;
 		public Item GetItemAt(int index) => _items[index];
-		public void AddItem(Item item) => _items.Add(item);
 
 		public class Item : Java.Lang.Object
 		{
@@ -266,14 +253,11 @@ namespace Android.Content
 		public void Put(string key, int value) => _values[key] = value;
 		public void Put(string key, long value) => _values[key] = value;
 		public void Put(string key, bool value) => _values[key] = value;
-		public object Get(string key) => _values.TryGetValue(key, out var v) ? v : null;
-		public ICollection<string> KeySet() => _values.Keys;
 	}
 
 	public static class ContentUris
 	{
 		public static Android.Net.Uri WithAppendedId(Android.Net.Uri contentUri, long id) => Android.Net.Uri.Parse(contentUri.ToString().TrimEnd('/') + "/" + id);
-		public static long ParseId(Android.Net.Uri uri) => long.TryParse(uri.LastPathSegment, out var id) ? id : -1;
 	}
 
 	public abstract class ContentProvider : Java.Lang.Object
@@ -294,16 +278,13 @@ namespace Android.Content
 		public static ContentResolver Instance { get; } = new ContentResolver();
 
 		public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(uri.Path);
-		public Stream OpenOutputStream(Android.Net.Uri uri) => File.Create(uri.Path);
 		public ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;
 		public Android.Net.Uri Insert(Android.Net.Uri url, ContentValues values) => null;
 		public int Delete(Android.Net.Uri url, string where, string[] selectionArgs) => 0;
-		public string GetType(Android.Net.Uri uri) => null;
 	}
 
 	public interface ISharedPreferences
 	{
-		IDictionary<string, object> All { get; }
 		bool Contains(string key);
 		string GetString(string key, string defValue);
 		bool GetBoolean(string key, bool defValue);
@@ -357,7 +338,6 @@ namespace Android.Content
 			}
 		}
 
-		public IDictionary<string, object> All { get { lock (_values) return new Dictionary<string, object>(_values); } }
 		public bool Contains(string key) { lock (_values) return _values.ContainsKey(key); }
 		public string GetString(string key, string defValue) => Read(key, defValue);
 		public bool GetBoolean(string key, bool defValue) => Read(key, defValue);
@@ -476,7 +456,6 @@ namespace Android.Content.PM
 	{
 		Orientation = 0x80,
 		ScreenSize = 0x400,
-		KeyboardHidden = 0x20,
 	}
 
 	public enum LaunchMode
@@ -512,7 +491,6 @@ namespace Android.Content.PM
 		public string PackageName { get; set; }
 		public string VersionName { get; set; }
 		public int VersionCode { get; set; }
-		public long LongVersionCode => VersionCode;
 	}
 
 	public class ResolveInfo : Java.Lang.Object
@@ -529,7 +507,6 @@ namespace Android.Content.PM
 		public Resources GetResourcesForApplication(string packageName) => Resources.System;
 		public IList<ResolveInfo> QueryIntentActivities(Intent intent, int flags) => new List<ResolveInfo>();
 		public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => new List<ResolveInfo>();
-		public Permission CheckPermission(string permName, string packageName) => Permission.Granted;
 	}
 }
 
@@ -546,13 +523,10 @@ namespace Android.Content.Res
 		public string GetString(int id, params Java.Lang.Object[] formatArgs) => JavaFormat(GetString(id), formatArgs.Select(a => (object)a?.ToString()).ToArray());
 		public string GetString(int id, params object[] formatArgs) => JavaFormat(GetString(id), formatArgs);
 		public string[] GetStringArray(int id) => ResourceTable.GetStringArray(id);
-		public string GetText(int id) => GetString(id);
 		public int GetColor(int id) => ResourceTable.GetColor(id);
 		public int GetColor(int id, Theme theme) => ResourceTable.GetColor(id);
 		public int GetDimensionPixelSize(int id) => ResourceTable.GetDimensionPixelSize(id);
-		public float GetDimension(int id) => ResourceTable.GetDimensionPixelSize(id);
 		public Drawable GetDrawable(int id) => new Drawable { ResourceId = id };
-		public int GetIdentifier(string name, string defType, string defPackage) => ResourceTable.GetId(defType, name);
 
 		/// <summary>Java's %s, %d, %1$s ... as .NET composite formatting.</summary>
 		private static string JavaFormat(string format, object[] args)
@@ -581,11 +555,7 @@ namespace Android.Content.Res
 
 	public sealed class TypedArray : Java.Lang.Object
 	{
-		public int GetInt(int index, int defValue) => defValue;
 		public bool GetBoolean(int index, bool defValue) => defValue;
-		public string GetString(int index) => null;
-		public int GetColor(int index, int defValue) => defValue;
-		public int GetDimensionPixelSize(int index, int defValue) => defValue;
 		public void Recycle() { }
 	}
 
@@ -594,7 +564,6 @@ namespace Android.Content.Res
 		public ColorStateList(int[][] states, int[] colors) { Colors = colors; }
 
 		public int[] Colors { get; }
-		public int DefaultColor => Colors.Length > 0 ? Colors[Colors.Length - 1] : 0;
 
 		public static ColorStateList ValueOf(Android.Graphics.Color color) => new ColorStateList(new[] { new int[0] }, new[] { color.ToArgb() });
 	}

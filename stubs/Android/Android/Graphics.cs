@@ -20,13 +20,6 @@ namespace Android.Graphics
 		public byte B { get => (byte)_argb; set => _argb = (int)((_argb & 0xffffff00) | value); }
 
 		public static Color Transparent => new Color(0);
-		public static Color Black => new Color(unchecked((int)0xff000000));
-		public static Color White => new Color(unchecked((int)0xffffffff));
-		public static Color Red => new Color(unchecked((int)0xffff0000));
-		public static Color Green => new Color(unchecked((int)0xff00ff00));
-		public static Color Gray => new Color(unchecked((int)0xff888888));
-		public static Color LightGray => new Color(unchecked((int)0xffcccccc));
-		public static Color DarkGray => new Color(unchecked((int)0xff444444));
 
 		public int ToArgb() => _argb;
 
@@ -76,12 +69,10 @@ namespace Android.Graphics
 		private Typeface(TypefaceStyle style) { Style = style; }
 
 		public TypefaceStyle Style { get; }
-		public bool IsBold => (Style & TypefaceStyle.Bold) != 0;
 
 		public static Typeface Default { get; } = new Typeface(TypefaceStyle.Normal);
 		public static Typeface DefaultBold { get; } = new Typeface(TypefaceStyle.Bold);
 
-		public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(style);
 	}
 
 	public class Bitmap : Java.Lang.Object
@@ -139,22 +130,7 @@ namespace Android.Graphics
 			return width == 0 && height == 0 ? null : new Bitmap(width, height, bytes);
 		}
 
-		public static Bitmap DecodeFile(string pathName) => DecodeFile(pathName, null);
-
-		public static Bitmap DecodeFile(string pathName, Options opts)
-		{
-			var bytes = File.ReadAllBytes(pathName);
-			return DecodeByteArray(bytes, 0, bytes.Length, opts);
-		}
-
 		public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id) => new Bitmap(1, 1, new byte[0]);
-		public static Bitmap DecodeStream(Stream stream)
-		{
-			var memory = new MemoryStream();
-			stream.CopyTo(memory);
-			var bytes = memory.ToArray();
-			return DecodeByteArray(bytes, 0, bytes.Length);
-		}
 
 		private static (int, int) Size(byte[] b)
 		{
@@ -178,7 +154,6 @@ namespace Android.Graphics
 		public class Options : Java.Lang.Object
 		{
 			public bool InJustDecodeBounds { get; set; }
-			public int InSampleSize { get; set; }
 			public int OutWidth { get; set; }
 			public int OutHeight { get; set; }
 		}
@@ -189,14 +164,6 @@ namespace Android.Graphics
 		public Canvas() { }
 		public Canvas(Bitmap bitmap) { }
 
-		public void DrawColor(Color color) { }
-		public void DrawRect(Rect rect, Paint paint) { }
-		public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) { }
-	}
-
-	public class Paint : Java.Lang.Object
-	{
-		public Color Color { get; set; }
 	}
 
 	public class Matrix : Java.Lang.Object
@@ -233,10 +200,6 @@ namespace Android.Graphics
 		}
 	}
 
-	public class PorterDuffColorFilter : Java.Lang.Object
-	{
-		public PorterDuffColorFilter(Color color, PorterDuff.Mode mode) { }
-	}
 }
 
 namespace Android.Graphics.Drawables
@@ -246,25 +209,18 @@ namespace Android.Graphics.Drawables
 		/// <summary>The drawable resource it came from, if any.</summary>
 		public int ResourceId { get; set; }
 		public int IntrinsicHeight => 0;
-		public int IntrinsicWidth => 0;
 		public Rect Bounds { get; } = new Rect();
-		public int Alpha { get; set; } = 255;
 		public Color? Tint { get; private set; }
 
 		public void SetBounds(int left, int top, int right, int bottom) => Bounds.Set(left, top, right, bottom);
 		public virtual void Draw(Canvas canvas) { }
 		public void SetTint(Color tintColor) => Tint = tintColor;
 		public void SetTint(int tintColor) => Tint = new Color(tintColor);
-		public void SetTintList(Android.Content.Res.ColorStateList tint) { }
 		public void SetColorFilter(Color color, PorterDuff.Mode mode) => Tint = color;
-		public void SetColorFilter(int color, PorterDuff.Mode mode) => Tint = new Color(color);
-		public void ClearColorFilter() => Tint = null;
-		public Drawable Mutate() => this;
 	}
 
 	public class ColorDrawable : Drawable
 	{
-		public ColorDrawable() { }
 		public ColorDrawable(Color color) { Color = color; }
 
 		public Color Color { get; set; }
@@ -272,16 +228,6 @@ namespace Android.Graphics.Drawables
 
 	public class GradientDrawable : Drawable
 	{
-		public void SetColor(int argb) => SetTint(argb);
-		public void SetColor(Color color) => SetTint(color);
-		public void SetCornerRadius(float radius) { }
-		public void SetStroke(int width, Color color) { }
 	}
 
-	public class BitmapDrawable : Drawable
-	{
-		public BitmapDrawable(Android.Content.Res.Resources res, Bitmap bitmap) { Bitmap = bitmap; }
-
-		public Bitmap Bitmap { get; }
-	}
 }

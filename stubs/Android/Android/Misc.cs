@@ -12,7 +12,7 @@ using Android.OS;
 namespace Android.Net
 {
 	/// <summary>A URI split into its parts ("content://authority/path", "file:///path", "tel:123").</summary>
-	public class Uri : Java.Lang.Object, IParcelable
+	public class Uri : Java.Lang.Object
 	{
 		private readonly string _text;
 
@@ -58,8 +58,6 @@ namespace Android.Net
 		}
 
 		public string LastPathSegment => Path?.Split('/').LastOrDefault(s => s.Length > 0);
-		public IList<string> PathSegments => Path?.Split('/').Where(s => s.Length > 0).ToList() ?? new List<string>();
-		public string EncodedPath => Path;
 
 		public static Uri Parse(string uriString) => new Uri(uriString);
 		public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
@@ -78,7 +76,6 @@ namespace Android.Net
 			public Builder Scheme(string scheme) { _scheme = scheme; return this; }
 			public Builder Authority(string authority) { _authority = authority; return this; }
 			public Builder Path(string path) { _path = path ?? string.Empty; return this; }
-			public Builder AppendPath(string segment) { _path = _path.TrimEnd('/') + "/" + segment; return this; }
 			public Uri Build() => new Uri($"{_scheme}://{_authority}{(_path.StartsWith("/") || _path.Length == 0 ? _path : "/" + _path)}");
 		}
 	}
@@ -92,7 +89,6 @@ namespace Android.Net
 		MobileDun = 4,
 		MobileHipri = 5,
 		Wimax = 6,
-		Ethernet = 9,
 		Vpn = 17,
 	}
 
@@ -124,9 +120,6 @@ namespace Android.Locations
 		public double Latitude { get; set; }
 		public double Longitude { get; set; }
 		public float Accuracy { get; set; }
-		public double Altitude { get; set; }
-		public float Speed { get; set; }
-		public float Bearing { get; set; }
 		public long Time { get; set; }
 		public bool IsFromMockProvider { get; set; }
 		public bool HasAccuracy => true;
@@ -137,27 +130,23 @@ namespace Android.Locations
 	{
 		public const string GpsProvider = "gps";
 		public const string NetworkProvider = "network";
-		public const string PassiveProvider = "passive";
 
 		public static Location CurrentLocation { get; set; }
 		public static bool ProvidersEnabled { get; set; } = true;
 
 		public bool IsProviderEnabled(string provider) => ProvidersEnabled;
-		public Location GetLastKnownLocation(string provider) => CurrentLocation;
 	}
 
 	public class Address : Java.Lang.Object
 	{
 		public double Latitude { get; set; }
 		public double Longitude { get; set; }
-		public string FeatureName { get; set; }
 		public string Thoroughfare { get; set; }
 		public string SubThoroughfare { get; set; }
 		public string AdminArea { get; set; }
 		public string Locality { get; set; }
 		public string CountryName { get; set; }
 		public string PostalCode { get; set; }
-		public string GetAddressLine(int index) => FeatureName;
 	}
 
 	/// <summary>No geocoding service here: lookups find nothing.</summary>
@@ -169,8 +158,6 @@ namespace Android.Locations
 
 		public IList<Address> GetFromLocationName(string locationName, int maxResults) => new List<Address>();
 		public Task<IList<Address>> GetFromLocationNameAsync(string locationName, int maxResults) => Task.FromResult(GetFromLocationName(locationName, maxResults));
-		public IList<Address> GetFromLocation(double latitude, double longitude, int maxResults) => new List<Address>();
-		public Task<IList<Address>> GetFromLocationAsync(double latitude, double longitude, int maxResults) => Task.FromResult(GetFromLocation(latitude, longitude, maxResults));
 	}
 }
 
@@ -178,7 +165,6 @@ namespace Android.Media
 {
 	public enum SoundEffect
 	{
-		Click = 0,
 		NavigationUp = 3,
 	}
 
@@ -218,7 +204,6 @@ namespace Android.Media
 			}
 		}
 
-		public ExifInterface(Stream stream) { _mine = new Dictionary<string, string>(); }
 
 		public string GetAttribute(string tag) => _mine.TryGetValue(tag, out var v) ? v : null;
 		public int GetAttributeInt(string tag, int defaultValue) => int.TryParse(GetAttribute(tag), out var v) ? v : defaultValue;
@@ -299,7 +284,6 @@ namespace Android.Provider
 	public static class DocumentsContract
 	{
 		public static string GetDocumentId(Android.Net.Uri documentUri) => documentUri.LastPathSegment;
-		public static bool IsDocumentUri(Context context, Android.Net.Uri uri) => uri?.Authority?.Contains("documents") == true;
 	}
 
 	public static class Settings
@@ -323,10 +307,7 @@ namespace Android.Webkit
 
 		public static MimeTypeMap Singleton { get; } = new MimeTypeMap();
 
-		public static string GetFileExtensionFromUrl(string url) => System.IO.Path.GetExtension(url ?? string.Empty).TrimStart('.');
 		public string GetMimeTypeFromExtension(string extension) => extension != null && _types.TryGetValue(extension, out var type) ? type : null;
-		public string GetExtensionFromMimeType(string mimeType) => _types.FirstOrDefault(p => p.Value == mimeType).Key;
-		public bool HasExtension(string extension) => extension != null && _types.ContainsKey(extension);
 	}
 }
 
@@ -345,7 +326,6 @@ namespace Android.Accounts
 	{
 		private static readonly List<Account> _accounts = new List<Account>();
 
-		public static AccountManager Get(Context context) => (AccountManager)context.GetSystemService(Context.AccountService);
 
 		public bool AddAccountExplicitly(Account account, string password, Bundle userdata)
 		{
@@ -358,7 +338,6 @@ namespace Android.Accounts
 			}
 		}
 
-		public Account[] GetAccountsByType(string type) { lock (_accounts) return _accounts.Where(a => a.Type == type).ToArray(); }
 	}
 }
 
@@ -414,16 +393,11 @@ namespace Android.Database
 {
 	public interface ICursor : IDisposable
 	{
-		int Count { get; }
 		bool MoveToFirst();
-		bool MoveToNext();
 		int GetColumnIndex(string columnName);
-		int GetColumnIndexOrThrow(string columnName);
 		string[] GetColumnNames();
 		string GetString(int columnIndex);
 		long GetLong(int columnIndex);
-		int GetInt(int columnIndex);
-		void Close();
 	}
 }
 
@@ -437,15 +411,11 @@ namespace Android
 			public const int Home = 0x0102002c;
 			public const int Content = 0x01020002;
 			public const int Text1 = 0x01020014;
-			public const int Text2 = 0x01020015;
 			public const int Text = 0x01020014;
 		}
 
 		public static class Layout
 		{
-			public const int SimpleListItem1 = 0x01090003;
-			public const int SimpleSpinnerItem = 0x01090008;
-			public const int SimpleSpinnerDropDownItem = 0x01090009;
 			public const int SelectDialogItem = 0x01090011;
 		}
 
@@ -460,15 +430,11 @@ namespace Android
 		public static class Attribute
 		{
 			public const int StateEnabled = 0x0101009e;
-			public const int StateChecked = 0x010100a0;
-			public const int StatePressed = 0x010100a7;
 		}
 
 		public static class Color
 		{
 			public const int Transparent = 0x0106000d;
-			public const int White = 0x0106000b;
-			public const int Black = 0x0106000c;
 		}
 
 		public static class Style

@@ -43,12 +43,6 @@ namespace Android.OS
 			}
 		}
 
-		public void RemoveCallbacks(Action work)
-		{
-			lock (_lock)
-				_queue.RemoveAll(m => m.Work == work);
-		}
-
 		/// <summary>True when no work is due now.</summary>
 		public bool IsIdle
 		{
@@ -181,7 +175,6 @@ namespace Android.OS
 		public Handler() : this(Looper.MyLooper() ?? Looper.MainLooper) { }
 		public Handler(Looper looper) { _looper = looper; }
 
-		public Looper Looper => _looper;
 
 		public bool Post(Action action)
 		{
@@ -195,7 +188,6 @@ namespace Android.OS
 			return true;
 		}
 
-		public void RemoveCallbacks(Action action) => _looper.RemoveCallbacks(action);
 	}
 
 	/// <summary>A Bundle keeps its values by key.</summary>
@@ -211,11 +203,7 @@ namespace Android.OS
 					_values[pair.Key] = pair.Value;
 		}
 
-		public ICollection<string> KeySet() => _values.Keys.ToList();
-		public bool IsEmpty => _values.Count == 0;
-		public int Size() => _values.Count;
 		public bool ContainsKey(string key) => _values.ContainsKey(key);
-		public void Remove(string key) => _values.Remove(key);
 		public void PutAll(Bundle other) { foreach (var pair in other._values) _values[pair.Key] = pair.Value; }
 
 		public Java.Lang.Object Get(string key)
@@ -243,26 +231,17 @@ namespace Android.OS
 		public void PutFloat(string key, float value) => _values[key] = value;
 		public void PutIntArray(string key, int[] value) => _values[key] = value;
 		public void PutStringArray(string key, string[] value) => _values[key] = value;
-		public void PutStringArrayList(string key, IList<string> value) => _values[key] = value;
 		public void PutParcelable(string key, Java.Lang.Object value) => _values[key] = value;
-		public void PutSerializable(string key, Java.Lang.Object value) => _values[key] = value;
 		public void PutBundle(string key, Bundle value) => _values[key] = value;
 
 		public string GetString(string key) => GetValue(key) as string;
-		public string GetString(string key, string defaultValue) => GetValue(key) as string ?? defaultValue;
 		public bool GetBoolean(string key) => GetBoolean(key, false);
 		public bool GetBoolean(string key, bool defaultValue) => GetValue(key) is bool b ? b : defaultValue;
 		public int GetInt(string key) => GetInt(key, 0);
 		public int GetInt(string key, int defaultValue) => GetValue(key) is int i ? i : defaultValue;
-		public long GetLong(string key) => GetLong(key, 0);
-		public long GetLong(string key, long defaultValue) => GetValue(key) is long l ? l : GetValue(key) is int i ? i : defaultValue;
-		public double GetDouble(string key) => GetValue(key) is double d ? d : 0;
-		public float GetFloat(string key) => GetValue(key) is float f ? f : 0;
 		public int[] GetIntArray(string key) => GetValue(key) as int[];
 		public string[] GetStringArray(string key) => GetValue(key) as string[];
-		public IList<string> GetStringArrayList(string key) => GetValue(key) as IList<string>;
 		public Java.Lang.Object GetParcelable(string key) => GetValue(key) as Java.Lang.Object;
-		public Java.Lang.Object GetSerializable(string key) => GetValue(key) as Java.Lang.Object;
 		public Bundle GetBundle(string key) => GetValue(key) as Bundle;
 	}
 
@@ -289,7 +268,6 @@ namespace Android.OS
 	public static class Build
 	{
 		public static string Model => "VelraNia host stand-in";
-		public static string Manufacturer => "stand-in";
 
 		public static class VERSION
 		{
@@ -300,24 +278,18 @@ namespace Android.OS
 		public static class VersionCodes
 		{
 			public const int O = 26;
-			public const int Q = 29;
-			public const int S = 31;
-			public const int Tiramisu = 33;
 		}
 	}
 
 	public static class SystemClock
 	{
 		public static long ElapsedRealtime() => System.Environment.TickCount64;
-		public static long UptimeMillis() => System.Environment.TickCount64;
 	}
 
 	/// <summary>Storage folders under the host's data directory.</summary>
 	public static class Environment
 	{
 		public static string DirectoryPictures => "Pictures";
-		public static string DirectoryDownloads => "Download";
-		public static string DirectoryDocuments => "Documents";
 		public static Java.IO.File ExternalStorageDirectory => new Java.IO.File(System.IO.Path.Combine(Android.Runtime.AndroidHost.DataDirectory, "external"));
 		public static Java.IO.File GetExternalStoragePublicDirectory(string type) => new Java.IO.File(ExternalStorageDirectory, type);
 	}
@@ -327,10 +299,6 @@ namespace Android.OS
 	}
 
 	public class Binder : Java.Lang.Object, IBinder
-	{
-	}
-
-	public interface IParcelable
 	{
 	}
 
@@ -354,7 +322,6 @@ namespace Android.OS
 	public class BatteryManager : Java.Lang.Object
 	{
 		public const string ExtraLevel = "level";
-		public const string ExtraScale = "scale";
 
 		public int GetIntProperty(int id) => id == (int)BatteryProperty.Capacity ? 100 : 0;
 	}
@@ -366,7 +333,6 @@ namespace Android.OS
 		public LocaleList(params Java.Util.Locale[] locales) { _locales = locales; }
 
 		public bool IsEmpty => _locales.Length == 0;
-		public int Size() => _locales.Length;
 		public Java.Util.Locale Get(int index) => _locales[index];
 	}
 }

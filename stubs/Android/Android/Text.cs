@@ -16,12 +16,6 @@ namespace Android.Text
 	public interface IEditable : ISpannable
 	{
 		void Clear();
-		IEditable Append(string text);
-		IEditable Replace(int st, int en, string text);
-		IEditable Insert(int where, string text);
-		IEditable Delete(int st, int en);
-		IInputFilter[] GetFilters();
-		void SetFilters(IInputFilter[] filters);
 	}
 
 	/// <summary>The text layout of a TextView: one line per line of text.</summary>
@@ -31,11 +25,8 @@ namespace Android.Text
 
 		internal Layout(Android.Widget.TextView view) { _view = view; }
 
-		public int LineCount => _view.LineCount;
-		public int GetEllipsisCount(int line) => 0;
-		public int GetLineVisibleEnd(int line) => GetLineEnd(Math.Min(line, Math.Max(0, LineCount - 1)));
+		public int GetLineVisibleEnd(int line) => GetLineEnd(Math.Min(line, Math.Max(0, _view.LineCount - 1)));
 		public int GetLineEnd(int line) => string.Join("\n", _view.Text.Split('\n').Take(line + 1)).Length;
-		public int GetLineStart(int line) => line == 0 ? 0 : GetLineEnd(line - 1) + 1;
 	}
 
 	public interface ITextWatcher
@@ -114,7 +105,6 @@ namespace Android.Text
 		public IReadOnlyList<(Java.Lang.Object What, int Start, int End, SpanTypes Flags)> Spans => _spans;
 
 		public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) => _spans.Add((what, start, end, flags));
-		public void RemoveSpan(Java.Lang.Object what) => _spans.RemoveAll(s => s.What == what);
 		public int Length() => Value.Length;
 		public char CharAt(int index) => Value[index];
 		public override string ToString() => Value;
@@ -149,19 +139,7 @@ namespace Android.Text
 			return this;
 		}
 
-		public SpannableStringBuilder Append(char text)
-		{
-			Value += text;
-			return this;
-		}
-
 		public void Clear() => Value = string.Empty;
-		IEditable IEditable.Append(string text) => Append(text);
-		public IEditable Replace(int st, int en, string text) { Value = Value.Substring(0, st) + text + Value.Substring(en); return this; }
-		public IEditable Insert(int where, string text) => Replace(where, where, text);
-		public IEditable Delete(int st, int en) => Replace(st, en, string.Empty);
-		public IInputFilter[] GetFilters() => new IInputFilter[0];
-		public void SetFilters(IInputFilter[] filters) { }
 	}
 }
 
@@ -189,7 +167,6 @@ namespace Android.Text.Style
 	public class ForegroundColorSpan : Java.Lang.Object
 	{
 		public ForegroundColorSpan(Android.Graphics.Color color) { ForegroundColor = color; }
-		public ForegroundColorSpan(int color) { ForegroundColor = new Android.Graphics.Color(color); }
 
 		public Android.Graphics.Color ForegroundColor { get; }
 	}
@@ -197,7 +174,6 @@ namespace Android.Text.Style
 	public class AbsoluteSizeSpan : Java.Lang.Object
 	{
 		public AbsoluteSizeSpan(int size) { Size = size; }
-		public AbsoluteSizeSpan(int size, bool dip) { Size = size; }
 
 		public int Size { get; }
 	}
@@ -212,7 +188,6 @@ namespace Android.Text.Style
 	public class BulletSpan : Java.Lang.Object
 	{
 		public BulletSpan() { }
-		public BulletSpan(int gapWidth) { }
 	}
 
 	public class LeadingMarginSpanStandard : Java.Lang.Object
@@ -231,23 +206,14 @@ namespace Android.Text.Style
 		public string URL { get; }
 	}
 
-	public class UnderlineSpan : Java.Lang.Object
-	{
-	}
-
 	public abstract class ClickableSpan : Java.Lang.Object
 	{
 		public abstract void OnClick(View widget);
-		public virtual void UpdateDrawState(Android.Text.TextPaint ds) { }
 	}
 }
 
 namespace Android.Text
 {
-	public class TextPaint : Android.Graphics.Paint
-	{
-		public bool UnderlineText { get; set; }
-	}
 }
 
 namespace Android.Text.Util
@@ -288,16 +254,8 @@ namespace Android.Util
 	{
 		public float Density { get; set; } = 1;
 		public int DensityDpi { get; set; } = 160;
-		public float ScaledDensity { get; set; } = 1;
 		public int WidthPixels { get; set; } = 1080;
 		public int HeightPixels { get; set; } = 1920;
-		public float Xdpi { get; set; } = 160;
-		public float Ydpi { get; set; } = 160;
-	}
-
-	public static class TypedValue
-	{
-		public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics) => unit == ComplexUnitType.Px ? value : value * metrics.Density;
 	}
 
 	/// <summary>The attributes of an element of a layout file.</summary>

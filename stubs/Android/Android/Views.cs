@@ -50,11 +50,9 @@ namespace Android.Views
 		public virtual ViewStates Visibility { get => _visibility; set => _visibility = value; }
 		public virtual bool Enabled { get; set; } = true;
 		public bool Clickable { get; set; }
-		public bool LongClickable { get; set; }
 		public bool Focusable { get; set; } = true;
 		public bool FocusableInTouchMode { get; set; }
 		public bool Selected { get; set; }
-		public bool Activated { get; set; }
 		public bool IsFocused { get; private set; }
 		public bool HasFocus => IsFocused;
 		public bool IsShown => Visibility == ViewStates.Visible && (Parent == null || (Parent as View)?.IsShown != false);
@@ -63,14 +61,10 @@ namespace Android.Views
 		public ColorStateList BackgroundTintList { get; set; }
 		public Color BackgroundColor { get; private set; }
 		public int BackgroundResource { get; private set; }
-		public string ContentDescription { get; set; }
-		public float Alpha { get; set; } = 1;
 		public float Rotation { get; set; }
 		public float ScaleX { get; set; } = 1;
 		public float ScaleY { get; set; } = 1;
-		public float TranslationX { get; set; }
 		public float TranslationY { get; set; }
-		public float Elevation { get; set; }
 		public int Left { get; private set; }
 		public int Top { get; private set; }
 		public int Right { get; private set; }
@@ -87,17 +81,12 @@ namespace Android.Views
 		public int MinimumWidth { get; private set; }
 		public int ScrollX { get; private set; }
 		public int ScrollY { get; private set; }
-		public SystemUiFlags SystemUiVisibility { get; set; }
 		public Android.Views.Animations.Animation Animation { get; private set; }
 		public IBinder WindowToken { get; } = new Binder();
 		public View RootView => Parent is View parent ? parent.RootView : this;
 		public ViewTreeObserver ViewTreeObserver => _observer ?? (_observer = new ViewTreeObserver());
 
 		public event EventHandler Click;
-		public event EventHandler<LongClickEventArgs> LongClick;
-		public event EventHandler<FocusChangeEventArgs> FocusChange;
-		public event EventHandler<TouchEventArgs> Touch;
-		public event EventHandler<KeyEventArgs> KeyPress;
 
 		public void SetOnClickListener(IOnClickListener l)
 		{
@@ -125,27 +114,6 @@ namespace Android.Views
 		/// <summary>What a tap changes before the listeners run (a checkbox toggles).</summary>
 		internal virtual void OnPerformClick() { }
 
-		public bool PerformLongClick()
-		{
-			var args = new LongClickEventArgs(true);
-			LongClick?.Invoke(this, args);
-			return LongClick != null;
-		}
-
-		public bool DispatchTouch(MotionEvent e)
-		{
-			var args = new TouchEventArgs(false, e);
-			Touch?.Invoke(this, args);
-			return args.Handled;
-		}
-
-		public bool DispatchKey(Keycode keyCode, KeyEvent e)
-		{
-			var args = new KeyEventArgs(false, keyCode, e);
-			KeyPress?.Invoke(this, args);
-			return args.Handled;
-		}
-
 		private static int _nextGeneratedId = 1;
 
 		/// <summary>An id for views made in code (below the app's resource ids).</summary>
@@ -157,7 +125,6 @@ namespace Android.Views
 
 		internal virtual View Find(int id) => id != -1 && Id == id ? this : null;
 
-		public View FindViewWithTag(Java.Lang.Object tag) => Descendants().FirstOrDefault(v => Equals(v.Tag, tag) || v.Tag?.ToString() == tag?.ToString());
 
 		/// <summary>This view and every view below it.</summary>
 		public virtual IEnumerable<View> Descendants()
@@ -186,7 +153,6 @@ namespace Android.Views
 				return;
 			IsFocused = focused;
 			_focusListener?.OnFocusChange(this, focused);
-			FocusChange?.Invoke(this, new FocusChangeEventArgs(false, focused));
 		}
 
 		public void SetBackgroundColor(Color color) => BackgroundColor = color;
@@ -204,7 +170,6 @@ namespace Android.Views
 		public void SetMinimumHeight(int minHeight) => MinimumHeight = minHeight;
 		public void SetMinimumWidth(int minWidth) => MinimumWidth = minWidth;
 		public void SetVisibility(ViewStates visibility) => Visibility = visibility;
-		public float GetX() => Left + TranslationX;
 		public float GetY() => Top + TranslationY;
 		public void ScrollTo(int x, int y) { ScrollX = x; ScrollY = y; }
 
@@ -225,7 +190,6 @@ namespace Android.Views
 		public virtual void Draw(Canvas canvas) { }
 		public void Invalidate() { }
 		public void RequestLayout() { }
-		public void BringToFront() { }
 
 		public bool Post(Action action)
 		{
@@ -245,7 +209,6 @@ namespace Android.Views
 			animation?.Run();
 		}
 
-		public void ClearAnimation() => Animation = null;
 
 		public ViewPropertyAnimator Animate() => _animator ?? (_animator = new ViewPropertyAnimator(this));
 
@@ -266,63 +229,6 @@ namespace Android.Views
 			void OnFocusChange(View v, bool hasFocus);
 		}
 
-		public interface IOnTouchListener
-		{
-			bool OnTouch(View v, MotionEvent e);
-		}
-
-		public class LongClickEventArgs : EventArgs
-		{
-			public LongClickEventArgs(bool handled) { Handled = handled; }
-			public bool Handled { get; set; }
-		}
-
-		public class FocusChangeEventArgs : EventArgs
-		{
-			public FocusChangeEventArgs(bool handled, bool hasFocus) { Handled = handled; HasFocus = hasFocus; }
-			public bool Handled { get; set; }
-			public bool HasFocus { get; }
-		}
-
-		public class TouchEventArgs : EventArgs
-		{
-			public TouchEventArgs(bool handled, MotionEvent e) { Handled = handled; Event = e; }
-			public bool Handled { get; set; }
-			public MotionEvent Event { get; }
-		}
-
-		public class KeyEventArgs : EventArgs
-		{
-			public KeyEventArgs(bool handled, Keycode keyCode, KeyEvent e) { Handled = handled; KeyCode = keyCode; Event = e; }
-			public bool Handled { get; set; }
-			public Keycode KeyCode { get; }
-			public KeyEvent Event { get; }
-		}
-
-		public static class MeasureSpec
-		{
-			public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & 0x3fffffff) | (int)mode;
-		}
-	}
-
-	public enum MeasureSpecMode
-	{
-		Unspecified = 0,
-		Exactly = 0x40000000,
-		AtMost = unchecked((int)0x80000000),
-	}
-
-	[Flags]
-	public enum SystemUiFlags
-	{
-		Visible = 0,
-		LowProfile = 1,
-		HideNavigation = 2,
-		Fullscreen = 4,
-		LayoutStable = 0x100,
-		LayoutHideNavigation = 0x200,
-		LayoutFullscreen = 0x400,
-		ImmersiveSticky = 0x1000,
 	}
 
 	public class ViewGroup : View, IViewParent
@@ -340,12 +246,9 @@ namespace Android.Views
 		public IReadOnlyList<View> Children => _children;
 
 		public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
-		public int IndexOfChild(View child) => _children.IndexOf(child);
 
 		public virtual void AddView(View child) => AddView(child, -1);
 		public void AddView(View child, LayoutParams @params) { child.LayoutParameters = @params; AddView(child, -1); }
-		public void AddView(View child, int index, LayoutParams @params) { child.LayoutParameters = @params; AddView(child, index); }
-		public void AddView(View child, int width, int height) { child.LayoutParameters = new LayoutParams(width, height); AddView(child, -1); }
 
 		public virtual void AddView(View child, int index)
 		{
@@ -364,7 +267,6 @@ namespace Android.Views
 				view.Parent = null;
 		}
 
-		public void RemoveViewAt(int index) => RemoveView(_children[index]);
 
 		public virtual void RemoveAllViews()
 		{
@@ -397,7 +299,6 @@ namespace Android.Views
 		public class LayoutParams : Java.Lang.Object
 		{
 			public const int MatchParent = -1;
-			public const int FillParent = -1;
 			public const int WrapContent = -2;
 
 			public LayoutParams(int width, int height) { Width = width; Height = height; }
@@ -693,15 +594,11 @@ namespace Android.Views
 
 	public interface IMenu : IDisposable
 	{
-		IMenuItem Add(string title);
-		IMenuItem Add(int titleRes);
-		IMenuItem Add(int groupId, int itemId, int order, string title);
 		IMenuItem FindItem(int id);
 		IMenuItem GetItem(int index);
 		void RemoveItem(int id);
 		void Clear();
 		int Size();
-		bool HasVisibleItems { get; }
 	}
 
 	public interface ISubMenu : IMenu
@@ -712,40 +609,13 @@ namespace Android.Views
 	public interface IMenuItem : IDisposable
 	{
 		int ItemId { get; }
-		int GroupId { get; }
-		int Order { get; }
-		string Title { get; }
 		Java.Lang.ICharSequence TitleFormatted { get; }
 		bool IsVisible { get; }
 		bool IsEnabled { get; }
-		bool IsChecked { get; }
-		bool IsCheckable { get; }
-		bool HasSubMenu { get; }
-		ISubMenu SubMenu { get; }
 		View ActionView { get; }
-		Drawable Icon { get; }
 		IMenuItem SetTitle(string title);
-		IMenuItem SetTitle(int titleRes);
-		IMenuItem SetTitle(Java.Lang.ICharSequence title);
 		IMenuItem SetVisible(bool visible);
 		IMenuItem SetEnabled(bool enabled);
-		IMenuItem SetChecked(bool isChecked);
-		IMenuItem SetCheckable(bool checkable);
-		IMenuItem SetIcon(int iconRes);
-		IMenuItem SetIcon(Drawable icon);
-		IMenuItem SetActionView(View view);
-		IMenuItem SetShowAsActionFlags(ShowAsAction actionEnum);
-		void SetShowAsAction(ShowAsAction actionEnum);
-	}
-
-	[Flags]
-	public enum ShowAsAction
-	{
-		Never = 0,
-		IfRoom = 1,
-		Always = 2,
-		WithText = 4,
-		CollapseActionView = 8,
 	}
 
 	/// <summary>A menu keeps its items in order.</summary>
@@ -757,17 +627,7 @@ namespace Android.Views
 
 		public Context Context { get; }
 		public IReadOnlyList<MenuItem> Items => _items;
-		public bool HasVisibleItems => _items.Any(i => i.IsVisible);
 
-		public IMenuItem Add(string title) => Add(0, 0, 0, title);
-		public IMenuItem Add(int titleRes) => Add(0, 0, 0, Context.GetString(titleRes));
-
-		public IMenuItem Add(int groupId, int itemId, int order, string title)
-		{
-			var item = new MenuItem(Context, itemId, title) { GroupId = groupId, Order = order };
-			_items.Add(item);
-			return item;
-		}
 
 		internal MenuItem AddItem(MenuItem item)
 		{
@@ -807,32 +667,18 @@ namespace Android.Views
 
 		public Context Context { get; }
 		public int ItemId { get; }
-		public int GroupId { get; internal set; }
-		public int Order { get; internal set; }
 		public string Title { get; private set; }
 		public Java.Lang.ICharSequence TitleFormatted => Title == null ? null : new Java.Lang.String(Title);
 		public bool IsVisible { get; private set; } = true;
 		public bool IsEnabled { get; private set; } = true;
-		public bool IsChecked { get; private set; }
-		public bool IsCheckable { get; private set; }
-		public bool HasSubMenu => SubMenu != null;
 		public ISubMenu SubMenu { get; internal set; }
 		public View ActionView { get; private set; }
-		public Drawable Icon { get; private set; }
-		public ShowAsAction ShowAsAction { get; private set; }
 
 		public IMenuItem SetTitle(string title) { Title = title; return this; }
-		public IMenuItem SetTitle(int titleRes) => SetTitle(Context.GetString(titleRes));
 		public IMenuItem SetTitle(Java.Lang.ICharSequence title) => SetTitle(title?.ToString());
 		public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
 		public IMenuItem SetEnabled(bool enabled) { IsEnabled = enabled; return this; }
-		public IMenuItem SetChecked(bool isChecked) { IsChecked = isChecked; return this; }
-		public IMenuItem SetCheckable(bool checkable) { IsCheckable = checkable; return this; }
-		public IMenuItem SetIcon(int iconRes) { Icon = new Drawable { ResourceId = iconRes }; return this; }
-		public IMenuItem SetIcon(Drawable icon) { Icon = icon; return this; }
 		public IMenuItem SetActionView(View view) { ActionView = view; return this; }
-		public IMenuItem SetShowAsActionFlags(ShowAsAction actionEnum) { ShowAsAction = actionEnum; return this; }
-		public void SetShowAsAction(ShowAsAction actionEnum) => ShowAsAction = actionEnum;
 
 		public override string ToString() => Title;
 	}
@@ -868,12 +714,9 @@ namespace Android.Views
 					continue;
 				var item = new MenuItem(_context, ResourceTable.ParseReference(Get(element, "id")), ResourceTable.ResolveText(Get(element, "title")))
 				{
-					GroupId = groupId,
 				};
 				item.SetVisible(visible && Get(element, "visible") != "false");
 				item.SetEnabled(enabled && Get(element, "enabled") != "false");
-				item.SetCheckable(Get(element, "checkable") == "true");
-				item.SetChecked(Get(element, "checked") == "true");
 				var actionViewClass = Get(element, "actionViewClass", LayoutInflater.AppNs) ?? Get(element, "actionViewClass");
 				if (actionViewClass != null)
 				{
@@ -910,7 +753,6 @@ namespace Android.Views
 		public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams();
 		public WindowManagerFlags Flags { get; private set; }
 		public SoftInput SoftInputMode { get; private set; }
-		public int StatusBarColor { get; private set; }
 
 		public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
 		public void ClearFlags(WindowManagerFlags flags) => Flags &= ~flags;
@@ -918,13 +760,7 @@ namespace Android.Views
 		public void SetSoftInputMode(SoftInput mode) => SoftInputMode = mode;
 		public bool RequestFeature(WindowFeatures featureId) => true;
 		public void SetBackgroundDrawableResource(int resId) { }
-		public void SetBackgroundDrawable(Drawable drawable) { }
 		public void SetGravity(GravityFlags gravity) => Attributes.Gravity = gravity;
-		public void SetLayout(int width, int height) { Attributes.Width = width; Attributes.Height = height; }
-		public void SetStatusBarColor(Color color) => StatusBarColor = color.ToArgb();
-		public void SetWindowAnimations(int resId) => Attributes.WindowAnimations = resId;
-		public View FindViewById(int id) => DecorView.FindViewById(id);
-		public T FindViewById<T>(int id) where T : View => DecorView.FindViewById<T>(id);
 	}
 
 	public class WindowManagerLayoutParams : ViewGroup.LayoutParams
@@ -933,19 +769,13 @@ namespace Android.Views
 
 		public GravityFlags Gravity { get; set; }
 		public int WindowAnimations { get; set; }
-		public float DimAmount { get; set; }
-		public WindowManagerFlags Flags { get; set; }
 	}
 
 	[Flags]
 	public enum WindowManagerFlags
 	{
-		KeepScreenOn = 0x80,
 		Fullscreen = 0x400,
 		ForceNotFullscreen = 0x800,
-		Secure = 0x2000,
-		DrawsSystemBarBackgrounds = unchecked((int)0x80000000),
-		TranslucentStatus = 0x4000000,
 	}
 
 	public enum WindowFeatures
@@ -984,8 +814,6 @@ namespace Android.Views
 	public enum Keycode
 	{
 		Back = 4,
-		Enter = 66,
-		Del = 67,
 	}
 
 	public enum KeyEventActions
@@ -1012,14 +840,9 @@ namespace Android.Views
 
 	public class MotionEvent : Java.Lang.Object
 	{
-		public MotionEvent(MotionEventActions action, float x, float y) { Action = action; RawX = x; RawY = y; }
+		public MotionEvent(MotionEventActions action) { Action = action; }
 
 		public MotionEventActions Action { get; }
-		public MotionEventActions ActionMasked => Action;
-		public float RawX { get; }
-		public float RawY { get; }
-		public float GetX() => RawX;
-		public float GetY() => RawY;
 	}
 
 	[Flags]
@@ -1035,9 +858,7 @@ namespace Android.Views
 	{
 		private readonly List<IOnGlobalLayoutListener> _listeners = new List<IOnGlobalLayoutListener>();
 
-		public event EventHandler GlobalLayout;
 
-		public bool IsAlive => true;
 
 		public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener listener)
 		{
@@ -1049,8 +870,6 @@ namespace Android.Views
 			});
 		}
 
-		public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener listener) => _listeners.Remove(listener);
-		public void RemoveGlobalOnLayoutListener(IOnGlobalLayoutListener listener) => _listeners.Remove(listener);
 
 		public interface IOnGlobalLayoutListener
 		{
@@ -1062,30 +881,13 @@ namespace Android.Views
 	public class ViewPropertyAnimator : Java.Lang.Object
 	{
 		private readonly View _view;
-		private Action _endAction;
 
 		internal ViewPropertyAnimator(View view) { _view = view; }
 
 		public ViewPropertyAnimator ScaleX(float value) { _view.ScaleX = value; return this; }
 		public ViewPropertyAnimator ScaleY(float value) { _view.ScaleY = value; return this; }
-		public ViewPropertyAnimator Alpha(float value) { _view.Alpha = value; return this; }
-		public ViewPropertyAnimator TranslationY(float value) { _view.TranslationY = value; return this; }
-		public ViewPropertyAnimator TranslationX(float value) { _view.TranslationX = value; return this; }
-		public ViewPropertyAnimator Rotation(float value) { _view.Rotation = value; return this; }
 		public ViewPropertyAnimator SetDuration(long duration) => this;
-		public ViewPropertyAnimator SetStartDelay(long delay) => this;
-		public ViewPropertyAnimator SetInterpolator(Java.Lang.Object interpolator) => this;
-		public ViewPropertyAnimator WithEndAction(Action action) { _endAction = action; return this; }
-
-		public void Start()
-		{
-			var end = _endAction;
-			_endAction = null;
-			if (end != null)
-				Looper.MainLooper.Post(end);
-		}
-
-		public void Cancel() => _endAction = null;
+		public void Start() { }
 	}
 }
 
@@ -1098,12 +900,8 @@ namespace Android.Views.Animations
 
 		public Animation() { }
 
-		public long Duration { get; set; }
-		public bool FillAfter { get; set; }
 		public bool HasStarted { get; private set; }
 		public bool HasEnded { get; private set; }
-		public event EventHandler<AnimationEndEventArgs> AnimationEnd;
-		public event EventHandler<AnimationStartEventArgs> AnimationStart;
 
 		public void SetAnimationListener(IAnimationListener listener) => _listener = listener;
 
@@ -1112,16 +910,13 @@ namespace Android.Views.Animations
 			HasStarted = true;
 			HasEnded = false;
 			_listener?.OnAnimationStart(this);
-			AnimationStart?.Invoke(this, new AnimationStartEventArgs(this));
 			Android.OS.Looper.MainLooper.Post(() =>
 			{
 				HasEnded = true;
 				_listener?.OnAnimationEnd(this);
-				AnimationEnd?.Invoke(this, new AnimationEndEventArgs(this));
 			});
 		}
 
-		public void Cancel() { }
 
 		public interface IAnimationListener
 		{
@@ -1130,17 +925,6 @@ namespace Android.Views.Animations
 			void OnAnimationStart(Animation animation);
 		}
 
-		public class AnimationEndEventArgs : EventArgs
-		{
-			public AnimationEndEventArgs(Animation animation) { Animation = animation; }
-			public Animation Animation { get; }
-		}
-
-		public class AnimationStartEventArgs : EventArgs
-		{
-			public AnimationStartEventArgs(Animation animation) { Animation = animation; }
-			public Animation Animation { get; }
-		}
 	}
 
 	public static class AnimationUtils
@@ -1148,17 +932,10 @@ namespace Android.Views.Animations
 		public static Animation LoadAnimation(Context context, int id) => new Animation();
 	}
 
-	public interface IInterpolator
+	public class DecelerateInterpolator : Java.Lang.Object
 	{
 	}
 
-	public class DecelerateInterpolator : Java.Lang.Object, IInterpolator
-	{
-	}
-
-	public class AccelerateInterpolator : Java.Lang.Object, IInterpolator
-	{
-	}
 }
 
 namespace Android.Views.InputMethods
@@ -1178,14 +955,6 @@ namespace Android.Views.InputMethods
 		Forced = 2,
 	}
 
-	[Flags]
-	public enum ShowSoftInputFlags
-	{
-		None = 0,
-		Implicit = 1,
-		Forced = 2,
-	}
-
 	public enum ImeAction
 	{
 		Unspecified = 0,
@@ -1201,7 +970,6 @@ namespace Android.Views.InputMethods
 	public class InputMethodManager : Java.Lang.Object
 	{
 		public bool IsKeyboardShown { get; private set; }
-		public bool IsAcceptingText => IsKeyboardShown;
 
 		public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags) { IsKeyboardShown = false; return true; }
 		public bool HideSoftInputFromWindow(IBinder windowToken, int flags) { IsKeyboardShown = false; return true; }

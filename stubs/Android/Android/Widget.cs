@@ -30,32 +30,21 @@ namespace Android.Widget
 		public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 		protected TextView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
-		/// <summary>Setting the text raises BeforeTextChanged, TextChanged, AfterTextChanged and the text watchers.</summary>
+		/// <summary>Setting the text raises TextChanged, AfterTextChanged and the text watchers.</summary>
 		public string Text
 		{
 			get => _text;
 			set => SetTextCore(value, null);
 		}
 
-		public Java.Lang.ICharSequence TextFormatted
-		{
-			get => FormattedText ?? new Java.Lang.String(_text);
-			set => SetTextCore(value?.ToString(), value);
-		}
-
-		/// <summary>The spanned text last set, if any.</summary>
-		public Java.Lang.ICharSequence FormattedText { get; private set; }
 		public IEditable EditableText => new Editable(this);
 		public string Hint { get; set; }
 		public Typeface Typeface { get; set; }
 		public TypefaceStyle TypefaceStyle { get; private set; }
 		public float TextSize { get; set; } = 14;
 		public ColorStateList TextColors { get; private set; }
-		public int CurrentTextColor => TextColors?.DefaultColor ?? 0;
 		public ColorStateList HintTextColors { get; private set; }
-		public GravityFlags Gravity { get; set; }
 		public InputTypes InputType { get; set; }
-		public ImeAction ImeOptions { get; set; }
 		public MatchOptions AutoLinkMask { get; set; }
 		public bool LinksClickable { get; set; }
 		public IMovementMethod MovementMethod { get; set; }
@@ -67,19 +56,13 @@ namespace Android.Widget
 		public IInputFilter[] Filters { get; private set; } = new IInputFilter[0];
 		public int SelectionStart { get; private set; }
 		public int SelectionEnd { get; private set; }
-		public int PaintFlags { get; set; }
 
-		public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
 		public event EventHandler<TextChangedEventArgs> TextChanged;
 		public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
-		public event EventHandler<EditorActionEventArgs> EditorAction;
 
 		public void SetText(string text) => SetTextCore(text, null);
 		public void SetText(string text, BufferType type) => SetTextCore(text, null);
 		public void SetText(Java.Lang.ICharSequence text, BufferType type) => SetTextCore(text?.ToString(), text);
-		public void SetText(int resid) => SetTextCore(Context.GetString(resid), null);
-		public void SetHint(int resid) => Hint = Context.GetString(resid);
-		public void Append(string text) => SetTextCore(_text + text, null);
 		public int Length() => _text.Length;
 
 		private void SetTextCore(string value, Java.Lang.ICharSequence formatted)
@@ -89,12 +72,9 @@ namespace Android.Widget
 				if (value.Length > filter.Max)
 					value = value.Substring(0, filter.Max);
 			var old = _text;
-			var before = new TextChangedEventArgs(old, 0, old.Length, value.Length);
 			foreach (var watcher in _watchers.ToList())
 				watcher.BeforeTextChanged(new Java.Lang.String(old), 0, old.Length, value.Length);
-			BeforeTextChanged?.Invoke(this, before);
 			_text = value;
-			FormattedText = formatted;
 			SelectionStart = SelectionEnd = value.Length;
 			foreach (var watcher in _watchers.ToList())
 				watcher.OnTextChanged(new Java.Lang.String(value), 0, old.Length, value.Length);
@@ -112,26 +92,19 @@ namespace Android.Widget
 		/// <summary>The keyboard's action key (Done, Search, ...).</summary>
 		public bool OnEditorAction(ImeAction actionCode)
 		{
-			var handled = _editorActionListener?.OnEditorAction(this, actionCode, null) == true;
-			var args = new EditorActionEventArgs(handled, actionCode, null);
-			EditorAction?.Invoke(this, args);
-			return handled || args.Handled;
+			return _editorActionListener?.OnEditorAction(this, actionCode, null) == true;
 		}
 
 		public void SetTextColor(Color color) => TextColors = ColorStateList.ValueOf(color);
 		public void SetTextColor(ColorStateList colors) => TextColors = colors;
 		public void SetHintTextColor(ColorStateList colors) => HintTextColors = colors;
-		public void SetHintTextColor(Color color) => HintTextColors = ColorStateList.ValueOf(color);
 		public void SetTextSize(ComplexUnitType unit, float size) => TextSize = size;
 		public void SetTypeface(Typeface typeface, TypefaceStyle style) { Typeface = typeface; TypefaceStyle = style; }
-		public void SetTypeface(Typeface typeface) => Typeface = typeface;
 		public void SetMaxLines(int maxLines) => MaxLines = maxLines;
-		public void SetLines(int lines) => MaxLines = lines;
 		public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;
 		public void SetHorizontallyScrolling(bool whether) { }
 		public void SetScroller(Scroller s) { }
 		public void SetFilters(IInputFilter[] filters) => Filters = filters ?? new IInputFilter[0];
-		public IInputFilter[] GetFilters() => Filters;
 
 		public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) => _compound = new[] { left, top, right, bottom };
 		public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) => _compound = new[] { left, top, right, bottom }.Select(id => id == 0 ? null : new Drawable { ResourceId = id }).ToArray();
@@ -141,8 +114,6 @@ namespace Android.Widget
 		public Drawable[] GetCompoundDrawablesRelative() => _compound.ToArray();
 
 		public void SetSelection(int index) { SelectionStart = SelectionEnd = Math.Min(index, _text.Length); }
-		public void SetSelection(int start, int stop) { SelectionStart = start; SelectionEnd = stop; }
-		public void SelectAll() { SelectionStart = 0; SelectionEnd = _text.Length; }
 
 		public enum BufferType
 		{
@@ -154,14 +125,6 @@ namespace Android.Widget
 		public interface IOnEditorActionListener
 		{
 			bool OnEditorAction(TextView v, [GeneratedEnum] ImeAction actionId, KeyEvent e);
-		}
-
-		public class EditorActionEventArgs : EventArgs
-		{
-			public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e) { Handled = handled; ActionId = actionId; Event = e; }
-			public bool Handled { get; set; }
-			public ImeAction ActionId { get; }
-			public KeyEvent Event { get; }
 		}
 
 		/// <summary>The text of the view as an IEditable, written back to the view.</summary>
@@ -177,14 +140,6 @@ namespace Android.Widget
 			public IEnumerator<char> GetEnumerator() => _view._text.GetEnumerator();
 			System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 			public void Clear() => _view.Text = string.Empty;
-			public IEditable Append(string text) { _view.Text += text; return this; }
-			public IEditable Replace(int st, int en, string text) { _view.Text = _view._text.Substring(0, st) + text + _view._text.Substring(en); return this; }
-			public IEditable Insert(int where, string text) => Replace(where, where, text);
-			public IEditable Delete(int st, int en) => Replace(st, en, string.Empty);
-			public IInputFilter[] GetFilters() => _view.Filters;
-			public void SetFilters(IInputFilter[] filters) => _view.SetFilters(filters);
-			public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) { }
-			public void RemoveSpan(Java.Lang.Object what) { }
 		}
 	}
 
@@ -196,12 +151,6 @@ namespace Android.Widget
 		protected EditText(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 	}
 
-	public class AutoCompleteTextView : EditText
-	{
-		public AutoCompleteTextView(Context context) : base(context) { }
-		public AutoCompleteTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-	}
-
 	public class Button : TextView
 	{
 		public Button(Context context) : base(context) { Clickable = true; }
@@ -210,7 +159,6 @@ namespace Android.Widget
 		protected Button(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
 		public void SetMinHeight(int minPixels) => SetMinimumHeight(minPixels);
-		public void SetMinWidth(int minPixels) => SetMinimumWidth(minPixels);
 	}
 
 	/// <summary>Setting Checked raises CheckedChange and the listener when it changes; a tap toggles.</summary>
@@ -241,7 +189,6 @@ namespace Android.Widget
 
 		public void SetOnCheckedChangeListener(IOnCheckedChangeListener listener) => _listener = listener;
 		public virtual void Toggle() => Checked = !Checked;
-		public void SetChecked(bool value) => Checked = value;
 
 		internal override void OnPerformClick() => Toggle();
 
@@ -264,32 +211,14 @@ namespace Android.Widget
 		public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 	}
 
-	/// <summary>A tap checks it (it does not uncheck); the other radio buttons of the same parent are unchecked.</summary>
+	/// <summary>A tap checks it (it does not uncheck).</summary>
 	public class RadioButton : CompoundButton
 	{
 		public RadioButton(Context context) : base(context) { }
 		public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public RadioButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
-		public override void Toggle()
-		{
-			if (Checked)
-				return;
-			if (Parent is RadioGroup group)
-				foreach (var other in group.Children.OfType<RadioButton>().Where(r => r != this))
-					other.Checked = false;
-			Checked = true;
-		}
-	}
-
-	public class RadioGroup : LinearLayout
-	{
-		public RadioGroup(Context context) : base(context) { }
-		public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
-
-		public int CheckedRadioButtonId => Children.OfType<RadioButton>().FirstOrDefault(r => r.Checked)?.Id ?? -1;
-
-		public void Check(int id) => FindViewById<RadioButton>(id)?.Toggle();
+		public override void Toggle() => Checked = true;
 	}
 
 	/// <summary>The framework search box (files that use Android.Widget only). SetQuery is typing into it: the query listener and events hear it.</summary>
@@ -304,26 +233,19 @@ namespace Android.Widget
 		public string Query { get; private set; } = string.Empty;
 		public string QueryHint { get; set; }
 		public bool Iconified { get; set; } = true;
-		public bool IsIconfiedByDefault { get; private set; } = true;
-		public int MaxWidth { get; set; }
 
-		public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
-		public event EventHandler<QueryTextSubmitEventArgs> QueryTextSubmit;
-		public event EventHandler<CloseEventArgs> Close;
 
 		public void SetOnQueryTextListener(IOnQueryTextListener listener) => _queryListener = listener;
 		public void SetOnCloseListener(IOnCloseListener listener) => _closeListener = listener;
-		public void SetIconifiedByDefault(bool iconified) { IsIconfiedByDefault = iconified; Iconified = iconified; }
+		public void SetIconifiedByDefault(bool iconified) => Iconified = iconified;
 
 		public void SetQuery(string query, bool submit)
 		{
 			Query = query ?? string.Empty;
 			_queryListener?.OnQueryTextChange(Query);
-			QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(false, Query));
 			if (!submit)
 				return;
 			_queryListener?.OnQueryTextSubmit(Query);
-			QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(false, Query));
 		}
 
 		/// <summary>The close (x) button.</summary>
@@ -332,7 +254,6 @@ namespace Android.Widget
 			if (_closeListener?.OnClose() == true)
 				return;
 			SetQuery(string.Empty, false);
-			Close?.Invoke(this, new CloseEventArgs(false));
 			Iconified = true;
 		}
 
@@ -347,37 +268,12 @@ namespace Android.Widget
 			bool OnClose();
 		}
 
-		public class QueryTextChangeEventArgs : EventArgs
-		{
-			public QueryTextChangeEventArgs(bool handled, string newText) { Handled = handled; NewText = newText; }
-			public bool Handled { get; set; }
-			public string NewText { get; }
-		}
-
-		public class QueryTextSubmitEventArgs : EventArgs
-		{
-			public QueryTextSubmitEventArgs(bool handled, string query) { Handled = handled; Query = query; }
-			public bool Handled { get; set; }
-			public string Query { get; }
-		}
-
-		public class CloseEventArgs : EventArgs
-		{
-			public CloseEventArgs(bool handled) { Handled = handled; }
-			public bool Handled { get; set; }
-		}
 	}
 
 	public class Switch : CompoundButton
 	{
 		public Switch(Context context) : base(context) { }
 		public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
-	}
-
-	public class ToggleButton : CompoundButton
-	{
-		public ToggleButton(Context context) : base(context) { }
-		public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
 	public class ImageView : View
@@ -392,31 +288,13 @@ namespace Android.Widget
 		public Bitmap ImageBitmap { get; private set; }
 		public Drawable Drawable { get; private set; }
 		public Android.Net.Uri ImageUri { get; private set; }
-		public ScaleType ScaleType { get; set; }
-		public ColorStateList ImageTintList { get; set; }
 
 		public void SetImageResource(int resId) { ImageResource = resId; Drawable = new Drawable { ResourceId = resId }; }
 		public void SetImageBitmap(Bitmap bm) { ImageBitmap = bm; Drawable = null; }
 		public void SetImageDrawable(Drawable drawable) => Drawable = drawable;
 		public void SetImageURI(Android.Net.Uri uri) => ImageUri = uri;
-		public void SetScaleType(ScaleType scaleType) => ScaleType = scaleType;
 		public void SetMaxHeight(int maxHeight) { }
 		public void SetMaxWidth(int maxWidth) { }
-		public void SetColorFilter(Color color) { }
-		public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
-		public void ClearColorFilter() { }
-	}
-
-	public enum ScaleType
-	{
-		Matrix = 0,
-		FitXy = 1,
-		FitStart = 2,
-		FitCenter = 3,
-		FitEnd = 4,
-		Center = 5,
-		CenterCrop = 6,
-		CenterInside = 7,
 	}
 
 	public class ImageButton : ImageView
@@ -450,16 +328,7 @@ namespace Android.Widget
 		public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 		protected FrameLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
-		public virtual bool DispatchTouchEvent(MotionEvent e) => DispatchTouch(e);
-
-		public new class LayoutParams : MarginLayoutParams
-		{
-			public LayoutParams(int width, int height) : base(width, height) { }
-			public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) { Gravity = gravity; }
-			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-
-			public GravityFlags Gravity { get; set; }
-		}
+		public virtual bool DispatchTouchEvent(MotionEvent e) => false;
 	}
 
 	public class LinearLayout : ViewGroup
@@ -473,19 +342,13 @@ namespace Android.Widget
 		protected LinearLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
 		public Orientation Orientation { get; set; }
-		public GravityFlags Gravity { get; set; }
-		public float WeightSum { get; set; }
 
-		public void SetGravity(GravityFlags gravity) => Gravity = gravity;
 
 		public new class LayoutParams : MarginLayoutParams
 		{
 			public LayoutParams(int width, int height) : base(width, height) { }
-			public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
 
-			public float Weight { get; set; }
-			public GravityFlags Gravity { get; set; }
 		}
 	}
 
@@ -519,7 +382,6 @@ namespace Android.Widget
 			public LayoutParams(int width, int height) : base(width, height) { }
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
 
-			public IReadOnlyDictionary<LayoutRules, int> Rules => _rules;
 
 			public void AddRule(LayoutRules verb) => _rules[verb] = -1;
 			public void AddRule(LayoutRules verb, int subject) => _rules[verb] = subject;
@@ -533,19 +395,6 @@ namespace Android.Widget
 		public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
-		public bool FullScroll(FocusSearchDirection direction) => true;
-	}
-
-	public enum FocusSearchDirection
-	{
-		Up = 33,
-		Down = 130,
-	}
-
-	public class HorizontalScrollView : FrameLayout
-	{
-		public HorizontalScrollView(Context context) : base(context) { }
-		public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
 	public class Scroller : Java.Lang.Object
@@ -582,8 +431,6 @@ namespace Android.Widget
 		public abstract long GetItemId(int position);
 		public abstract View GetView(int position, View convertView, ViewGroup parent);
 		public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
-		public virtual bool HasStableIds => false;
-		public virtual bool IsEmpty => Count == 0;
 
 		public virtual void NotifyDataSetChanged() => Changed?.Invoke();
 	}
@@ -596,9 +443,7 @@ namespace Android.Widget
 		private readonly int _textViewResourceId;
 		private int _dropDownResource;
 
-		public ArrayAdapter(Context context, int resource) : this(context, resource, 0, new List<T>()) { }
 		public ArrayAdapter(Context context, int resource, IList<T> objects) : this(context, resource, 0, objects) { }
-		public ArrayAdapter(Context context, int resource, T[] objects) : this(context, resource, 0, objects) { }
 		public ArrayAdapter(Context context, int resource, int textViewResourceId, T[] objects) : this(context, resource, textViewResourceId, (IList<T>)objects) { }
 		public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects)
 		{
@@ -618,12 +463,6 @@ namespace Android.Widget
 		}
 
 		public override long GetItemId(int position) => position;
-		public int GetPosition(T item) => _items.IndexOf(item);
-		public void Add(T item) { _items.Add(item); NotifyDataSetChanged(); }
-		public void AddAll(IEnumerable<T> items) { _items.AddRange(items); NotifyDataSetChanged(); }
-		public void Insert(T item, int index) { _items.Insert(index, item); NotifyDataSetChanged(); }
-		public void Remove(T item) { _items.Remove(item); NotifyDataSetChanged(); }
-		public void Clear() { _items.Clear(); NotifyDataSetChanged(); }
 		public void SetDropDownViewResource(int resource) => _dropDownResource = resource;
 
 		public override View GetView(int position, View convertView, ViewGroup parent) => Row(_resource, position, convertView, parent);
@@ -664,28 +503,14 @@ namespace Android.Widget
 		}
 
 		public int SelectedItemPosition { get; protected set; } = -1;
-		public Java.Lang.Object SelectedItem => _adapter != null && SelectedItemPosition >= 0 && SelectedItemPosition < _adapter.Count ? _adapter.GetItem(SelectedItemPosition) : null;
-		public int Count => _adapter?.Count ?? 0;
 
-		public event EventHandler<ItemClickEventArgs> ItemClick;
-		public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 
-		public Java.Lang.Object GetItemAtPosition(int position) => _adapter?.GetItem(position);
-
-		/// <summary>A tap on row n.</summary>
-		public bool PerformItemClick(int position)
-		{
-			var view = GetChildAt(position);
-			ItemClick?.Invoke(this, new ItemClickEventArgs(this, view, position, _adapter?.GetItemId(position) ?? position));
-			return ItemClick != null;
-		}
 
 		public virtual void SetSelection(int position)
 		{
 			if (position == SelectedItemPosition)
 				return;
 			SelectedItemPosition = position;
-			ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, GetChildAt(position), position, _adapter?.GetItemId(position) ?? position));
 		}
 
 		protected virtual void Refresh()
@@ -699,23 +524,6 @@ namespace Android.Widget
 				SetSelection(0);
 		}
 
-		public class ItemClickEventArgs : EventArgs
-		{
-			public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
-			public AdapterView Parent { get; }
-			public View View { get; }
-			public int Position { get; }
-			public long Id { get; }
-		}
-
-		public class ItemSelectedEventArgs : EventArgs
-		{
-			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
-			public AdapterView Parent { get; }
-			public View View { get; }
-			public int Position { get; }
-			public long Id { get; }
-		}
 	}
 
 	public class Spinner : AdapterView
@@ -725,14 +533,6 @@ namespace Android.Widget
 
 		public ISpinnerAdapter Adapter { get => (ISpinnerAdapter)RawAdapter; set => RawAdapter = value; }
 		public string Prompt { get; set; }
-	}
-
-	public class ListView : AdapterView
-	{
-		public ListView(Context context) : base(context) { }
-		public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-
-		public IListAdapter Adapter { get => (IListAdapter)RawAdapter; set => RawAdapter = value; }
 	}
 
 	public enum ToastLength
@@ -749,16 +549,12 @@ namespace Android.Widget
 		public Context Context { get; }
 		public string Text { get; private set; }
 		public ToastLength Duration { get; set; }
-		public View View { get; set; }
 
 		public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context) { Text = text, Duration = duration };
 		public static Toast MakeText(Context context, int resId, ToastLength duration) => MakeText(context, context.GetString(resId), duration);
 		public static Toast MakeText(Context context, Java.Lang.ICharSequence text, ToastLength duration) => MakeText(context, text?.ToString(), duration);
 
-		public void SetText(string text) => Text = text;
-		public void SetGravity(GravityFlags gravity, int xOffset, int yOffset) { }
 		public void Show() => AndroidHost.AddToast(this);
-		public void Cancel() { }
 
 		public override string ToString() => Text;
 	}
@@ -771,17 +567,14 @@ namespace Android.Widget
 		public PopupMenu(Context context, View anchor)
 		{
 			Context = context;
-			Anchor = anchor;
 			Menu = new Menu(context);
 		}
 
 		public Context Context { get; }
-		public View Anchor { get; }
 		public IMenu Menu { get; }
 		public MenuInflater MenuInflater => new MenuInflater(Context);
 
 		public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
-		public event EventHandler<DismissEventArgs> DismissEvent;
 
 		public void Inflate(int menuRes) => MenuInflater.Inflate(menuRes, Menu);
 		public void SetOnMenuItemClickListener(IOnMenuItemClickListener listener) => _listener = listener;
@@ -791,7 +584,6 @@ namespace Android.Widget
 		{
 			if (AndroidHost.ShownPopupMenu == this)
 				AndroidHost.ShownPopupMenu = null;
-			DismissEvent?.Invoke(this, new DismissEventArgs(this));
 		}
 
 		public bool PerformItemClick(int itemId)
@@ -818,11 +610,6 @@ namespace Android.Widget
 			public IMenuItem Item { get; }
 		}
 
-		public class DismissEventArgs : EventArgs
-		{
-			public DismissEventArgs(PopupMenu menu) { Menu = menu; }
-			public PopupMenu Menu { get; }
-		}
 	}
 
 	/// <summary>Keeps its range, displayed values and value; SetValueByUser is a user's pick and raises ValueChanged.</summary>
@@ -836,14 +623,10 @@ namespace Android.Widget
 		public int MinValue { get; set; }
 		public int MaxValue { get; set; }
 		public int Value { get; set; }
-		public bool WrapSelectorWheel { get; set; }
-		public DescendantFocusability DescendantFocusability { get; set; }
 		public string[] DisplayedValues { get; private set; }
 
-		public event EventHandler<ValueChangeEventArgs> ValueChanged;
 
 		public void SetDisplayedValues(string[] displayedValues) => DisplayedValues = displayedValues;
-		public string[] GetDisplayedValues() => DisplayedValues;
 		public void SetOnValueChangedListener(IOnValueChangeListener listener) => _listener = listener;
 
 		public void SetValueByUser(int value)
@@ -851,7 +634,6 @@ namespace Android.Widget
 			var old = Value;
 			Value = value;
 			_listener?.OnValueChange(this, old, value);
-			ValueChanged?.Invoke(this, new ValueChangeEventArgs(this, old, value));
 		}
 
 		public interface IOnValueChangeListener
@@ -859,20 +641,6 @@ namespace Android.Widget
 			void OnValueChange(NumberPicker picker, int oldVal, int newVal);
 		}
 
-		public class ValueChangeEventArgs : EventArgs
-		{
-			public ValueChangeEventArgs(NumberPicker picker, int oldVal, int newVal) { Picker = picker; OldVal = oldVal; NewVal = newVal; }
-			public NumberPicker Picker { get; }
-			public int OldVal { get; }
-			public int NewVal { get; }
-		}
-	}
-
-	public enum DescendantFocusability
-	{
-		BeforeDescendants = 0x20000,
-		AfterDescendants = 0x40000,
-		BlockDescendants = 0x60000,
 	}
 
 	/// <summary>Shows the time since Base (SystemClock.ElapsedRealtime) as its text when asked to tick.</summary>
@@ -882,11 +650,9 @@ namespace Android.Widget
 		public Chronometer(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		public long Base { get; set; }
-		public string Format { get; set; }
 		public bool IsRunning { get; private set; }
 		public IOnChronometerTickListener OnChronometerTickListener { get; set; }
 
-		public event EventHandler<ChronometerTickEventArgs> ChronometerTick;
 
 		public void Start() { IsRunning = true; Tick(); }
 		public void Stop() => IsRunning = false;
@@ -897,7 +663,6 @@ namespace Android.Widget
 			var elapsed = TimeSpan.FromMilliseconds(Math.Max(0, Android.OS.SystemClock.ElapsedRealtime() - Base));
 			Text = elapsed.TotalHours >= 1 ? elapsed.ToString(@"h\:mm\:ss") : elapsed.ToString(@"mm\:ss");
 			OnChronometerTickListener?.OnChronometerTick(this);
-			ChronometerTick?.Invoke(this, new ChronometerTickEventArgs(this));
 		}
 
 		public interface IOnChronometerTickListener
@@ -905,10 +670,5 @@ namespace Android.Widget
 			void OnChronometerTick(Chronometer chronometer);
 		}
 
-		public class ChronometerTickEventArgs : EventArgs
-		{
-			public ChronometerTickEventArgs(Chronometer chronometer) { Chronometer = chronometer; }
-			public Chronometer Chronometer { get; }
-		}
 	}
 }

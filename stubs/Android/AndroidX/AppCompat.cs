@@ -242,7 +242,7 @@ namespace AndroidX.AppCompat.Widget
 
 		public void SetOnQueryTextListener(IOnQueryTextListener listener) => _queryListener = listener;
 		public void SetOnCloseListener(IOnCloseListener listener) => _closeListener = listener;
-		public void SetIconifiedByDefault(bool iconified) { IsIconfiedByDefault = iconified; Iconified = iconified; }
+		public void SetIconifiedByDefault(bool iconified) => Iconified = iconified;
 
 		public void SetQuery(string query, bool submit)
 		{

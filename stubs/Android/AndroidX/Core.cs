@@ -186,14 +186,11 @@ namespace AndroidX.Core.View
 		}
 
 		public static void SetBackgroundTintList(Android.Views.View view, ColorStateList tintList) => view.BackgroundTintList = tintList;
-		public static void SetElevation(Android.Views.View view, float elevation) => view.Elevation = elevation;
-		public static int GenerateViewId() => Android.Views.View.GenerateViewId();
 	}
 
 	public static class MenuItemCompat
 	{
 		public static Android.Views.View GetActionView(IMenuItem item) => item.ActionView;
-		public static IMenuItem SetActionView(IMenuItem item, Android.Views.View view) => item.SetActionView(view);
 	}
 }
 

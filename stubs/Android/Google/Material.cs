@@ -242,7 +242,7 @@ namespace Google.Android.Material.Snackbar
 
 namespace Google.Android.Material.Tabs
 {
-	public class TabLayout : HorizontalScrollView
+	public class TabLayout : FrameLayout
 	{
 		private readonly List<Tab> _tabs = new List<Tab>();
 		private readonly List<IOnTabSelectedListener> _listeners = new List<IOnTabSelectedListener>();

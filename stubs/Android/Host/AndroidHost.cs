@@ -154,7 +154,7 @@ namespace Android.Runtime
 			if (top != null && top.State == Activity.LifeState.Paused)
 			{
 				top.PerformStop();
-				if (top.Intent?.Flags.HasFlag(ActivityFlags.NoHistory) == true || top.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true)
+				if (top.Intent?.Flags.HasFlag(ActivityFlags.NoHistory) == true)
 					Destroy(top, false);
 			}
 		}
@@ -199,7 +199,6 @@ namespace Android.Runtime
 		{
 			if (activity.State == Activity.LifeState.Stopped)
 			{
-				activity.PerformRestart();
 				activity.PerformStart();
 			}
 			beforeResume?.Invoke();

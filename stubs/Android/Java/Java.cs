@@ -16,7 +16,6 @@ namespace Java.Lang
 
 		public IntPtr Handle { get; protected set; }
 		public Class Class => Class.FromType(GetType());
-		public bool IsDisposed { get; private set; }
 
 		public void Dispose()
 		{
@@ -26,7 +25,6 @@ namespace Java.Lang
 
 		protected virtual void Dispose(bool disposing)
 		{
-			IsDisposed = true;
 		}
 
 		public static explicit operator int(Object value) => int.Parse(value.ToString(), System.Globalization.CultureInfo.InvariantCulture);
@@ -87,7 +85,6 @@ namespace Java.Lang
 
 		public Type Type { get; }
 		public string Name => Type.FullName;
-		public string SimpleName => Type.Name;
 
 		public static Class FromType(Type type) => new Class(type);
 	}
@@ -121,9 +118,7 @@ namespace Java.IO
 		public File(string parent, string child) : this(System.IO.Path.Combine(parent, child ?? string.Empty)) { }
 
 		public string AbsolutePath { get; }
-		public string Path => AbsolutePath;
 		public string Name => System.IO.Path.GetFileName(AbsolutePath);
-		public File ParentFile => new File(System.IO.Path.GetDirectoryName(AbsolutePath));
 
 		public bool Exists() => System.IO.File.Exists(AbsolutePath) || Directory.Exists(AbsolutePath);
 		public bool Mkdirs()
@@ -141,17 +136,8 @@ namespace Java.IO
 			return true;
 		}
 		public void DeleteOnExit() => AppDomain.CurrentDomain.ProcessExit += (s, e) => Delete();
-		public long Length() => System.IO.File.Exists(AbsolutePath) ? new FileInfo(AbsolutePath).Length : 0;
 		public override string ToString() => AbsolutePath;
 
-		public static File CreateTempFile(string prefix, string suffix, File directory)
-		{
-			var dir = directory?.AbsolutePath ?? System.IO.Path.GetTempPath();
-			Directory.CreateDirectory(dir);
-			var path = System.IO.Path.Combine(dir, prefix + Guid.NewGuid().ToString("N") + suffix);
-			System.IO.File.WriteAllBytes(path, new byte[0]);
-			return new File(path);
-		}
 	}
 
 	public class FileOutputStream : Java.Lang.Object
@@ -161,7 +147,6 @@ namespace Java.IO
 		public FileOutputStream(File file) { _stream = new FileStream(file.AbsolutePath, FileMode.Create, FileAccess.Write); }
 
 		public System.Threading.Tasks.Task WriteAsync(byte[] buffer) => _stream.WriteAsync(buffer, 0, buffer.Length);
-		public void Write(byte[] buffer) => _stream.Write(buffer, 0, buffer.Length);
 		public void Close() => _stream.Dispose();
 
 		protected override void Dispose(bool disposing)
@@ -211,18 +196,6 @@ namespace Java.Util
 			}
 		}
 
-		public int Get(CalendarField field)
-		{
-			switch (field)
-			{
-				case CalendarField.Year: return _value.Year;
-				case CalendarField.Month: return _value.Month - 1;
-				case CalendarField.DayOfMonth: return _value.Day;
-				case CalendarField.HourOfDay: return _value.Hour;
-				case CalendarField.Minute: return _value.Minute;
-				default: return _value.Second;
-			}
-		}
 	}
 
 	public class Locale : Java.Lang.Object
@@ -232,8 +205,6 @@ namespace Java.Util
 		public Locale(System.Globalization.CultureInfo culture) { _culture = culture; }
 
 		public static Locale Default => new Locale(System.Globalization.CultureInfo.CurrentCulture);
-		public string Language => _culture.TwoLetterISOLanguageName;
-		public string Country => _culture.Name.Contains('-') ? _culture.Name.Split('-').Last() : string.Empty;
 
 		/// <summary>Java's form: language_COUNTRY.</summary>
 		public override string ToString() => _culture.Name.Replace('-', '_');
@@ -245,7 +216,6 @@ namespace Java.Util
 
 		public Java.Lang.Object Get(Java.Lang.Object key) => Items.TryGetValue(key, out var v) ? v as Java.Lang.Object : null;
 		public Java.Lang.Object Get(string key) => Items.TryGetValue(key, out var v) ? v as Java.Lang.Object : null;
-		public void Put(object key, Java.Lang.Object value) => Items[key] = value;
 		public ICollection KeySet() => Items.Keys.ToList();
 	}
 
