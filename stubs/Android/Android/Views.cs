@@ -614,6 +614,7 @@ namespace Android.Views
 		bool IsEnabled { get; }
 		View ActionView { get; }
 		IMenuItem SetTitle(string title);
+		IMenuItem SetTitle(Java.Lang.ICharSequence title);
 		IMenuItem SetVisible(bool visible);
 		IMenuItem SetEnabled(bool enabled);
 	}

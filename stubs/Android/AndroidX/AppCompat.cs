@@ -34,7 +34,6 @@ namespace AndroidX.AppCompat.App
 		/// <summary>The Label of the [Activity] attribute, the action bar's first title.</summary>
 		private string Label => ((ActivityAttribute)Attribute.GetCustomAttribute(GetType(), typeof(ActivityAttribute)))?.Label;
 
-		public void SupportInvalidateOptionsMenu() => InvalidateOptionsMenu();
 
 		/// <summary>Up: finishes when the activity names a parent activity.</summary>
 		public virtual bool OnSupportNavigateUp()
@@ -67,20 +66,9 @@ namespace AndroidX.AppCompat.App
 			}
 		}
 
-		public string Subtitle
-		{
-			get => Toolbar?.Subtitle;
-			set
-			{
-				if (Toolbar != null)
-					Toolbar.Subtitle = value;
-			}
-		}
-
 		public bool IsShowing { get; private set; } = true;
 		public bool DisplayHomeAsUpEnabled { get; private set; }
 		public bool DisplayShowTitleEnabled { get; private set; } = true;
-		public float Elevation { get; set; }
 
 		public void Show()
 		{
@@ -99,11 +87,9 @@ namespace AndroidX.AppCompat.App
 		public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => DisplayHomeAsUpEnabled = showHomeAsUp;
 		public void SetDisplayShowHomeEnabled(bool showHome) { }
 		public void SetDisplayShowTitleEnabled(bool showTitle) => DisplayShowTitleEnabled = showTitle;
-		public void SetHomeButtonEnabled(bool enabled) { }
 		public void SetHomeAsUpIndicator(int resId) { }
 		public void SetHomeAsUpIndicator(Drawable indicator) { }
 		public void SetBackgroundDrawable(Drawable d) { }
-		public void SetTitle(int resId) => Title = Application.Context.GetString(resId);
 	}
 
 	/// <summary>Ties the drawer to the toolbar's navigation button: a click opens or closes the drawer.</summary>
@@ -120,14 +106,6 @@ namespace AndroidX.AppCompat.App
 		public bool DrawerIndicatorEnabled { get; set; } = true;
 
 		public void SyncState() { }
-
-		public bool OnOptionsItemSelected(IMenuItem item)
-		{
-			if (item?.ItemId != Android.Resource.Id.Home || !DrawerIndicatorEnabled)
-				return false;
-			Toggle();
-			return true;
-		}
 
 		private void Toggle()
 		{
@@ -169,23 +147,10 @@ namespace AndroidX.AppCompat.Widget
 
 		public string Title { get; set; }
 		public string Subtitle { get; set; }
-		public Drawable NavigationIcon { get; set; }
-		public IMenu Menu { get; private set; }
 
 		public event EventHandler<NavigationClickEventArgs> NavigationClick;
-		public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
 
 		public void SetNavigationOnClickListener(View.IOnClickListener listener) => _navigationListener = listener;
-		public void SetNavigationIcon(int resId) => NavigationIcon = new Drawable { ResourceId = resId };
-		public void SetNavigationIcon(Drawable icon) => NavigationIcon = icon;
-		public void SetTitle(int resId) => Title = Context.GetString(resId);
-		public void SetTitleTextColor(Android.Graphics.Color color) { }
-
-		public void InflateMenu(int resId)
-		{
-			Menu = Menu ?? new Menu(Context);
-			new MenuInflater(Context).Inflate(resId, Menu);
-		}
 
 		/// <summary>True when the navigation (up/drawer) button does something.</summary>
 		public bool HasNavigationHandler => _navigationListener != null || NavigationClick != null;
@@ -197,28 +162,12 @@ namespace AndroidX.AppCompat.Widget
 			NavigationClick?.Invoke(this, new NavigationClickEventArgs(this));
 		}
 
-		public bool PerformMenuItemClick(int itemId)
-		{
-			var item = Menu?.FindItem(itemId);
-			if (item == null)
-				return false;
-			var args = new MenuItemClickEventArgs(false, item);
-			MenuItemClick?.Invoke(this, args);
-			return args.Handled;
-		}
-
 		public class NavigationClickEventArgs : EventArgs
 		{
 			public NavigationClickEventArgs(View view) { View = view; }
 			public View View { get; }
 		}
 
-		public class MenuItemClickEventArgs : EventArgs
-		{
-			public MenuItemClickEventArgs(bool handled, IMenuItem item) { Handled = handled; Item = item; }
-			public bool Handled { get; set; }
-			public IMenuItem Item { get; }
-		}
 	}
 
 	/// <summary>SetQuery is typing into the search box: the query listener and events hear it.</summary>
@@ -303,18 +252,6 @@ namespace AndroidX.AppCompat.Widget
 		public AppCompatButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
-	public class AppCompatTextView : TextView
-	{
-		public AppCompatTextView(Context context) : base(context) { }
-		public AppCompatTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-	}
-
-	public class AppCompatEditText : EditText
-	{
-		public AppCompatEditText(Context context) : base(context) { }
-		public AppCompatEditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
-	}
-
 	public class AppCompatImageView : ImageView
 	{
 		public AppCompatImageView(Context context) : base(context) { }
@@ -327,23 +264,12 @@ namespace AndroidX.AppCompat.Widget
 		public AppCompatImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
-	public class AppCompatCheckBox : CheckBox
-	{
-		public AppCompatCheckBox(Context context) : base(context) { }
-		public AppCompatCheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
-	}
-
 	public class SwitchCompat : CompoundButton
 	{
 		public SwitchCompat(Context context) : base(context) { }
 		public SwitchCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
-	public class LinearLayoutCompat : LinearLayout
-	{
-		public LinearLayoutCompat(Context context) : base(context) { }
-		public LinearLayoutCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
-	}
 }
 
 namespace AndroidX.AppCompat.App

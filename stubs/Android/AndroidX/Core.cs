@@ -24,7 +24,6 @@ namespace AndroidX.Core.Content
 		public static Color GetColor(Context context, int id) => new Color(ResourceTable.GetColor(id));
 		public static ColorStateList GetColorStateList(Context context, int id) => ColorStateList.ValueOf(GetColor(context, id));
 		public static Drawable GetDrawable(Context context, int id) => new Drawable { ResourceId = id };
-		public static void StartForegroundService(Context context, Intent intent) => context.StartForegroundService(intent);
 	}
 
 	public class FileProvider : ContentProvider
@@ -48,8 +47,6 @@ namespace AndroidX.Core.Content.Resources
 	public static class ResourcesCompat
 	{
 		public static Typeface GetFont(Context context, int id) => Typeface.Default;
-		public static Drawable GetDrawable(Android.Content.Res.Resources res, int id, Android.Content.Res.Resources.Theme theme) => new Drawable { ResourceId = id };
-		public static int GetColor(Android.Content.Res.Resources res, int id, Android.Content.Res.Resources.Theme theme) => ResourceTable.GetColor(id);
 	}
 }
 
@@ -62,17 +59,10 @@ namespace AndroidX.Core.App
 			=> Looper.MainLooper.Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Permission.Granted).ToArray()));
 
 		public static bool ShouldShowRequestPermissionRationale(global::Android.App.Activity activity, string permission) => false;
-		public static void FinishAffinity(global::Android.App.Activity activity) => activity.FinishAffinity();
 	}
 
 	public static class NotificationCompat
 	{
-		public const int PriorityMax = 2;
-		public const int PriorityHigh = 1;
-		public const int PriorityDefault = 0;
-		public const int PriorityLow = -1;
-		public const int VisibilityPublic = 1;
-		public const string CategoryService = "service";
 
 		public abstract class Style : Java.Lang.Object
 		{
@@ -114,7 +104,6 @@ namespace AndroidX.Core.App
 			private Style _style;
 
 			public Builder(Context context, string channelId) { _notification.ChannelId = channelId; }
-			public Builder(Context context) { }
 
 			public Builder SetContentTitle(string title) { _notification.Title = title; return this; }
 			public Builder SetContentText(string text) { _notification.Text = text; return this; }
@@ -129,12 +118,8 @@ namespace AndroidX.Core.App
 			public Builder SetShowWhen(bool show) => this;
 			public Builder SetUsesChronometer(bool b) => this;
 			public Builder SetWhen(long when) => this;
-			public Builder SetChannelId(string channelId) { _notification.ChannelId = channelId; return this; }
-			public Builder SetCategory(string category) => this;
-			public Builder SetVisibility(int visibility) => this;
 			public Builder SetStyle(Style style) { _style = style; return this; }
 			public Builder AddAction(Action action) { _notification.Actions.Add((action.Title, action.Intent)); return this; }
-			public Builder AddAction(int icon, string title, PendingIntent intent) { _notification.Actions.Add((title, intent)); return this; }
 
 			public Notification Build()
 			{
@@ -150,7 +135,6 @@ namespace AndroidX.Core.View
 	public static class GravityCompat
 	{
 		public const int Start = 0x800003;
-		public const int End = 0x800005;
 	}
 
 	public interface IOnApplyWindowInsetsListener
@@ -202,7 +186,6 @@ namespace AndroidX.Core.Widget
 		public NestedScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
-		public bool FullScroll(int direction) => true;
 		public void RequestDisallowInterceptTouchEvent(bool disallowIntercept) { }
 	}
 }
@@ -231,7 +214,6 @@ namespace AndroidX.DrawerLayout.Widget
 	{
 		public const int LockModeUnlocked = 0;
 		public const int LockModeLockedClosed = 1;
-		public const int LockModeLockedOpen = 2;
 		private readonly List<IDrawerListener> _listeners = new List<IDrawerListener>();
 
 		public DrawerLayout(Context context) : base(context) { }
@@ -240,18 +222,11 @@ namespace AndroidX.DrawerLayout.Widget
 		public bool IsOpen { get; private set; }
 		public int LockMode { get; private set; }
 
-		public event EventHandler<DrawerOpenedEventArgs> DrawerOpened;
-		public event EventHandler<DrawerClosedEventArgs> DrawerClosed;
 
 		public void AddDrawerListener(IDrawerListener listener) => _listeners.Add(listener);
-		public void RemoveDrawerListener(IDrawerListener listener) => _listeners.Remove(listener);
 		public void SetDrawerLockMode(int lockMode) => LockMode = lockMode;
 		public bool IsDrawerOpen(int drawerGravity) => IsOpen;
-		public bool IsDrawerOpen(Android.Views.View drawer) => IsOpen;
 		public void OpenDrawer(int gravity) => SetOpen(true);
-		public void OpenDrawer(Android.Views.View drawerView) => SetOpen(true);
-		public void CloseDrawer(int gravity) => SetOpen(false);
-		public void CloseDrawer(Android.Views.View drawerView) => SetOpen(false);
 		public void CloseDrawers() => SetOpen(false);
 
 		private void SetOpen(bool open)
@@ -267,10 +242,6 @@ namespace AndroidX.DrawerLayout.Widget
 				else
 					listener.OnDrawerClosed(drawer);
 			}
-			if (open)
-				DrawerOpened?.Invoke(this, new DrawerOpenedEventArgs(drawer));
-			else
-				DrawerClosed?.Invoke(this, new DrawerClosedEventArgs(drawer));
 		}
 
 		public interface IDrawerListener
@@ -281,17 +252,6 @@ namespace AndroidX.DrawerLayout.Widget
 			void OnDrawerStateChanged(int newState);
 		}
 
-		public class DrawerOpenedEventArgs : EventArgs
-		{
-			public DrawerOpenedEventArgs(Android.Views.View drawerView) { DrawerView = drawerView; }
-			public Android.Views.View DrawerView { get; }
-		}
-
-		public class DrawerClosedEventArgs : EventArgs
-		{
-			public DrawerClosedEventArgs(Android.Views.View drawerView) { DrawerView = drawerView; }
-			public Android.Views.View DrawerView { get; }
-		}
 	}
 }
 
@@ -308,7 +268,6 @@ namespace AndroidX.CoordinatorLayout.Widget
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
 
 			public Behavior Behavior { get; set; }
-			public GravityFlags Gravity { get; set; }
 		}
 
 		public abstract class Behavior : Java.Lang.Object
@@ -316,7 +275,6 @@ namespace AndroidX.CoordinatorLayout.Widget
 			protected Behavior() { }
 			protected Behavior(Context context, IAttributeSet attrs) { }
 
-			public virtual bool LayoutDependsOn(CoordinatorLayout parent, Java.Lang.Object child, Android.Views.View dependency) => false;
 			public virtual bool OnDependentViewChanged(CoordinatorLayout parent, Java.Lang.Object child, Android.Views.View dependency) => false;
 			public virtual bool OnStartNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, Android.Views.View directTargetChild, Android.Views.View target, int axes, int type) => false;
 			public virtual void OnNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, Android.Views.View target, int dxConsumed, int dyConsumed, int dxUnconsumed, int dyUnconsumed, int type, int[] consumed) { }
@@ -331,11 +289,7 @@ namespace AndroidX.CardView.Widget
 		public CardView(Context context) : base(context) { }
 		public CardView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-		public float Radius { get; set; }
-		public float CardElevation { get; set; }
 
-		public void SetCardBackgroundColor(Color color) => SetBackgroundColor(color);
-		public void SetCardBackgroundColor(int color) => SetBackgroundColor(new Color(color));
 	}
 }
 

@@ -74,10 +74,8 @@ namespace AndroidX.Fragment.App
 		private FragmentManager _children;
 
 		public Fragment() { }
-		public Fragment(int contentLayoutId) { ContentLayoutId = contentLayoutId; }
 		protected Fragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
-		internal int ContentLayoutId { get; }
 		internal int ContainerId { get; set; }
 		internal ViewGroup InLayoutContainer { get; set; }
 
@@ -85,7 +83,6 @@ namespace AndroidX.Fragment.App
 		public Context Context => Activity;
 		public Bundle Arguments { get; set; }
 		public FragmentManager FragmentManager => Manager;
-		public FragmentManager ParentFragmentManager => Manager;
 		public FragmentManager ChildFragmentManager => _children ?? (_children = new FragmentManager(this));
 		internal FragmentManager ChildrenOrNull => _children;
 		public Fragment ParentFragment => Manager?.ParentFragment;
@@ -94,22 +91,14 @@ namespace AndroidX.Fragment.App
 		public int Id => ContainerId;
 		public bool HasOptionsMenu { get; set; }
 		public bool RetainInstance { get; set; }
-		public bool UserVisibleHint { get; set; } = true;
 		public bool IsAdded => Manager != null && State > 0;
 		public bool IsHidden { get; internal set; }
 		public bool IsVisible => IsAdded && !IsHidden && View != null && View.Parent != null && View.IsShown;
 		public bool IsResumed => State == FragmentManager.Resumed;
-		public bool IsDetached => Manager == null;
 		public bool IsRemoving { get; internal set; }
-		public bool IsStateSaved => false;
 		public Android.Content.Res.Resources Resources => (Context ?? AndroidHost.Application)?.Resources ?? Android.Content.Res.Resources.System;
 		public LayoutInflater LayoutInflater => new LayoutInflater(Activity) { FragmentManager = ChildFragmentManager };
 
-		public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
-		public FragmentActivity RequireActivity() => Activity ?? throw new Java.Lang.IllegalStateException($"Fragment {GetType().Name} not attached to an activity.");
-		public Context RequireContext() => RequireActivity();
-		public View RequireView() => View ?? throw new Java.Lang.IllegalStateException($"Fragment {GetType().Name} did not return a View from onCreateView().");
-		public Bundle RequireArguments() => Arguments ?? throw new Java.Lang.IllegalStateException($"Fragment {GetType().Name} does not have any arguments.");
 		public string GetString(int resId) => Resources.GetString(resId);
 		public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
 
@@ -130,12 +119,10 @@ namespace AndroidX.Fragment.App
 		public virtual void OnInflate(Context context, IAttributeSet attrs, Bundle savedInstanceState) { }
 		public virtual void OnCreate(Bundle savedInstanceState) { }
 
-		public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
-			=> ContentLayoutId != 0 ? inflater.Inflate(ContentLayoutId, container, false) : null;
+		public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
 
 		public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
 		public virtual void OnActivityCreated(Bundle savedInstanceState) { }
-		public virtual void OnViewStateRestored(Bundle savedInstanceState) { }
 		public virtual void OnStart() { }
 		public virtual void OnResume() { }
 		public virtual void OnPause() { }
@@ -145,10 +132,6 @@ namespace AndroidX.Fragment.App
 		public virtual void OnDetach() { }
 		public virtual void OnHiddenChanged(bool hidden) { }
 		public virtual void OnLowMemory() { }
-		public virtual void OnSaveInstanceState(Bundle outState) { }
-		public virtual void OnAttachFragment(Fragment childFragment) { }
-		public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
-		public virtual void SetMenuVisibility(bool menuVisible) { }
 		public virtual void OnActivityResult(int requestCode, int resultCode, Intent data) { }
 		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
 		public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
@@ -185,9 +168,6 @@ namespace AndroidX.Fragment.App
 	public class DialogFragment : Fragment, IDialogInterfaceOnCancelListener, IDialogInterfaceOnDismissListener
 	{
 		public const int StyleNormal = 0;
-		public const int StyleNoTitle = 1;
-		public const int StyleNoFrame = 2;
-		public const int StyleNoInput = 3;
 		private bool _cancelable = true;
 		private bool _dismissed;
 		private bool _viewDestroyed;
@@ -210,7 +190,6 @@ namespace AndroidX.Fragment.App
 		}
 
 		public void SetStyle(int style, int theme) => Theme = theme;
-		public Dialog RequireDialog() => Dialog ?? throw new Java.Lang.IllegalStateException($"DialogFragment {GetType().Name} does not have a Dialog.");
 
 		public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity, Theme);
 		public virtual void OnCancel(IDialogInterface dialog) { }
@@ -233,14 +212,7 @@ namespace AndroidX.Fragment.App
 			return transaction.Add(this, tag).Commit();
 		}
 
-		public void ShowNow(FragmentManager manager, string tag)
-		{
-			_dismissed = false;
-			manager.BeginTransaction().Add(this, tag).CommitNow();
-		}
-
 		public virtual void Dismiss() => DismissInternal();
-		public void DismissAllowingStateLoss() => DismissInternal();
 
 		private void DismissInternal()
 		{
@@ -574,9 +546,7 @@ namespace AndroidX.Fragment.App
 					case 0:
 						fragment.Manager = this;
 						fragment.OnAttach(HostActivity);
-						if (ParentFragment != null)
-							ParentFragment.OnAttachFragment(fragment);
-						else
+						if (ParentFragment == null)
 							HostActivity?.OnAttachFragment(fragment);
 						fragment.OnCreate(null);
 						fragment.State = Created;
@@ -691,9 +661,7 @@ namespace AndroidX.Fragment.App
 
 	public class FragmentTransaction : Java.Lang.Object
 	{
-		public const int TransitNone = 0;
 		public const int TransitFragmentOpen = 4097;
-		public const int TransitFragmentClose = 8194;
 		public const int TransitFragmentFade = 4099;
 		private readonly FragmentManager _manager;
 		private bool _committed;
@@ -724,7 +692,6 @@ namespace AndroidX.Fragment.App
 		public FragmentTransaction SetTransition(int transit) => this;
 		public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
 		public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
-		public FragmentTransaction SetReorderingAllowed(bool reorderingAllowed) => this;
 
 		/// <summary>Runs on the main looper; returns the back stack id (or -1).</summary>
 		public int Commit()
@@ -742,7 +709,6 @@ namespace AndroidX.Fragment.App
 			_manager.RunNow(this);
 		}
 
-		public void CommitNowAllowingStateLoss() => CommitNow();
 
 		private void Seal()
 		{
@@ -763,7 +729,6 @@ namespace AndroidX.Fragment.App
 	/// <summary>Pages of a ViewPager, one fragment each.</summary>
 	public abstract class FragmentPagerAdapter : AndroidX.ViewPager.Widget.PagerAdapter
 	{
-		public const int BehaviorSetUserVisibleHint = 0;
 		public const int BehaviorResumeOnlyCurrentFragment = 1;
 
 		protected FragmentPagerAdapter(FragmentManager fm) { Manager = fm; }
@@ -778,7 +743,6 @@ namespace AndroidX.Fragment.App
 
 	public abstract class FragmentStatePagerAdapter : AndroidX.ViewPager.Widget.PagerAdapter
 	{
-		public const int BehaviorSetUserVisibleHint = 0;
 		public const int BehaviorResumeOnlyCurrentFragment = 1;
 
 		protected FragmentStatePagerAdapter(FragmentManager fm) { Manager = fm; }
@@ -810,11 +774,13 @@ namespace AndroidX.Activity
 		protected OnBackPressedCallback(bool enabled) { Enabled = enabled; }
 
 		public bool Enabled { get; set; }
+
 		internal OnBackPressedDispatcher Dispatcher { get; set; }
 
 		public abstract void HandleOnBackPressed();
 
 		public void Remove() => Dispatcher?.Callbacks.Remove(this);
+
 	}
 
 	/// <summary>Back goes to the newest enabled callback, else pops the fragment back stack, else finishes the activity.</summary>
@@ -826,7 +792,6 @@ namespace AndroidX.Activity
 
 		internal List<OnBackPressedCallback> Callbacks { get; } = new List<OnBackPressedCallback>();
 
-		public bool HasEnabledCallbacks => Callbacks.Any(c => c.Enabled);
 
 		public void AddCallback(OnBackPressedCallback onBackPressedCallback)
 		{
@@ -903,7 +868,6 @@ namespace AndroidX.Activity.Result
 			Looper.MainLooper.Post(() => _callback.OnActivityResult(new Java.Lang.Boolean(true)));
 		}
 
-		public void Unregister() { }
 	}
 }
 

@@ -19,7 +19,6 @@ namespace AndroidX.RecyclerView.Widget
 	{
 		public const int Horizontal = 0;
 		public const int Vertical = 1;
-		public const int ScrollStateIdle = 0;
 		private Adapter _adapter;
 		private LayoutManager _layoutManager;
 		private ItemAnimator _itemAnimator = new SimpleItemAnimator();
@@ -33,7 +32,6 @@ namespace AndroidX.RecyclerView.Widget
 		public RecyclerView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
 		public bool HasFixedSize { get; set; }
-		public bool NestedScrollingEnabled { get; set; } = true;
 		public IReadOnlyList<ViewHolder> ViewHolders => _holders;
 
 		public void SetAdapter(Adapter adapter)
@@ -46,32 +44,21 @@ namespace AndroidX.RecyclerView.Widget
 
 		public Adapter GetAdapter() => _adapter;
 		public void SetLayoutManager(LayoutManager layout) { _layoutManager = layout; if (layout != null) layout.RecyclerView = this; }
-		public LayoutManager GetLayoutManager() => _layoutManager;
 		public void AddItemDecoration(ItemDecoration decor) => _decorations.Add(decor);
-		public void RemoveItemDecoration(ItemDecoration decor) => _decorations.Remove(decor);
 		public void AddOnScrollListener(OnScrollListener listener) => _scrollListeners.Add(listener);
-		public void RemoveOnScrollListener(OnScrollListener listener) => _scrollListeners.Remove(listener);
 		public void ClearOnScrollListeners() => _scrollListeners.Clear();
 		public void SetOnFlingListener(OnFlingListener listener) { }
 		public ItemAnimator GetItemAnimator() => _itemAnimator;
-		public void SetItemAnimator(ItemAnimator animator) => _itemAnimator = animator;
 		public RecycledViewPool GetRecycledViewPool() => _pool;
-		public void ScrollToPosition(int position) { }
-		public void SmoothScrollToPosition(int position) { }
 
 		public int GetChildAdapterPosition(View child) => _holders.FindIndex(h => h.ItemView == child);
-		public int GetChildLayoutPosition(View child) => GetChildAdapterPosition(child);
-		public ViewHolder GetChildViewHolder(View child) => _holders.FirstOrDefault(h => h.ItemView == child);
 		public ViewHolder FindViewHolderForAdapterPosition(int position) => position >= 0 && position < _holders.Count ? _holders[position] : null;
-		public ViewHolder FindViewHolderForLayoutPosition(int position) => FindViewHolderForAdapterPosition(position);
 
 		/// <summary>A user's scroll: the scroll listeners hear it.</summary>
 		public void PerformScroll(int dx, int dy)
 		{
 			foreach (var listener in _scrollListeners.ToList())
 				listener.OnScrolled(this, dx, dy);
-			foreach (var listener in _scrollListeners.ToList())
-				listener.OnScrollStateChanged(this, ScrollStateIdle);
 		}
 
 		/// <summary>A tap on row n (its item view).</summary>
@@ -119,36 +106,26 @@ namespace AndroidX.RecyclerView.Widget
 			protected Adapter(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
 			public abstract int ItemCount { get; }
-			public bool HasStableIds { get; set; }
 
 			public abstract void OnBindViewHolder(ViewHolder holder, int position);
-			public virtual void OnBindViewHolder(ViewHolder holder, int position, IList<Java.Lang.Object> payloads) => OnBindViewHolder(holder, position);
 			public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
 			public virtual int GetItemViewType(int position) => 0;
 			public virtual long GetItemId(int position) => -1;
 			public virtual void OnViewRecycled(ViewHolder holder) { }
-			public virtual void OnAttachedToRecyclerView(RecyclerView recyclerView) { }
-			public virtual void OnDetachedFromRecyclerView(RecyclerView recyclerView) { }
 
 			internal void Attach(RecyclerView view)
 			{
 				_views.Add(view);
-				OnAttachedToRecyclerView(view);
 			}
 
 			internal void Detach(RecyclerView view)
 			{
 				_views.Remove(view);
-				OnDetachedFromRecyclerView(view);
 			}
 
 			public void NotifyDataSetChanged() => Each(v => v.Refresh());
 			public void NotifyItemChanged(int position) => Each(v => v.Rebind(position));
-			public void NotifyItemChanged(int position, Java.Lang.Object payload) => Each(v => v.Rebind(position));
-			public void NotifyItemRangeChanged(int positionStart, int itemCount) => Each(v => v.Refresh());
 			public void NotifyItemInserted(int position) => Each(v => v.Refresh());
-			public void NotifyItemRemoved(int position) => Each(v => v.Refresh());
-			public void NotifyItemMoved(int fromPosition, int toPosition) => Each(v => v.Refresh());
 			public void NotifyItemRangeInserted(int positionStart, int itemCount) => Each(v => v.Refresh());
 			public void NotifyItemRangeRemoved(int positionStart, int itemCount) => Each(v => v.Refresh());
 
@@ -172,24 +149,13 @@ namespace AndroidX.RecyclerView.Widget
 			internal RecyclerView Owner { get; set; }
 			public int ItemViewType { get; internal set; }
 			public int AdapterPosition => Owner?.ViewHolders.ToList().IndexOf(this) ?? -1;
-			public int LayoutPosition => AdapterPosition;
-			public int BindingAdapterPosition => AdapterPosition;
-			public int AbsoluteAdapterPosition => AdapterPosition;
-			public long ItemId => Owner?.GetAdapter()?.GetItemId(AdapterPosition) ?? -1;
-			public bool IsRecyclable { get; private set; } = true;
 
-			public void SetIsRecyclable(bool recyclable) => IsRecyclable = recyclable;
 		}
 
 		public abstract class LayoutManager : Java.Lang.Object
 		{
 			internal RecyclerView RecyclerView { get; set; }
 
-			public int ChildCount => RecyclerView?.ChildCount ?? 0;
-			public int ItemCount => RecyclerView?.GetAdapter()?.ItemCount ?? 0;
-			public View GetChildAt(int index) => RecyclerView?.GetChildAt(index);
-			public View FindViewByPosition(int position) => RecyclerView?.FindViewHolderForAdapterPosition(position)?.ItemView;
-			public virtual void ScrollToPosition(int position) { }
 		}
 
 		public class LayoutParams : MarginLayoutParams
@@ -200,7 +166,6 @@ namespace AndroidX.RecyclerView.Widget
 
 		public class State : Java.Lang.Object
 		{
-			public int ItemCount { get; internal set; }
 		}
 
 		public abstract class ItemDecoration : Java.Lang.Object
@@ -209,7 +174,6 @@ namespace AndroidX.RecyclerView.Widget
 			protected ItemDecoration(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
 			public virtual void OnDraw(Canvas c, RecyclerView parent, State state) { }
-			public virtual void OnDrawOver(Canvas c, RecyclerView parent, State state) { }
 			public virtual void GetItemOffsets(Rect outRect, View view, RecyclerView parent, State state) => outRect.SetEmpty();
 		}
 
@@ -219,7 +183,6 @@ namespace AndroidX.RecyclerView.Widget
 			protected OnScrollListener(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
 			public virtual void OnScrolled(RecyclerView recyclerView, int dx, int dy) { }
-			public virtual void OnScrollStateChanged(RecyclerView recyclerView, int newState) { }
 		}
 
 		public abstract class OnFlingListener : Java.Lang.Object
@@ -233,7 +196,6 @@ namespace AndroidX.RecyclerView.Widget
 
 		public class RecycledViewPool : Java.Lang.Object
 		{
-			public void SetMaxRecycledViews(int viewType, int max) { }
 			public void Clear() { }
 		}
 	}
@@ -243,33 +205,20 @@ namespace AndroidX.RecyclerView.Widget
 		public bool SupportsChangeAnimations { get; set; } = true;
 	}
 
-	public class DefaultItemAnimator : SimpleItemAnimator
-	{
-	}
-
 	public class LinearLayoutManager : RecyclerView.LayoutManager
 	{
 		public const int Horizontal = 0;
 		public const int Vertical = 1;
 
 		public LinearLayoutManager(Context context) { }
-		public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { Orientation = orientation; ReverseLayout = reverseLayout; }
+		public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { Orientation = orientation; }
 
 		public int Orientation { get; set; } = Vertical;
-		public bool ReverseLayout { get; set; }
-		public bool StackFromEnd { get; set; }
-
-		public int FindFirstVisibleItemPosition() => ItemCount > 0 ? 0 : -1;
-		public int FindFirstCompletelyVisibleItemPosition() => FindFirstVisibleItemPosition();
-		public int FindLastVisibleItemPosition() => ItemCount - 1;
-		public int FindLastCompletelyVisibleItemPosition() => ItemCount - 1;
-		public void ScrollToPositionWithOffset(int position, int offset) { }
 	}
 
 	public class GridLayoutManager : LinearLayoutManager
 	{
 		public GridLayoutManager(Context context, int spanCount) : base(context) { SpanCount = spanCount; }
-		public GridLayoutManager(Context context, int spanCount, int orientation, bool reverseLayout) : base(context, orientation, reverseLayout) { SpanCount = spanCount; }
 
 		public int SpanCount { get; set; }
 	}
@@ -299,11 +248,8 @@ namespace AndroidX.SwipeRefreshLayout.Widget
 
 		public bool Refreshing { get; set; }
 
-		public event EventHandler Refresh;
 
 		public void SetOnRefreshListener(IOnRefreshListener listener) => _listener = listener;
-		public void SetColorSchemeResources(params int[] colorResIds) { }
-		public void SetColorSchemeColors(params int[] colors) { }
 
 		/// <summary>A user's pull to refresh.</summary>
 		public void PerformRefresh()
@@ -312,7 +258,6 @@ namespace AndroidX.SwipeRefreshLayout.Widget
 				return;
 			Refreshing = true;
 			_listener?.OnRefresh();
-			Refresh?.Invoke(this, EventArgs.Empty);
 		}
 
 		public interface IOnRefreshListener
@@ -367,7 +312,6 @@ namespace AndroidX.ViewPager.Widget
 		}
 
 		public void AddOnPageChangeListener(IOnPageChangeListener listener) => _listeners.Add(listener);
-		public void RemoveOnPageChangeListener(IOnPageChangeListener listener) => _listeners.Remove(listener);
 		public void SetCurrentItem(int item, bool smoothScroll) => SetCurrentItemCore(item);
 
 		private void SetCurrentItemCore(int item)
@@ -417,7 +361,6 @@ namespace AndroidX.ViewPager2.Widget
 		public int CurrentItem { get; private set; }
 		public int OffscreenPageLimit { get; set; }
 		public bool UserInputEnabled { get; set; } = true;
-		public int Orientation { get; set; }
 
 		public AndroidX.RecyclerView.Widget.RecyclerView.Adapter Adapter
 		{
@@ -459,8 +402,6 @@ namespace AndroidX.ViewPager2.Widget
 		public abstract class OnPageChangeCallback : Java.Lang.Object
 		{
 			public virtual void OnPageSelected(int position) { }
-			public virtual void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels) { }
-			public virtual void OnPageScrollStateChanged(int state) { }
 		}
 	}
 }

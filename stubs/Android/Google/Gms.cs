@@ -44,12 +44,10 @@ namespace Android.Gms.Common.Apis
 {
 	public static class CommonStatusCodes
 	{
-		public const int Success = 0;
 		public const int ResolutionRequired = 6;
 		public const int NetworkError = 7;
 		public const int Error = 13;
 		public const int Interrupted = 14;
-		public const int Timeout = 15;
 		public const int Canceled = 16;
 		public const int ApiNotConnected = 17;
 		public const int DeveloperError = 10;
@@ -111,8 +109,6 @@ namespace Android.Gms.Location
 
 	public class GeofencingRequest : Java.Lang.Object
 	{
-		public const int InitialTriggerEnter = 1;
-		public const int InitialTriggerExit = 2;
 		public const int InitialTriggerDwell = 4;
 
 		internal List<IGeofence> Geofences { get; } = new List<IGeofence>();
@@ -121,7 +117,6 @@ namespace Android.Gms.Location
 		{
 			private readonly GeofencingRequest _request = new GeofencingRequest();
 
-			public Builder AddGeofence(IGeofence geofence) { _request.Geofences.Add(geofence); return this; }
 			public Builder AddGeofences(IList<IGeofence> geofences) { _request.Geofences.AddRange(geofences); return this; }
 			public Builder SetInitialTrigger(int initialTrigger) => this;
 			public GeofencingRequest Build() => _request;
@@ -204,14 +199,11 @@ namespace Android.Gms.Location
 	public class LocationRequest : Java.Lang.Object
 	{
 		public const int PriorityHighAccuracy = 100;
-		public const int PriorityBalancedPowerAccuracy = 102;
-		public const int PriorityLowPower = 104;
 		public const int PriorityNoPower = 105;
 
 		public long Interval { get; private set; }
 		public int Priority { get; private set; }
 
-		public static LocationRequest Create() => new LocationRequest();
 
 		public LocationRequest SetInterval(long millis) { Interval = millis; return this; }
 		public LocationRequest SetFastestInterval(long millis) => this;
@@ -229,7 +221,6 @@ namespace Android.Gms.Location
 		public Android.Locations.Location LastLocation => Locations.LastOrDefault();
 
 		public static LocationResult ExtractResult(Intent intent) => intent?.GetParcelableExtra(LocationExtra) as LocationResult;
-		public static bool HasResult(Intent intent) => ExtractResult(intent) != null;
 	}
 
 	public class LocationAvailability : Java.Lang.Object
@@ -266,12 +257,6 @@ namespace Android.Gms.Location
 
 		public Task<Android.Locations.Location> GetLastLocationAsync() => Task.FromResult(Android.Locations.LocationManager.CurrentLocation);
 
-		public Task RequestLocationUpdatesAsync(LocationRequest request, LocationCallback callback, Looper looper)
-		{
-			RequestLocationUpdates(request, callback, looper);
-			return Task.CompletedTask;
-		}
-
 		public void RequestLocationUpdates(LocationRequest request, LocationCallback callback, Looper looper)
 		{
 			lock (_callbacks)
@@ -301,7 +286,6 @@ namespace Android.Gms.Location
 			return Task.CompletedTask;
 		}
 
-		public Task RemoveLocationUpdatesAsync(LocationCallback callback) => RemoveLocationUpdates(callback);
 
 		/// <summary>A new position of the device: becomes the last location and goes to every listener.</summary>
 		public static void Publish(Android.Locations.Location location)
@@ -326,7 +310,6 @@ namespace Android.Gms.Location
 	public static class LocationServices
 	{
 		public static FusedLocationProviderClient GetFusedLocationProviderClient(Context context) => new FusedLocationProviderClient();
-		public static FusedLocationProviderClient GetFusedLocationProviderClient(Activity activity) => new FusedLocationProviderClient();
 		public static GeofencingClient GetGeofencingClient(Context context) => new GeofencingClient();
 	}
 }
@@ -355,14 +338,10 @@ namespace Android.Gms.Maps.Model
 
 	public static class BitmapDescriptorFactory
 	{
-		public const float HueRed = 0;
-		public const float HueAzure = 210;
-		public const float HueGreen = 120;
 
 		public static BitmapDescriptor DefaultMarker() => new BitmapDescriptor();
 		public static BitmapDescriptor DefaultMarker(float hue) => new BitmapDescriptor();
 		public static BitmapDescriptor FromBitmap(Bitmap image) => new BitmapDescriptor();
-		public static BitmapDescriptor FromResource(int resourceId) => new BitmapDescriptor();
 	}
 
 	public class MarkerOptions : Java.Lang.Object
@@ -375,7 +354,6 @@ namespace Android.Gms.Maps.Model
 		public MarkerOptions SetTitle(string title) { Title = title; return this; }
 		public MarkerOptions SetSnippet(string snippet) { Snippet = snippet; return this; }
 		public MarkerOptions SetIcon(BitmapDescriptor iconDescriptor) => this;
-		public MarkerOptions Draggable(bool draggable) => this;
 	}
 
 	public class Marker : Java.Lang.Object
@@ -396,7 +374,6 @@ namespace Android.Gms.Maps.Model
 		public LatLng Position { get; set; }
 		public string Title { get; set; }
 		public string Snippet { get; set; }
-		public Java.Lang.Object Tag { get; set; }
 		public bool IsInfoWindowShown { get; private set; }
 
 		public void ShowInfoWindow() => IsInfoWindowShown = true;
@@ -432,9 +409,7 @@ namespace Android.Gms.Maps.Model
 		internal List<LatLng> Points { get; } = new List<LatLng>();
 
 		public PolylineOptions Add(LatLng point) { Points.Add(point); return this; }
-		public PolylineOptions Add(params LatLng[] points) { Points.AddRange(points); return this; }
 		public PolylineOptions InvokeColor(int color) => this;
-		public PolylineOptions InvokeWidth(float width) => this;
 	}
 
 	public class Polyline : Java.Lang.Object
@@ -469,7 +444,6 @@ namespace Android.Gms.Maps
 	public static class CameraUpdateFactory
 	{
 		public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) => new CameraUpdate(latLng, zoom);
-		public static CameraUpdate NewLatLng(LatLng latLng) => new CameraUpdate(latLng, 0);
 	}
 
 	public class UiSettings : Java.Lang.Object
@@ -495,20 +469,15 @@ namespace Android.Gms.Maps
 		public GoogleMapHolder Content { get; } = new GoogleMapHolder();
 		public CameraPosition CameraPosition { get; private set; } = new CameraPosition(new LatLng(0, 0), 0);
 		public bool MyLocationEnabled { get; set; }
-		public int MapType { get; set; }
 
 		public event EventHandler<CameraChangeEventArgs> CameraChange;
-		public event EventHandler<MarkerClickEventArgs> MarkerClick;
-		public event EventHandler<MapClickEventArgs> MapClick;
 
 		public Marker AddMarker(MarkerOptions options) { var marker = new Marker(options, Content); Content.Shapes.Add(marker); return marker; }
 		public Circle AddCircle(CircleOptions options) { var circle = new Circle(options, Content); Content.Shapes.Add(circle); return circle; }
 		public Polyline AddPolyline(PolylineOptions options) { var line = new Polyline(options, Content); Content.Shapes.Add(line); return line; }
-		public void Clear() => Content.Shapes.Clear();
 
 		public void MoveCamera(CameraUpdate update) => SetCamera(update);
 
-		public void AnimateCamera(CameraUpdate update) => SetCamera(update);
 
 		public void AnimateCamera(CameraUpdate update, int durationMs, ICancelableCallback callback)
 		{
@@ -522,15 +491,11 @@ namespace Android.Gms.Maps
 		public void PerformMapClick(LatLng point)
 		{
 			_mapClickListener?.OnMapClick(point);
-			MapClick?.Invoke(this, new MapClickEventArgs(point));
 		}
 
 		public bool PerformMarkerClick(Marker marker)
 		{
-			var handled = _markerClickListener?.OnMarkerClick(marker) == true;
-			var args = new MarkerClickEventArgs(handled, marker);
-			MarkerClick?.Invoke(this, args);
-			return handled || args.Handled;
+			return _markerClickListener?.OnMarkerClick(marker) == true;
 		}
 
 		private void SetCamera(CameraUpdate update)
@@ -561,18 +526,6 @@ namespace Android.Gms.Maps
 			public CameraPosition Position { get; }
 		}
 
-		public class MarkerClickEventArgs : EventArgs
-		{
-			public MarkerClickEventArgs(bool handled, Marker marker) { Handled = handled; Marker = marker; }
-			public bool Handled { get; set; }
-			public Marker Marker { get; }
-		}
-
-		public class MapClickEventArgs : EventArgs
-		{
-			public MapClickEventArgs(LatLng point) { Point = point; }
-			public LatLng Point { get; }
-		}
 	}
 
 	public interface IOnMapReadyCallback

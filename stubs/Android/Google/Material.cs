@@ -20,7 +20,6 @@ namespace Google.Android.Material.AppBar
 		public AppBarLayout(Context context) : base(context) { }
 		public AppBarLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-		public void SetExpanded(bool expanded) { }
 
 		public new class Behavior : CoordinatorLayout.Behavior
 		{
@@ -43,12 +42,9 @@ namespace Google.Android.Material.BottomSheet
 {
 	public class BottomSheetBehavior : CoordinatorLayout.Behavior
 	{
-		public const int StateDragging = 1;
-		public const int StateSettling = 2;
 		public const int StateExpanded = 3;
 		public const int StateCollapsed = 4;
 		public const int StateHidden = 5;
-		public const int StateHalfExpanded = 6;
 		private readonly List<BottomSheetCallback> _callbacks = new List<BottomSheetCallback>();
 		private int _state = StateCollapsed;
 		private View _sheet;
@@ -57,8 +53,6 @@ namespace Google.Android.Material.BottomSheet
 		public BottomSheetBehavior(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		public int PeekHeight { get; set; }
-		public bool Hideable { get; set; }
-		public bool SkipCollapsed { get; set; }
 
 		public int State
 		{
@@ -107,15 +101,9 @@ namespace Google.Android.Material.BottomSheet
 	public class BottomSheetDialog : global::Android.App.Dialog
 	{
 		public BottomSheetDialog(Context context) : base(context) { }
-		public BottomSheetDialog(Context context, int theme) : base(context, theme) { }
 
-		public BottomSheetBehavior Behavior { get; } = new BottomSheetBehavior();
 	}
 
-	public class BottomSheetDialogFragment : AndroidX.Fragment.App.DialogFragment
-	{
-		public override global::Android.App.Dialog OnCreateDialog(global::Android.OS.Bundle savedInstanceState) => new BottomSheetDialog(Context, Theme);
-	}
 }
 
 namespace Google.Android.Material.FloatingActionButton
@@ -127,8 +115,6 @@ namespace Google.Android.Material.FloatingActionButton
 
 		public void Show() => Visibility = ViewStates.Visible;
 		public void Hide() => Visibility = ViewStates.Gone;
-		public bool IsOrWillBeShown => IsShown;
-		public bool IsOrWillBeHidden => !IsShown;
 	}
 }
 
@@ -139,10 +125,6 @@ namespace Google.Android.Material.Button
 		public MaterialButton(Context context) : base(context) { }
 		public MaterialButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-		public ColorStateList IconTint { get; set; }
-		public Drawable Icon { get; set; }
-
-		public void SetIconResource(int iconResourceId) => Icon = new Drawable { ResourceId = iconResourceId };
 	}
 }
 
@@ -158,25 +140,16 @@ namespace Google.Android.Material.Navigation
 
 		public IMenu Menu { get; }
 		public ColorStateList ItemIconTintList { get; set; }
-		public ColorStateList ItemTextColor { get; set; }
-		public int HeaderCount => ChildCount;
 
-		public event EventHandler<NavigationItemSelectedEventArgs> NavigationItemSelected;
 
 		public void SetNavigationItemSelectedListener(IOnNavigationItemSelectedListener listener) => _listener = listener;
-		public View GetHeaderView(int index) => GetChildAt(index);
-		public View InflateHeaderView(int res) => LayoutInflater.From(Context).Inflate(res, this, true);
-		public void SetCheckedItem(int id) { }
 
 		public bool SelectItem(int itemId)
 		{
 			var item = Menu.FindItem(itemId);
 			if (item == null || !item.IsEnabled)
 				return false;
-			var handled = _listener?.OnNavigationItemSelected(item) == true;
-			var args = new NavigationItemSelectedEventArgs(handled, item);
-			NavigationItemSelected?.Invoke(this, args);
-			return handled || args.Handled;
+			return _listener?.OnNavigationItemSelected(item) == true;
 		}
 
 		public interface IOnNavigationItemSelectedListener
@@ -184,12 +157,6 @@ namespace Google.Android.Material.Navigation
 			bool OnNavigationItemSelected(IMenuItem menuItem);
 		}
 
-		public class NavigationItemSelectedEventArgs : EventArgs
-		{
-			public NavigationItemSelectedEventArgs(bool handled, IMenuItem menuItem) { Handled = handled; MenuItem = menuItem; }
-			public bool Handled { get; set; }
-			public IMenuItem MenuItem { get; }
-		}
 	}
 }
 
@@ -198,9 +165,7 @@ namespace Google.Android.Material.Snackbar
 	/// <summary>Shown as a toast; the last shown snackbar is Snackbar.Current, and PerformAction taps its action.</summary>
 	public class Snackbar : Java.Lang.Object
 	{
-		public const int LengthIndefinite = -2;
 		public const int LengthShort = -1;
-		public const int LengthLong = 0;
 		private Action<View> _action;
 
 		private Snackbar(View view, string text, int duration) { View = view; Text = text; Duration = duration; }
@@ -250,14 +215,11 @@ namespace Google.Android.Material.Tabs
 		public TabLayout(Context context) : base(context) { }
 		public TabLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-		public int TabCount => _tabs.Count;
-		public int SelectedTabPosition => _tabs.FindIndex(t => t.IsSelected);
 		public IReadOnlyList<Tab> Tabs => _tabs;
 
 		public Tab NewTab() => new Tab(this);
 		public Tab GetTabAt(int index) => index >= 0 && index < _tabs.Count ? _tabs[index] : null;
 		public void AddTab(Tab tab) => AddTab(tab, _tabs.Count, _tabs.Count == 0);
-		public void AddTab(Tab tab, bool setSelected) => AddTab(tab, _tabs.Count, setSelected);
 
 		public void AddTab(Tab tab, int position, bool setSelected)
 		{
@@ -268,8 +230,6 @@ namespace Google.Android.Material.Tabs
 
 		public void RemoveAllTabs() => _tabs.Clear();
 		public void AddOnTabSelectedListener(IOnTabSelectedListener listener) => _listeners.Add(listener);
-		public void RemoveOnTabSelectedListener(IOnTabSelectedListener listener) => _listeners.Remove(listener);
-		public void ClearOnTabSelectedListeners() => _listeners.Clear();
 
 		internal void SelectTab(Tab tab)
 		{
@@ -298,16 +258,10 @@ namespace Google.Android.Material.Tabs
 			internal Tab(TabLayout parent) { _parent = parent; }
 
 			public string Text { get; private set; }
-			public Java.Lang.Object Tag { get; set; }
-			public View CustomView { get; private set; }
 			public bool IsSelected { get; internal set; }
 			public int Position => _parent._tabs.IndexOf(this);
 
 			public Tab SetText(string text) { Text = text; return this; }
-			public Tab SetText(int resId) { Text = _parent.Context.GetString(resId); return this; }
-			public Tab SetIcon(int resId) => this;
-			public Tab SetTag(Java.Lang.Object tag) { Tag = tag; return this; }
-			public Tab SetCustomView(View view) { CustomView = view; return this; }
 
 			/// <summary>A tap on the tab.</summary>
 			public void Select() => _parent.SelectTab(this);
@@ -364,13 +318,8 @@ namespace Google.Android.Material.TextField
 		public TextInputLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		public string Hint { get; set; }
-		public bool HintEnabled { get; set; } = true;
 		public bool HintAnimationEnabled { get; set; }
 		public bool CounterEnabled { get; set; }
 		public int CounterMaxLength { get; set; }
-		public string Error { get; set; }
-		public bool ErrorEnabled { get; set; }
-		public string HelperText { get; set; }
-		public EditText EditText => Descendants().OfType<EditText>().FirstOrDefault();
 	}
 }

@@ -26,9 +26,7 @@ namespace Android.Runtime
 	public sealed class RegisterAttribute : Attribute
 	{
 		public RegisterAttribute(string name) { Name = name; }
-		public RegisterAttribute(string name, string signature, string connector) { Name = name; }
 		public string Name { get; }
-		public bool DoNotGenerateAcw { get; set; }
 	}
 
 	public static class Extensions

@@ -48,14 +48,12 @@ namespace Xamarin.Android.Intercom
 			listener.OnCountUpdate(UnreadConversationCount);
 		}
 
-		public void RemoveUnreadConversationCountListener(IUnreadConversationCountListener listener) => _listeners.Remove(listener);
 
 		public sealed class Visibility : Java.Lang.Object
 		{
 			private Visibility() { }
 
 			public static Visibility Gone { get; } = new Visibility();
-			public static Visibility Visible { get; } = new Visibility();
 		}
 	}
 
@@ -97,9 +95,7 @@ namespace Xamarin.Android.Intercom.Identity
 	public class Registration : Java.Lang.Object
 	{
 		public string Email { get; private set; }
-		public string UserId { get; private set; }
 
 		public Registration WithEmail(string email) { Email = email; return this; }
-		public Registration WithUserId(string userId) { UserId = userId; return this; }
 	}
 }

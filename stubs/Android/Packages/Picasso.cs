@@ -13,8 +13,6 @@ namespace Square.Picasso
 		public static Picasso With(Context context) => _instance;
 
 		public RequestCreator Load(string path) => new RequestCreator(path == null ? null : Android.Net.Uri.Parse(path), 0);
-		public RequestCreator Load(Android.Net.Uri uri) => new RequestCreator(uri, 0);
-		public RequestCreator Load(Java.IO.File file) => new RequestCreator(file == null ? null : Android.Net.Uri.FromFile(file), 0);
 		public RequestCreator Load(int resourceId) => new RequestCreator(null, resourceId);
 	}
 
@@ -31,12 +29,9 @@ namespace Square.Picasso
 		}
 
 		public RequestCreator Placeholder(int placeholderResId) { _placeholder = placeholderResId; return this; }
-		public RequestCreator Error(int errorResId) => this;
 		public RequestCreator Fit() => this;
 		public RequestCreator CenterCrop() => this;
-		public RequestCreator CenterInside() => this;
 		public RequestCreator Resize(int targetWidth, int targetHeight) => this;
-		public RequestCreator Rotate(float degrees) => this;
 
 		public void Into(ImageView target)
 		{

@@ -18,7 +18,6 @@ namespace Plugin.Settings.Abstractions
 		double GetValueOrDefault(string key, double defaultValue);
 		decimal GetValueOrDefault(string key, decimal defaultValue);
 		DateTime GetValueOrDefault(string key, DateTime defaultValue);
-		Guid GetValueOrDefault(string key, Guid defaultValue);
 		bool AddOrUpdateValue(string key, string value);
 		bool AddOrUpdateValue(string key, bool value);
 		bool AddOrUpdateValue(string key, int value);
@@ -27,9 +26,7 @@ namespace Plugin.Settings.Abstractions
 		bool AddOrUpdateValue(string key, double value);
 		bool AddOrUpdateValue(string key, decimal value);
 		bool AddOrUpdateValue(string key, DateTime value);
-		bool AddOrUpdateValue(string key, Guid value);
 		void Remove(string key);
-		void Clear();
 		bool Contains(string key);
 	}
 }
@@ -52,7 +49,6 @@ namespace Plugin.Settings
 			public double GetValueOrDefault(string key, double defaultValue) => double.TryParse(Preferences.GetString(key, null), NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : defaultValue;
 			public decimal GetValueOrDefault(string key, decimal defaultValue) => decimal.TryParse(Preferences.GetString(key, null), NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : defaultValue;
 			public DateTime GetValueOrDefault(string key, DateTime defaultValue) => Preferences.Contains(key) ? DateTime.FromBinary(Preferences.GetLong(key, 0)) : defaultValue;
-			public Guid GetValueOrDefault(string key, Guid defaultValue) => Guid.TryParse(Preferences.GetString(key, null), out var v) ? v : defaultValue;
 
 			public bool AddOrUpdateValue(string key, string value) => Preferences.Edit().PutString(key, value).Commit();
 			public bool AddOrUpdateValue(string key, bool value) => Preferences.Edit().PutBoolean(key, value).Commit();
@@ -62,10 +58,8 @@ namespace Plugin.Settings
 			public bool AddOrUpdateValue(string key, double value) => Preferences.Edit().PutString(key, value.ToString("R", CultureInfo.InvariantCulture)).Commit();
 			public bool AddOrUpdateValue(string key, decimal value) => Preferences.Edit().PutString(key, value.ToString(CultureInfo.InvariantCulture)).Commit();
 			public bool AddOrUpdateValue(string key, DateTime value) => Preferences.Edit().PutLong(key, value.ToBinary()).Commit();
-			public bool AddOrUpdateValue(string key, Guid value) => Preferences.Edit().PutString(key, value.ToString()).Commit();
 
 			public void Remove(string key) => Preferences.Edit().Remove(key).Commit();
-			public void Clear() => Preferences.Edit().Clear().Commit();
 			public bool Contains(string key) => Preferences.Contains(key);
 		}
 	}
