@@ -320,7 +320,6 @@ namespace Android.App
 			public Builder(Context context) { _dialog = new AlertDialog(context); }
 			protected Builder(AlertDialog dialog) { _dialog = dialog; }
 
-
 			public Builder SetTitle(string title) { _dialog.SetTitle(title); return this; }
 			public Builder SetMessage(string message) { _dialog.Message = message; return this; }
 			public Builder SetCancelable(bool cancelable) { _dialog.SetCancelable(cancelable); return this; }
@@ -359,9 +358,6 @@ namespace Android.App
 	public class ProgressDialog : AlertDialog
 	{
 		public ProgressDialog(Context context) : base(context) { }
-
-
-
 	}
 
 	public enum StartCommandResult

@@ -72,7 +72,6 @@ namespace Android.Graphics
 
 		public static Typeface Default { get; } = new Typeface(TypefaceStyle.Normal);
 		public static Typeface DefaultBold { get; } = new Typeface(TypefaceStyle.Bold);
-
 	}
 
 	public class Bitmap : Java.Lang.Object
@@ -163,7 +162,6 @@ namespace Android.Graphics
 	{
 		public Canvas() { }
 		public Canvas(Bitmap bitmap) { }
-
 	}
 
 	public class Matrix : Java.Lang.Object
@@ -199,7 +197,6 @@ namespace Android.Graphics
 			Multiply = 13,
 		}
 	}
-
 }
 
 namespace Android.Graphics.Drawables
@@ -229,5 +226,4 @@ namespace Android.Graphics.Drawables
 	public class GradientDrawable : Drawable
 	{
 	}
-
 }

@@ -204,7 +204,6 @@ namespace Android.Media
 			}
 		}
 
-
 		public string GetAttribute(string tag) => _mine.TryGetValue(tag, out var v) ? v : null;
 		public int GetAttributeInt(string tag, int defaultValue) => int.TryParse(GetAttribute(tag), out var v) ? v : defaultValue;
 		public void SetAttribute(string tag, string value) => _mine[tag] = value;
@@ -326,7 +325,6 @@ namespace Android.Accounts
 	{
 		private static readonly List<Account> _accounts = new List<Account>();
 
-
 		public bool AddAccountExplicitly(Account account, string password, Bundle userdata)
 		{
 			lock (_accounts)
@@ -337,7 +335,6 @@ namespace Android.Accounts
 				return true;
 			}
 		}
-
 	}
 }
 
@@ -352,7 +349,6 @@ namespace Android.Animation
 			void OnAnimationRepeat(Animator animation);
 			void OnAnimationStart(Animator animation);
 		}
-
 	}
 
 	/// <summary>Jumps to the end value when started: one update, then the end.</summary>

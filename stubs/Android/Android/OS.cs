@@ -175,7 +175,6 @@ namespace Android.OS
 		public Handler() : this(Looper.MyLooper() ?? Looper.MainLooper) { }
 		public Handler(Looper looper) { _looper = looper; }
 
-
 		public bool Post(Action action)
 		{
 			_looper.Post(action);
@@ -187,7 +186,6 @@ namespace Android.OS
 			_looper.Post(action, delayMillis);
 			return true;
 		}
-
 	}
 
 	/// <summary>A Bundle keeps its values by key.</summary>

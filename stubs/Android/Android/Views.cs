@@ -125,7 +125,6 @@ namespace Android.Views
 
 		internal virtual View Find(int id) => id != -1 && Id == id ? this : null;
 
-
 		/// <summary>This view and every view below it.</summary>
 		public virtual IEnumerable<View> Descendants()
 		{
@@ -209,7 +208,6 @@ namespace Android.Views
 			animation?.Run();
 		}
 
-
 		public ViewPropertyAnimator Animate() => _animator ?? (_animator = new ViewPropertyAnimator(this));
 
 		/// <summary>Called once the inflater has added the children given in the layout file.</summary>
@@ -228,7 +226,6 @@ namespace Android.Views
 		{
 			void OnFocusChange(View v, bool hasFocus);
 		}
-
 	}
 
 	public class ViewGroup : View, IViewParent
@@ -266,7 +263,6 @@ namespace Android.Views
 			if (_children.Remove(view))
 				view.Parent = null;
 		}
-
 
 		public virtual void RemoveAllViews()
 		{
@@ -629,7 +625,6 @@ namespace Android.Views
 		public Context Context { get; }
 		public IReadOnlyList<MenuItem> Items => _items;
 
-
 		internal MenuItem AddItem(MenuItem item)
 		{
 			_items.Add(item);
@@ -859,8 +854,6 @@ namespace Android.Views
 	{
 		private readonly List<IOnGlobalLayoutListener> _listeners = new List<IOnGlobalLayoutListener>();
 
-
-
 		public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener listener)
 		{
 			_listeners.Add(listener);
@@ -870,7 +863,6 @@ namespace Android.Views
 					listener.OnGlobalLayout();
 			});
 		}
-
 
 		public interface IOnGlobalLayoutListener
 		{
@@ -918,14 +910,12 @@ namespace Android.Views.Animations
 			});
 		}
 
-
 		public interface IAnimationListener
 		{
 			void OnAnimationEnd(Animation animation);
 			void OnAnimationRepeat(Animation animation);
 			void OnAnimationStart(Animation animation);
 		}
-
 	}
 
 	public static class AnimationUtils
@@ -936,7 +926,6 @@ namespace Android.Views.Animations
 	public class DecelerateInterpolator : Java.Lang.Object
 	{
 	}
-
 }
 
 namespace Android.Views.InputMethods

@@ -234,7 +234,6 @@ namespace Android.Widget
 		public string QueryHint { get; set; }
 		public bool Iconified { get; set; } = true;
 
-
 		public void SetOnQueryTextListener(IOnQueryTextListener listener) => _queryListener = listener;
 		public void SetOnCloseListener(IOnCloseListener listener) => _closeListener = listener;
 		public void SetIconifiedByDefault(bool iconified) => Iconified = iconified;
@@ -267,7 +266,6 @@ namespace Android.Widget
 		{
 			bool OnClose();
 		}
-
 	}
 
 	public class Switch : CompoundButton
@@ -343,12 +341,10 @@ namespace Android.Widget
 
 		public Orientation Orientation { get; set; }
 
-
 		public new class LayoutParams : MarginLayoutParams
 		{
 			public LayoutParams(int width, int height) : base(width, height) { }
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-
 		}
 	}
 
@@ -381,7 +377,6 @@ namespace Android.Widget
 
 			public LayoutParams(int width, int height) : base(width, height) { }
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-
 
 			public void AddRule(LayoutRules verb) => _rules[verb] = -1;
 			public void AddRule(LayoutRules verb, int subject) => _rules[verb] = subject;
@@ -504,8 +499,6 @@ namespace Android.Widget
 
 		public int SelectedItemPosition { get; protected set; } = -1;
 
-
-
 		public virtual void SetSelection(int position)
 		{
 			if (position == SelectedItemPosition)
@@ -523,7 +516,6 @@ namespace Android.Widget
 			if (SelectedItemPosition < 0 && _adapter.Count > 0)
 				SetSelection(0);
 		}
-
 	}
 
 	public class Spinner : AdapterView
@@ -609,7 +601,6 @@ namespace Android.Widget
 			public bool Handled { get; set; }
 			public IMenuItem Item { get; }
 		}
-
 	}
 
 	/// <summary>Keeps its range, displayed values and value; SetValueByUser is a user's pick and raises ValueChanged.</summary>
@@ -625,7 +616,6 @@ namespace Android.Widget
 		public int Value { get; set; }
 		public string[] DisplayedValues { get; private set; }
 
-
 		public void SetDisplayedValues(string[] displayedValues) => DisplayedValues = displayedValues;
 		public void SetOnValueChangedListener(IOnValueChangeListener listener) => _listener = listener;
 
@@ -640,7 +630,6 @@ namespace Android.Widget
 		{
 			void OnValueChange(NumberPicker picker, int oldVal, int newVal);
 		}
-
 	}
 
 	/// <summary>Shows the time since Base (SystemClock.ElapsedRealtime) as its text when asked to tick.</summary>
@@ -652,7 +641,6 @@ namespace Android.Widget
 		public long Base { get; set; }
 		public bool IsRunning { get; private set; }
 		public IOnChronometerTickListener OnChronometerTickListener { get; set; }
-
 
 		public void Start() { IsRunning = true; Tick(); }
 		public void Stop() => IsRunning = false;
@@ -669,6 +657,5 @@ namespace Android.Widget
 		{
 			void OnChronometerTick(Chronometer chronometer);
 		}
-
 	}
 }

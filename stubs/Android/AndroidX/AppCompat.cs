@@ -34,7 +34,6 @@ namespace AndroidX.AppCompat.App
 		/// <summary>The Label of the [Activity] attribute, the action bar's first title.</summary>
 		private string Label => ((ActivityAttribute)Attribute.GetCustomAttribute(GetType(), typeof(ActivityAttribute)))?.Label;
 
-
 		/// <summary>Up: finishes when the activity names a parent activity.</summary>
 		public virtual bool OnSupportNavigateUp()
 		{
@@ -167,7 +166,6 @@ namespace AndroidX.AppCompat.Widget
 			public NavigationClickEventArgs(View view) { View = view; }
 			public View View { get; }
 		}
-
 	}
 
 	/// <summary>SetQuery is typing into the search box: the query listener and events hear it.</summary>
@@ -269,7 +267,6 @@ namespace AndroidX.AppCompat.Widget
 		public SwitchCompat(Context context) : base(context) { }
 		public SwitchCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
-
 }
 
 namespace AndroidX.AppCompat.App

@@ -63,7 +63,6 @@ namespace AndroidX.Core.App
 
 	public static class NotificationCompat
 	{
-
 		public abstract class Style : Java.Lang.Object
 		{
 			internal abstract void Apply(Notification notification);
@@ -222,7 +221,6 @@ namespace AndroidX.DrawerLayout.Widget
 		public bool IsOpen { get; private set; }
 		public int LockMode { get; private set; }
 
-
 		public void AddDrawerListener(IDrawerListener listener) => _listeners.Add(listener);
 		public void SetDrawerLockMode(int lockMode) => LockMode = lockMode;
 		public bool IsDrawerOpen(int drawerGravity) => IsOpen;
@@ -251,7 +249,6 @@ namespace AndroidX.DrawerLayout.Widget
 			void OnDrawerSlide(Android.Views.View drawerView, float slideOffset);
 			void OnDrawerStateChanged(int newState);
 		}
-
 	}
 }
 
@@ -288,8 +285,6 @@ namespace AndroidX.CardView.Widget
 	{
 		public CardView(Context context) : base(context) { }
 		public CardView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-
-
 	}
 }
 

@@ -709,7 +709,6 @@ namespace AndroidX.Fragment.App
 			_manager.RunNow(this);
 		}
 
-
 		private void Seal()
 		{
 			if (_committed)
@@ -780,7 +779,6 @@ namespace AndroidX.Activity
 		public abstract void HandleOnBackPressed();
 
 		public void Remove() => Dispatcher?.Callbacks.Remove(this);
-
 	}
 
 	/// <summary>Back goes to the newest enabled callback, else pops the fragment back stack, else finishes the activity.</summary>
@@ -791,7 +789,6 @@ namespace AndroidX.Activity
 		internal OnBackPressedDispatcher(AndroidX.Fragment.App.FragmentActivity activity) { _activity = activity; }
 
 		internal List<OnBackPressedCallback> Callbacks { get; } = new List<OnBackPressedCallback>();
-
 
 		public void AddCallback(OnBackPressedCallback onBackPressedCallback)
 		{
@@ -867,7 +864,6 @@ namespace AndroidX.Activity.Result
 			}
 			Looper.MainLooper.Post(() => _callback.OnActivityResult(new Java.Lang.Boolean(true)));
 		}
-
 	}
 }
 

@@ -149,13 +149,11 @@ namespace AndroidX.RecyclerView.Widget
 			internal RecyclerView Owner { get; set; }
 			public int ItemViewType { get; internal set; }
 			public int AdapterPosition => Owner?.ViewHolders.ToList().IndexOf(this) ?? -1;
-
 		}
 
 		public abstract class LayoutManager : Java.Lang.Object
 		{
 			internal RecyclerView RecyclerView { get; set; }
-
 		}
 
 		public class LayoutParams : MarginLayoutParams
@@ -247,7 +245,6 @@ namespace AndroidX.SwipeRefreshLayout.Widget
 		public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		public bool Refreshing { get; set; }
-
 
 		public void SetOnRefreshListener(IOnRefreshListener listener) => _listener = listener;
 

@@ -204,7 +204,6 @@ namespace Android.Gms.Location
 		public long Interval { get; private set; }
 		public int Priority { get; private set; }
 
-
 		public LocationRequest SetInterval(long millis) { Interval = millis; return this; }
 		public LocationRequest SetFastestInterval(long millis) => this;
 		public LocationRequest SetPriority(int priority) { Priority = priority; return this; }
@@ -286,7 +285,6 @@ namespace Android.Gms.Location
 			return Task.CompletedTask;
 		}
 
-
 		/// <summary>A new position of the device: becomes the last location and goes to every listener.</summary>
 		public static void Publish(Android.Locations.Location location)
 		{
@@ -338,7 +336,6 @@ namespace Android.Gms.Maps.Model
 
 	public static class BitmapDescriptorFactory
 	{
-
 		public static BitmapDescriptor DefaultMarker() => new BitmapDescriptor();
 		public static BitmapDescriptor DefaultMarker(float hue) => new BitmapDescriptor();
 		public static BitmapDescriptor FromBitmap(Bitmap image) => new BitmapDescriptor();
@@ -478,7 +475,6 @@ namespace Android.Gms.Maps
 
 		public void MoveCamera(CameraUpdate update) => SetCamera(update);
 
-
 		public void AnimateCamera(CameraUpdate update, int durationMs, ICancelableCallback callback)
 		{
 			SetCamera(update);
@@ -525,7 +521,6 @@ namespace Android.Gms.Maps
 			public CameraChangeEventArgs(CameraPosition position) { Position = position; }
 			public CameraPosition Position { get; }
 		}
-
 	}
 
 	public interface IOnMapReadyCallback

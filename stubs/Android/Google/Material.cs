@@ -20,7 +20,6 @@ namespace Google.Android.Material.AppBar
 		public AppBarLayout(Context context) : base(context) { }
 		public AppBarLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-
 		public new class Behavior : CoordinatorLayout.Behavior
 		{
 			public Behavior() { }
@@ -101,9 +100,7 @@ namespace Google.Android.Material.BottomSheet
 	public class BottomSheetDialog : global::Android.App.Dialog
 	{
 		public BottomSheetDialog(Context context) : base(context) { }
-
 	}
-
 }
 
 namespace Google.Android.Material.FloatingActionButton
@@ -124,7 +121,6 @@ namespace Google.Android.Material.Button
 	{
 		public MaterialButton(Context context) : base(context) { }
 		public MaterialButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-
 	}
 }
 
@@ -141,7 +137,6 @@ namespace Google.Android.Material.Navigation
 		public IMenu Menu { get; }
 		public ColorStateList ItemIconTintList { get; set; }
 
-
 		public void SetNavigationItemSelectedListener(IOnNavigationItemSelectedListener listener) => _listener = listener;
 
 		public bool SelectItem(int itemId)
@@ -156,7 +151,6 @@ namespace Google.Android.Material.Navigation
 		{
 			bool OnNavigationItemSelected(IMenuItem menuItem);
 		}
-
 	}
 }
 

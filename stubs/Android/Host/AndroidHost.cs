@@ -14,6 +14,12 @@ using Android.Widget;
 
 namespace Android.Runtime
 {
+	/// <summary>How a device program drives the host, on one thread (the main thread):
+	/// ResourceTable.Load(R.txt, res folder); set PackageName and DataDirectory; Start(the app's Application);
+	/// Launch(the launcher activity); then after each command RunUntilIdle() and print CurrentActivity.Window.DecorView,
+	/// Dialogs, CurrentActivity.Menu, Toasts. Commands act on views (View.PerformClick, TextView.Text = ..., SearchView.SetQuery,
+	/// RecyclerView.PerformRowClick, Spinner.SetSelection, ...) and on the host (PressBack, NavigateUp, SelectMenuItem).
+	/// An exception thrown by the app's work comes out of RunPending / RunUntilIdle.</summary>
 	public static class AndroidHost
 	{
 		private static readonly List<Activity> _activities = new List<Activity>();

@@ -137,7 +137,6 @@ namespace Java.IO
 		}
 		public void DeleteOnExit() => AppDomain.CurrentDomain.ProcessExit += (s, e) => Delete();
 		public override string ToString() => AbsolutePath;
-
 	}
 
 	public class FileOutputStream : Java.Lang.Object
@@ -195,7 +194,6 @@ namespace Java.Util
 				case CalendarField.Second: _value = v.AddSeconds(value - v.Second); break;
 			}
 		}
-
 	}
 
 	public class Locale : Java.Lang.Object

@@ -48,7 +48,6 @@ namespace Xamarin.Android.Intercom
 			listener.OnCountUpdate(UnreadConversationCount);
 		}
 
-
 		public sealed class Visibility : Java.Lang.Object
 		{
 			private Visibility() { }
