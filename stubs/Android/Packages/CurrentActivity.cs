@@ -1,7 +1,6 @@
 // Stand-in for the Plugin.CurrentActivity package (Android-only, not served here): the current activity is the one on
 // top of the host's activity stack.
 using Android.App;
-using Android.OS;
 using Android.Runtime;
 
 namespace Plugin.CurrentActivity
@@ -9,8 +8,6 @@ namespace Plugin.CurrentActivity
 	public interface ICurrentActivity
 	{
 		Activity Activity { get; set; }
-		void Init(Application application, Bundle bundle);
-		void Init(Activity activity, Bundle bundle);
 	}
 
 	public static class CrossCurrentActivity
@@ -26,9 +23,6 @@ namespace Plugin.CurrentActivity
 				get => AndroidHost.CurrentActivity ?? _set;
 				set => _set = value;
 			}
-
-			public void Init(Application application, Bundle bundle) { }
-			public void Init(Activity activity, Bundle bundle) => _set = activity;
 		}
 	}
 }
