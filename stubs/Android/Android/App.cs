@@ -29,7 +29,6 @@ namespace Android.App
 		public static Context Context { get; internal set; }
 
 		public virtual void OnCreate() { }
-		public virtual void OnTerminate() { }
 		public virtual void OnLowMemory() { }
 	}
 

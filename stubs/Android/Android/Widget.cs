@@ -221,7 +221,7 @@ namespace Android.Widget
 		public override void Toggle() => Checked = true;
 	}
 
-	/// <summary>The framework search box (files that use Android.Widget only). SetQuery is typing into it: the query listener and events hear it.</summary>
+	/// <summary>The framework search box (files that use Android.Widget only). SetQuery is typing into it: the query listener hears it.</summary>
 	public class SearchView : LinearLayout
 	{
 		private IOnQueryTextListener _queryListener;
@@ -307,10 +307,6 @@ namespace Android.Widget
 		public ProgressBar(Context context) : base(context) { }
 		public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-
-		public int Progress { get; set; }
-		public int Max { get; set; } = 100;
-		public bool Indeterminate { get; set; } = true;
 	}
 
 	public enum Orientation

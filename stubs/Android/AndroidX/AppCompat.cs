@@ -1,5 +1,5 @@
 // Stand-in for the Android host: AndroidX.AppCompat. An AppCompatActivity has a support action bar (title, up button)
-// tied to its Toolbar; Toolbar and SearchView keep what is set on them and raise their events when invoked
+// tied to its Toolbar; Toolbar and SearchView keep what is set on them and call their listeners when invoked
 // (PerformNavigationClick, SetQuery).
 using System;
 using System.Collections.Generic;
@@ -168,7 +168,7 @@ namespace AndroidX.AppCompat.Widget
 		}
 	}
 
-	/// <summary>SetQuery is typing into the search box: the query listener and events hear it.</summary>
+	/// <summary>SetQuery is typing into the search box: the query listener hears it.</summary>
 	public class SearchView : LinearLayout
 	{
 		private IOnQueryTextListener _queryListener;
@@ -180,12 +180,6 @@ namespace AndroidX.AppCompat.Widget
 		public string Query { get; private set; } = string.Empty;
 		public string QueryHint { get; set; }
 		public bool Iconified { get; set; } = true;
-		public bool IsIconfiedByDefault { get; private set; } = true;
-		public int MaxWidth { get; set; }
-
-		public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
-		public event EventHandler<QueryTextSubmitEventArgs> QueryTextSubmit;
-		public event EventHandler<CloseEventArgs> Close;
 
 		public void SetOnQueryTextListener(IOnQueryTextListener listener) => _queryListener = listener;
 		public void SetOnCloseListener(IOnCloseListener listener) => _closeListener = listener;
@@ -195,11 +189,9 @@ namespace AndroidX.AppCompat.Widget
 		{
 			Query = query ?? string.Empty;
 			_queryListener?.OnQueryTextChange(Query);
-			QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(false, Query));
 			if (!submit)
 				return;
 			_queryListener?.OnQueryTextSubmit(Query);
-			QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(false, Query));
 		}
 
 		/// <summary>The close (x) button.</summary>
@@ -208,7 +200,6 @@ namespace AndroidX.AppCompat.Widget
 			if (_closeListener?.OnClose() == true)
 				return;
 			SetQuery(string.Empty, false);
-			Close?.Invoke(this, new CloseEventArgs(false));
 			Iconified = true;
 		}
 
@@ -221,26 +212,6 @@ namespace AndroidX.AppCompat.Widget
 		public interface IOnCloseListener
 		{
 			bool OnClose();
-		}
-
-		public class QueryTextChangeEventArgs : EventArgs
-		{
-			public QueryTextChangeEventArgs(bool handled, string newText) { Handled = handled; NewText = newText; }
-			public bool Handled { get; set; }
-			public string NewText { get; }
-		}
-
-		public class QueryTextSubmitEventArgs : EventArgs
-		{
-			public QueryTextSubmitEventArgs(bool handled, string query) { Handled = handled; Query = query; }
-			public bool Handled { get; set; }
-			public string Query { get; }
-		}
-
-		public class CloseEventArgs : EventArgs
-		{
-			public CloseEventArgs(bool handled) { Handled = handled; }
-			public bool Handled { get; set; }
 		}
 	}
 

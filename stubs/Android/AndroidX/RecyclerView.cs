@@ -230,8 +230,6 @@ namespace AndroidX.RecyclerView.Widget
 		protected DividerItemDecoration(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
 		public Drawable Drawable { get; set; }
-
-		public void SetDrawable(Drawable drawable) => Drawable = drawable;
 	}
 }
 
