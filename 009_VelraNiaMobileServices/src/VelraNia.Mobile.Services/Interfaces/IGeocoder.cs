@@ -1,5 +1,13 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
 namespace VelraNia.Mobile.Interfaces
 {
+    public interface IGeocoder
+    {
+        Task<IEnumerable<GeocodeResult>> GetLatLonFromAddress(string address);
+    }
+
     public class GeocodeResult
     {
         public string Street { get; set; }

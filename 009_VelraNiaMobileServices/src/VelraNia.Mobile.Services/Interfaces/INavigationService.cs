@@ -1,0 +1,7 @@
+namespace VelraNia.Mobile.Interfaces
+{
+    public interface INavigationService
+    {
+        void OpenNavigation(NavigationParameters paramz);
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace VelraNia.Mobile.Interfaces
+{
+    public interface INotificationRegistry
+    {
+        Task Register();
+
+        Task Unregister();
+    }
+}

@@ -1,0 +1,19 @@
+using VelraNia.Mobile.Domain;
+
+namespace VelraNia.Mobile.Services.AppSettings
+{
+    public interface ISettingsService
+    {
+        ListSortingSetting SortingSetting { get; }
+
+        string SavedCultureInfo { get; }
+
+        string DeviceCultureInfo { get; set; }
+
+        bool IsActiveClockNotificationEnabled { get; }
+
+        T GetSetting<T>(T defaultValue);
+
+        void SetCultureInfo(string cultureName, bool save);
+    }
+}
