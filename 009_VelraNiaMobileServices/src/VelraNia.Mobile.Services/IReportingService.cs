@@ -8,7 +8,7 @@ namespace VelraNia.Mobile
     {
         void Event(string eventName);
         void Event(string eventName, Dictionary<string, string> properties);
-        void ClockedIn(byte type);
+        void ClockedIn(byte type, bool networkState = true);
         void BreakStarted();
         void BreakEnded();
         void ClockedOut();

@@ -5,7 +5,6 @@ using VelraNia.Mobile.Storage;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using VelraNia.Mobile.Services.Ancillary;
 using VelraNia.Mobile.Services.Native;
 using VelraNia.Mobile.FileResolution;
 

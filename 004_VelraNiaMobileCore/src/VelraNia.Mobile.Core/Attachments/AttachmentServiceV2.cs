@@ -16,6 +16,7 @@ using VelraNia.Mobile.Services.Native;
 using VelraNia.Mobile.Storage;
 using VelraNia.Mobile.WebApi;
 using Environment = System.Environment;
+using AttachmentExceptions = VelraNia.Mobile.Services.Attachments.AttachmentExceptions;
 
 namespace VelraNia.Mobile.Core.Attachments
 {

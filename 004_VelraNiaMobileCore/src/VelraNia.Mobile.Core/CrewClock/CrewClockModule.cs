@@ -1,5 +1,4 @@
 using Autofac;
-using VelraNia.Mobile.Core.Helpers;
 using VelraNia.Mobile.Data;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Services.DataPersistence;

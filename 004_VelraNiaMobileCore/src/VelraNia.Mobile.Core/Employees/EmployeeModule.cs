@@ -2,7 +2,6 @@ using Autofac;
 using VelraNia.FeatureFlags;
 using VelraNia.Mobile.Data;
 using VelraNia.Mobile.Domain;
-using VelraNia.Mobile.Domain.Filtering;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services.DataPersistence;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using VelraNia.Mobile.Data;
 using VelraNia.Mobile.Domain.Authentication;
 using VelraNia.Mobile.Extensions;
-using VelraNia.Mobile.Helpers;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services.Authentication;
 using VelraNia.Mobile.Services.Groups;

@@ -8,7 +8,6 @@ using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Extensions;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Models;
-using VelraNia.Mobile.Models.Extensions;
 using VelraNia.Mobile.Services.AppSettings;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.Services.Jobs;

@@ -2,7 +2,6 @@ using Autofac;
 using VelraNia.Mobile.Data;
 using VelraNia.Mobile.Domain.Authentication;
 using VelraNia.Mobile.Extensions;
-using VelraNia.Mobile.Helpers;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services.TimeOff;
 using VelraNia.Mobile.UI;

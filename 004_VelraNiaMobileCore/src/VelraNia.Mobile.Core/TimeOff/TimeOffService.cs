@@ -1,7 +1,6 @@
 using VelraNia.Mobile.Data;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Domain.Authentication;
-using VelraNia.Mobile.Domain.Extensions;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services.TimeOff;
 using VelraNia.Mobile.UI.Models;

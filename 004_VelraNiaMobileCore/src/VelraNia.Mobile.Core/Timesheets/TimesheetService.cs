@@ -2,7 +2,6 @@ using VelraNia.Locale.DateTimeLocale;
 using VelraNia.Mobile.Data;
 using VelraNia.Mobile.Domain.Authentication;
 using VelraNia.Mobile.Domain.Jobs;
-using VelraNia.Mobile.Helpers;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services.Authentication;
 using VelraNia.Mobile.Services.Timesheets;

@@ -67,7 +67,7 @@ namespace VelraNia.Mobile.Domain
 
     public int Length { get; private set; }
 
-    public CommentMessagePart(string text, CommentMessagePartType type, CommentMessageMention? mention, int indent)
+    public CommentMessagePart(string text, CommentMessagePartType type, CommentMessageMention? mention = null, int indent = 0)
     {
       Mention = mention;
       _type = type;

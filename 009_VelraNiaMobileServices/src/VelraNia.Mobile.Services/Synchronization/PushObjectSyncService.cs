@@ -27,6 +27,22 @@ namespace VelraNia.Mobile.Services.Synchronization
 
         private MobileAppObjectSyncType[] _guidTypeArray;
 
+        public PushObjectSyncService(IPushObjectEventNotification pushObjectEventNotification, ILogger logger, IQuoteService quoteService,
+            IInvoiceService invoiceService, ICustomerService customerService, IJobService jobService, ISynchronizer synchronizer,
+            IEmployeeService employeeService, ITaskService taskService)
+        {
+            _pushObjectEventNotification = pushObjectEventNotification;
+            _logger = logger;
+            _quoteService = quoteService;
+            _invoiceService = invoiceService;
+            _customerService = customerService;
+            _jobService = jobService;
+            _synchronizer = synchronizer;
+            _employeeService = employeeService;
+            _taskService = taskService;
+            _guidTypeArray = new[] { MobileAppObjectSyncType.Quote, MobileAppObjectSyncType.Invoice };
+        }
+
         public async Task ProcessAppObjectSync(string type, string id)
         {
             if (Enum.TryParse(type, out MobileAppObjectSyncType syncType))

@@ -1,4 +1,3 @@
-using VelraNia.Core.Interfaces;
 using VelraNia.FeatureFlags;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Extensions;

@@ -16,9 +16,9 @@ namespace VelraNia.Mobile.Services.Jobs
         Task<IEnumerable<Job>> GetJobsForEmployee(int employeeId);
         Task<IEnumerable<Job>> GetJobsForEmployees(int[] employeeIdList, EmployeeJobInclusion employeeJobInclusion = EmployeeJobInclusion.All);
         Task<Job> GetLastUsedJobForEmployee(int employeeId);
-        Task<(IEnumerable<Job> recentJobs, IEnumerable<Job> allOtherJobs)> GetSortedJobsForEmployee(int employeeId);
-        Task<(IEnumerable<Job> recentJobs, IEnumerable<Job> allOtherJobs)> GetSortedJobsForEmployees(int currentEmployeeId, int[] employeeIdList);
-        Task<(IEnumerable<Job> recentJobs, IEnumerable<Job> allOtherJobs)> GetSortedJobsForEmployees(int currentEmployeeId, int[] employeeIdList, EmployeeJobInclusion employeeJobInclusion);
+        Task<(IEnumerable<Job> SortedJobs, IEnumerable<Job> RecentJobs)> GetSortedJobsForEmployee(int employeeId);
+        Task<(IEnumerable<Job> SortedJobs, IEnumerable<Job> RecentJobs)> GetSortedJobsForEmployees(int currentEmployeeId, int[] employeeIdList);
+        Task<(IEnumerable<Job> SortedJobs, IEnumerable<Job> RecentJobs)> GetSortedJobsForEmployees(int currentEmployeeId, int[] employeeIdList, EmployeeJobInclusion employeeJobInclusion);
         Task<IEnumerable<Job>> EmployeesHaveAccessToXJobs(int[] employeeIdList, int count, EmployeeJobInclusion employeeJobInclusion = EmployeeJobInclusion.All);
         Task SetOnlyOneJob(int employeeId);
         Task<Job> GetOnlyOneJob(int employeeId);
@@ -31,5 +31,8 @@ namespace VelraNia.Mobile.Services.Jobs
         Task<string> CheckEmployeeJobPermissions(int[] selectedEmployeeIds, int[] selectedGroupIds, int selectedJobId);
         Task<bool> UpdateJobStage(Job job);
         bool FillCustomer(Job job);     
+        Task<IEnumerable<Job>> GetBaseJob();
+        Task<bool> SaveJobInServer(Job job);
+        Task<bool> PushObjectSyncChanged(int jobId);
     }
 }

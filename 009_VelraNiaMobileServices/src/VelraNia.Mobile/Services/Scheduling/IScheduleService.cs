@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using VelraNia.Mobile.Helpers;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.UI.Models;
 

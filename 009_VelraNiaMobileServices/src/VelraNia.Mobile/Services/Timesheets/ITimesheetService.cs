@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using VelraNia.Mobile.Helpers;
 using VelraNia.Mobile.UI.Models;
 
 namespace VelraNia.Mobile.Services.Timesheets

@@ -1,0 +1,4 @@
+namespace VelraNia.Mobile.Core
+{
+    public delegate void CSEventHandler<in T>(T sender);
+}

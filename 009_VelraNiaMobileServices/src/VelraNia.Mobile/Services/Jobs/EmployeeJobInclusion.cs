@@ -1,0 +1,9 @@
+namespace VelraNia.Mobile.Services.Jobs
+{
+    public enum EmployeeJobInclusion
+    {
+        All,
+        Intersection,
+        Union
+    }
+}
