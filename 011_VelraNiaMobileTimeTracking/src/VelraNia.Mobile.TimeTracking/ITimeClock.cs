@@ -27,7 +27,21 @@ namespace VelraNia.Mobile.TimeTracking
         NoOp,
         NotesBind,
         ServerNotification,
-        TimeChangeHandled
+        TimeChangeHandled,
+        Login,
+        Logout,
+        Synced,
+        NotificationSynced,
+        ClockEventPosted,
+        ClockEventSynced,
+        ClockEventLocationSynced,
+        TaskLocationSynced,
+        Diagnostic,
+        TimeChange,
+        GeofenceNotification,
+        ClockedInChange,
+        ClockedOutChange,
+        OnBreakChange
     }
 
     /// <summary>
