@@ -123,6 +123,11 @@ namespace VelraNia.Mobile.Core.Tasks
 			return _taskCodeDataAccess.Get();
 		}
 
+		public Task<List<TaskCode>> GetTasksAsync()
+		{
+			return Task.Run(() => GetTasks().ToList());
+		}
+
 		public async Task<(IEnumerable<TaskCode> SortedTasks, IEnumerable<TaskCode> RecentTasks)>
 			GetSortedTasksForEmployeeAndJob(int currentEmployeeId, Job job, int[] employeeIdList, EmployeeJobInclusion employeeJobInclusion)
 		{

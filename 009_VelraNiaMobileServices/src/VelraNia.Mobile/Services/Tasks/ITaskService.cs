@@ -13,16 +13,16 @@ namespace VelraNia.Mobile.Services.Tasks
         bool SaveTask(TaskCode tc);
         void SyncronizeTasks(SyncPackage<TaskModel> package);
         Task<List<TaskCode>> GetTasksAsync();
-        Task<(IEnumerable<TaskCode> recentTasks, IEnumerable<TaskCode> allOtherTasks)> GetSortedTasksForEmployeeAndJob(
+        Task<(IEnumerable<TaskCode> SortedTasks, IEnumerable<TaskCode> RecentTasks)> GetSortedTasksForEmployeeAndJob(
             int currentEmployeeId, Job job, int[] employeeIdList, EmployeeJobInclusion employeeJobInclusion);
-        Task<(IEnumerable<TaskCode> recentTasks, IEnumerable<TaskCode> allOtherTasks)> GetSortedTasksForEmployeeAndJob(
+        Task<(IEnumerable<TaskCode> SortedTasks, IEnumerable<TaskCode> RecentTasks)> GetSortedTasksForEmployeeAndJob(
             int currentEmployeeId, Job job, int[] employeeIdList);
-        Task<(IEnumerable<TaskCode> recentTasks, IEnumerable<TaskCode> allOtherTasks)> GetSortedTasksForEmployeeAndJob(
+        Task<(IEnumerable<TaskCode> SortedTasks, IEnumerable<TaskCode> RecentTasks)> GetSortedTasksForEmployeeAndJob(
             int currentEmployeeId, Job job);
-        Task<(IEnumerable<TaskCode> recentTasks, IEnumerable<TaskCode> allOtherTasks)> GetSortedTasksAvailableForJob(int jobId);
-        (IEnumerable<TaskCode> recentTasks, IEnumerable<TaskCode> allOtherTasks) ApplySortingToTasks(IEnumerable<TaskCode> tasks);
-        Task<List<TaskCode>> GetTasksAvailableForJob(Job job);
-        Task<List<TaskCode>> GetTasksAvailableForJob(int jobId);
+        Task<(IEnumerable<TaskCode> SortedTasks, IEnumerable<TaskCode> RecentTasks)> GetSortedTasksAvailableForJob(int jobId);
+        (IEnumerable<TaskCode> SortedTasks, IEnumerable<TaskCode> RecentTasks) ApplySortingToTasks(IEnumerable<TaskCode> tasks);
+        IEnumerable<TaskCode> GetTasksAvailableForJob(Job job);
+        IEnumerable<TaskCode> GetTasksAvailableForJob(int jobId);
         Task<IEnumerable<TaskCode>> EmployeesHaveAccessToXTasks(Job job, int[] employeeIdList, int count, EmployeeJobInclusion employeeJobInclusion = EmployeeJobInclusion.All);
         Task<IEnumerable<TaskCode>> GetTasksAvailableForJobAndEmployees(Job job, int[] employeeIdList,
             EmployeeJobInclusion employeeJobInclusion);
