@@ -25,7 +25,7 @@ namespace VelraNia.Mobile.Core.Synchronization
         private readonly IClockEventSyncApi _syncApi;
         private readonly IClockEventService _ceService;
         private readonly IDataAccess<ClockEvent> _ceDataAccess;
-        private readonly ReportingService _reportingService;
+        private readonly IReportingService _reportingService;
         private readonly ITimeClock _timeClock;
 
         bool IDomainSyncAdapter.CanPush
@@ -49,7 +49,7 @@ namespace VelraNia.Mobile.Core.Synchronization
             IClockEventSyncApi syncApi,
             IClockEventService ceService,
             IDataAccess<ClockEvent> ceDataAccess,
-            ReportingService reportingService,
+            IReportingService reportingService,
             ITimeClock timeClock)
         {
             _support = support;
@@ -205,24 +205,21 @@ namespace VelraNia.Mobile.Core.Synchronization
     public class ClockEventSyncAdapterSupport : IClockEventSyncAdapterSupport
     {
         private readonly IClockEventSyncApi _syncApi;
-        private readonly IVelraNiaDatabase _database;
         private readonly IDataAccess<ClockEventFaceAttachment> _cefaDataAccess;
-        private readonly ReportingService _reportingService;
+        private readonly IReportingService _reportingService;
         private readonly ITimeClock _timeClock;
         private readonly Storage.IStorageManager _storageManager;
         private readonly Storage.IStorageUtils _storageUtils;
 
         public ClockEventSyncAdapterSupport(
             IClockEventSyncApi syncApi,
-            IVelraNiaDatabase database,
             IDataAccess<ClockEventFaceAttachment> cefaDataAccess,
-            ReportingService reportingService,
+            IReportingService reportingService,
             ITimeClock timeClock,
             Storage.IStorageManager storageManager,
             Storage.IStorageUtils storageUtils)
         {
             _syncApi = syncApi;
-            _database = database;
             _cefaDataAccess = cefaDataAccess;
             _reportingService = reportingService;
             _timeClock = timeClock;
@@ -243,7 +240,7 @@ namespace VelraNia.Mobile.Core.Synchronization
 
         async Task IClockEventSyncAdapterSupport.UploadFaceAttachments()
         {
-            var faceAttachmentsToUpload = _database.GetFaceAttachmentsForSync();
+            var faceAttachmentsToUpload = _cefaDataAccess.Get(x => x.ServerClockEventId > 0).ToList();
 
             if (faceAttachmentsToUpload.IsNullOrEmpty())
                 return;
@@ -290,7 +287,7 @@ namespace VelraNia.Mobile.Core.Synchronization
 
                 if (faceAttachmentResult.IsSuccess)
                 {
-                    await _database.DeleteFaceAttachment(faceAttachment);
+                    _cefaDataAccess.Delete(faceAttachment);
                 }
             }
         }
@@ -309,13 +306,13 @@ namespace VelraNia.Mobile.Core.Synchronization
 
         void IClockEventSyncAdapterSupport.MapServerIdToFaceAttachments(int localClockEventId, int serverClockEventId)
         {
-            var faceAttachments = _database.GetFaceAttachments(localClockEventId);
+            var faceAttachments = _cefaDataAccess.Get(x => x.LocalClockEventId == localClockEventId).ToList();
             if (faceAttachments.IsNullOrEmpty()) return;
 
             foreach (var faceAttachment in faceAttachments)
             {
                 faceAttachment.ServerClockEventId = serverClockEventId;
-                _database.SaveFaceAttachment(faceAttachment);
+                _cefaDataAccess.Update(faceAttachment);
             }
         }
 
@@ -325,7 +322,7 @@ namespace VelraNia.Mobile.Core.Synchronization
         {
             return CollectionEx
                 .Concat(firstSet.EmptyIfNull(), secondSet.EmptyIfNull())
-                .Distinct(a => a.AttachmentId)
+                .DistinctBy(a => a.AttachmentId)
                 .EmptyIfNull();
         }
 

@@ -10,13 +10,13 @@ namespace VelraNia.Mobile.Core.Synchronization
     public class EmployeeSyncAdapter : ThreadSafeDomainSyncAdapter<Mobile.Domain.Employee>
     {
         private readonly IEmployeeApi _employeeApi;
-        private readonly ReportingService _reportingService;
+        private readonly IReportingService _reportingService;
         private readonly IEmployeeService _employeeService;
 
         public EmployeeSyncAdapter(
             ISyncScope<Domain.Employee> scope,
             IEmployeeApi employeeApi,
-            ReportingService reportingService,
+            IReportingService reportingService,
             IEmployeeService employeeService) : base(scope)
         {
             _employeeApi = employeeApi;

@@ -28,9 +28,9 @@ namespace VelraNia.Mobile.Core.TimeTracking
                       var js = ctx.Resolve<IJobService>();
                       var cp = ctx.Resolve<System.Func<Domain.Authentication.User>>();
                       var pnv = ctx.Resolve<IPushObjectEventNotification>();
-                      var ns = ctx.Resolve<INetworkStatus>();
+                      var lg = ctx.Resolve<Serilog.ILogger>();
 
-                      return new TimeClock(kvs, da, dr, dfa, amd, rs, es, js, cp, pnv, ns);
+                      return new TimeClock(kvs, da, dr, dfa, amd, rs, es, js, lg, cp, pnv);
                   }).As<ITimeClock>()
                     .AutoActivate()
                     .SingleInstance();

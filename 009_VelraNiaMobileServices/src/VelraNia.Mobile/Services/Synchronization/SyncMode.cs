@@ -1,0 +1,7 @@
+namespace VelraNia.Mobile.Services.Synchronization
+{
+    public enum SyncMode
+    {
+        Full
+    }
+}
