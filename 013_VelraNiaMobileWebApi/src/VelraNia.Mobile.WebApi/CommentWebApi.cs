@@ -84,7 +84,7 @@ namespace VelraNia.Mobile.WebApi
                 DateDeleted = x.DateDeleted.Value
             });
 
-            return await _api.PostAsync<IEnumerable<Guid>>($"{V2_ROUTE}/attachment/deleteList", attachments);
+            return await _api.PostAsync<IEnumerable<Guid>>($"{V2_ROUTE}/attachment/deleteList", requestModels);
         }
 
         #endregion

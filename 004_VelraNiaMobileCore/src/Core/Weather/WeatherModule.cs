@@ -8,7 +8,7 @@ namespace VelraNia.Mobile.Core.Weather
         protected override void Load(ContainerBuilder builder)
         {
             builder
-                .Register(ctx => new WeatherService())
+                .Register(ctx => new WeatherService(ctx.Resolve<ConfigurationLoader>().WeatherRoute))
                 .As<IWeatherService>()
                 .AsSelf();
         }
