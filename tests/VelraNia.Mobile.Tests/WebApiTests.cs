@@ -1,9 +1,14 @@
+using System;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Text;
 using System.Threading.Tasks;
 using Autofac;
+using Newtonsoft.Json.Linq;
 using VelraNia.Mobile.Core;
 using VelraNia.Mobile.Domain;
+using VelraNia.Mobile.Models;
 using VelraNia.Mobile.WebApi;
 using VelraNia.Mobile.WebApi.Configurations;
 using Xunit;
@@ -22,6 +27,50 @@ namespace VelraNia.Mobile.Tests
 
         private static CSWebApi WebApiOf(LocalHttpServer server) => new CSWebApi(new LocalConfig { BaseRoute = server.BaseUrl });
 
+        private static JObject BodyOf(LocalHttpServer.Request request) => JObject.Parse(Encoding.UTF8.GetString(request.Body));
+
+        [Fact]
+        public async Task LoginPostsTheCredentialsAndTheTokenGoesWithTheNextCall()
+        {
+            using (var server = new LocalHttpServer(request => (200, request.Method == "POST"
+                ? "{ \"EmployeeId\": 7, \"Email\": \"ann@crew.test\", \"Password\": \"token-7\" }"
+                : "{ \"EmployeeId\": 7, \"MobileJobAdd\": true }")))
+            {
+                var api = WebApiOf(server);
+                var auth = new AuthApi(api);
+
+                var employee = await auth.LoginAsync(new MobileLoginModel { Email = "ann@crew.test", Password = "secret" });
+                api.RequestHeaders.AddOrReplaceUserHeaders(employee.Email, employee.Password);
+                var permissions = await auth.GetPermissions();
+
+                var login = server.Requests[0];
+                Assert.Equal("POST", login.Method);
+                Assert.Equal("/api/mobile/v2/auth/login", login.PathAndQuery);
+                Assert.Equal("ann@crew.test", (string)BodyOf(login)["Email"]);
+                Assert.Equal("secret", (string)BodyOf(login)["Password"]);
+                Assert.Equal("/api/mobile/v2/auth/get/permissions", server.Requests[1].PathAndQuery);
+                Assert.Equal("token-7", server.Requests[1].Headers[CSRequestHeaders.TokenHeader]);
+                Assert.True(permissions.MobileJobAdd);
+            }
+        }
+
+        [Fact]
+        public async Task ClockEventIsPostedToTheSyncRoute()
+        {
+            using (var server = new LocalHttpServer(request => (200, "[ { \"ClockEventId\": 41, \"EmployeeId\": 7 } ]")))
+            {
+                var clockEvent = new ClockEventModel { EmployeeId = 7, JobId = 3, Start = new DateTimeOffset(2026, 3, 7, 8, 0, 0, TimeSpan.Zero) };
+
+                var posted = await new ClockEventSyncApi(WebApiOf(server)).PostClockEventAsync(clockEvent, "n-1");
+
+                var request = server.Requests.Single();
+                Assert.Equal("POST", request.Method);
+                Assert.Equal("/api/mobile/v2/sync/clockevents/post/clockevents?notifyId=n-1", request.PathAndQuery);
+                Assert.Equal(3, (int)JArray.Parse(Encoding.UTF8.GetString(request.Body))[0]["JobId"]);
+                Assert.Equal(41, posted.ClockEventId);
+            }
+        }
+
         [Fact]
         public async Task UnauthorizedRaisesOnUnauthorized()
         {
@@ -31,7 +80,7 @@ namespace VelraNia.Mobile.Tests
                 IWebApi raisedBy = null;
                 api.OnUnauthorized += (sender, args) => raisedBy = sender;
 
-                var error = await Assert.ThrowsAsync<CSResponseException>(() => new FeedbackApi(api).PostFeedback("Hello", 1));
+                var error = await Assert.ThrowsAsync<CSResponseException>(() => new ClockEventApi(api).GetEvents());
 
                 Assert.Equal(HttpStatusCode.Unauthorized, error.StatusCode);
                 Assert.Same(api, raisedBy);
