@@ -1,6 +1,19 @@
 using Autofac;
 using VelraNia.Mobile.WebApi;
 using VelraNia.Mobile.WebApi.MockApi;
+using VelraNia.Mobile.WebApi.MockApi.Auth;
+using VelraNia.Mobile.WebApi.MockApi.ClockEvents;
+using VelraNia.Mobile.WebApi.MockApi.Customers;
+using VelraNia.Mobile.WebApi.MockApi.Employee;
+using VelraNia.Mobile.WebApi.MockApi.Feedback;
+using VelraNia.Mobile.WebApi.MockApi.Job;
+using VelraNia.Mobile.WebApi.MockApi.Registration;
+using VelraNia.Mobile.WebApi.MockApi.Reminders;
+using VelraNia.Mobile.WebApi.MockApi.Schedule;
+using VelraNia.Mobile.WebApi.MockApi.Storage;
+using VelraNia.Mobile.WebApi.MockApi.TaskCode;
+using VelraNia.Mobile.WebApi.MockApi.TimeOff;
+using VelraNia.Mobile.WebApi.MockApi.TimeSheet;
 
 namespace VelraNia.Mobile.Core
 {
@@ -15,7 +28,7 @@ namespace VelraNia.Mobile.Core
             builder.Register(ctx => new MockEmployeeApi()).As<IEmployeeApi>();
             builder.Register(ctx => new MockJobApi()).As<IJobApi>();
             builder.Register(ctx => new MockCustomerApi()).As<ICustomerApi>();          
-            builder.Register(ctx => new MockScheduleEventApi()).As<IScheduleEventApi>();
+            builder.Register(ctx => new MockScheduleApi()).As<IScheduleEventApi>();
             builder.Register(ctx => new MockStorageApi()).As<IStorageApi>();
             builder.Register(ctx => new MockTaskApi()).As<ITaskApi>();
             builder.Register(ctx => new MockTimeOffApi()).As<ITimeOffApi>();
