@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 namespace VelraNia.Mobile.WebApi.MockApi.Schedule
 {
+    using AttachmentModel = VelraNia.Mobile.Models.AttachmentModel;
     class MockDataForScheduleApi
     {
         private static ScheduleEventModel[] _scheduleEventModels;

@@ -6,6 +6,7 @@ using VelraNia.Mobile.Models.Attestation;
 
 namespace VelraNia.Mobile.WebApi.MockApi.ClockEvents
 {
+    using AttachmentModel = VelraNia.Mobile.Models.AttachmentModel;
   internal class MockDataClockEventApi
   {
     internal readonly ClockEventModel ClockEventModel = _getClockEventModels[0];

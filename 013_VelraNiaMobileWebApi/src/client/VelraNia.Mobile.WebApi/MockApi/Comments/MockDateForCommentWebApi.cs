@@ -5,6 +5,7 @@ using VelraNia.Mobile.Models;
 
 namespace VelraNia.Mobile.WebApi.MockApi.Comments
 {
+	using AttachmentModel = VelraNia.Mobile.Models.AttachmentModel;
 	class MockDataForCommentWebApi
 	{
 		public static int _altEmployeeId = 5098;
