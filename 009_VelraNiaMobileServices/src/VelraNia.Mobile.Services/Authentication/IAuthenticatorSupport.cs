@@ -6,7 +6,11 @@ namespace VelraNia.Mobile.Services.Authentication
 {
     public interface IAuthenticatorSupport
     {
-        Task<(Employee employee, string originalTimeZone)> FinalizeLogin(EmployeeModel empModel);
+        Task<(Employee Employee, string ErrorMessage)> FinalizeLogin(EmployeeModel empModel);
+
+        bool IsCompanySignupComplete(EmployeeModel employeeModel);
+
+        Task<bool> CheckSignupStepStatus(EmployeeModel employeeModel);
         
         Task PurgeData();
     }

@@ -3,6 +3,7 @@ namespace VelraNia.Mobile.Services.Permissions
     public enum PermissionUse
     {
         Locations,
+        Location = Locations,
         Camera,
         Storage
     }
