@@ -15,5 +15,9 @@ namespace VelraNia.Mobile.Services.Notifications
         string GetDeviceHandle();
         
         bool IsAzureRegistrationExpired();
+
+        string GetDeviceOSName(string platform);
+
+        string GetDevicePlatformName(string osName);
     }
 }
