@@ -10,5 +10,8 @@ namespace VelraNia.Mobile.Core
         InvoiceAddEdit,
         CustomerRealTimeSync,        
         EmployeeRealTimeSync,
+        Invoicing,
+        Customers,
+        MobileCommun,
     }
 }

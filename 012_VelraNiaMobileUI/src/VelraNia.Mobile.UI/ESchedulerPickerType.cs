@@ -3,6 +3,12 @@ namespace VelraNia.Mobile.UI
     public enum SchedulerPickerType
     {
         EMPLOYEE,
-        JOB
+        JOB,
+        Employee = EMPLOYEE,
+        Job = JOB,
+        ByEmployee = EMPLOYEE,
+        ByJob = JOB,
+        Initial = EMPLOYEE,
+        Color = JOB
     }
 }

@@ -11,6 +11,13 @@ namespace VelraNia.Mobile.UI.Pickers
         CustomerContact,
         JobAndCustomerSearch,
         QuotePicker,
-        InvoicePicker
+        InvoicePicker,
+        Job = JobPicker,
+        Task = TaskPicker,
+        Employee = EmployeePicker,
+        Customer = CustomerPicker,
+        Contact = CustomerContact,
+        Quote = QuotePicker,
+        Invoice = InvoicePicker
     }
 }

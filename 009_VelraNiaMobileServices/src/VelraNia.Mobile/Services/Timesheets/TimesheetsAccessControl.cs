@@ -7,6 +7,14 @@ namespace VelraNia.Mobile.Services.Timesheets
     {
         None = 1 << 0,
         All = 1 << 1,
-        Notes = 1 << 2
+        Notes = 1 << 2,
+        View = None,
+        Edit = All,
+        EditNotes = Notes,
+        AdminAccess = All,
+        EditOthers = All,
+        EditOwn = Notes,
+        EmployeeNoteAccess = Notes,
+        AllowedCrUdOwnNotes = Notes
     }
 }

@@ -4,6 +4,7 @@ namespace VelraNia.Mobile.UI.Models
     {
         PTO,
         Sick,
-        Unpaid
+        Unpaid,
+        Holiday
     }
 }
