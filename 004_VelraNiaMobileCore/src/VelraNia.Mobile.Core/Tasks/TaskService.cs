@@ -8,7 +8,6 @@ using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Extensions;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Models;
-using VelraNia.Mobile.Models.Extensions;
 using VelraNia.Mobile.Services.AppSettings;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.Services.Jobs;
@@ -122,6 +121,11 @@ namespace VelraNia.Mobile.Core.Tasks
 		public IEnumerable<TaskCode> GetTasks()
 		{
 			return _taskCodeDataAccess.Get();
+		}
+
+		public Task<List<TaskCode>> GetTasksAsync()
+		{
+			return Task.Run(() => GetTasks().ToList());
 		}
 
 		public async Task<(IEnumerable<TaskCode> SortedTasks, IEnumerable<TaskCode> RecentTasks)>
