@@ -13,6 +13,7 @@ namespace VelraNia.Mobile.Services.Tasks
         bool SaveTask(TaskCode tc);
         void SyncronizeTasks(SyncPackage<TaskModel> package);
         Task<List<TaskCode>> GetTasksAsync();
+        IEnumerable<TaskCode> GetTasks();
         Task<(IEnumerable<TaskCode> SortedTasks, IEnumerable<TaskCode> RecentTasks)> GetSortedTasksForEmployeeAndJob(
             int currentEmployeeId, Job job, int[] employeeIdList, EmployeeJobInclusion employeeJobInclusion);
         Task<(IEnumerable<TaskCode> SortedTasks, IEnumerable<TaskCode> RecentTasks)> GetSortedTasksForEmployeeAndJob(
