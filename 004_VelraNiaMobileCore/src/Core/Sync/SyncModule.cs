@@ -14,12 +14,12 @@ namespace VelraNia.Mobile.Core.Sync
                 (ctx, paramz) => {
                     var synchronizer = ctx.Resolve<ISynchronizer>();
                     var view = ctx.Resolve<ISyncView>();
-                    var reportingService = ctx.Resolve<ReportingService>();
+                    var reportingService = ctx.Resolve<IReportingService>();
                     var user = ctx.Resolve<System.Func<VelraNia.Mobile.Domain.Authentication.User>>();
                     var netStatus = ctx.Resolve<INetworkStatus>();
                     var employeeService = ctx.Resolve<IEmployeeService>();
 
-                    return new SyncViewDriver(view, synchronizer, reportingService, user, employeeService, netStatus);
+                    return new SyncViewDriver(view, synchronizer, reportingService, employeeService, netStatus);
                 }
             )
             .As<ViewDriver<ISyncView>>().ExternallyOwned();
