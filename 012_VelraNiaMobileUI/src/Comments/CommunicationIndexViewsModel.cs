@@ -30,7 +30,7 @@ namespace VelraNia.Mobile.UI.Comments
 		public int? AssociationId { get; }
 		public Guid? AssociationGuid { get; }
 		public List<IView> Views { get; }
-		public List<(string Name, int Order)> Tabs { get; }
+		public List<(string, int)> Tabs { get; }
 		public List<CommunicationButton> Buttons { get;}
 		public Dictionary<string, List<string>> ButtonMapping { get; }
 		public Dictionary<int, CommunicationTab> TabMapping { get; }

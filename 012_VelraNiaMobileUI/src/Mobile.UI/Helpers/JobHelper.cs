@@ -54,7 +54,7 @@ namespace VelraNia.Mobile.UI.Helpers
         /// <summary>
         /// Gets the grouped jobs for employee.
         /// </summary>
-        public async Task<(IEnumerable<Job> NearbyJobs, IEnumerable<Job> RecentJobs, IEnumerable<Job> AllJobs)> GetGroupedJobsForEmployee()
+        public async Task<(IEnumerable<Job> NearbyList, IEnumerable<Job> RecentlyUsedList, IEnumerable<Job> AllList)> GetGroupedJobsForEmployee()
         {
             var user = _getUser();
             IEnumerable<Job> allJobs;

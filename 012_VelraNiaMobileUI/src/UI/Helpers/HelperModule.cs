@@ -1,14 +1,12 @@
 using VelraNia.Mobile.Domain.Authentication;
 using VelraNia.Mobile.Services.AppSettings;
 using VelraNia.Mobile.Services.Attachments;
-using VelraNia.Mobile.Services.ClockEvent;
 using VelraNia.Mobile.Services.Customers;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.Services.Employees;
 using VelraNia.Mobile.Services.Jobs;
 using VelraNia.Mobile.Services.Mapping;
 using VelraNia.Mobile.Services.Native;
-using VelraNia.Mobile.Services.RootFolder;
 using VelraNia.Mobile.Services.Tasks;
 using VelraNia.Mobile.UI.Attestation;
 using Xamarin.Essentials;
@@ -19,12 +17,6 @@ using VelraNia.Mobile.TimeTracking;
 using VelraNia.Mobile.UI.Pickers;
 using System;
 using VelraNia.Mobile.Core;
-using VelraNia.Mobile.Services.FileActivity;
-using VelraNia.Mobile.Services.ResourceManager;
-using VelraNia.Mobile.Services.Services;
-using VelraNia.Mobile.UI.Uploading;
-using VelraNia.Mobile.UI.Uploading.FileUploader;
-using VelraNia.Mobile.Work.Common;
 
 namespace VelraNia.Mobile.UI.Helpers
 {

@@ -6,7 +6,6 @@ using VelraNia.Mobile.TimeTracking;
 using VelraNia.Mobile.UI.Attestation;
 using VelraNia.Mobile.UI.Helpers;
 using VelraNia.Mobile.UI.TimeTracking.Attachments.Models;
-using VelraNia.Mobile.UIKit.Attestation;
 
 namespace VelraNia.Mobile.UI.Attachments {
 	public class AttachmentModule : AutoRegisterModule {

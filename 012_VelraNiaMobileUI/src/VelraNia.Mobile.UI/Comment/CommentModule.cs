@@ -1,7 +1,6 @@
 using Autofac;
 using VelraNia.Mobile.Drivers;
 using VelraNia.Mobile.Domain.Jobs;
-using VelraNia.Mobile.Services.Settings;
 using VelraNia.Mobile.Services.Jobs;
 using VelraNia.Mobile.Extensions;
 using VelraNia.Mobile.Services.Customers;
@@ -10,7 +9,6 @@ using VelraNia.Mobile.Services.Mapping;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.UI.Comments;
 using System;
-using VelraNia.Mobile.WebApi.NetServices;
 using VelraNia.Mobile.UI.Helpers;
 using VelraNia.Mobile.Services.Employees;
 using VelraNia.Mobile.WebApi;

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
-using VelraNia.Interfaces.Locale;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Domain.Authentication;
 using VelraNia.Mobile.Drivers;
-using VelraNia.Mobile.Drivers.Interfaces;
 using VelraNia.Mobile.Extensions;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Models;
@@ -16,7 +14,6 @@ using VelraNia.Mobile.Services.Attachments;
 using VelraNia.Mobile.Services.Attachments.AttachmentExceptions;
 using VelraNia.Mobile.Services.Authentication;
 using VelraNia.Mobile.Services.Employees;
-using VelraNia.Mobile.TimeTracking.Refactor.Interfaces;
 
 namespace VelraNia.Mobile.UI.Comments
 {

@@ -16,7 +16,6 @@ using VelraNia.Mobile.Services.Synchronization;
 using VelraNia.Mobile.TimeTracking;
 using VelraNia.Mobile.TimeTracking.States;
 using VelraNia.Mobile.UI.Helpers;
-using VelraNia.Mobile.UI.Navigation.Common;
 using VelraNia.Mobile.UI.Pickers;
 using VelraNia.Mobile.UI.TimeTracking.JobPicker;
 using VelraNia.Mobile.UI.TimeTracking.Models;

@@ -3,7 +3,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using VelraNia.Mobile.Domain.Reminders;
 using VelraNia.Mobile.UI.Views;
-using VelraNia.Mobile.UI.Views.Items;
 
 namespace VelraNia.Mobile.UI.Drivers
 {

@@ -4,7 +4,6 @@ using System.Reactive.Linq;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.UI.ViewModels;
 using VelraNia.Mobile.UI.Views;
-using VelraNia.Mobile.UI.Views.Items;
 
 namespace VelraNia.Mobile.UI.Drivers
 {

@@ -6,6 +6,6 @@ namespace VelraNia.Mobile.UI.Helpers
 {
     public interface IJobHelper
     {
-        Task<(IEnumerable<Job> Nearby, IEnumerable<Job> Recent, IEnumerable<Job> Other)> GetGroupedJobsForEmployee();
+        Task<(IEnumerable<Job> NearbyList, IEnumerable<Job> RecentlyUsedList, IEnumerable<Job> AllList)> GetGroupedJobsForEmployee();
     }
 }

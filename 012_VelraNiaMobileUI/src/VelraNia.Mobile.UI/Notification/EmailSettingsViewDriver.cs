@@ -6,7 +6,6 @@ using VelraNia.Mobile.Drivers;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Services.Employees;
 using VelraNia.Mobile.WebApi;
-using VelraNia.Mobile.Persistence;
 
 namespace VelraNia.Mobile.UI.Notification
 {

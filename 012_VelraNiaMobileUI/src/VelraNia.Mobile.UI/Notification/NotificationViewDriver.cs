@@ -13,7 +13,6 @@ using VelraNia.Mobile.Services.Customers;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.Services.Jobs;
 using VelraNia.Mobile.TimeTracking;
-using VelraNia.Mobile.TimeTracking.Extensions;
 using VelraNia.Mobile.TimeTracking.States;
 using VelraNia.Mobile.UI.Customers;
 using VelraNia.Mobile.UI.Helpers;

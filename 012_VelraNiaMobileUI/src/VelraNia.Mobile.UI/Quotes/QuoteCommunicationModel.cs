@@ -20,7 +20,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
 
         public Guid? AssociationGuid { get; }
 
-        public List<Views.IView> Views { get; }
+        public List<Mobile.Views.IView> Views { get; }
 
         public List<(string, int)> Tabs { get; }
 

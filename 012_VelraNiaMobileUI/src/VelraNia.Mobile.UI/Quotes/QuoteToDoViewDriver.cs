@@ -11,7 +11,6 @@ using VelraNia.Mobile.UI.TimeTracking.JobAndTask;
 using VelraNia.Mobile.UI.Quotes;
 using VelraNia.Mobile.UI.Customers;
 using VelraNia.Mobile.UI.Pickers;
-using VelraNia.Mobile.UI.Dashboard;
 using VelraNia.Mobile.Services.Customers;
 using VelraNia.Mobile.UI.Helpers;
 using System.Linq;

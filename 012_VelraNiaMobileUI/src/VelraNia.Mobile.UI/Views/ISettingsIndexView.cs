@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using VelraNia.Mobile.Models;
+using VelraNia.Mobile.Services.AppSettings;
 
 namespace VelraNia.Mobile.Views
 {

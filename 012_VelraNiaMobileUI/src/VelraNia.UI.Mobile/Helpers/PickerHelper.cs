@@ -14,7 +14,6 @@ using VelraNia.Mobile.UI.Invoices;
 using VelraNia.Mobile.UI.JobAndCustomerSearch;
 using VelraNia.Mobile.UI.Pickers;
 using VelraNia.Mobile.UI.Pickers.EmployeePicker;
-using VelraNia.Mobile.UI.TimeTracking.Jobs;
 using VelraNia.Mobile.UI.TimeTracking.Models;
 using VelraNia.Mobile.UI.TimeTracking.Quotes;
 using System;
@@ -24,7 +23,6 @@ using System.Threading.Tasks;
 using System.Reactive.Linq;
 using VelraNia.Mobile.Core;
 using VelraNia.Mobile.Extensions;
-using VelraNia.Mobile.Domain.Extensions;
 
 
 namespace VelraNia.Mobile.UI.Helpers

@@ -3,7 +3,6 @@ using VelraNia.Mobile.Drivers;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.Services.Employees;
-using VelraNia.Mobile.Services.Employees.CurrentEmployeeState;
 using VelraNia.Mobile.Services.Helpers;
 using VelraNia.Mobile.TimeTracking.States;
 using System;

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Reactive;
 using System.Reactive.Disposables;
-using VelraNia.Api.Base;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services.Employees;
-using VelraNia.Api;
 using Xamarin.Essentials;
 using static VelraNia.Mobile.Domain.Authentication.User;
 using VelraNia.Locale;

@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Reactive.Disposables;
-using VelraNia.Api.Base;
 using VelraNia.Locale;
 using VelraNia.Mobile.UI.Settings.Language.Models;
 using VelraNia.Mobile.Domain;
-using VelraNia.Mobile.Domain.Api;
 using VelraNia.Mobile.Drivers;
-using VelraNia.Mobile.Drivers.ViewStates;
 using VelraNia.Mobile.Helpers;
-using VelraNia.Mobile.Localization.Resources;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.Services.AppSettings;
 using VelraNia.Mobile.Services.Authentication;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Models;
-using VelraNia.Mobile.Models.Messages;
 using VelraNia.Mobile.Services.Synchronization;
 using VelraNia.Mobile.UI.Pickers;
 

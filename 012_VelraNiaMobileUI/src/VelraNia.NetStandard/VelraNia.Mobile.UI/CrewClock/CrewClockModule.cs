@@ -10,7 +10,6 @@ using VelraNia.Mobile.Services.Employees;
 using VelraNia.Mobile.Services.Mapping;
 using VelraNia.Mobile.Services.Synchronization;
 using VelraNia.Mobile.TimeTracking;
-using VelraNia.Mobile.TimeTracking.Data;
 using VelraNia.Mobile.UI.Helpers;
 using VelraNia.Mobile.UI.Jobs;
 using VelraNia.Mobile.UI.TimeTracking;

@@ -11,7 +11,6 @@ using VelraNia.Mobile.Services.Employees;
 using VelraNia.Mobile.Services.Synchronization;
 using VelraNia.Mobile.TimeTracking;
 using VelraNia.Mobile.UI.Helpers;
-using IClockSettings = VelraNia.Mobile.TimeTracking.IClockSettings;
 using System;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Models;

@@ -3,20 +3,16 @@ using VelraNia.Mobile.Drivers;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services;
-using VelraNia.Mobile.Services.DevelopmentTools;
 using VelraNia.Mobile.Services.Employees;
 using VelraNia.Mobile.Services.Mapping;
-using VelraNia.Mobile.Services.Mapping.Mappings;
 using VelraNia.Mobile.Services.Synchronization;
 using VelraNia.Mobile.Services.Tasks;
-using VelraNia.Mobile.Services.Tasks.DatabaseAction;
 using VelraNia.Mobile.UI.Pickers;
 using VelraNia.Mobile.UI.TimeTracking;
 using VelraNia.Mobile.UI.TimeTracking.Models;
 using VelraNia.Mobile.UI.TimeTracking.TaskAdd;
 using VelraNia.Mobile.UI.TimeTracking.TaskPicker;
 using VelraNia.Mobile.WebApi;
-using VelraNia.Mobile.Services.Clock;
 using DM = VelraNia.Mobile.Domain;
 
 namespace VelraNia.Mobile.UI.Tasks

@@ -8,7 +8,6 @@ using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services.Authentication;
 using VelraNia.Mobile.UI.Attestation.Models;
 using VelraNia.Mobile.UI.Attestation.Views;
-using VelraNia.Mobile.UIKit.Extensions;
 
 namespace VelraNia.Mobile.UI.Attestation.Drivers {
 	public class QuestionContainerViewDriver : ViewDriver<IQuestionContainerView>, IObserver<UserResponse> {

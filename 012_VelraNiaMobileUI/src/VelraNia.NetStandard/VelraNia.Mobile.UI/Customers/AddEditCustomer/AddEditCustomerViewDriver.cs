@@ -6,17 +6,13 @@ using VelraNia.Mobile.Services;
 using VelraNia.Mobile.Services.Customers;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.Services.Synchronization;
-using VelraNia.Mobile.UI.Utilities;
 using VelraNia.Mobile.FileResolution;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using VelraNia.Mobile.Models;
-using VelraNia.Mobile.Domain.Serializers;
 using VelraNia.Mobile.Services.Attachments;
-using VelraNia.Mobile.TimeTracking.Data;
-using VelraNia.Mobile.TimeTracking.Data.Queue;
 using VelraNia.Mobile.Extensions;
 
 namespace VelraNia.Mobile.UI.Customers.AddEditCustomers

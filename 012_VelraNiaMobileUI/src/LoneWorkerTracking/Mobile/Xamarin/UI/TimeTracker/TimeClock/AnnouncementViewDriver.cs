@@ -1,10 +1,7 @@
 using System;
 using VelraNia.Mobile.Drivers;
 using VelraNia.Mobile.Services.TimeOff;
-using VelraNia.Mobile.Services.UI;
 using VelraNia.Mobile.UI.Helpers;
-using VelraNia.Mobile.UI.Timesheets;
-using VelraNia.Mobile.Utilities.Extensions;
 using FFImageLoading;
 using FFImageLoading.Cache;
 using FFImageLoading.Svg.Platform;
