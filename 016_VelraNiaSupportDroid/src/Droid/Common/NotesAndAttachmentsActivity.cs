@@ -12,7 +12,7 @@ using AndroidX.AppCompat.App;
 using AndroidX.ViewPager.Widget;
 using VelraNia.Mobile.Domain;
 using VelraNia.Support.Droid;
-using VelraNia.Support.Droid.Common;
+using VelraNia.Mobile.Droid.Common;
 using Google.Android.Material.Tabs;
 using Newtonsoft.Json;
 

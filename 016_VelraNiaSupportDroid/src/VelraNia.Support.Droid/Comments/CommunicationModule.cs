@@ -1,8 +1,8 @@
 using Autofac;
 using VelraNia.Mobile.UI.Comments;
-using VelraNia.Support.Droid.Customer;
+using VelraNia.Mobile.Droid.Customer;
 
-namespace VelraNia.Support.Droid.Comments
+namespace VelraNia.Mobile.Droid.Comments
 {
     public class CommunicationModule : Module
     {

@@ -2,9 +2,9 @@ using Android.Graphics;
 using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
-using VelraNia.Support.Droid.Common;
+using VelraNia.Mobile.Droid.Common;
 
-namespace VelraNia.Support.Droid.Features.TimeTracking.Timeline
+namespace VelraNia.Mobile.Droid.Features.TimeTracking.Timeline
 {
     internal class GpsTrakSectionViewHolder : RecyclerView.ViewHolder
     {

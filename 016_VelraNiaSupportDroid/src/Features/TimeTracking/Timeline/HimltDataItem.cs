@@ -1,4 +1,4 @@
-namespace VelraNia.Support.Droid.Features.TimeTracking.Timeline
+namespace VelraNia.Mobile.Droid.Features.TimeTracking.Timeline
 {
     internal class HimltDataItem : TimelineBaseDataItem
     {

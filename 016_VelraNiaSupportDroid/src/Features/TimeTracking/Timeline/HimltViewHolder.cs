@@ -2,7 +2,7 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 
-namespace VelraNia.Support.Droid.Features.TimeTracking.Timeline
+namespace VelraNia.Mobile.Droid.Features.TimeTracking.Timeline
 {
     internal class HimltViewHolder : RecyclerView.ViewHolder
     {

@@ -15,13 +15,13 @@ using Android.Widget;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.UI;
 using VelraNia.Mobile.UI.TimeTracking.Timeline;
-using VelraNia.Support.Droid.Common;
-using VelraNia.Support.Droid.Fragments;
-using VelraNia.Support.Droid.Navigation;
+using VelraNia.Mobile.Droid.Common;
+using VelraNia.Mobile.Droid.Fragments;
+using VelraNia.Mobile.Droid.Navigation;
 
 using GpsTrakItem = VelraNia.Mobile.UI.TimeTracking.Timeline.GpsTrakItem;
 
-namespace VelraNia.Support.Droid.Features.TimeTracking.Timeline
+namespace VelraNia.Mobile.Droid.Features.TimeTracking.Timeline
 {
     public class TimelineFragment : DrivenFragment, ITimelineView, IOnMapReadyCallback
     {
@@ -51,8 +51,6 @@ namespace VelraNia.Support.Droid.Features.TimeTracking.Timeline
         private float _zoomLevel = 15;
         private TimelineRecyclerAdapter _adapter;
 
-        [Inject]
-        private IAndroidNavigationFactory NavigationFactory { get; set; }
 
         [Inject]
         private IViewFactory ViewFactory { get; set; }
@@ -290,17 +288,13 @@ namespace VelraNia.Support.Droid.Features.TimeTracking.Timeline
 
         public void PopView()
         {
-            var navigation = NavigationFactory.GetNavigation();
-
-            navigation?.Pop();
+            NavigationHelper.Pop();
         }
 
         public void PushHIMLTView()
         {
             var fragment = ViewFactory.GetView<VelraNia.Mobile.UI.TimeTracking.Timeline.IHIMLTView>() as HIMLTFragment;
-            var navigation = NavigationFactory.GetNavigation();
-
-            navigation?.Push(fragment, key: "himlt_view");
+            NavigationHelper.Push(fragment, "himlt_view", "");
         }
 
         private void SetupMap()

@@ -1,7 +1,7 @@
 using Autofac;
 using VelraNia.Mobile.UI.TimeTracking.Timeline;
 
-namespace VelraNia.Support.Droid.Features.TimeTracking.Timeline
+namespace VelraNia.Mobile.Droid.Features.TimeTracking.Timeline
 {
     public class TimelineModule : Module
     {

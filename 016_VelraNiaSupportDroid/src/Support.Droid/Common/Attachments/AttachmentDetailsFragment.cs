@@ -10,12 +10,12 @@ using VelraNia.Mobile;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.Storage;
 using VelraNia.Mobile.UI.Attachments;
-using VelraNia.Support.Droid.Fragments;
-using VelraNia.Support.Droid.Navigation;
+using VelraNia.Mobile.Droid.Fragments;
+using VelraNia.Mobile.Droid.Navigation;
 using Square.Picasso;
 using VelraNia.Mobile.Services;
 
-namespace VelraNia.Support.Droid.Common.Attachments
+namespace VelraNia.Mobile.Droid.Common.Attachments
 {
 	public class AttachmentDetailsFragment : DrivenFragment, IAttachmentDetailsView
 	{
@@ -32,7 +32,6 @@ namespace VelraNia.Support.Droid.Common.Attachments
 		private TextView _thumbnailName;
 		private TextView _thumbnailSize;
 
-		[Inject] private IActivityNavigation Navigation { get; set; }
 
 		[Inject] private ReportingService Reporting { get; set; }
 
@@ -44,7 +43,7 @@ namespace VelraNia.Support.Droid.Common.Attachments
 
 		public void CloseAttachmentsDetails()
 		{
-			Navigation.Pop();
+			NavigationHelper.Pop();
 		}
 
 		public void LoadAttachment(AttachmentModel attachment)

@@ -11,7 +11,7 @@ using System.Collections.Generic;
 using Square.Picasso;
 using VelraNia.Mobile.Storage;
 
-namespace VelraNia.Support.Droid.Common
+namespace VelraNia.Mobile.Droid.Common
 {
     public class AttachmentIndexAdapter : RecyclerView.Adapter
     {

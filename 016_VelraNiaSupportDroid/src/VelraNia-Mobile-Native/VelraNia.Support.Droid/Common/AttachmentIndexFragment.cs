@@ -12,9 +12,9 @@ using Google.Android.Material.FloatingActionButton;
 using VelraNia.Mobile;
 using VelraNia.Mobile.Droid.Common;
 using Android.Widget;
-using VelraNia.Support.Droid.Common.Attachments;
+using VelraNia.Mobile.Droid.Common.Attachments;
 using VelraNia.Mobile.UI.TimeTracking.Attachments.Models;
-using VelraNia.Support.Droid.Navigation;
+using VelraNia.Mobile.Droid.Navigation;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.Views;
 using VelraNia.Mobile.UI.Attachments;
@@ -29,7 +29,7 @@ using VelraNia.Mobile.UI;
 using System.Threading.Tasks;
 using Java.IO;
 
-namespace VelraNia.Support.Droid.Common
+namespace VelraNia.Mobile.Droid.Common
 {
     public class AttachmentIndexFragment : AndroidX.Fragment.App.Fragment, IAttachmentIndexView
     {
@@ -51,8 +51,6 @@ namespace VelraNia.Support.Droid.Common
         private readonly Subject<IView> _viewReady = new Subject<IView>();
         private readonly Subject<bool> _viewIsVisible = new Subject<bool>();
 
-        [Inject]
-        Navigation.IActivityNavigation Navigation { get; set; }
 
         [Inject]
         IViewFactory ViewFactory { get; set; }
@@ -154,7 +152,7 @@ namespace VelraNia.Support.Droid.Common
 
         public void GoBack()
         {
-            Navigation.Pop();
+            NavigationHelper.Pop();
         }
 
         public void LoadAttachments(IEnumerable<AttachmentModel> attachments)
@@ -213,7 +211,7 @@ namespace VelraNia.Support.Droid.Common
         {
             var attachmentDetailsParams = new AttachmentDetailsParams(attachment);
             var fragment = ViewFactory.GetView<IAttachmentDetailsView>(attachmentDetailsParams) as AttachmentDetailsFragment;
-            Navigation.Push(fragment, "attachment_details", "Attachment Details");
+            NavigationHelper.Push(fragment, "attachment_details", "Attachment Details");
         }
 
         public void OpenGallery()

@@ -7,7 +7,7 @@ using System.Reactive.Linq;
 using VelraNia.Mobile.Domain.GpsTrak;
 using VelraNia.Mobile.Helpers;
 using VelraNia.Support.Droid;
-using VelraNia.Support.Droid.Common;
+using VelraNia.Mobile.Droid.Common;
 using AndroidApp = Android.App.Application;
 
 using ActivityCompat = AndroidX.Core.App.ActivityCompat;

@@ -9,7 +9,7 @@ using Android.Views;
 using Android.Widget;
 using  VelraNia.Mobile.Services;
 using VelraNia.Support.Droid;
-using VelraNia.Support.Droid.Common;
+using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.Droid.Common;
 
 namespace VelraNia.Mobile.Droid.Common 

@@ -16,12 +16,12 @@ using VelraNia.Mobile.UI.Customers;
 using VelraNia.Mobile.UI.Notification;
 using VelraNia.Mobile.UI.TimeTracking.JobDetails;
 using VelraNia.Mobile.UI.TimeTracking.Models;
-using VelraNia.Support.Droid.Customer;
-using VelraNia.Support.Droid.Features.JobDetails;
-using VelraNia.Support.Droid.Fragments;
-using VelraNia.Support.Droid.Navigation;
+using VelraNia.Mobile.Droid.Customer;
+using VelraNia.Mobile.Droid.Features.JobDetails;
+using VelraNia.Mobile.Droid.Fragments;
+using VelraNia.Mobile.Droid.Navigation;
 
-namespace VelraNia.Support.Droid.Features.Notifications
+namespace VelraNia.Mobile.Droid.Features.Notifications
 {
     public class NotificationIndexFragment : DrivenFragment, INotificationView, SwipeRefreshLayout.IOnRefreshListener
     {
@@ -36,8 +36,6 @@ namespace VelraNia.Support.Droid.Features.Notifications
 
         public IObservable<NotificationDataItem> OnNotificationTapped => _notificationDataItemSubject;
 
-        [Inject]
-        private IActivityNavigation Navigation { get; set; }
 
         [Inject]
         private IViewFactory ViewFactory { get; set; }
@@ -98,14 +96,14 @@ namespace VelraNia.Support.Droid.Features.Notifications
         public void PushJobDetailsView(JobDetailsViewParams paramz)
         {
             var view = ViewFactory.GetView<IJobDetailsIndexView>(paramz) as JobDetailsIndexFragment;
-            Navigation.Push(view , "job_details", "");
+            NavigationHelper.Push(view , "job_details", "");
         }
 
         public void PushCommentView()
         {
         }
 
-        public void UpdateNotificationFlag(bool flag) => Navigation.SetNotificationState(flag);
+        public void UpdateNotificationFlag(bool flag) => (Activity as MainActivity)?.SetNotificationState(flag);
 
         public void ShowLoading()
         {
@@ -134,7 +132,7 @@ namespace VelraNia.Support.Droid.Features.Notifications
         public void PushCustomerView(CustomerDetailsViewParam paramz)
         {
             var view = ViewFactory.GetView<ICustomerDetails>(paramz) as CustomerDetailsFragment;
-            Navigation.Push(view, "customer_details", "");
+            NavigationHelper.Push(view, "customer_details", "");
         }
     }
 }

@@ -5,9 +5,9 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using VelraNia.Mobile.Domain.Jobs;
-using VelraNia.Support.Droid.Common;
+using VelraNia.Mobile.Droid.Common;
 
-namespace VelraNia.Support.Droid.Features.JobDetails
+namespace VelraNia.Mobile.Droid.Features.JobDetails
 {
 	internal class JobStagesAdapter : RecyclerView.Adapter
 	{

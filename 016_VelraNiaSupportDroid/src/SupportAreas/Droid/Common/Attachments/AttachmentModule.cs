@@ -1,7 +1,7 @@
 using Autofac;
 using VelraNia.Mobile.UI.Attachments;
 
-namespace VelraNia.Support.Droid.Common.Attachments
+namespace VelraNia.Mobile.Droid.Common.Attachments
 {
 	public class AttachmentModule : Module
 	{

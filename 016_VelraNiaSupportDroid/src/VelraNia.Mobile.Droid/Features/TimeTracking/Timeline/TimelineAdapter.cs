@@ -3,7 +3,7 @@ using AndroidX.RecyclerView.Widget;
 using AndroidX.SwipeRefreshLayout.Widget;
 using static Android.Views.View;
 
-namespace VelraNia.Support.Droid.Features.TimeTracking.Timeline
+namespace VelraNia.Mobile.Droid.Features.TimeTracking.Timeline
 {
 	internal enum CellType
 	{

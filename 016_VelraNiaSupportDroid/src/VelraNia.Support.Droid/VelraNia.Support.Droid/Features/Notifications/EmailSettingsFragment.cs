@@ -6,10 +6,10 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using VelraNia.Mobile.UI.Notification;
-using VelraNia.Support.Droid.Common;
-using VelraNia.Support.Droid.Fragments;
+using VelraNia.Mobile.Droid.Common;
+using VelraNia.Mobile.Droid.Fragments;
 
-namespace VelraNia.Support.Droid.Features.Notifications
+namespace VelraNia.Mobile.Droid.Features.Notifications
 {
     public class EmailSettingsFragment : DrivenFragment, IEmailSettingsView
     {

@@ -1,7 +1,7 @@
 using Autofac;
 using VelraNia.Mobile.UI.Notification;
 
-namespace VelraNia.Support.Droid.Features.Notifications
+namespace VelraNia.Mobile.Droid.Features.Notifications
 {
     public class NotificationNativeModule : Module
     {

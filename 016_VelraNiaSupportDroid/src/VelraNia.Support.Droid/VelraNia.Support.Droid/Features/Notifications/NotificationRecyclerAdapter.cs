@@ -11,9 +11,9 @@ using AndroidX.RecyclerView.Widget;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.UI.Notification;
-using VelraNia.Support.Droid.Common;
+using VelraNia.Mobile.Droid.Common;
 
-namespace VelraNia.Support.Droid.Features.Notifications
+namespace VelraNia.Mobile.Droid.Features.Notifications
 {
     public class NotificationRecyclerAdapter : RecyclerView.Adapter
     {

@@ -14,11 +14,11 @@ using VelraNia.Mobile.UI;
 using VelraNia.Mobile.UI.Attachments;
 using VelraNia.Mobile.UI.TimeTracking.Notes;
 using VelraNia.Mobile.UI.Timer;
-using VelraNia.Support.Droid.Common;
-using VelraNia.Support.Droid.Features.TimeTracking;
-using VelraNia.Support.Droid.Features.TimeTracking.Notes;
-using VelraNia.Support.Droid.Fragments;
-using VelraNia.Support.Droid.Navigation;
+using VelraNia.Mobile.Droid.Common;
+using VelraNia.Mobile.Droid.Features.TimeTracking;
+using VelraNia.Mobile.Droid.Features.TimeTracking.Notes;
+using VelraNia.Mobile.Droid.Fragments;
+using VelraNia.Mobile.Droid.Navigation;
 using Google.Android.Material.AppBar;
 using Google.Android.Material.BottomSheet;
 using Google.Android.Material.FloatingActionButton;
@@ -55,7 +55,7 @@ using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Core;
 using VelraNia.Mobile.UI.TimeTracking.Notes;
 
-namespace VelraNia.Support.Droid.Features.TimeClock
+namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeClock
 {
     public class TimeClockFragment : DrivenFragment, ITimeClockView, IOnMapReadyCallback, GoogleMap.IOnMapClickListener
     {
@@ -129,8 +129,6 @@ namespace VelraNia.Support.Droid.Features.TimeClock
         [Inject]
         private IViewFactory ViewFactory { get; set; }
 
-        [Inject]
-        private IActivityNavigation ActivityNavigation { get; set; }
 
         [Inject]
         public ReportingService Reporting { get; set; }
@@ -433,7 +431,7 @@ namespace VelraNia.Support.Droid.Features.TimeClock
         public void OpenAttachmentIndex(int localClockEventId)
         {
             var fragment = ViewFactory.GetView<IAttachmentIndexView>(localClockEventId) as AttachmentIndexFragment;
-            ActivityNavigation.Push(fragment, "attachment_index", "Attachments");
+            NavigationHelper.Push(fragment, "attachment_index", "Attachments");
         }
 
         public void OpenDialogToChooseAttachmentOption()
@@ -863,7 +861,7 @@ namespace VelraNia.Support.Droid.Features.TimeClock
         private void OpenNotesFragment(NotesParams notesParam) 
         {
             var fragment = ViewFactory.GetView<INotesView>(notesParam) as NotesEditFragment;
-            ActivityNavigation.Push(fragment, "notes_edit_view", "Notes");
+            NavigationHelper.Push(fragment, "notes_edit_view", "Notes");
         }
 
         void IOnMapReadyCallback.OnMapReady(GoogleMap googleMap)

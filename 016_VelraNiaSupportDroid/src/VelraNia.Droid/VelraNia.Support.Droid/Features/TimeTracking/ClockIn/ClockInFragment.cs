@@ -10,12 +10,12 @@ using AndroidX.Core.Content;
 using Autofac;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.UI.TimeTracking.ClockIn.Views;
-using VelraNia.Support.Droid.Common;
-using VelraNia.Support.Droid.Fragments;
+using VelraNia.Mobile.Droid.Common;
+using VelraNia.Mobile.Droid.Fragments;
 using AndroidX.AppCompat.App;
 using AndroidX.Fragment.App;
 
-namespace VelraNia.Support.Droid.Features.TimeTracking.ClockInView
+namespace VelraNia.Mobile.Droid.Features.TimeTracking.ClockInView
 {
     public class ClockInModule : Module
     {

@@ -2,7 +2,7 @@ using Android.Content;
 using Android.Views.InputMethods;
 using Android.Widget;
 using AndroidX.Fragment.App;
-using VelraNia.Support.Droid.Common;
+using VelraNia.Mobile.Droid.Common;
 
 namespace VelraNia.Support.Droid.Features.TimeTracking.JobAndTask
 {

@@ -1,8 +1,8 @@
 using Autofac;
 using VelraNia.Mobile.UI.TimeTracking.TimeClock;
-using VelraNia.Support.Droid.Features.TimeClock;
+using VelraNia.Mobile.Droid.Features.TimeTracking.TimeClock;
 
-namespace VelraNia.Support.Droid.Features.TimeTracking.TimeClock
+namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeClock
 {
     public class TimeClockModule : Module
     {

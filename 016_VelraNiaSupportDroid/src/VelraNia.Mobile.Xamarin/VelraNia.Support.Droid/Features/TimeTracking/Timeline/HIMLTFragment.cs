@@ -6,13 +6,13 @@ using AndroidX.AppCompat.App;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.UI.TimeTracking.Timeline;
 using VelraNia.Mobile.Views;
-using VelraNia.Support.Droid.Common;
-using VelraNia.Support.Droid.Fragments;
-using VelraNia.Support.Droid.Navigation;
+using VelraNia.Mobile.Droid.Common;
+using VelraNia.Mobile.Droid.Fragments;
+using VelraNia.Mobile.Droid.Navigation;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 
-namespace VelraNia.Support.Droid.Features.TimeTracking.Timeline
+namespace VelraNia.Mobile.Droid.Features.TimeTracking.Timeline
 {
     public class HIMLTFragment : DrivenFragment, IHIMLTView
     {
@@ -24,8 +24,6 @@ namespace VelraNia.Support.Droid.Features.TimeTracking.Timeline
         //Subjects
         private Subject<object> _backTapSub = new Subject<object>();
 
-        [Inject]
-        public IActivityNavigation Navigation { get; set; }
 
         public IObservable<object> BackTapped => _backTapSub;
 
@@ -77,7 +75,7 @@ namespace VelraNia.Support.Droid.Features.TimeTracking.Timeline
 
         public void PopView()
         {
-            Navigation.Pop(1);
+            NavigationHelper.Pop(1);
         }
 
         public void SetBodyText(string bodyText)

@@ -5,9 +5,9 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
 using VelraNia.Mobile.UI.TimeTracking.TimeContainer.View;
-using VelraNia.Support.Droid.Common;
+using VelraNia.Mobile.Droid.Common;
 
-namespace VelraNia.Support.Droid.Features.TimeTracking.SyncIndicator
+namespace VelraNia.Mobile.Droid.Features.TimeTracking.SyncIndicator
 {
     public class SyncIndicatorFragment : Fragment
     {

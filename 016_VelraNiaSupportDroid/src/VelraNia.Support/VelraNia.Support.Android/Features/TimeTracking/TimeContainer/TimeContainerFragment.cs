@@ -12,7 +12,7 @@ using VelraNia.Mobile.UI;
 using VelraNia.Mobile.UI.TimeTracking.JobPicker;
 using VelraNia.Mobile.UI.TimeTracking.TaskPicker;
 using VelraNia.Mobile.UI.TimeTracking.TimeClock;
-using VelraNia.Support.Droid.Features.TimeTracking.SyncIndicator;
+using VelraNia.Mobile.Droid.Features.TimeTracking.SyncIndicator;
 using VelraNia.Mobile.UI.Helpers;
 using VelraNia.Mobile.UI.TimeTracking.ClockIn;
 using VelraNia.Mobile.UI.TimeTracking.ClockIn.Views;
@@ -23,28 +23,27 @@ using VelraNia.Mobile.UI.TimeTracking.Models;
 using VelraNia.Mobile.UI.TimeTracking.Permissions;
 using VelraNia.Mobile.UI.TimeTracking.TimeContainer.View;
 using VelraNia.Mobile.UI.TimeTracking.Timeline;
-using VelraNia.Support.Droid.Common;
-using VelraNia.Support.Droid.Features.JobPicker;
-using VelraNia.Support.Droid.Features.JobSearch;
-using VelraNia.Support.Droid.Features.TaskPicker;
-using VelraNia.Support.Droid.Features.TimeClock;
+using VelraNia.Mobile.Droid.Common;
+using VelraNia.Mobile.Droid.Features.JobPicker;
+using VelraNia.Mobile.Droid.Features.JobSearch;
+using VelraNia.Mobile.Droid.Features.TaskPicker;
+using VelraNia.Mobile.Droid.Features.TimeTracking.TimeClock;
 using VelraNia.Mobile.UI.TimeTracking.Help;
-using VelraNia.Support.Droid.Features.TimeTracking.ClockInView;
-using VelraNia.Support.Droid.Features.TimeTracking.NetworkLocationOff;
-using VelraNia.Support.Droid.Features.TimeTracking.Help;
-using VelraNia.Support.Droid.Features.JobDetails;
-using VelraNia.Support.Droid.Features.TimeTracking.Timeline;
-using VelraNia.Support.Droid.Fragments;
+using VelraNia.Mobile.Droid.Features.TimeTracking.ClockInView;
+using VelraNia.Mobile.Droid.Features.TimeTracking.NetworkLocationOff;
+using VelraNia.Mobile.Droid.Features.TimeTracking.Help;
+using VelraNia.Mobile.Droid.Features.JobDetails;
+using VelraNia.Mobile.Droid.Features.TimeTracking.Timeline;
+using VelraNia.Mobile.Droid.Fragments;
 using VelraNia.Mobile.UI.Views;
-using VelraNia.Support.Droid.Navigation;
+using VelraNia.Mobile.Droid.Navigation;
 using AndroidX.Fragment.App;
 
-namespace VelraNia.Support.Droid.Features.TimeTracking.TimeContainer
+namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeContainer
 {
     public class TimeContainerFragment : DrivenFragment, ITimeContainerView
     {
         [Inject] private IViewFactory ViewFactory { get; set; }
-        [Inject] private IAndroidNavigationFactory NavigationFactory { get; set; }
         [Inject] private IJobHelper JobHelper { get; set; }
         [Inject] private IDialogsFactory DialogsFactory { get; set; }
         [Inject] private INetworkStatus NetworkStatus { get; set; }
@@ -159,7 +158,7 @@ namespace VelraNia.Support.Droid.Features.TimeTracking.TimeContainer
                     });
 
             var jobPickerView = ViewFactory.GetJobTaskView<IJobPickerView, JobTaskGroup<Job>>(param) as JobPickerFragment;
-            NavigationFactory.GetNavigation()?.Push(jobPickerView, "job_picker", "Select a Job");
+            NavigationHelper.Push(jobPickerView, "job_picker", "Select a Job");
         }
 
         public void PushSyncIndicatorView(SyncStatus syncStatus, string statusText)
@@ -179,7 +178,7 @@ namespace VelraNia.Support.Droid.Features.TimeTracking.TimeContainer
         public void PushTimeLineView()
         {
             var tmView = ViewFactory.GetView<ITimelineView>() as TimelineFragment;
-            NavigationFactory.GetNavigation()?.Push(tmView, "timeline", "");
+            NavigationHelper.Push(tmView, "timeline", "");
         }
         #endregion
 
@@ -212,26 +211,26 @@ namespace VelraNia.Support.Droid.Features.TimeTracking.TimeContainer
         public void PushJobDetails(JobDetailsViewParams paramz)
         {
             var jobDetailsIndexView = ViewFactory.GetView<IJobDetailsIndexView>(paramz) as JobDetailsIndexFragment;
-            NavigationFactory.GetNavigation()?.Push(jobDetailsIndexView, "job_details", "");
+            NavigationHelper.Push(jobDetailsIndexView, "job_details", "");
         }
 
         public void PushJobSearchView(JobSearchViewParams param)
         {
             var view = ViewFactory.GetJobTaskView<IJobSearchIndexView, JobTaskGroup<Job>>(param) as JobSearchIndexFragment;
-            NavigationFactory.GetNavigation()?.Push(view, "job_search", "");
+            NavigationHelper.Push(view, "job_search", "");
         }
 
         public void PushTaskPickerView(TaskPickerParams<JobTaskGroup<TaskCode>> param)
         {
             var taskPicker = ViewFactory.GetJobTaskView<ITaskPickerView, JobTaskGroup<TaskCode>>(param) as TaskPickerFragment;
-            NavigationFactory.GetNavigation()?.Push(taskPicker, "task_picker", "Select a Task");
+            NavigationHelper.Push(taskPicker, "task_picker", "Select a Task");
         }
 
         public void PopToRoot()
         {
             Activity?.RunOnUiThread(() =>
             {
-                NavigationFactory.GetNavigation()?.PopToRoot();
+                NavigationHelper.PopToRoot();
             });
         }
 
@@ -331,13 +330,13 @@ namespace VelraNia.Support.Droid.Features.TimeTracking.TimeContainer
         public void PushPermissionPrimer(PermissionDetailsParams paramz)
         {
             var viewFragment = ViewFactory.GetView<IPermissionDetailsView>(paramz) as PermissionDetailsIndexFragment;
-            NavigationFactory.GetNavigation()?.Push(viewFragment, "permission_details", "");
+            NavigationHelper.Push(viewFragment, "permission_details", "");
         }
 
         public void PushHelpView()
         {
             var tmView = ViewFactory.GetView<IHelpView>() as HelpViewFragment;
-            NavigationFactory.GetNavigation()?.Push(tmView, "help_view", "");
+            NavigationHelper.Push(tmView, "help_view", "");
         }
 
         public void ToggleGpsPrimerViews(bool showObtaining, bool showRetry, bool showSuccess)

@@ -1,7 +1,7 @@
 using Autofac;
 using VelraNia.Mobile.UI.TimeTracking.TimeContainer.View;
 
-namespace VelraNia.Support.Droid.Features.TimeTracking.TimeContainer
+namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeContainer
 {
     public class TimeContainerModule : Module
     {
