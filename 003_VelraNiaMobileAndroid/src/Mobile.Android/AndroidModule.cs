@@ -52,7 +52,6 @@ using VelraNia.Mobile.Services.System;
 using VelraNia.Mobile.Services.TimeTampering;
 using VelraNia.Mobile.Storage;
 using VelraNia.Mobile.TimeTracking;
-using VelraNia.Mobile.TimeTracking.Permissions;
 using VelraNia.Mobile.UI;
 using VelraNia.Mobile.UI.Drivers;
 using VelraNia.Mobile.UI.Navigation;

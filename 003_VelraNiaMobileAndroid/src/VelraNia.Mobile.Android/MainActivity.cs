@@ -62,7 +62,6 @@ using VelraNia.Mobile.Services.Versioning;
 using VelraNia.Locale;
 using Java.Interop;
 using VelraNia.FeatureFlags;
-using VelraNia.Mobile.Core.Extensions;
 using VelraNia.Mobile.Domain.ApplicationMessages;
 using VelraNia.Mobile.TimeTracking;
 using VelraNia.Mobile.TimeTracking.States;

@@ -13,8 +13,8 @@ namespace VelraNia.Mobile.Droid.Features.JobPicker
     using VelraNia.Mobile.Services;
     using AndroidX.AppCompat.App;
     using VelraNia.Mobile.Droid.Helpers;
+    using VelraNia.Mobile.Droid.Common;
     using AndroidX.Activity;
-    using VelraNia.Mobile.Services.Settings;
 
     /// <summary>
     /// Job picker, based specifically on EMPLOYEE and JOB.

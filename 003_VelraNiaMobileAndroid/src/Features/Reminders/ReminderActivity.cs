@@ -4,7 +4,6 @@ using Android.Widget;
 using VelraNia.Mobile.Services;
 using AndroidX.AppCompat.App;
 using VelraNia.Mobile.Core;
-using VelraNia.Mobile.Domain.TimeTracking;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.Droid.Fragments;
 using VelraNia.Mobile.Geofencing;

@@ -8,7 +8,6 @@ using Android.Content;
 using Android.OS;
 using Android.Views.InputMethods;
 using AndroidX.RecyclerView.Widget;
-using VelraNia.Mobile.Droid.Features.GeneralComment;
 using VelraNia.Mobile.Droid.Fragments;
 using VelraNia.Mobile.Services;
 using System;

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using AndroidX.AppCompat.App;
-using VelraNia.Mobile.Droid.Models;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.UI.ViewModels;
 using Fragment = AndroidX.Fragment.App.Fragment;

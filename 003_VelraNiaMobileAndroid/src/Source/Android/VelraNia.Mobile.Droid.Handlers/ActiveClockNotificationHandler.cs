@@ -5,8 +5,6 @@ using System.Reactive.Linq;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using VelraNia.Mobile.Core.AppSettings.SettingsService;
-using VelraNia.Mobile.Core.Extensions;
 using VelraNia.Mobile.Droid.Services.ActiveClockNotification;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.Services.AppSettings;

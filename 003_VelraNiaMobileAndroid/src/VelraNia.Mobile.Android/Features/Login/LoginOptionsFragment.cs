@@ -4,8 +4,6 @@ using Android.App;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using VelraNia.Support.Droid.Tracking;
-using VelraNia.Mobile.Support.Analytics;
 using AndroidX.AppCompat.Widget;
 using View = Android.Views.View;
 using AndroidX.Core.Content;

@@ -11,7 +11,6 @@ using AndroidX.CardView.Widget;
 using AndroidX.RecyclerView.Widget;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Extensions;
-using VelraNia.Mobile.Services.Services;
 using VelraNia.Mobile.UI;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.TimeTracking.States;

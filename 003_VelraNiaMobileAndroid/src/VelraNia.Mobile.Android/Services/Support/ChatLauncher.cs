@@ -9,7 +9,6 @@ using System;
 using System.Reactive.Subjects;
 using Serilog;
 using VelraNia.Mobile.Domain.Authentication;
-using VelraNia.Mobile.Domain.Authentication.Support;
 using VelraNia.Mobile.Services.Extensions;
 using Java.Lang;
 

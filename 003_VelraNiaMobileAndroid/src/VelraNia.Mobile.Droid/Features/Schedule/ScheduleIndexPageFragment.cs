@@ -14,7 +14,6 @@ using VelraNia.Mobile.Data;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Domain.Authentication;
 using VelraNia.Mobile.Droid.Common;
-using VelraNia.Mobile.Droid.Common.Utilities;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services;

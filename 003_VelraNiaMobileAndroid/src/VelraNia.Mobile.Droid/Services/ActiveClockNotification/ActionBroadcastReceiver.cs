@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using AndroidX.Core.App;
-using VelraNia.Extensions;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.Services.Employees;
 using VelraNia.Mobile.TimeTracking;

@@ -4,7 +4,6 @@ using Android.Graphics;
 using AndroidX.Core.App;
 using AndroidX.Core.Content;
 using System;
-using VelraNia.Extensions;
 using VelraNia.Mobile.Services.Employees;
 using VelraNia.Mobile.UI;
 using Java.Lang;

@@ -6,7 +6,6 @@ using Android.Content;
 using Android.OS;
 using Android.Graphics;
 using Android.Runtime;
-using VelraNia.Extensions;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.Services.Employees;
 using VelraNia.Mobile.TimeTracking;

@@ -11,7 +11,6 @@ using Android.Gms.Location;
 using Android.Locations;
 using Autofac;
 using Serilog;
-using VelraNia.Extensions;
 using VelraNia.Mobile.Domain.GpsTrak;
 using VelraNia.Mobile.Services.Authentication;
 using VelraNia.Mobile.Services.Native;

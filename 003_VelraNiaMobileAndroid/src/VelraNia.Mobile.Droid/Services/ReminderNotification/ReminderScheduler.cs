@@ -10,10 +10,7 @@ namespace VelraNia.Mobile.Droid.Services.ReminderNotifications
 
     using AndroidX.Core.App;
 
-    using VelraNia.Mobile.Climb.Interfaces;
-    using VelraNia.Mobile.Core.Serialization;
     using VelraNia.Mobile.Domain.Authentication;
-    using VelraNia.Mobile.Domain.Configuration;
     using VelraNia.Mobile.Domain.Reminders;
     using VelraNia.Mobile.Droid.Services.Notifications;
     using VelraNia.Mobile.Services.Reminders;

@@ -13,8 +13,6 @@ using FragmentManager = AndroidX.Fragment.App.FragmentManager;
 using FragmentTransaction = AndroidX.Fragment.App.FragmentTransaction;
 using Android.Views;
 using Android.OS;
-using VelraNia.Mobile.Core.App;
-using VelraNia.Mobile.UI.ViewModels.Bases;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.Core.View;
 

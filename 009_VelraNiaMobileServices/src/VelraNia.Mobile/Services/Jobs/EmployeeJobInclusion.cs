@@ -4,6 +4,7 @@ namespace VelraNia.Mobile.Services.Jobs
     {
         All,
         Intersection,
-        Union
+        Union,
+        Active
     }
 }

@@ -4,7 +4,6 @@ using Android.Text;
 using Android.Text.Method;
 using Android.Text.Style;
 using Android.Text.Util;
-using VelraNia.Mobile.Common;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid.Common;
 using System;

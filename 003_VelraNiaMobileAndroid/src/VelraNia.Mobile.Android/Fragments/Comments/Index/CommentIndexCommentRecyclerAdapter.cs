@@ -6,8 +6,6 @@ using Android.Text.Util;
 using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
-using VelraNia.Mobile.Common;
-using VelraNia.Mobile.Common.Extensions;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.UI;

@@ -2,8 +2,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Views;
 using AndroidX.RecyclerView.Widget;
-using VelraNia.Mobile.Common;
-using VelraNia.Mobile.Common.Extensions;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid.Common;
 using System;

@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Content;
 using Android.Text;
-using VelraNia.Mobile.Common.Logging;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.Models;

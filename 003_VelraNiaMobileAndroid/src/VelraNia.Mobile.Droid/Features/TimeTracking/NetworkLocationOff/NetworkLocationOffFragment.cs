@@ -5,7 +5,6 @@ using Android.Views;
 using Android.Widget;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.Droid.Fragments;
-using VelraNia.Mobile.Exceptions;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.UI.TimeTracking.LocationOff;

@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
-using VelraNia.Mobile.Common;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.Droid.Fragments;

@@ -1,5 +1,4 @@
 using VelraNia.Locale.DateTimeLocale;
-using VelraNia.Mobile.Core.Extensions;
 using VelraNia.Mobile.UI.Models;
 using System;
 using Xamarin.Essentials;

@@ -8,7 +8,6 @@ using Android.Text;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
-using VelraNia.Mobile.Common;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.Droid.Fragments;
 using VelraNia.Mobile.UI.Attestation.Views;

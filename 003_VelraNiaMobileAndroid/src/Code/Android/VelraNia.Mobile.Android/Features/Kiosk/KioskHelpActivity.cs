@@ -8,13 +8,11 @@ using Android.Views;
 using Android.Graphics;
 using AndroidX.AppCompat.App;
 using AndroidX.AppCompat.Widget;
-using VelraNia.Mobile.Common;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.Droid.Navigation;
 using VelraNia.Mobile.Droid.Resources;
-using VelraNia.Mobile.Settings;
 using VelraNia.Mobile.UI;
 using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 

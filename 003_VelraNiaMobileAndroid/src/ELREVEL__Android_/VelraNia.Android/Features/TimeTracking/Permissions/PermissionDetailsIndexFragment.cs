@@ -25,7 +25,6 @@ using VelraNia.Mobile.Droid.Navigation;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.UI;
-using VelraNia.Mobile.UI.Presenters;
 using VelraNia.Mobile.UI.TimeTracking.Permissions;
 using VelraNia.Mobile.Views;
 using Google.Android.Material.FloatingActionButton;

@@ -14,7 +14,6 @@ using VelraNia.Mobile.UI;
 using VelraNia.Mobile.UI.TimeTracking.Attachments;
 using VelraNia.Mobile.UI.TimeTracking.Attachments.Models;
 using VelraNia.Mobile.UI.TimeTracking.Quotes;
-using VelraNia.Mobile.UI.TimeTracking.Quotes.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

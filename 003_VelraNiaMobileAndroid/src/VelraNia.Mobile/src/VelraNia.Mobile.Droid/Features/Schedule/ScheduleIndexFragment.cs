@@ -13,8 +13,6 @@ using AndroidX.ViewPager2.Widget;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.Droid.Helpers;
-using VelraNia.Mobile.Droid.Helpers.Adapters;
-using VelraNia.Mobile.Droid.Helpers.Extensions;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.Services.Employees;
 using VelraNia.Mobile.Services.Jobs;

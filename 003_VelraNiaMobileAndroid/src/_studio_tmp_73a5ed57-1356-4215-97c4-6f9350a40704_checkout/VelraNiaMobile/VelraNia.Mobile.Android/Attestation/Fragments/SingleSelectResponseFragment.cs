@@ -12,13 +12,11 @@ using AndroidX.Lifecycle;
 using AndroidX.RecyclerView.Widget;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.Droid.Fragments;
-using VelraNia.Mobile.Services.Validation;
 using VelraNia.Mobile.UI.Attestation;
 using VelraNia.Mobile.UI.Attestation.Models;
 using VelraNia.Mobile.UI.Attestation.Views;
 using VelraNia.Mobile.UI.Views;
 using Java.Lang;
-using VelraNia.Mobile.Droid.AndroidX;
 using AndroidX.Core.Content;
 
 namespace VelraNia.Mobile.Droid.Attestation

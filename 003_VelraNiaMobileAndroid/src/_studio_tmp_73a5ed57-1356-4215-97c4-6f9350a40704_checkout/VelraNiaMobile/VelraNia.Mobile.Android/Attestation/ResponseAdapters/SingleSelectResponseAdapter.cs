@@ -5,7 +5,6 @@ using System.Reactive.Subjects;
 using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
-using VelraNia.Mobile.Common;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.UI.Attestation.Models;
 

@@ -1,0 +1,6 @@
+namespace VelraNia.Mobile.Droid.Implementations
+{
+    public interface IAudioService
+    {
+    }
+}

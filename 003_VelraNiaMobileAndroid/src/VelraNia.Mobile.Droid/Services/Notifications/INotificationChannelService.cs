@@ -1,0 +1,6 @@
+namespace VelraNia.Mobile.Droid.Services.Notifications
+{
+    public interface INotificationChannelService
+    {
+    }
+}
