@@ -16,7 +16,6 @@ using VelraNia.Mobile.UI.Pickers;
 using VelraNia.Mobile.UI.Pickers.EmployeePicker;
 using VelraNia.Mobile.UI.TimeTracking.Models;
 using VelraNia.Mobile.UI.TimeTracking.Quotes;
-using Reporting;
 
 namespace VelraNia.Mobile.Droid.Features.TimeTracking
 {

@@ -105,6 +105,8 @@ namespace VelraNia.Mobile.Droid.Features.Notifications
 
         public void UpdateNotificationFlag(bool flag) => (Activity as MainActivity)?.SetNotificationState(flag);
 
+        public void NavigateToView(IView view, string tag, string title) => NavigationHelper.Push(view as DrivenFragment, tag, title);
+
         public void ShowLoading()
         {
             Activity?.RunOnUiThread(() => _progressBar.Visibility = ViewStates.Visible);

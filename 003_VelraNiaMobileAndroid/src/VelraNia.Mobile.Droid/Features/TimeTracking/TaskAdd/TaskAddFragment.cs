@@ -139,8 +139,8 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.TaskAdd
         }
 
         public void ShowCustomerPickerPlaceHolder(bool show) { }
-        public void ShowCustomerData(bool show, Customer customer) { }
+        public void ShowCustomerData(bool show, Domain.Customer customer) { }
         public void PresentCustomerPicker(Func<Task<IEnumerable<CustomerPickerItem>>> getData, Func<Task<bool>> dataRefreshed) { }
-        public void ShowEditCustomerView(Customer customer) { }
+        public void ShowEditCustomerView(Domain.Customer customer) { }
     }
 }

@@ -43,7 +43,6 @@ using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 using Square.Picasso;
-using TimeClockActivity = VelraNia.Support.Droid.Features.Activities.TimeClockActivity;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using Animation = Android.Views.Animations.Animation;

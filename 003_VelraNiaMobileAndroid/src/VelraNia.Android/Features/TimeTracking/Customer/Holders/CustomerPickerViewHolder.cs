@@ -13,7 +13,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking
             IconTextView = view.FindViewById<TextView>(Resource.Id.cell_icon_tv);
         }
 
-        public override void Bind(Customer customer , string name)
+        public override void Bind(Domain.Customer customer , string name)
         {
             NameTextView.Text = name;
 

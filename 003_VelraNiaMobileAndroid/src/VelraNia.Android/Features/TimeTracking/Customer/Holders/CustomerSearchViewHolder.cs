@@ -16,7 +16,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking
             CityTextView = view.FindViewById<TextView>(Resource.Id.companyCity);
         }
 
-        public override void Bind(Customer customer, string name)
+        public override void Bind(Domain.Customer customer, string name)
         {
             NameTextView.Text = name;
             if (customer.Type == CustomerType.Person)

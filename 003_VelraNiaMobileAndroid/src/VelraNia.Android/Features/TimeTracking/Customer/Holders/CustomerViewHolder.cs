@@ -12,6 +12,6 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking
 
         protected CustomerViewHolder(View view) : base(view) { }
 
-        public abstract void Bind(Customer customer, string name);
+        public abstract void Bind(Domain.Customer customer, string name);
     }
 }
