@@ -51,6 +51,7 @@ using VelraNia.Mobile.Droid.Features.TimeSheets;
 using VelraNia.Mobile.Droid.Features.WhosWorkingNow;
 using VelraNia.Mobile.Droid.Features.TimeTracking.TimeContainer;
 using VelraNia.Mobile.Droid.Navigation;
+using VelraNia.Support.Droid.Navigation;
 using VelraNia.Mobile.FileResolution;
 using VelraNia.Mobile.Storage;
 using FFImageLoading;
@@ -88,6 +89,7 @@ namespace VelraNia.Mobile.Droid
         ScreenOrientation= ScreenOrientation.Portrait)]
     public class MainActivity : AppCompatActivity,
         IDialogs,
+        IActivityNavigation,
         NavigationView.IOnNavigationItemSelectedListener,
         FragmentManager.IOnBackStackChangedListener
     {
@@ -1519,6 +1521,12 @@ namespace VelraNia.Mobile.Droid
                 HandleBackNav();
             }));
         }
+
+        void IActivityNavigation.Push(AndroidX.Fragment.App.Fragment fragment, string tag, string title) => NavigationHelper.Push(fragment, tag, title, this);
+
+        void IActivityNavigation.Pop(int count) => NavigationHelper.Pop(count, true, this);
+
+        void IActivityNavigation.PopToRoot() => NavigationHelper.PopToRoot(false, this);
         
         public void RestoreToolbar()
         {
