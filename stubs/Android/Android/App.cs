@@ -359,6 +359,84 @@ namespace Android.App
 		public ProgressDialog(Context context) : base(context) { }
 	}
 
+	/// <summary>Keeps the date it shows (month from 0, as on a device); PickDate sets one, runs the handler and closes.</summary>
+	public class DatePickerDialog : AlertDialog
+	{
+		private readonly EventHandler<DateSetEventArgs> _callBack;
+
+		public DatePickerDialog(Context context, EventHandler<DateSetEventArgs> callBack, int year, int monthOfYear, int dayOfMonth) : base(context)
+		{
+			_callBack = callBack;
+			Year = year;
+			MonthOfYear = monthOfYear;
+			DayOfMonth = dayOfMonth;
+		}
+
+		public int Year { get; private set; }
+		public int MonthOfYear { get; private set; }
+		public int DayOfMonth { get; private set; }
+
+		public void PickDate(int year, int monthOfYear, int dayOfMonth)
+		{
+			Year = year;
+			MonthOfYear = monthOfYear;
+			DayOfMonth = dayOfMonth;
+			_callBack?.Invoke(this, new DateSetEventArgs(year, monthOfYear, dayOfMonth));
+			Dismiss();
+		}
+
+		public class DateSetEventArgs : EventArgs
+		{
+			public DateSetEventArgs(int year, int monthOfYear, int dayOfMonth)
+			{
+				Year = year;
+				MonthOfYear = monthOfYear;
+				DayOfMonth = dayOfMonth;
+			}
+
+			public int Year { get; }
+			public int MonthOfYear { get; }
+			public int DayOfMonth { get; }
+			public DateTime Date => new DateTime(Year, MonthOfYear + 1, DayOfMonth);
+		}
+	}
+
+	/// <summary>Keeps the time it shows; PickTime sets one, runs the handler and closes.</summary>
+	public class TimePickerDialog : AlertDialog
+	{
+		private readonly EventHandler<TimeSetEventArgs> _callBack;
+
+		public TimePickerDialog(Context context, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView) : base(context)
+		{
+			_callBack = callBack;
+			HourOfDay = hourOfDay;
+			Minute = minute;
+		}
+
+		public int HourOfDay { get; private set; }
+		public int Minute { get; private set; }
+
+		public void PickTime(int hourOfDay, int minute)
+		{
+			HourOfDay = hourOfDay;
+			Minute = minute;
+			_callBack?.Invoke(this, new TimeSetEventArgs(hourOfDay, minute));
+			Dismiss();
+		}
+
+		public class TimeSetEventArgs : EventArgs
+		{
+			public TimeSetEventArgs(int hourOfDay, int minute)
+			{
+				HourOfDay = hourOfDay;
+				Minute = minute;
+			}
+
+			public int HourOfDay { get; }
+			public int Minute { get; }
+		}
+	}
+
 	public enum StartCommandResult
 	{
 		NotSticky = 2,

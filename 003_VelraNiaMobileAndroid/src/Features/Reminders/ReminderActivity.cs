@@ -9,7 +9,6 @@ using VelraNia.Mobile.Droid.Fragments;
 using VelraNia.Mobile.Geofencing;
 using VelraNia.Mobile.UI.Navigation;
 using VelraNia.Mobile.Views;
-using WebApi.TimeTracking;
 using VelraNia.Mobile.UI;
 using VelraNia.Mobile.Droid.Helpers;
 using VelraNia.Mobile.Droid.Navigation;

@@ -107,6 +107,16 @@ namespace VelraNia.Mobile.Droid.Common
             return progress;
         }
 
+        public static DatePickerDialog PickDate(Context context, DateTime date, Action<DateTime> onDatePicked)
+        {
+            return new DatePickerDialog(context, (s, e) => onDatePicked?.Invoke(e.Date), date.Year, date.Month - 1, date.Day);
+        }
+
+        public static TimePickerDialog PickTime(Context context, TimeSpan time, Action<TimeSpan> onTimePicked)
+        {
+            return new TimePickerDialog(context, (s, e) => onTimePicked?.Invoke(new TimeSpan(e.HourOfDay, e.Minute, 0)), time.Hours, time.Minutes, false);
+        }
+
         public static AlertDialog IconActionSheet(Context context, string titleText, params ActionSheetItem[] actions)
         {
             return IconActionSheet(context, titleText, (IEnumerable<ActionSheetItem>)actions);

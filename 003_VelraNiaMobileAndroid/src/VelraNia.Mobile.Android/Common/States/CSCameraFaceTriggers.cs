@@ -1,0 +1,9 @@
+namespace VelraNia.Mobile.Droid.Common
+{
+    public enum CSCameraFaceTriggers
+    {
+        FaceDetected,
+        NoFaceDetected,
+        TimerComplete
+    }
+}
