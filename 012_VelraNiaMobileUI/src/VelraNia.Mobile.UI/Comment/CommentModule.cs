@@ -84,7 +84,7 @@ namespace VelraNia.Mobile.UI.Comments
                 var employeeService = ctx.Resolve<IEmployeeService>();
                 var domainMapper = ctx.Resolve<IDomainMapper<Domain.Attachment, AttachmentModel>>();
 
-                if (!newAttachments.AssociationType.Equals(CommentAssociationType.Jobs))
+                if (!newAttachments.AssociationType.Equals(CommentAssociationType.Job))
                 {
                     jobService = null;
                 }

@@ -145,7 +145,7 @@ namespace VelraNia.Mobile.UI.Customers
         {
             View?.OnError(errorMessage);
             View?.HideProgress();
-            _reportingService.HandledException(ex, null);
+            _reportingService.HandledException(ex);
         }
 
         private void OnContactNameTextChanged(string text)

@@ -309,7 +309,7 @@ namespace VelraNia.Mobile.UI.Drivers
 
         private void OnCallbackError(Exception ex, IView view)
         {
-            _reportingService.HandledException(ex, null);
+            _reportingService.HandledException(ex);
             view.OnError(LocalizedStrings.SorryAnErrorOccurred);
         }
     }

@@ -175,7 +175,7 @@ namespace VelraNia.Mobile.UI.Drivers
                     {
                         _cachedBt = new BehaviorTrigger
                         {
-                            BehaviorState = BehaviorState.NotTracking,
+                            BehaviorState = (int)BehaviorState.NotTracking,
                             DelayMilliseconds = (long)TimeSpan.FromHours(8).TotalMilliseconds,
                             Enabled = true,
                         };

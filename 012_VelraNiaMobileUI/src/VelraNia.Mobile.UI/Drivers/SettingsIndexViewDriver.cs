@@ -87,8 +87,7 @@ namespace VelraNia.Mobile.Drivers
 				var formattedString = lastSyncTime == default(DateTime)
 					? LocalizedStrings.NA
 					: new CSDateTimeLocale(lastSyncTimeDt,
-						@dateTimeFormat: authUser?.Employee.DateTimeFormat ?? CSDateTimeFormat.MMdd,
-						setTime: false, setDate: false).FormattedAs(dtFormat);
+						authUser?.Employee.DateTimeFormat ?? CSDateTimeFormat.MDY).FormattedAs(dtFormat);
 
 				if (unsyncedClockEventsCount > 0)
 				{

@@ -80,7 +80,7 @@ namespace VelraNia.Mobile.UI.Helpers
             if (!user.IsAuthenticated)
             {
                 var exception = new Exception("User is not authenticated");
-                _reportingService.HandledException(exception, null);
+                _reportingService.HandledException(exception);
 
                 return items;
             }
@@ -421,7 +421,7 @@ namespace VelraNia.Mobile.UI.Helpers
             if (!_getUser().IsAuthenticated)
             {
                 var exception = new Exception("User is not authenticated");
-                _reportingService.HandledException(exception, null);
+                _reportingService.HandledException(exception);
 
                 return items;
             }
@@ -506,7 +506,7 @@ namespace VelraNia.Mobile.UI.Helpers
             if (!_getUser().IsAuthenticated)
             {
                 var exception = new Exception("User is not authenticated");
-                _reportingService.HandledException(exception, null);
+                _reportingService.HandledException(exception);
 
                 return items;
             }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using VelraNia.Mobile.Domain;
+using VelraNia.Mobile.Models;
 
 namespace VelraNia.Mobile.UI.Extensions
 {
@@ -10,7 +11,7 @@ namespace VelraNia.Mobile.UI.Extensions
             var dict = new Dictionary<int, string>
             {
                 {(int)InvoiceStatusType.AwaitingPayment, LocalizedStrings.AwaitingPayment},
-                {(int)InvoiceStatusType.BadDept, LocalizedStrings.BadDebt},
+                {(int)InvoiceStatusType.BadDebt, LocalizedStrings.BadDebt},
                 {(int)InvoiceStatusType.Canceled, LocalizedStrings.Canceled},
                 {(int)InvoiceStatusType.Draft, LocalizedStrings.Draft},
                 {(int)InvoiceStatusType.Paid, LocalizedStrings.Paid},

@@ -6,6 +6,7 @@ namespace VelraNia.Mobile.Services.Support
     {
         bool OpenSupportPhoneCall();
         bool OpenSupportEmail();
+        bool OpenSupportChat();
         IChatLauncher GetChatLauncher();
     }
 }

@@ -217,7 +217,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.JobAdd
                     }
                 }
 
-                await _jobService.SaveJob(job);
+                _jobService.SaveJob(job);
                            
                 if(_viewParams.Job != null && _viewParams.Job.LocalCustomerId != job.LocalCustomerId)
                 {

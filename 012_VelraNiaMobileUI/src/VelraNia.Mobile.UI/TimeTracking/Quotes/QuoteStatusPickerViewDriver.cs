@@ -21,6 +21,16 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
         readonly Func<User> _getUser;
         readonly ReadOnlyCollection<QuoteStatusType> _quoteStatuses;
 
+        public QuoteStatusPickerViewDriver(IQuotesStatusPickerView view, QuoteStatusPickerParam param, Func<User> getUser, IViewFactory viewFactory)
+        {
+            _param = param;
+            _quote = param.Quote;
+            _getUser = getUser;
+            _viewFactory = viewFactory;
+            _quoteStatuses = new ReadOnlyCollection<QuoteStatusType>((QuoteStatusType[])Enum.GetValues(typeof(QuoteStatusType)));
+
+            SetView(view);
+        }
 
         protected override void OnViewReady(IQuotesStatusPickerView view)
         {

@@ -52,6 +52,11 @@ namespace VelraNia.Mobile.Extensions
             return string.IsNullOrEmpty(value) ? value : char.ToUpper(value[0]) + value.Substring(1);
         }
 
+        public static bool IsLongerThan(this string value, int length)
+        {
+            return value != null && value.Length > length;
+        }
+
         public static bool IsValidEmail(this string value)
         {
             return !string.IsNullOrWhiteSpace(value) && EmailRegex.IsMatch(value);

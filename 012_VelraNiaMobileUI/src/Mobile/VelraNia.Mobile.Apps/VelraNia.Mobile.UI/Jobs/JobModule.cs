@@ -51,9 +51,9 @@ namespace VelraNia.Mobile.UI.Jobs
                     => new JobDetailsIndexViewDriver(
                     view: ctx.Resolve<IJobDetailsIndexView>(),
                     viewParams: paramz.TypedAs<JobDetailsViewParams>(),
-                    reportingService: ctx.Resolve<IReportingService>(),
-                    navigateService: ctx.Resolve<INavigationService>(),
-                    user: ctx.Resolve<Func<Domain.Authentication.User>>(),
+                    reporting: ctx.Resolve<IReportingService>(),
+                    navigationService: ctx.Resolve<INavigationService>(),
+                    getUser: ctx.Resolve<Func<Domain.Authentication.User>>(),
 
                     timeClock: ctx.Resolve<ITimeClock>(),
 
@@ -65,11 +65,11 @@ namespace VelraNia.Mobile.UI.Jobs
                     commentService: ctx.Resolve<ICommentService>(),
                     networkStatus: ctx.Resolve<INetworkStatus>(),
                     attachmentService: ctx.Resolve<IAttachmentServiceV2>(),
-                    communicationSettingsTabService: ctx.Resolve<ICommunicationTabService>(),
+                    communicationTabService: ctx.Resolve<ICommunicationTabService>(),
                     customerService: ctx.Resolve<ICustomerService>(),
                     synchronizer: ctx.Resolve<ISynchronizer>(),
-                    factory: ctx.Resolve<IViewFactory>(),
-                    pushObjectEventNotification: ctx.Resolve<IPushObjectEventNotification>()
+                    viewFactory: ctx.Resolve<IViewFactory>(),
+                    pushObjectEventObservable: ctx.Resolve<IPushObjectEventNotification>()
                 )).As<ViewDriver<IJobDetailsIndexView>>().ExternallyOwned();
 
             builder.Register((ctx, paramz) => new JobAddViewDriver(
@@ -79,13 +79,13 @@ namespace VelraNia.Mobile.UI.Jobs
                 pickerHelper: ctx.Resolve<IPickerHelper>(),
                 synchronizer: ctx.Resolve<ISynchronizer>(),
                 customerService: ctx.Resolve<ICustomerService>(),
-                reportingService: ctx.Resolve<IReportingService>(),
+                reporting: ctx.Resolve<IReportingService>(),
                 recentActivityService: ctx.Resolve<IRecentActivityService>(),
                 viewParams: paramz.TypedAs<JobTaskAddViewParam>(),
                 user: ctx.Resolve<Func<Domain.Authentication.User>>(),
                 employeeService: ctx.Resolve<IEmployeeService>(),
                 quoteService: ctx.Resolve<IQuoteService>(),
-                domainMapper: ctx.Resolve<IDomainMapper<Domain.Job, Models.JobModel>>())).As<ViewDriver<IJobAddView>>().ExternallyOwned();
+                jobDomainMapper: ctx.Resolve<IDomainMapper<Domain.Job, Mobile.Models.JobModel>>())).As<ViewDriver<IJobAddView>>().ExternallyOwned();
 
             builder.Register(ctx => new GeofenceInfoViewDriver(
                 view: ctx.Resolve<IGeofenceInfoView>())

@@ -113,9 +113,9 @@ namespace VelraNia.Mobile.UI.Attestation.Drivers {
 				View?.OnCancelConfirmation(
 					title: LocalizedStrings.DiscardResponses,
 					message: LocalizedStrings.YouWillStayClockedInAndYourResponsesWillNotBeSaved,
-					cancelButtonTitle: LocalizedStrings.Discard,
-					okButtonTitle: LocalizedStrings.KeepResponding,
-					onResult: (shouldDiscard, error) => {
+					confirm: LocalizedStrings.Discard,
+					cancel: LocalizedStrings.KeepResponding,
+					onSelection: (shouldDiscard, error) => {
 						if (error != null) {
 							ShowAndReportError(error);
 							return;
@@ -131,9 +131,9 @@ namespace VelraNia.Mobile.UI.Attestation.Drivers {
 
 		void OnDisclaimerTapped(object sender) {
 			View?.ShowDisclaimer(
-				Title: LocalizedStrings.WhyAmISeeingThisQuestion,
-				Description: LocalizedStrings.YourCompanyCanSpecifyIfTheyWantToAskQuestionsBeforeClockingOutForEmployeesBasedOnTheirDepartmentLocationOrJob,
-				Instructions: LocalizedStrings.YouMustProvideAnAnswerBeforeYouCanClockOutYouCanStopTheClockOutProcessBySelectingCancel
+				title: LocalizedStrings.WhyAmISeeingThisQuestion,
+				description: LocalizedStrings.YourCompanyCanSpecifyIfTheyWantToAskQuestionsBeforeClockingOutForEmployeesBasedOnTheirDepartmentLocationOrJob,
+				instructions: LocalizedStrings.YouMustProvideAnAnswerBeforeYouCanClockOutYouCanStopTheClockOutProcessBySelectingCancel
 				);
 		}
 
@@ -144,7 +144,7 @@ namespace VelraNia.Mobile.UI.Attestation.Drivers {
 			UserResponse newResponse;
 			_responsesByQuestionId.TryGetValue(nextQuestion.Id, out newResponse);
 
-			var questionViewParams = new QuestionViewParams(nextQuestion, newResponse, selfObserver: this);
+			var questionViewParams = new QuestionViewParams(nextQuestion, newResponse, observer: this);
 			var nextQuestionView = _viewFactory.GetView<IQuestionView>(questionViewParams);
 			containerView.PushQuestionView(nextQuestionView);
 
@@ -244,7 +244,7 @@ namespace VelraNia.Mobile.UI.Attestation.Drivers {
 		}
 
 		void ShowAndReportError(Exception ex) {
-			_reportingService.HandledException(ex, null);
+			_reportingService.HandledException(ex);
 			View.OnError(LocalizedStrings.SorryButAnErrorHasOccurred);
 		}
 

@@ -8,7 +8,7 @@ namespace VelraNia.Mobile.UI.Quotes.LineItem
 
         public bool BrandNew { get; set; }
 
-        public QuoteLineItemAddEditViewParam(QuoteLineItem quoteLineItem, bool brandNew)
+        public QuoteLineItemAddEditViewParam(QuoteLineItem quoteLineItem, bool brandNew = false)
         {
             QuoteLineItem = quoteLineItem;
             BrandNew = brandNew;

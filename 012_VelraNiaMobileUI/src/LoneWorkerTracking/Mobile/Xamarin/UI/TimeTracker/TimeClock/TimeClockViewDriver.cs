@@ -638,7 +638,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.TimeClock
             catch (Exception ex)
             {
                 View?.OnError(LocalizedStrings.SorryButAnErrorHasOccurred);
-                _reportingService.HandledException(ex, null);
+                _reportingService.HandledException(ex);
             }
 
             View?.HideLoadingDialog();
