@@ -22,7 +22,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
         public int LocalQuoteId { get; set; }
         public int SelectedTabId { get; set; }
 
-        public QuoteDetailsViewParam(int localQuoteId, int selectedTabId)
+        public QuoteDetailsViewParam(int localQuoteId, int selectedTabId = 0)
         {
             LocalQuoteId = localQuoteId;
             SelectedTabId = selectedTabId;

@@ -410,7 +410,7 @@ namespace VelraNia.Mobile.UI.Customers
             if (_customerParamz.CustomerId.HasValue)
             {
                 following = await _commentService.CheckIfEntityFollowerExists(CommentAssociationType.Customer,
-                    _customerParamz.CustomerId.Value, employeeId: _user.EmployeeId);
+                    _customerParamz.CustomerId.Value, null, employeeId: _user.EmployeeId);
             }
 
             View?.UpdateFollowText(following ?
@@ -424,12 +424,8 @@ namespace VelraNia.Mobile.UI.Customers
             {
                 var commentsParam = new CommentEntityParams(
                     CommentAssociationType.Customer,
-                    entityId: _customerParamz.CustomerId.Value,
-                    entityLocalId: null,
-                    commentToScrollTo: _customerParamz.CommentId,
-                    localCustomerId: _customerParamz.LocalCustomerId,
-                    localContactId: null,
-                    localJobId: null);
+                    id: _customerParamz.CustomerId.Value,
+                    commentId: _customerParamz.CommentId);
 
                 var jobParams = new JobEntityParams((jobPickerItem) =>
                 {
@@ -504,7 +500,7 @@ namespace VelraNia.Mobile.UI.Customers
                 View?.ShowLoading();
 
                 // Clock in with that job
-                await _timeClock.ClockIn(_user.EmployeeId, _job, _task, (int)ClockCaptureReason.Normal);
+                await _timeClock.ClockIn(_user.EmployeeId, _job, _task, CSClockEventType.Mobile);
 
                 View?.HideLoading();
                 View?.PopToRoot();
@@ -567,13 +563,13 @@ namespace VelraNia.Mobile.UI.Customers
                 try
                 {
                     var following = await _commentService.CheckIfEntityFollowerExists(CommentAssociationType.Customer,
-                        _customerParamz.CustomerId.Value, employeeId: _user.EmployeeId);
+                        _customerParamz.CustomerId.Value, null, employeeId: _user.EmployeeId);
 
                     if (!following)
                     {
                         if (await _commentService.AddFollowerToEntity(
                         CommentAssociationType.Customer,
-                        _customerParamz.CustomerId.Value,
+                        _customerParamz.CustomerId.Value, null,
                         employeeId: _user.EmployeeId))
                             return (true, false);
                         else
@@ -583,7 +579,7 @@ namespace VelraNia.Mobile.UI.Customers
                     {
                         if (await _commentService.DeleteFollowerFromEntity(
                             CommentAssociationType.Customer,
-                            _customerParamz.CustomerId.Value,
+                            _customerParamz.CustomerId.Value, null,
                             employeeId: _user.EmployeeId) == false)
                             return (true, true);
                         else
