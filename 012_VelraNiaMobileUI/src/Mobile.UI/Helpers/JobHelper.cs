@@ -88,12 +88,11 @@ namespace VelraNia.Mobile.UI.Helpers
                         if(coordinates != null && !coordinates.HasError)
                         {
                             return (await _jobService.GetNearbyJobsForEmployee(
-                                    employeeId: empId,
-                                    latitude: coordinates.Latitude,
-                                    longitude: coordinates.Longitude,
-                                    threshold: userJobDistance,
-                                    maxCount: nearbyJobsSettings.MaxCount,
-                                    jobs: allJobList)).Select(a => a.Job);
+                                    empId,
+                                    coordinates.Latitude,
+                                    coordinates.Longitude,
+                                    userJobDistance,
+                                    nearbyJobsSettings.MaxCount)).Select(a => a.job);
                         }
                         return Enumerable.Empty<Job>();
                     });

@@ -8,6 +8,12 @@ namespace VelraNia.Mobile.UI.Pickers.EmployeePicker
     {
         public Employee Employee { get; }
 
+        public EmployeePickerItem(Employee employee, PickerSectionType sectionType)
+        {
+            Employee = employee;
+            SectionType = sectionType;
+        }
+
         bool ISearchable<EmployeePickerItem>.IsMatch(string searchTerm) =>
             Employee.FullName.Contains(searchTerm, StringComparison.OrdinalIgnoreCase);
 
