@@ -24,6 +24,8 @@ namespace VelraNia.Mobile.Domain
 
     public byte SignupStep { get; set; }
 
+    public bool JobStagesEnabled { get; set; }
+
     [Ignore]
     public List<JobStage> JobStages { get; set; } = new List<JobStage>();
 

@@ -49,7 +49,7 @@ namespace VelraNia.Mobile.Data
                 TaskId = source.TaskId ?? 0,
                 TaskName = source.TaskName,
                 ActingEmployeeId = source.ActingEmployeeId,
-                EventType = source.EventType
+                EventType = (byte)source.EventType
             };
 
             if (source.Breaks != null && source.Breaks.Any())
@@ -80,11 +80,11 @@ namespace VelraNia.Mobile.Data
             {
                 clockEvent.Locations = source.Locations.Select(x => new ClockEventLocation()
                 {
-                    Accuracy = x.Accuracy,
+                    Accuracy = (double)x.Accuracy,
                     ClockEventId = x.ClockEventId,
                     EmployeeId = x.EmployeeId,
-                    Latitude = x.Latitude,
-                    Longitude = x.Longitude,
+                    Latitude = (double)x.Latitude,
+                    Longitude = (double)x.Longitude,
                     TimeStamp = x.TimeStamp
                 }).ToList();
             }
@@ -135,7 +135,7 @@ namespace VelraNia.Mobile.Data
                 TaskId = source.TaskId ?? 0,
                 TaskName = source.TaskName,
                 ActingEmployeeId = source.ActingEmployeeId,
-                EventType = source.EventType
+                EventType = (byte)source.EventType
             };
 
             if (source.Breaks != null && source.Breaks.Any())
@@ -166,11 +166,11 @@ namespace VelraNia.Mobile.Data
             {
                 clockEvent.Locations = source.Locations.Select(x => new ClockEventLocation()
                 {
-                    Accuracy = x.Accuracy,
+                    Accuracy = (double)x.Accuracy,
                     ClockEventId = x.ClockEventId,
                     EmployeeId = x.EmployeeId,
-                    Latitude = x.Latitude,
-                    Longitude = x.Longitude,
+                    Latitude = (double)x.Latitude,
+                    Longitude = (double)x.Longitude,
                     TimeStamp = new DateTime(x.TimeStamp.Ticks, DateTimeKind.Utc)
                 }).ToList();
             }
@@ -195,7 +195,7 @@ namespace VelraNia.Mobile.Data
                 EmployeeColor = source.EmployeeColor,
                 EmployeeId = source.EmployeeId,
                 EmployeeName = source.EmployeeName,
-                EventType = source.EventType,
+                EventType = (byte)source.EventType,
                 JobId = source.JobId ?? 0,
                 JobName = source.JobName,
                 Minutes = source.Minutes,
@@ -238,7 +238,7 @@ namespace VelraNia.Mobile.Data
                 {
                     var vm = new ClockEventBreakModel()
                     {
-                        BreakType = x.BreakType,
+                        BreakType = (byte)x.BreakType,
                         ClockEventBreakId = x.ClockEventBreakId,
                         ClockEventId = x.ClockEventId,
                         End = x.End == null ? default(DateTimeOffset) : (DateTimeOffset)x.End,
@@ -297,9 +297,9 @@ namespace VelraNia.Mobile.Data
             {
                 clockEventModel.Locations = source.Locations.Select(x => new GpsTrakLocationModel(format)
                 {
-                    Accuracy = x.Accuracy,
-                    Latitude = x.Latitude,
-                    Longitude = x.Longitude,
+                    Accuracy = (double)x.Accuracy,
+                    Latitude = (double)x.Latitude,
+                    Longitude = (double)x.Longitude,
                     UtcTimeStamp = DateTime.SpecifyKind(x.TimeStamp, DateTimeKind.Utc),
                     MarkerColor = source.EmployeeColor
                 }).ToList();
@@ -438,7 +438,7 @@ namespace VelraNia.Mobile.Data
                 DateTimeFormatInt = (int)model.DateTimeFormat,
                 Color = model.Color,
                 KioskPin = model.KioskPin,
-                Role = (CSRole)(int)model.Role,
+                Role = (byte)(int)model.Role,
                 CompanyName = model.CompanyName,
                 CompanyId = model.CompanyId,
                 IsActive = model.IsActive,
@@ -597,7 +597,7 @@ namespace VelraNia.Mobile.Data
                 HoursTotal = torm.HoursTotal,
                 Response = torm.Response,
                 Start = torm.Start,
-                Status = torm.Status,
+                Status = (UI.Models.CSTimeOffRequestStatus)(int)torm.Status,
                 TimeOffPolicyId = torm.TimeOffPolicyId,
                 TimeOffRequestId = torm.TimeOffRequestId,
                 Policy = ModelMappings.ToTimeOffPolicyUIModel(torm.Policy),
@@ -1060,7 +1060,7 @@ namespace VelraNia.Mobile.Data
                 HoursTotal = request.HoursTotal,
                 Response = request.Response,
                 Start = request.Start,
-                Status = request.Status,
+                Status = (UI.Models.CSTimeOffRequestStatus)(int)request.Status,
                 TimeOffPolicyId = request.TimeOffPolicyId,
                 TimeOffRequestId = request.TimeOffRequestId,
                 TimeOffDays = request.TimeOffDays.ToTimeOffRequestDayUIModel(),
@@ -1157,7 +1157,7 @@ namespace VelraNia.Mobile.Data
             }
             return new UI.Models.TimeOffPolicy
             {
-                AccrualMethod = timeOffPolicyModel.AccrualMethod,
+                AccrualMethod = (UI.Models.CSTimeOffAccrualMethod)(int)timeOffPolicyModel.AccrualMethod,
                 AnnualAccrualHours = timeOffPolicyModel.AccrualHours ?? 0,
                 CompanyId = timeOffPolicyModel.CompanyId,
                 DateCreated = timeOffPolicyModel.DateCreated,
@@ -1165,7 +1165,7 @@ namespace VelraNia.Mobile.Data
                 MaxCarryoverHours = timeOffPolicyModel.MaxCarryoverHours ?? 0,
                 PolicyName = timeOffPolicyModel.PolicyName,
                 TimeOffPolicyId = timeOffPolicyModel.TimeOffPolicyId,
-                Type = timeOffPolicyModel.Type,
+                Type = (UI.Models.CSTimeOffPolicyType)(int)timeOffPolicyModel.Type,
                 WaitingPeriodDays = timeOffPolicyModel.WaitingPeriodDays ?? 0,
                 UnlimitedPto = timeOffPolicyModel.AccrualHours == null
             };

@@ -54,7 +54,13 @@ namespace VelraNia.Mobile.Domain.GpsTrak
             NotPermitted = 1,
             NotEnabled = 2,
             NotAvailable = 3,
-            MockLocationDetected = 4
+            MockLocationDetected = 4,
+            Error = 5,
+            FromCache = 6,
+            NotCollected = 7,
+            Invalid = 8,
+            Valid = Ok,
+            Unavailable = NotAvailable
         }
     }
 }
