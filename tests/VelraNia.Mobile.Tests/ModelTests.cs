@@ -106,8 +106,8 @@ namespace VelraNia.Mobile.Tests
         [Fact]
         public void ClockEventValidatorChecksEventType()
         {
-            Assert.True(new ClockEventModelValidator().Validate(new ClockEventModel { EventType = 3 }).IsValid);
-            Assert.False(new ClockEventModelValidator().Validate(new ClockEventModel { EventType = 4 }).IsValid);
+            Assert.True(new ClockEventModelValidator().Validate(new Models.ClockEventModel { EventType = 3 }).IsValid);
+            Assert.False(new ClockEventModelValidator().Validate(new Models.ClockEventModel { EventType = 4 }).IsValid);
         }
 
         [Fact]
