@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ApiVelrania = VelraNia.Mobile.Models;
 
-namespace VelraNia.Mobile
+namespace VelraNia.Mobile.UI.Models
 {
     public class ClockEventModel : Status
     {

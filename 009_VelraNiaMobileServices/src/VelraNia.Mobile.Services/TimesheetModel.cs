@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using VelraNia.Mobile.UI.Models;
 
-namespace VelraNia.Mobile
+namespace VelraNia.Mobile.UI.Models
 {
     public class TimeSheetModel
     {

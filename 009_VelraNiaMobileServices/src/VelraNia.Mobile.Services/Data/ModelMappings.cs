@@ -187,9 +187,9 @@ namespace VelraNia.Mobile.Data
         /// </summary>
         /// <param name="source"></param>
         /// <returns></returns>
-        public static ClockEventModel ToClockEventModel(this Models.ClockEventModel source, CSDateTimeFormat format)
+        public static UI.Models.ClockEventModel ToClockEventModel(this Models.ClockEventModel source, CSDateTimeFormat format)
         {
-            var clockEventModel = new ClockEventModel
+            var clockEventModel = new UI.Models.ClockEventModel
             {
                 ClockEventId = source.ClockEventId,
                 EmployeeColor = source.EmployeeColor,
@@ -545,14 +545,14 @@ namespace VelraNia.Mobile.Data
         /// </summary>
         /// <param name="source"></param>
         /// <returns></returns>
-        public static TimeSheetModel ToTimeSheetModel(this Mobile.Models.TimeSheetModel source, CSDateTimeFormat format)
+        public static UI.Models.TimeSheetModel ToTimeSheetModel(this Mobile.Models.TimeSheetModel source, CSDateTimeFormat format)
         {
             if (source == null)
             {
                 return null;
             }
 
-            var model = new TimeSheetModel
+            var model = new UI.Models.TimeSheetModel
             {
                 End = source.End,
                 Start = source.Start,
