@@ -1,9 +1,7 @@
 using Autofac;
 using System;
 using VelraNia.Mobile.Domain;
-using VelraNia.Mobile.Domain.Attachments;
 using VelraNia.Mobile.Domain.Jobs;
-using VelraNia.Mobile.Domain.Registration;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services;
