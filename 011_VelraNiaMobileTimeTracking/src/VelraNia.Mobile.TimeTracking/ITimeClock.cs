@@ -41,7 +41,8 @@ namespace VelraNia.Mobile.TimeTracking
         GeofenceNotification,
         ClockedInChange,
         ClockedOutChange,
-        OnBreakChange
+        OnBreakChange,
+        TimeAdjusted
     }
 
     /// <summary>

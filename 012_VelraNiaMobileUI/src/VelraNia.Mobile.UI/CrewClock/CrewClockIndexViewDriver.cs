@@ -600,7 +600,7 @@ namespace VelraNia.Mobile.UI.CrewClock
                 var index = 0;
                 CrewHeaderSubsList = histories.Select(x =>
                 {
-                    var name = string.Format(LocalizedStrings.CrewFromDate, x.GetDateTimeString());
+                    var name = string.Format(LocalizedStrings.CrewFromDate, x.GetDateTimeString(_employeeService.User.DateTimeFormat));
                     return new CrewHeaderSubjects()
                     {
                         IsSelectedSub = new BehaviorSubject<bool>(false),

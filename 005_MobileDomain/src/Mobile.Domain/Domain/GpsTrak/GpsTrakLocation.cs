@@ -60,7 +60,8 @@ namespace VelraNia.Mobile.Domain.GpsTrak
             NotCollected = 7,
             Invalid = 8,
             Valid = Ok,
-            Unavailable = NotAvailable
+            Unavailable = NotAvailable,
+            BadHardware = NotAvailable
         }
     }
 }

@@ -4,6 +4,7 @@ using VelraNia.Mobile.FileResolution;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services.Attachments;
+using AttachmentExceptions = VelraNia.Mobile.Services.Attachments.AttachmentExceptions;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.Services.Employees;
 using VelraNia.Mobile.Services.Mapping;
@@ -243,7 +244,7 @@ namespace VelraNia.Mobile.UI.CrewClock
 
         private void OnAttachmentTapped(AttachmentModel attachmentModel)
         {
-            var attachmentsDetailsParams = new AttachmentDetailsParams(attachmentModel, AttachmentSourceType.CrewAttachment, isDeleted: isDeleted =>
+            var attachmentsDetailsParams = new AttachmentDetailsParams(attachmentModel, AttachmentSourceType.CrewAttachment, attachmentDeleted: isDeleted =>
             {
                 if (isDeleted)
                 {
@@ -277,7 +278,7 @@ namespace VelraNia.Mobile.UI.CrewClock
             {
                 View.ShowLoading(LocalizedStrings.ClockingIn);
 
-                await _timeClock.ClockIn(_selectedEmp, _chosenJob, _chosenTask, ClockEventFlags.Sync_InProgress, _notes, null, _attachments, _employeeService.User.EmployeeId);
+                await _timeClock.ClockIn(_selectedEmp, _chosenJob, _chosenTask, CSClockEventType.Crew, _notes, null, _attachments, _employeeService.User.EmployeeId);
 
                 if (_crewHistory == null)
                 {
@@ -366,7 +367,7 @@ namespace VelraNia.Mobile.UI.CrewClock
             {
                 View.ShowLoading(LocalizedStrings.Switching);
 
-                await _timeClock.ClockIn(_selectedEmp, _chosenJob, _chosenTask, ClockEventFlags.Sync_InProgress, _notes, null, _attachments, _employeeService.User.EmployeeId);
+                await _timeClock.ClockIn(_selectedEmp, _chosenJob, _chosenTask, CSClockEventType.Crew, _notes, null, _attachments, _employeeService.User.EmployeeId);
 
                 View?.ShowSuccess(LocalizedStrings.CrewSwitched);
                 View?.PopToCrewClockIndexView();

@@ -9,7 +9,8 @@ namespace VelraNia.Mobile.UI.TimeTracking.Permissions
     {
         LocationMandatory,
         LocationOptional,
-        Notification
+        Notification,
+        Location = LocationMandatory
     }
 
     public interface IPermissionDetailsView : IView

@@ -569,7 +569,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.TimeContainer
             try
             {
                 var tasks = await Task.Run(async () =>
-                    await _taskService.EmployeesHaveAccessToXTasks(_job, new[] {_getUser.Invoke().EmployeeId}));
+                    await _taskService.EmployeesHaveAccessToXTasks(_job, new[] {_getUser.Invoke().EmployeeId}, 1));
                 if (tasks != null && tasks.Count() != 0)
                 {
                     _task = tasks.FirstOrDefault();
@@ -636,7 +636,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.TimeContainer
                 }
                  
                 ShowSyncViewWithSyncing();
-                await _timeClock.ClockIn(_getUser.Invoke().EmployeeId, _job, _task);
+                await _timeClock.ClockIn(_getUser.Invoke().EmployeeId, _job, _task, CSClockEventType.Mobile);
                 if (isDialogShown)
                 {
                     View?.HideLoading();

@@ -6,6 +6,7 @@ using VelraNia.Mobile.Drivers;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.Services.Attachments;
+using AttachmentExceptions = VelraNia.Mobile.Services.Attachments.AttachmentExceptions;
 using VelraNia.Mobile.Services.Authentication;
 using VelraNia.Mobile.Services.Customers;
 using VelraNia.Mobile.FileResolution;

@@ -414,7 +414,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.TimeClock
 
         private void SetupAttachments(ClockEventEmployeeState cees)
         {
-            var attachments = _attachmentsHelper.GetOrderedClockEventAttachments(cees.ClockEvent.LocalId, AttachmentRequiredAction.NoAction);
+            var attachments = _attachmentsHelper.GetOrderedClockEventAttachments(cees.ClockEvent.LocalId);
 
             View?.LoadAttachments(attachments.Take(AttachmentsToDisplay));
 
