@@ -8,7 +8,7 @@ namespace VelraNia.Locale {
         private const int HOUR = 60 * MINUTE;
         private const int DAY = 24 * HOUR;
 
-        public static string GetPrettyElapsedTime(DateTime d) {
+        public static string GetPrettyElapsedTime(this DateTime d) {
             var ts = DateTime.Now.Subtract(d);
             var days = (int) ts.TotalDays;
 

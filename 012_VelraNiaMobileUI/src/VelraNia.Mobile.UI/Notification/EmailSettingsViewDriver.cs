@@ -68,9 +68,9 @@ namespace VelraNia.Mobile.UI.Notification
 
                 var positionMap = new Dictionary<int, EmailSettingsOption>
 				{
-					{ 0, new EmailSettingsOption(Models.EmailNotificationType.Individually, individually) },
-					{ 1, new EmailSettingsOption(Models.EmailNotificationType.Summary, summary) },
-					{ 2, new EmailSettingsOption(Models.EmailNotificationType.Never, never) }
+					{ 0, new EmailSettingsOption(Mobile.Models.EmailNotificationType.Individually, individually) },
+					{ 1, new EmailSettingsOption(Mobile.Models.EmailNotificationType.Summary, summary) },
+					{ 2, new EmailSettingsOption(Mobile.Models.EmailNotificationType.Never, never) }
 				};
 
 				viewModel.FollowedSelection = employee.EmailNotificationFollowed;

@@ -172,7 +172,7 @@ namespace VelraNia.Mobile.UI.Notification
                         jobNotificationDataItem.Comment.CommentId,
                         async selectedTask => await ClockIn(job, selectedTask));
                     var jobDetailsIndexView = _viewFactory.GetView<IJobDetailsIndexView>(jobDetailsParameters);
-                    View.NavigateToView(jobDetailsIndexView, "job_details_view");
+                    View.NavigateToView(jobDetailsIndexView, "job_details_view", LocalizedStrings.JobDetails);
                 }
             }
             else if (notificationDataItem is CommentNotificationDataItem commentNotificationDataItem)
@@ -184,7 +184,7 @@ namespace VelraNia.Mobile.UI.Notification
                         commentId: commentNotificationDataItem.Comment.CommentId);
 
                     var customerDetails = _viewFactory.GetView<ICustomerDetails>(customerDetailsViewParam);
-                    View.NavigateToView(customerDetails, "customer_details_view");
+                    View.NavigateToView(customerDetails, "customer_details_view", LocalizedStrings.CustomerDetails);
                 }
                 else if (CommentAssociationType.Job.Equals(commentNotificationDataItem.Comment.AssociationType))
                 {
@@ -224,7 +224,7 @@ namespace VelraNia.Mobile.UI.Notification
             return Task.Run(async () =>
             {
                 List<NotificationDataItem> notificationList = new List<NotificationDataItem>();
-                var data = await _commentService.GetComments();
+                var data = await _commentService.GetComments(null);
                 try
                 {
                     if (!data.IsNullOrEmpty())
@@ -407,7 +407,7 @@ namespace VelraNia.Mobile.UI.Notification
                         }
                     }
 
-                    await _timeClock.ClockIn(employeeId, currentJob, selectedTask);
+                    await _timeClock.ClockIn(employeeId, currentJob, selectedTask, CSClockEventType.Mobile);
                 }
             }
             catch (Exception e)

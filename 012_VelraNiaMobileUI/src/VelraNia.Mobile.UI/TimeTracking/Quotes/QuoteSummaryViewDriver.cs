@@ -58,7 +58,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
         void OnAttachmentTapped(AttachmentModel attachmentThatTapped)
         {
             var detailsParams = new AttachmentDetailsParams(attachmentThatTapped, AttachmentSourceType.QuoteAttachment);
-            View?.PushAttachmentDetails(detailsParams);
+            View?.PushAttachmentDetails(detailsParams, false);
         }
     }
 }

@@ -142,7 +142,7 @@ namespace VelraNia.Mobile.UI.JobAndCustomerSearch
                 {
                     await _synchronizer.SyncJobs();
                     return true;
-                }, searchText: searchText, pickerType: PickerType.JobSearch);
+                }, initialSearchText: searchText, pickerType: PickerType.JobSearch);
         }
 
         private Customers.CustomerPickerParam GetCustomerSearchParams(string searchText)
@@ -155,8 +155,8 @@ namespace VelraNia.Mobile.UI.JobAndCustomerSearch
                     await _synchronizer.SyncCustomers();
                     return true;
                 },
-                returnToParentOnSelect: false,
-                searchText: searchText, pickerType: PickerType.CustomerSearch);
+                showSearch: false, showAddButton: false,
+                initialSearchText: searchText, pickerType: PickerType.CustomerSearch);
         }
 
         #endregion Private methods
