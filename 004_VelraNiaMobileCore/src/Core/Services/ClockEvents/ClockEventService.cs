@@ -374,7 +374,7 @@ namespace VelraNia.Mobile.Services.ClockEvents
         {
             return firstSet.EmptyIfNull()
                 .Concat(secondSet.EmptyIfNull())
-                .Distinct(a => a.AttachmentId)
+                .DistinctBy(a => a.AttachmentId)
                 .EmptyIfNull();
         }
     }

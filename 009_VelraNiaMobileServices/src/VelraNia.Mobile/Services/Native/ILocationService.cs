@@ -12,7 +12,7 @@ namespace VelraNia.Mobile.Services.Native
         IObservable<bool> Enabled { get; }
         IObservable<GpsTrakLocation> Locations { get; }
 
-        Task<GpsTrakLocation> GetPresentLocation(int maxWaitTime = 30);
+        Task<GpsTrakLocation> GetPresentLocation(int timeoutInSeconds = 30);
         Task<GpsTrakLocation> GetLastLocation();
     }
 }

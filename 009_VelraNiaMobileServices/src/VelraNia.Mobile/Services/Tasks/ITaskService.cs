@@ -12,6 +12,7 @@ namespace VelraNia.Mobile.Services.Tasks
         Task<TaskCode> RequestTaskFromServer(int taskId);
         bool SaveTask(TaskCode tc);
         void SyncronizeTasks(SyncPackage<TaskModel> package);
+        Task<bool> PushObjectSyncChanged(int taskId);
         Task<List<TaskCode>> GetTasksAsync();
         Task<(IEnumerable<TaskCode> SortedTasks, IEnumerable<TaskCode> RecentTasks)> GetSortedTasksForEmployeeAndJob(
             int currentEmployeeId, Job job, int[] employeeIdList, EmployeeJobInclusion employeeJobInclusion);
