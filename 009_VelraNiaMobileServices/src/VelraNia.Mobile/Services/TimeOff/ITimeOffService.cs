@@ -6,9 +6,9 @@ namespace VelraNia.Mobile.Services.TimeOff
 {
     public interface ITimeOffService
     {
-        Task<List<TimeOffEmployeePolicyModel>> GetEmployeeTimeOffPolicies(int employeeId, bool forceReload = false);
+        Task<IEnumerable<TimeOffEmployeePolicyModel>> GetEmployeeTimeOffPolicies(int employeeId, bool forceReload = false);
         Task<TimeOffEmployeePolicyModel> GetEmployeeTimeOffPolicy(int employeeId, int policyId);
-        Task<List<TimeOffRequestModel>> GetTimeOffRequests(
+        Task<IEnumerable<TimeOffRequestModel>> GetTimeOffRequests(
             int policyId,
             CSTimeOffRequestStatus requestType,
             int employeeId,
