@@ -100,7 +100,19 @@ namespace FluentCache.Strategies
 		public ParameterizedCacheStrategy<P1, P2, P3, P4> WithParameters<P1, P2, P3, P4>(P1 p1, P2 p2, P3 p3, P4 p4)
 			=> new ParameterizedCacheStrategy<P1, P2, P3, P4>(Cache, Key, Region, p1, p2, p3, p4);
 
-		public CacheStrategyAsync<T> RetrieveUsingAsync<T>(Func<Task<T>> retrieve) => new CacheStrategyAsync<T>(Cache, Key, Region, retrieve);
+		protected TimeSpan? ExpiresAfter;
+
+		public CacheStrategy ExpireAfter(TimeSpan expireAfter)
+		{
+			ExpiresAfter = expireAfter;
+			return this;
+		}
+
+		public CacheStrategyAsync<T> RetrieveUsingAsync<T>(Func<Task<T>> retrieve)
+		{
+			var strategy = new CacheStrategyAsync<T>(Cache, Key, Region, retrieve);
+			return ExpiresAfter.HasValue ? strategy.ExpireAfter(ExpiresAfter.Value) : strategy;
+		}
 
 		public void ClearValue() => Cache.Remove(Region, Key);
 	}

@@ -17,6 +17,9 @@ using System.Threading.Tasks;
 
 namespace VelraNia.Mobile.Core.Timesheets
 {
+    using ClockEventModel = VelraNia.Mobile.Models.ClockEventModel;
+    using TimeSheetModel = VelraNia.Mobile.UI.Models.TimeSheetModel;
+
     public class TimesheetService : ITimesheetService
     {
         private const string Region = "timesheets";

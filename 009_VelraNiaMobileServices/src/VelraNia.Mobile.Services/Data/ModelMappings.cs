@@ -614,7 +614,7 @@ namespace VelraNia.Mobile.Data
             });
         }
 
-        public static AuditLogModel ToAuditLogModel(Mobile.Models.AuditLogModel auditLogModel)
+        public static AuditLogModel ToAuditLogModel(this Mobile.Models.AuditLogModel auditLogModel)
         {
             if (auditLogModel == null)
             {

@@ -2,7 +2,8 @@ namespace VelraNia.Locale.DateTimeLocale {
     public enum CSDateTimeFormat {
         MDY,
         DMY,
-        YMD
+        YMD,
+        mmddyyyy = MDY
     }
 
 }

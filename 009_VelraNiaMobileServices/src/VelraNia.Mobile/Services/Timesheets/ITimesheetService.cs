@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using VelraNia.Mobile.UI.Models;
+using AuditLogModel = VelraNia.Mobile.Models.AuditLogModel;
 
 namespace VelraNia.Mobile.Services.Timesheets
 {

@@ -12,7 +12,8 @@ namespace VelraNia.Mobile.UI.Models
         Wed = 1 << 3,
         Thu = 1 << 4,
         Fri = 1 << 5,
-        Sat = 1 << 6
+        Sat = 1 << 6,
+        Weekdays = Mon | Tue | Wed | Thu | Fri
     }
 
     public enum RepeatCycle
@@ -21,6 +22,8 @@ namespace VelraNia.Mobile.UI.Models
         Weekly = 2,
         BiWeekly = 2 << 5,
         Weekdays = 2 << 4,
-        Monthly = 2 << 1
+        Monthly = 2 << 1,
+        Custom = 2 << 6,
+        WeekDays = Weekdays
     }
 }
