@@ -3,7 +3,8 @@ namespace VelraNia.Locale.DateTimeLocale {
         MDY,
         DMY,
         YMD,
-        Short = MDY
+        Short = MDY,
+        mmddyyyy = MDY
     }
 
 }
