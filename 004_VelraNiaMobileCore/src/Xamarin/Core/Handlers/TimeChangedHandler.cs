@@ -125,7 +125,7 @@ namespace VelraNia.Mobile.Core.Handlers
 
                 // Attempt to get server info for this change
                 Task.Run(async () => {
-                    await _timeClock.ReloadAsync(TimeTracking.ContextEventType.Diagnostic);
+                    await _timeClock.ReloadAsync(Mobile.TimeTracking.ContextEventType.Diagnostic);
                 });
             }
         }

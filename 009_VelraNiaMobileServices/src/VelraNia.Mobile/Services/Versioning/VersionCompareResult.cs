@@ -5,6 +5,12 @@ namespace VelraNia.Mobile.Services.Versioning
         NoActionNeeded,
         NewVersionNeedsAcknowledged,
         VersionNotSupported,
-        Unknown
+        Unknown,
+        UpdateNotNeeded = NoActionNeeded,
+        UpdateAvailable = NewVersionNeedsAcknowledged,
+        UpdateRequired = VersionNotSupported,
+        Error = Unknown,
+        Recommended = UpdateAvailable,
+        Required = UpdateRequired
     }
 }
