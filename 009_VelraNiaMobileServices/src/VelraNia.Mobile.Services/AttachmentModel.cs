@@ -30,6 +30,7 @@ namespace VelraNia.Mobile
         public string BlobName { get; set; }
         public string BlobUrl { get; set; }
         public string LocalPath { get; set; }
+        public string ThumbnailUrl { get; set; }
         public DateTime DateCreated { get; set; }
 
         public static AttachmentModel FromWebModel(ApiVelrania.AttachmentModel model, CSDateTimeFormat format)

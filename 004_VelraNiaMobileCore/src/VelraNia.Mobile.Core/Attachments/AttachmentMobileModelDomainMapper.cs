@@ -26,7 +26,7 @@ namespace VelraNia.Mobile.Core.Attachments
                 throw new ArgumentNullException("entity was null");
             }
 
-            var dateCreatedTimeZone = new CSDateTimeLocale(model.DateCreated.ToLocalTime(), dateTimeFormat, includeWeekday: false, includeYear: false);
+            var dateCreatedTimeZone = new CSDateTimeLocale(model.DateCreated.ToLocalTime(), dateTimeFormat);
             var fileType = ContentTypes.GetFileType(model.FileName);
 
             return new AttachmentModel

@@ -17,6 +17,8 @@ using System;
 
 namespace VelraNia.Mobile.Core.Comments
 {
+    using AttachmentModel = VelraNia.Mobile.Models.AttachmentModel;
+
     public class CommentModule : AutoRegisterModule
     {
         protected override void Load(ContainerBuilder builder)

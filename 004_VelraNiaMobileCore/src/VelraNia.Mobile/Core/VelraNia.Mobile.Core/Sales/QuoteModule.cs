@@ -14,6 +14,8 @@ using VelraNia.Mobile.Interfaces;
 
 namespace VelraNia.Mobile.Core
 {
+    using AttachmentModel = VelraNia.Mobile.Models.AttachmentModel;
+
     public class QuoteModule : AutoRegisterModule
     {
         protected override void Load(ContainerBuilder builder)
