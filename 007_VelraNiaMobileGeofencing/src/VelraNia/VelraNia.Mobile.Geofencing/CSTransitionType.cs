@@ -5,6 +5,7 @@ namespace VelraNia.Mobile.Geofencing
 		Enter,
 		Exit,
 		Dwell,
-		Unknown
+		Unknown,
+		InitialEnter
 	}
 }
