@@ -254,7 +254,7 @@ namespace VelraNia.Mobile.Core.Reminders
 				.Where(ct => reminderIds.Contains(ct.ReminderId))
 				.AsEnumerable();
 
-			return behaviorTriggers.Concat(calendarTriggers);
+			return behaviorTriggers.Concat<ReminderTrigger>(calendarTriggers);
 		}
 	}
 }
