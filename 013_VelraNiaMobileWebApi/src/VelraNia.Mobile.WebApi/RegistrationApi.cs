@@ -44,5 +44,30 @@ namespace VelraNia.Mobile.WebApi
         {
             return _api.GetAsync<IEnumerable<DeviceInstallationModel>>($"{V2_ROUTE}/devices/company");
         }
+
+        #region Test notifications
+
+        public Task<HttpStatusCode> SendTestNotification(int employeeId) => SendTest($"notification/{employeeId}");
+
+        public Task<HttpStatusCode> SendTestSync(int companyId) => SendTest($"sync/{companyId}");
+
+        public Task<HttpStatusCode> SendTestClockEventUpdateAsync(int employeeId, int clockEventId) => SendTest($"clockevent/{employeeId}/{clockEventId}");
+
+        public Task<HttpStatusCode> SendTestCompanyClockEventAsync(int companyId, int employeeId) => SendTest($"companyclockevent/{companyId}/{employeeId}");
+
+        public Task<HttpStatusCode> SendTestNewNotificationsAsync(int employeeId, int commentId, int parentJobId) => SendTest($"newnotifications/{employeeId}/{commentId}/{parentJobId}");
+
+        public Task<HttpStatusCode> SendTestCommentMutatedAsync(int employeeId, int parentJobId) => SendTest($"commentmutated/{employeeId}/{parentJobId}");
+
+        public Task<HttpStatusCode> SendTestMobileAppSyncAsync(int employeeId, int jobId) => SendTest($"mobileappsync/{employeeId}/{jobId}");
+
+        public Task<HttpStatusCode> SendTestLogoutAsync(int employeeId) => SendTest($"logout/{employeeId}");
+
+        private async Task<HttpStatusCode> SendTest(string route)
+        {
+            return (await _api.PostAsync($"{V2_ROUTE}/test/{route}", null)).StatusCode;
+        }
+
+        #endregion
     }
 }

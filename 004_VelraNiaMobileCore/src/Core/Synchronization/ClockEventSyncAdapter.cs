@@ -6,7 +6,7 @@ using VelraNia.Mobile.Services.Synchronization;
 using VelraNia.Mobile.TimeTracking;
 using VelraNia.Mobile.WebApi;
 
-using SystemMutex = System.Threading.Mutex;
+using SystemMutex = System.Threading.SemaphoreSlim;
 using CollectionEx = System.Linq.Enumerable;
 
 using System;
@@ -18,7 +18,7 @@ namespace VelraNia.Mobile.Core.Synchronization
 {
     public class ClockEventSyncAdapter : IDomainSyncAdapter
     {
-        private static readonly SystemMutex Lock = new SystemMutex();
+        private static readonly SystemMutex Lock = new SystemMutex(1);
 
         private readonly IClockEventSyncAdapterSupport _support;
         private readonly IClockEventApi _clockEventApi;
@@ -157,7 +157,10 @@ namespace VelraNia.Mobile.Core.Synchronization
                     timeClockId);
 
                 if (returnedServerData.IsNullOrEmpty())
+                {
+                    ReleaseWait();
                     return false;
+                }
 
                 var returnedClockEvents = returnedServerData.Select(x => x.ToUtcClockEvent());
 
@@ -193,12 +196,12 @@ namespace VelraNia.Mobile.Core.Synchronization
 
         private static void WaitMutex()
         {
-            Lock.WaitOne(TimeSpan.FromMinutes(5));
+            Lock.Wait(TimeSpan.FromMinutes(5));
         }
 
         private static void ReleaseWait()
         {
-            Lock.ReleaseMutex();
+            Lock.Release();
         }
     }
 

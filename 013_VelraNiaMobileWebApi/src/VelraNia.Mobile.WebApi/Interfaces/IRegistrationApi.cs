@@ -25,5 +25,15 @@ namespace VelraNia.Mobile.WebApi
         /// </summary>
         /// <returns>A collection of all active devices for the company</returns>
         Task<IEnumerable<DeviceInstallationModel>> GetDevicesForCompany();
+
+        // Ask the server to send a test push notification of each kind
+        Task<HttpStatusCode> SendTestNotification(int employeeId);
+        Task<HttpStatusCode> SendTestSync(int companyId);
+        Task<HttpStatusCode> SendTestClockEventUpdateAsync(int employeeId, int clockEventId);
+        Task<HttpStatusCode> SendTestCompanyClockEventAsync(int companyId, int employeeId);
+        Task<HttpStatusCode> SendTestNewNotificationsAsync(int employeeId, int commentId, int parentJobId);
+        Task<HttpStatusCode> SendTestCommentMutatedAsync(int employeeId, int parentJobId);
+        Task<HttpStatusCode> SendTestMobileAppSyncAsync(int employeeId, int jobId);
+        Task<HttpStatusCode> SendTestLogoutAsync(int employeeId);
     }
 }

@@ -33,5 +33,21 @@ namespace VelraNia.Mobile.WebApi.MockApi.Registration
         {
             return Task.FromResult(Enumerable.Empty<DeviceInstallationModel>());
         }
+
+        public Task<HttpStatusCode> SendTestNotification(int employeeId) => Task.FromResult(HttpStatusCode.OK);
+
+        public Task<HttpStatusCode> SendTestSync(int companyId) => Task.FromResult(HttpStatusCode.OK);
+
+        public Task<HttpStatusCode> SendTestClockEventUpdateAsync(int employeeId, int clockEventId) => Task.FromResult(HttpStatusCode.OK);
+
+        public Task<HttpStatusCode> SendTestCompanyClockEventAsync(int companyId, int employeeId) => Task.FromResult(HttpStatusCode.OK);
+
+        public Task<HttpStatusCode> SendTestNewNotificationsAsync(int employeeId, int commentId, int parentJobId) => Task.FromResult(HttpStatusCode.OK);
+
+        public Task<HttpStatusCode> SendTestCommentMutatedAsync(int employeeId, int parentJobId) => Task.FromResult(HttpStatusCode.OK);
+
+        public Task<HttpStatusCode> SendTestMobileAppSyncAsync(int employeeId, int jobId) => Task.FromResult(HttpStatusCode.OK);
+
+        public Task<HttpStatusCode> SendTestLogoutAsync(int employeeId) => Task.FromResult(HttpStatusCode.OK);
     }
 }
