@@ -30,8 +30,9 @@ using Xunit;
 
 namespace VelraNia.Mobile.Tests
 {
-    // The app's container as the platform builds it: every module of the core, plus the platform's own services
-    // (doubles for the device's key-value store and network, the real database on a temporary folder).
+    // The app's container as the platform builds it: every module of the core, plus what the platform registers itself:
+    // the real database on a temporary folder with the generic data access, the configuration, and doubles for the
+    // device (key-value store, network, geofences, location, file storage, settings) and the feature flags.
     public class AppContainer : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "velrania-app-" + Guid.NewGuid().ToString("N"));
