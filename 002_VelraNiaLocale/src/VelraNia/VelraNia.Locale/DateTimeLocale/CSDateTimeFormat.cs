@@ -2,7 +2,9 @@ namespace VelraNia.Locale.DateTimeLocale {
     public enum CSDateTimeFormat {
         MDY,
         DMY,
-        YMD
+        YMD,
+        Short = MDY,
+        mmddyyyy = MDY
     }
 
 }

@@ -32,11 +32,11 @@ namespace VelraNia.Mobile.UI.Models
         BiWeekly = 2 << 5,
         Weekdays = 2 << 4,
         Monthly = 2 << 1,
+        Custom = 2 << 6,
         WeekDays = Weekdays,
         WeekDaysMonFri = Weekdays,
         Weekly_MonFri = Weekdays,
         Weekly_Sun = Weekly,
-        Weekly_Sun_V2 = BiWeekly,
-        Custom = Weekly
+        Weekly_Sun_V2 = BiWeekly
     }
 }
