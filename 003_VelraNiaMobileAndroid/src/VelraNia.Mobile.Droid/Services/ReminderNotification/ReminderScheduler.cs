@@ -11,6 +11,7 @@ namespace VelraNia.Mobile.Droid.Services.ReminderNotifications
     using AndroidX.Core.App;
 
     using VelraNia.Mobile.Domain.Authentication;
+    using ReminderConfiguration = VelraNia.Mobile.Domain.Configuration.ReminderConfiguration;
     using VelraNia.Mobile.Domain.Reminders;
     using VelraNia.Mobile.Droid.Services.Notifications;
     using VelraNia.Mobile.Services.Reminders;

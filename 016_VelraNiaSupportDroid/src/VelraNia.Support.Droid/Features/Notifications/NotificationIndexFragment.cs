@@ -14,6 +14,8 @@ using VelraNia.Mobile.Services;
 using VelraNia.Mobile.UI;
 using VelraNia.Mobile.UI.Customers;
 using VelraNia.Mobile.UI.Notification;
+using VelraNia.Mobile.UI.Notification.Model;
+using VelraNia.Mobile.Views;
 using VelraNia.Mobile.UI.TimeTracking.JobDetails;
 using VelraNia.Mobile.UI.TimeTracking.Models;
 using VelraNia.Mobile.Droid.Customer;

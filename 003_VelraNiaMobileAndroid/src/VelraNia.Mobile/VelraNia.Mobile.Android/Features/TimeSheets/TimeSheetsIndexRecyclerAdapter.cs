@@ -16,6 +16,7 @@ using AndroidX.Fragment.App;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.Droid.Features.TimeOff.TimeOffRequest;
 using VelraNia;
+using CSApprovalStatus = VelraNia.Mobile.Models.CSApprovalStatus;
 
 namespace VelraNia.Mobile.Droid.Features.TimeSheets
 {

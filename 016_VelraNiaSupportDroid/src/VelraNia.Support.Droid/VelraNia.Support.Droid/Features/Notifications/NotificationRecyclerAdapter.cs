@@ -11,6 +11,8 @@ using AndroidX.RecyclerView.Widget;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.UI.Notification;
+using VelraNia.Mobile.UI.Notification.Model;
+using NotificationItemType = VelraNia.Mobile.UI.Notification.Model.NotificationItemType;
 using VelraNia.Mobile.Droid.Common;
 
 namespace VelraNia.Mobile.Droid.Features.Notifications
@@ -50,13 +52,13 @@ namespace VelraNia.Mobile.Droid.Features.Notifications
         {
             switch (viewType)
             {
-                case (int)NotificationDataItemType.Comment:
+                case (int)NotificationItemType.TaggedComment:
                     return new NotificationViewTaggedMessageHolder(LayoutInflater.From(parent.Context)
                         .Inflate(Resource.Layout.item_notification_tagged, parent, false));
-                case (int)NotificationDataItemType.Header:
+                case (int)NotificationItemType.Header:
                     return new NotificationViewGroupTitleHolder(LayoutInflater.From(parent.Context)
                         .Inflate(Resource.Layout.item_notification_header, parent, false));
-                case (int)NotificationDataItemType.Customer:
+                case (int)NotificationItemType.FollowCustomer:
                     return new NotificationViewCustomerViewHolder(LayoutInflater.From(parent.Context)
                         .Inflate(Resource.Layout.item_notification_customer, parent, false));
                 default:
