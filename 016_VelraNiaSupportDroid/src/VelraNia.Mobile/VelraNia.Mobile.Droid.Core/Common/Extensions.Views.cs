@@ -4,6 +4,8 @@ using Android.Graphics;
 using Android.Views;
 using Android.Views.InputMethods;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 using ContextCompat = AndroidX.Core.Content.ContextCompat;
 
@@ -20,6 +22,24 @@ namespace VelraNia.Mobile.Droid.Common
 		public static Color GetResourceColor(this Context context, int id)
 		{
 			return new Color(ContextCompat.GetColor(context, id));
+		}
+
+		/// <summary>
+		///     The items keyed by their row (position) in the sequence, as the list adapters hold them.
+		/// </summary>
+		public static Dictionary<int, T> IndexedByRow<T>(this IEnumerable<T> source)
+		{
+			return source.Select((item, row) => (item, row)).ToDictionary(x => x.row, x => x.item);
+		}
+
+		public static IEnumerable<T> EmptyIfNull<T>(this IEnumerable<T> source)
+		{
+			return source ?? Enumerable.Empty<T>();
+		}
+
+		public static decimal DoubleDigitRounded(this decimal value)
+		{
+			return Math.Round(value, 2);
 		}
 
 		private static DateTime ConvertToDateTime(long millisecondsSinceEpoch)
