@@ -895,6 +895,8 @@ namespace Android.Views.Animations
 
 		public bool HasStarted { get; private set; }
 		public bool HasEnded { get; private set; }
+		public long Duration { get; set; }
+		public long StartOffset { get; set; }
 
 		public void SetAnimationListener(IAnimationListener listener) => _listener = listener;
 

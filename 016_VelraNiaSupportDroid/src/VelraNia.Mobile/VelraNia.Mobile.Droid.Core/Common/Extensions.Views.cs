@@ -2,6 +2,7 @@ using Android.App;
 using Android.Content;
 using Android.Graphics;
 using Android.Views;
+using Android.Views.Animations;
 using Android.Views.InputMethods;
 using System;
 using System.Collections.Generic;
@@ -19,6 +20,28 @@ namespace VelraNia.Mobile.Droid.Common
 			inputMethodManager?.HideSoftInputFromWindow(view.WindowToken, HideSoftInputFlags.None);
 		}
 
+		public static void FadeIn(this View view, long duration, long startOffset = 0)
+		{
+			if (view == null || view.Context == null) return;
+
+			var animation = AnimationUtils.LoadAnimation(view.Context, Android.Resource.Animation.FadeIn);
+			animation.Duration = duration;
+			animation.StartOffset = startOffset;
+			animation.SetAnimationListener(new ShowAnimationListener(view));
+			view.StartAnimation(animation);
+		}
+
+		public static void FadeOut(this View view, long duration, long startOffset = 0)
+		{
+			if (view == null || view.Context == null) return;
+
+			var animation = AnimationUtils.LoadAnimation(view.Context, Android.Resource.Animation.FadeOut);
+			animation.Duration = duration;
+			animation.StartOffset = startOffset;
+			animation.SetAnimationListener(new HideAnimationListener(view, false));
+			view.StartAnimation(animation);
+		}
+
 		public static Color GetResourceColor(this Context context, int id)
 		{
 			return new Color(ContextCompat.GetColor(context, id));
@@ -30,11 +53,6 @@ namespace VelraNia.Mobile.Droid.Common
 		public static Dictionary<int, T> IndexedByRow<T>(this IEnumerable<T> source)
 		{
 			return source.Select((item, row) => (item, row)).ToDictionary(x => x.row, x => x.item);
-		}
-
-		public static IEnumerable<T> EmptyIfNull<T>(this IEnumerable<T> source)
-		{
-			return source ?? Enumerable.Empty<T>();
 		}
 
 		public static decimal DoubleDigitRounded(this decimal value)
