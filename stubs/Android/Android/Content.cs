@@ -527,6 +527,8 @@ namespace Android.Content.Res
 		public int GetColor(int id, Theme theme) => ResourceTable.GetColor(id);
 		public int GetDimensionPixelSize(int id) => ResourceTable.GetDimensionPixelSize(id);
 		public Drawable GetDrawable(int id) => new Drawable { ResourceId = id };
+		public string GetResourceName(int resid) => AndroidHost.PackageName + ":" + ResourceTable.GetTypeName(resid) + "/" + ResourceTable.GetName(resid);
+		public string GetResourceEntryName(int resid) => ResourceTable.GetName(resid);
 
 		/// <summary>Java's %s, %d, %1$s ... as .NET composite formatting.</summary>
 		private static string JavaFormat(string format, object[] args)

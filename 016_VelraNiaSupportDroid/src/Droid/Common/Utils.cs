@@ -22,7 +22,7 @@ using Uri = Android.Net.Uri;
 
 namespace VelraNia.Mobile.Droid.Common
 {
-    public class Utils
+    public static class Utils
     {
         public const string OutputFileKey = "output_file";
 
@@ -100,17 +100,17 @@ namespace VelraNia.Mobile.Droid.Common
             }
         }
 
-        public static FileSelectionResult GetFileFromUri(Uri uri)
+        public static FileSelectionResult GetFileFromUri(this Uri uri, IStorageUtils storageUtils)
         {
             var fileResolverFactory = new FileResolverFactory();
             
-            using (var resolver = fileResolverFactory.GetFileResolver(uri))
+            using (var resolver = fileResolverFactory.GetFileResolver(uri, storageUtils))
             {
                 return resolver.GetFile();
             }
         }
 
-        public static IEnumerable<FileSelectionResult> GetFilesFromIntent(Intent intent)
+        public static IEnumerable<FileSelectionResult> GetFilesFromIntent(Intent intent, IStorageUtils storageUtils)
         {
             var fileResolverFactory = new FileResolverFactory();
             var clipData = intent.ClipData ?? new ClipData("", new[] { intent.Type }, new ClipData.Item(intent.Data));
@@ -119,7 +119,7 @@ namespace VelraNia.Mobile.Droid.Common
             {
                 ClipData.Item item = clipData.GetItemAt(i);
                 
-                using (var resolver = fileResolverFactory.GetFileResolver(item.Uri))
+                using (var resolver = fileResolverFactory.GetFileResolver(item.Uri, storageUtils))
                 {
                     FileSelectionResult file = resolver.GetFile();
                     yield return file;
@@ -241,6 +241,37 @@ namespace VelraNia.Mobile.Droid.Common
             }
 
             return string2;
+        }
+
+        public static SpannableString GetReadLessString(Context context, string str)
+        {
+            var readLess = "Less";
+            var newStr = str + "  " + readLess;
+            var spannable = new SpannableString(newStr);
+            var startIndex = newStr.LastIndexOf(readLess);
+
+            spannable.SetSpan(new ForegroundColorSpan(GetResourceColor(context, Resource.Color.gray_60)), startIndex, startIndex + readLess.Length, SpanTypes.ExclusiveExclusive);
+
+            return spannable;
+        }
+
+        public static ViewStates ViewState(bool visible)
+        {
+            return visible ? ViewStates.Visible : ViewStates.Gone;
+        }
+
+        public static bool TryParseColor(Context context, string color, out Color parsedColor)
+        {
+            try
+            {
+                parsedColor = Color.ParseColor(color);
+                return true;
+            }
+            catch (Exception)
+            {
+                parsedColor = GetResourceColor(context, Resource.Color.primary);
+                return false;
+            }
         }
     }
 }

@@ -15,6 +15,8 @@ namespace VelraNia.Mobile.Droid.Implementations.FileResolution.Resolvers
     {
         private HashSet<string> _columnNames;
 
+        protected const string DATA = "_data";
+
         protected Context Context;
         protected Uri Uri;
         protected ICursor Cursor;
