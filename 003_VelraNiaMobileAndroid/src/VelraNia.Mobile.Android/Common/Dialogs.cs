@@ -48,27 +48,27 @@ namespace VelraNia.Mobile.Droid.Common
             return ErrorAlert(context, LocalizedStrings.SorryButAnErrorHasOccurred);
         }
 
-        public static AlertDialog AlertWithContinuation(Context context, string title, string message, Action continuation, string buttonText = null)
+        public static AlertDialog AlertWithContinuation(Context context, string title, string message, Action continuation, string button2 = null)
         {
             return new AlertDialog.Builder(context)
                 .SetTitle(title)
                 .SetMessage(message)
                 .SetCancelable(false)
-                .SetPositiveButton(buttonText ?? LocalizedStrings.Ok, (s, e) => continuation?.Invoke())
+                .SetPositiveButton(button2 ?? LocalizedStrings.Ok, (s, e) => continuation?.Invoke())
                 .Create();
         }
 
         /// <summary>
         ///     Calls back with true when the confirm button is pressed, false when the cancel button is.
         /// </summary>
-        public static AlertDialog Confirm(Context context, string title, string message, string confirmText, Action<bool> callback = null, string cancelText = null)
+        public static AlertDialog Confirm(Context context, string title, string message, string positiveText, Action<bool> positiveAction = null, string negativeText = null)
         {
             return new AlertDialog.Builder(context)
                 .SetTitle(title)
                 .SetMessage(message)
                 .SetCancelable(false)
-                .SetPositiveButton(confirmText ?? LocalizedStrings.Ok, (s, e) => callback?.Invoke(true))
-                .SetNegativeButton(cancelText ?? LocalizedStrings.Cancel, (s, e) => callback?.Invoke(false))
+                .SetPositiveButton(positiveText ?? LocalizedStrings.Ok, (s, e) => positiveAction?.Invoke(true))
+                .SetNegativeButton(negativeText ?? LocalizedStrings.Cancel, (s, e) => positiveAction?.Invoke(false))
                 .Create();
         }
 

@@ -77,7 +77,7 @@ namespace VelraNia.Mobile.Droid.Features.CrewClock
 
 		public override void OnStop()
 		{
-			DismissKeyboard(_searchView, Activity);
+			_searchView.DismissKeyboard(Activity);
 			base.OnStop();
 		}
 

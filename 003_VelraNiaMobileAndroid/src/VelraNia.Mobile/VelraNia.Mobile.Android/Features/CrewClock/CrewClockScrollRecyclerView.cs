@@ -21,7 +21,7 @@ namespace VelraNia.Mobile.Droid.Features.CrewClock
         {
             if (dy != 0)
             {
-                DismissKeyboard(_searchView, _activity);
+                _searchView.DismissKeyboard(_activity);
             }
 
             base.OnScrolled(recyclerView, dx, dy);
