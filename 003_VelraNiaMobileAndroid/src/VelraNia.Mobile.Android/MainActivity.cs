@@ -208,14 +208,14 @@ namespace VelraNia.Mobile.Droid
         #region Services
 
         [InjectAttribute] ICommentService _commentService { get; set; }
-        [InjectAttribute] Services.Jobs.IJobService _jobService { get; set; }
+        [InjectAttribute] Mobile.Services.Jobs.IJobService _jobService { get; set; }
 	    [InjectAttribute] Mobile.UI.Helpers.IAttestationHelper _attestationHelper { get; set; }
 
         [InjectAttribute] Func<User> _getUser { get; set; }
         [InjectAttribute] IReportingService _reportingService { get; set; }
         [InjectAttribute] ApplicationMessageDispatcher _applicationMessageDispatcher { get; set; }
-        [InjectAttribute] Services.Employees.IEmployeeService _employeeService { get; set; }
-        [InjectAttribute] Services.DataPersistence.IKeyValueStore _keyValueStore { get; set; }
+        [InjectAttribute] Mobile.Services.Employees.IEmployeeService _employeeService { get; set; }
+        [InjectAttribute] Mobile.Services.DataPersistence.IKeyValueStore _keyValueStore { get; set; }
         [InjectAttribute] Func<IVersionService> _versionServiceFactory { get; set; }
         [InjectAttribute] FileSelectorCallbacks _fileSelectorCallbacks { get; set; }
         [InjectAttribute] Interfaces.ISynchronizer _synchronizer { get; set; }

@@ -15,11 +15,11 @@ namespace VelraNia.Mobile.Droid.Attestation
             // Attestation presenter
             builder.Register((ctx, paramz) =>
                 new AndroidQuestionPresenter(
-                    ctx.Resolve<Services.Attestation.IAttestationService>(),
-                    ctx.Resolve<Services.Mapping.IDomainMapper<Domain.Attestation.SurveyQuestion, UI.Attestation.Models.UIQuestion>>(),
-                    ctx.Resolve<Services.Mapping.IDomainMapper<Domain.Attestation.Response, UI.Attestation.Models.UserResponse>>(),
+                    ctx.Resolve<Mobile.Services.Attestation.IAttestationService>(),
+                    ctx.Resolve<Mobile.Services.Mapping.IDomainMapper<Domain.Attestation.SurveyQuestion, UI.Attestation.Models.UIQuestion>>(),
+                    ctx.Resolve<Mobile.Services.Mapping.IDomainMapper<Domain.Attestation.Response, UI.Attestation.Models.UserResponse>>(),
                     ctx.Resolve<UI.IViewFactory>(),
-                    ctx.Resolve<Services.DataPersistence.IKeyValueStore>(),
+                    ctx.Resolve<Mobile.Services.DataPersistence.IKeyValueStore>(),
                     ctx.Resolve<System.Func<Android.App.Activity>>()
                 )
             ).As<IQuestionPresenter>();
