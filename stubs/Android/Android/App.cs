@@ -249,6 +249,8 @@ namespace Android.App
 		private readonly Dictionary<int, Button> _buttons = new Dictionary<int, Button>();
 		private readonly Dictionary<int, EventHandler<DialogClickEventArgs>> _handlers = new Dictionary<int, EventHandler<DialogClickEventArgs>>();
 		private EventHandler<DialogClickEventArgs> _itemHandler;
+		private EventHandler<DialogMultiChoiceClickEventArgs> _multiChoiceHandler;
+		private bool _singleChoice;
 
 		protected AlertDialog(Context context) : base(context) { }
 		protected AlertDialog(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
@@ -256,6 +258,10 @@ namespace Android.App
 		public string Message { get; private set; }
 		public View View { get; private set; }
 		public IListAdapter Adapter { get; private set; }
+
+		/// <summary>The checked row of a single-choice list (-1: none), or the checked rows of a multi-choice list.</summary>
+		public int CheckedItem { get; private set; } = -1;
+		public bool[] CheckedItems { get; private set; }
 		public IReadOnlyDictionary<int, Button> Buttons => _buttons;
 
 		public void SetMessage(string message) => Message = message;
@@ -274,9 +280,17 @@ namespace Android.App
 		/// <summary>Clicks a button (DialogButtonType value).</summary>
 		public void PerformButtonClick(int whichButton) => GetButton(whichButton)?.PerformClick();
 
-		/// <summary>Picks a list item.</summary>
+		/// <summary>Picks a list item; in a multi-choice list it toggles the item and the dialog stays.</summary>
 		public void PerformItemClick(int position)
 		{
+			if (CheckedItems != null)
+			{
+				CheckedItems[position] = !CheckedItems[position];
+				_multiChoiceHandler?.Invoke(this, new DialogMultiChoiceClickEventArgs(position, CheckedItems[position]));
+				return;
+			}
+			if (_singleChoice)
+				CheckedItem = position;
 			_itemHandler?.Invoke(this, new DialogClickEventArgs(position));
 			Dismiss();
 		}
@@ -334,6 +348,23 @@ namespace Android.App
 			{
 				_dialog.Adapter = adapter;
 				_dialog._itemHandler = handler;
+				return this;
+			}
+
+			public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler)
+			{
+				_dialog.Adapter = new ArrayAdapter<string>(_dialog.Context, Android.Resource.Layout.SelectDialogItem, items);
+				_dialog.CheckedItem = checkedItem;
+				_dialog._singleChoice = true;
+				_dialog._itemHandler = handler;
+				return this;
+			}
+
+			public Builder SetMultiChoiceItems(string[] items, bool[] checkedItems, EventHandler<DialogMultiChoiceClickEventArgs> handler)
+			{
+				_dialog.Adapter = new ArrayAdapter<string>(_dialog.Context, Android.Resource.Layout.SelectDialogItem, items);
+				_dialog.CheckedItems = checkedItems ?? new bool[items.Length];
+				_dialog._multiChoiceHandler = handler;
 				return this;
 			}
 

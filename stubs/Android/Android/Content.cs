@@ -442,6 +442,13 @@ namespace Android.Content
 		public int Which { get; }
 	}
 
+	public class DialogMultiChoiceClickEventArgs : DialogClickEventArgs
+	{
+		public DialogMultiChoiceClickEventArgs(int which, bool isChecked) : base(which) { IsChecked = isChecked; }
+
+		public bool IsChecked { get; }
+	}
+
 	public interface IServiceConnection
 	{
 		void OnServiceConnected(ComponentName name, IBinder service);

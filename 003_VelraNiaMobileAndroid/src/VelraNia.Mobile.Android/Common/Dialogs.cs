@@ -117,6 +117,32 @@ namespace VelraNia.Mobile.Droid.Common
             return new TimePickerDialog(context, (s, e) => onTimePicked?.Invoke(new TimeSpan(e.HourOfDay, e.Minute, 0)), time.Hours, time.Minutes, false);
         }
 
+        public static AlertDialog SingleSelect(Context context, string title, int selectedIndex, Action<int, string> onSelected, params string[] items)
+        {
+            return new AlertDialog.Builder(context)
+                .SetTitle(title)
+                .SetSingleChoiceItems(items, selectedIndex, (s, e) =>
+                {
+                    onSelected?.Invoke(e.Which, items[e.Which]);
+                    (s as IDialogInterface)?.Dismiss();
+                })
+                .SetNegativeButton(LocalizedStrings.Cancel, (s, e) => { })
+                .Create();
+        }
+
+        /// <summary>
+        ///     Calls back with the items selected when the OK button is pressed.
+        /// </summary>
+        public static AlertDialog MultiSelect<T>(Context context, string title, Action<IEnumerable<MultiSelectItem<T>>> onDone, params MultiSelectItem<T>[] items)
+        {
+            return new AlertDialog.Builder(context)
+                .SetTitle(title)
+                .SetMultiChoiceItems(items.Select(i => i.Text).ToArray(), items.Select(i => i.IsSelected).ToArray(), (s, e) => items[e.Which].IsSelected = e.IsChecked)
+                .SetPositiveButton(LocalizedStrings.Ok, (s, e) => onDone?.Invoke(items.Where(i => i.IsSelected).ToList()))
+                .SetNegativeButton(LocalizedStrings.Cancel, (s, e) => { })
+                .Create();
+        }
+
         public static AlertDialog IconActionSheet(Context context, string titleText, params ActionSheetItem[] actions)
         {
             return IconActionSheet(context, titleText, (IEnumerable<ActionSheetItem>)actions);
