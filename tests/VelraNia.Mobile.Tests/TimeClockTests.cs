@@ -61,6 +61,8 @@ namespace VelraNia.Mobile.Tests
             builder.RegisterType<DefaultSettings>().As<ISettingsService>().SingleInstance();
             builder.RegisterType<LocationOff>().As<ILocationService>().SingleInstance();
             builder.RegisterType<NoStorage>().As<IStorageManager>().As<IStorageUtils>().SingleInstance();
+            builder.RegisterType<NoFileSelector>().As<VelraNia.Mobile.FileResolution.IFileSelector>().SingleInstance();
+            builder.RegisterType<WifiMonitor>().As<INetworkMonitor>().SingleInstance();
             builder.RegisterInstance<Serilog.ILogger>(Serilog.Core.Logger.None);
             builder.RegisterInstance(new PlatformInfo("Android", "1.0", "14", "Test device", "VelraNia"));
             builder.RegisterInstance(new FeatureSetFactory<Features>().GetFeatureSetFromProvider(new JsonFeatureProvider(

@@ -1,0 +1,253 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Subjects;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Autofac;
+using VelraNia.Mobile.Domain;
+using VelraNia.Mobile.Drivers;
+using VelraNia.Mobile.FileResolution;
+using VelraNia.Mobile.Interfaces;
+using VelraNia.Mobile.Models;
+using VelraNia.Mobile.Services.Customers;
+using VelraNia.Mobile.Services.Jobs;
+using VelraNia.Mobile.Services.Native;
+using VelraNia.Mobile.Services.Tasks;
+using VelraNia.Mobile.UI;
+using VelraNia.Mobile.UI.Customers.AddEditCustomers;
+using VelraNia.Mobile.UI.Helpers;
+using VelraNia.Mobile.UI.Pickers;
+using VelraNia.Mobile.UI.Sync;
+using VelraNia.Mobile.UI.TimeTracking;
+using VelraNia.Mobile.UI.TimeTracking.ClockIn;
+using VelraNia.Mobile.UI.TimeTracking.ClockIn.Views;
+using VelraNia.Mobile.UI.TimeTracking.JobAndTask;
+using VelraNia.Mobile.UI.TimeTracking.JobPicker;
+using VelraNia.Mobile.UI.TimeTracking.Models;
+using VelraNia.Mobile.UI.TimeTracking.TaskPicker;
+using VelraNia.Mobile.UI.Views;
+using VelraNia.Mobile.Views;
+using Xunit;
+
+namespace VelraNia.Mobile.Tests
+{
+    // No file picker: the screens tested here do not pick files
+    public class NoFileSelector : IFileSelector
+    {
+        public Task<FileSelectionResult> SelectFileAsync() => throw new NotSupportedException();
+        public void OpenFile(FileSource fileSource) => throw new NotSupportedException();
+    }
+
+    // The device's network monitor, on wifi
+    public class WifiMonitor : INetworkMonitor
+    {
+        private readonly BehaviorSubject<NetworkStatus> _status = new BehaviorSubject<NetworkStatus>(new NetworkStatus(true, NetworkStatus.Type.Wifi));
+
+        public NetworkStatus CurrentStatus => _status.Value;
+
+        public IDisposable Subscribe(IObserver<NetworkStatus> observer) => _status.Subscribe(observer);
+    }
+
+    // A view as the fragments are: each IObservable member is a subject the test raises, every call is recorded
+    public class FakeView : DispatchProxy
+    {
+        private readonly ConcurrentDictionary<string, object> _subjects = new ConcurrentDictionary<string, object>();
+        private readonly ConcurrentDictionary<string, object> _values = new ConcurrentDictionary<string, object>();
+
+        public ConcurrentQueue<(string Name, object[] Args)> Calls { get; } = new ConcurrentQueue<(string, object[])>();
+
+        public static (T Object, FakeView Fake) Create<T>(params (string Name, object Value)[] values) where T : class
+        {
+            var proxy = Create<T, FakeView>();
+            var fake = (FakeView)(object)proxy;
+            foreach (var (name, value) in values) fake._values[name] = value;
+            return (proxy, fake);
+        }
+
+        protected override object Invoke(MethodInfo method, object[] args)
+        {
+            var type = method.ReturnType;
+            if (method.Name.StartsWith("get_") && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IObservable<>))
+                return _subjects.GetOrAdd(method.Name.Substring(4), _ => Activator.CreateInstance(typeof(Subject<>).MakeGenericType(type.GetGenericArguments())));
+            if (method.Name.StartsWith("set_"))
+                return _values[method.Name.Substring(4)] = args[0];
+            if (method.Name.StartsWith("get_"))
+                return _values.TryGetValue(method.Name.Substring(4), out var v) ? v : Default(type);
+            Calls.Enqueue((method.Name, args));
+            return type == typeof(Task) ? Task.CompletedTask : Default(type);
+        }
+
+        private static object Default(Type type) => type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+
+        public void Raise(string observable, object value)
+        {
+            var subject = _subjects.First(s => s.Key == observable).Value;
+            subject.GetType().GetMethod("OnNext").Invoke(subject, new[] { value });
+        }
+
+        public void Appear(object view)
+        {
+            Raise(nameof(IView.ViewReady), view);
+            Raise(nameof(IView.IsVisible), true);
+        }
+
+        public object[] WaitFor(string method)
+        {
+            for (var i = 0; i < 200; i++)
+            {
+                var call = Calls.FirstOrDefault(c => c.Name == method);
+                if (call.Name != null) return call.Args;
+                Thread.Sleep(25);
+            }
+            throw new TimeoutException(method + " was not called; calls: " + string.Join(", ", Calls.Select(c => c.Name + "(" + string.Join(", ", c.Args ?? new object[0]) + ")")));
+        }
+    }
+
+    // Each screen as the app opens it: the driver from the app container (through the view factory or the driver's
+    // registration), a test double for the screen's view, a signed-in worker
+    [Collection("App container")]
+    public class ViewDriverTests : IDisposable
+    {
+        private readonly AppContainer _app = new AppContainer();
+
+        public ViewDriverTests() => _app.SignIn(7);
+
+        public void Dispose() => _app.Dispose();
+
+        // The container scope a screen runs in: its view, and what the device gives that the test changes
+        private ILifetimeScope Screen<TView>(TView view, Action<ContainerBuilder> device = null) where TView : class
+            => _app.Container.BeginLifetimeScope(b =>
+            {
+                b.RegisterInstance(view).As<TView>().ExternallyOwned();
+                device?.Invoke(b);
+            });
+
+        [Fact]
+        public void ClockInGoesOnToTheJobPickerWhenLocationIsOn()
+        {
+            var (view, fake) = FakeView.Create<IClockInView>();
+            var (location, _) = FakeView.Create<ILocationService>((nameof(ILocationService.CurrentlyEnabled), true));
+            using var container = Screen(view, device => device.RegisterInstance(location).As<ILocationService>());
+            var toJobPicker = new ManualResetEventSlim();
+
+            container.Resolve<IViewFactory>().GetView<IClockInView>(new ClockInViewParams { ProceedToJobPicker = toJobPicker.Set });
+            fake.Appear(view);
+            fake.Raise(nameof(IClockInView.ClockInPressed), null);
+            fake.WaitFor(nameof(IClockInView.CheckLocationPermission));
+            fake.Raise(nameof(IClockInView.LocationPermissionStatus), true);
+
+            Assert.True(toJobPicker.Wait(5000));
+        }
+
+        [Fact]
+        public void JobPickerListsTheWorkersJobsAndPicksOne()
+        {
+            var (view, fake) = FakeView.Create<IJobPickerView>();
+            using var container = Screen(view);
+            var jobs = container.Resolve<IJobService>();
+            jobs.SaveJob(new Job { JobId = 31, Name = "Pump station", JobNumber = "J-31", IsActive = true });
+            jobs.SaveJob(new Job { JobId = 32, Name = "Bridge deck", JobNumber = "J-32", IsActive = true });
+            var helper = container.Resolve<IPickerHelper>();
+            JobPickerItem picked = null;
+
+            container.Resolve<IViewFactory>().GetPickerView<IJobPickerView, JobPickerItem>(new JobPickerParams(
+                () => helper.GetJobItems(false, PickerType.JobPicker), item => picked = item, _ => { }, () => Task.FromResult(true)));
+            fake.Appear(view);
+            var shown = ((IEnumerable<JobPickerItem>)fake.WaitFor(nameof(IJobPickerView.SetData))[0]).ToList();
+            fake.Raise(nameof(IJobPickerView.ItemSelected), shown.Single(i => i.Job.JobId == 32));
+
+            Assert.Equal(new[] { 31, 32 }, shown.Select(i => i.Job.JobId).OrderBy(i => i));
+            Assert.Equal("Bridge deck", picked.Job.Name);
+        }
+
+        [Fact]
+        public void TaskPickerListsTheJobsTasksAndPicksOne()
+        {
+            var (view, fake) = FakeView.Create<ITaskPickerView>();
+            using var container = Screen(view);
+            var job = new Job { JobId = 41, Name = "Substation", JobNumber = "J-41", IsActive = true };
+            container.Resolve<IJobService>().SaveJob(job);
+            container.Resolve<ITaskService>().SaveTask(new TaskCode { TaskId = 51, Name = "Trenching", Code = "T1", IsActive = true });
+            var helper = container.Resolve<IPickerHelper>();
+            TaskPickerItem picked = null;
+
+            container.Resolve<IViewFactory>().GetPickerView<ITaskPickerView, TaskPickerItem>(new TaskPickerParams(
+                () => helper.GetTaskItems(job, false), item => picked = item, _ => { }, () => Task.FromResult(true)));
+            fake.Appear(view);
+            var shown = ((IEnumerable<TaskPickerItem>)fake.WaitFor(nameof(ITaskPickerView.SetData))[0]).ToList();
+            fake.Raise(nameof(ITaskPickerView.ItemSelected), shown.Single());
+
+            Assert.Equal("Trenching", picked.Task.Name);
+        }
+
+        [Fact]
+        public void AddJobRefusesANameLongerThanTheServerTakes()
+        {
+            var (view, fake) = FakeView.Create<IJobAddView>();
+            using var container = Screen(view);
+
+            container.Resolve<IViewFactory>().GetView<IJobAddView>(new JobTaskAddViewParam());
+            fake.Appear(view);
+            fake.Raise(nameof(IJobAddView.SaveTapped), new JobModel { Name = new string('x', 211) });
+
+            Assert.Equal(LocalizedStrings.JobNameMustNotBeMoreThan210Chararacters, fake.WaitFor(nameof(IView.OnError))[0]);
+        }
+
+        [Fact]
+        public void CustomerEditRefusesACompanyWithoutAName()
+        {
+            var (view, fake) = FakeView.Create<IAddEditCustomerView>();
+            using var container = Screen(view);
+
+            container.Resolve<IViewFactory>().GetView<IAddEditCustomerView>(new AddEditCustomerViewParam(new Customer { Type = CustomerType.Company, BusinessName = "Acme Pipes" }));
+            fake.Appear(view);
+            fake.Raise(nameof(IAddEditCustomerView.SaveTapped), new Customer { Type = CustomerType.Company, BusinessName = " ", Contacts = new List<Contact>() });
+
+            Assert.Equal(LocalizedStrings.UnableToSaveCompanyWithoutAName, fake.WaitFor(nameof(IView.OnError))[0]);
+            Assert.DoesNotContain(fake.Calls, c => c.Name == nameof(IAddEditCustomerView.ShowLoading));
+        }
+
+        [Fact]
+        public void ReminderWithoutATitleIsNotSaved()
+        {
+            var (view, fake) = FakeView.Create<IReminderEditView>();
+            var (calendar, _) = FakeView.Create<ICalendarBasedTriggerView>();
+            using var container = Screen(view, device => device.RegisterInstance(calendar).As<ICalendarBasedTriggerView>().ExternallyOwned());
+
+            container.Resolve<ViewDriver<IReminderEditView>>();
+            fake.Appear(view);
+            fake.Raise(nameof(IReminderEditView.SaveTapped), null);
+
+            Assert.Equal(LocalizedStrings.ReminderNeedsATitle, fake.WaitFor(nameof(IReminderEditView.Alert))[0]);
+        }
+
+        [Fact]
+        public async Task SettingsListTheAppUserAndCompanyGroups()
+        {
+            var (view, fake) = FakeView.Create<ISettingsIndexView>();
+            using var container = Screen(view);
+
+            await new SettingsIndexViewDriver(view).LoadSettings();
+
+            Assert.Equal(new[] { LocalizedStrings.AppInfo, LocalizedStrings.UserSettings, LocalizedStrings.CompanySettings, "" }, view.Settings.Keys);
+        }
+
+        [Fact]
+        public void SyncViewTellsThatSyncNeedsANetwork()
+        {
+            var (view, fake) = FakeView.Create<ISyncView>();
+            var (offline, _) = FakeView.Create<INetworkStatus>();
+            using var container = Screen(view, device => device.RegisterInstance(offline).As<INetworkStatus>());
+
+            var driver = container.Resolve<ViewDriver<ISyncView>>();
+            fake.Appear(view);
+            fake.Raise(nameof(ISyncView.SyncNowButtonPressed), null);
+
+            Assert.Same(view, driver.View);
+            Assert.Equal(LocalizedStrings.NoNetwork, fake.WaitFor(nameof(ISyncView.OnErrorWithHeader))[0]);
+        }
+    }
+}
