@@ -18,7 +18,10 @@ using VelraNia.Mobile.Services.Native;
 using VelraNia.Mobile.Services.Tasks;
 using VelraNia.Mobile.UI;
 using VelraNia.Mobile.UI.Customers.AddEditCustomers;
+using VelraNia.Mobile.Services;
+using VelraNia.Mobile.UI.Comments;
 using VelraNia.Mobile.UI.Helpers;
+using VelraNia.Mobile.UI.TimeTracking.JobSearch;
 using VelraNia.Mobile.UI.Pickers;
 using VelraNia.Mobile.UI.Sync;
 using VelraNia.Mobile.UI.TimeTracking;
@@ -94,11 +97,11 @@ namespace VelraNia.Mobile.Tests
             Raise(nameof(IView.IsVisible), true);
         }
 
-        public object[] WaitFor(string method)
+        public object[] WaitFor(string method, int count = 1)
         {
             for (var i = 0; i < 200; i++)
             {
-                var call = Calls.FirstOrDefault(c => c.Name == method);
+                var call = Calls.Where(c => c.Name == method).Skip(count - 1).FirstOrDefault();
                 if (call.Name != null) return call.Args;
                 Thread.Sleep(25);
             }
@@ -181,6 +184,43 @@ namespace VelraNia.Mobile.Tests
             fake.Raise(nameof(ITaskPickerView.ItemSelected), shown.Single());
 
             Assert.Equal("Trenching", picked.Task.Name);
+        }
+
+        [Fact]
+        public void JobSearchNarrowsTheJobsToTheSearchText()
+        {
+            var (view, fake) = FakeView.Create<IJobSearchIndexView>();
+            using var container = Screen(view);
+            var jobs = container.Resolve<IJobService>();
+            jobs.SaveJob(new Job { JobId = 31, Name = "Pump station", JobNumber = "J-31", IsActive = true });
+            jobs.SaveJob(new Job { JobId = 32, Name = "Bridge deck", JobNumber = "J-32", IsActive = true });
+            var helper = container.Resolve<IPickerHelper>();
+
+            container.Resolve<IViewFactory>().GetPickerView<IJobSearchIndexView, JobPickerItem>(new JobSearchViewParams(
+                () => helper.GetJobItems(false, PickerType.JobSearch), _ => { }, _ => { }, () => Task.FromResult(true)));
+            fake.Appear(view);
+            fake.WaitFor(nameof(IJobSearchIndexView.SetData));
+            fake.Raise(nameof(IJobSearchIndexView.SearchTextChanged), "bridge");
+            var found = (IEnumerable<JobPickerItem>)fake.WaitFor(nameof(IJobSearchIndexView.SetData), 2)[0];
+
+            Assert.Equal(new[] { 32 }, found.Select(i => i.Job.JobId));
+        }
+
+        [Fact]
+        public void AddCommentStoresTheWorkersCommentOnTheJob()
+        {
+            var (view, fake) = FakeView.Create<IAddEditCommentView>();
+            using var container = Screen(view);
+            var comments = container.Resolve<ICommentService>();
+
+            container.Resolve<IViewFactory>().GetView<IAddEditCommentView>(new AddEditCommentParams { CommentAssociationType = CommentAssociationType.Job, AssociationId = 31 });
+            fake.Appear(view);
+            fake.Raise(nameof(IAddEditCommentView.OnCommentTextChanged), "Valve replaced");
+            fake.Raise(nameof(IAddEditCommentView.OnOkButtonTapped), null);
+            fake.WaitFor(nameof(IAddEditCommentView.PopView));
+
+            var comment = comments.GetComments(CommentAssociationType.Job, 31).Result.Single();
+            Assert.Equal((7, "Valve replaced"), (comment.EmployeeId, comment.Message));
         }
 
         [Fact]
