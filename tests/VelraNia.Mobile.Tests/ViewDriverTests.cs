@@ -21,6 +21,7 @@ using VelraNia.Mobile.UI.Customers.AddEditCustomers;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.UI.Comments;
 using VelraNia.Mobile.UI.Helpers;
+using VelraNia.Mobile.UI.Quotes;
 using VelraNia.Mobile.UI.TimeTracking.JobSearch;
 using VelraNia.Mobile.UI.Pickers;
 using VelraNia.Mobile.UI.Sync;
@@ -114,11 +115,28 @@ namespace VelraNia.Mobile.Tests
     [Collection("App container")]
     public class ViewDriverTests : IDisposable
     {
-        private readonly AppContainer _app = new AppContainer();
+        // The app calls a server that is down: what the screens save stays on the device
+        private class ServerDown : AppContainer
+        {
+            public ServerDown(string route) : base(route)
+            {
+            }
+        }
 
-        public ViewDriverTests() => _app.SignIn(7);
+        private readonly LocalHttpServer _server = new LocalHttpServer(r => (503, ""));
+        private readonly AppContainer _app;
 
-        public void Dispose() => _app.Dispose();
+        public ViewDriverTests()
+        {
+            _app = new ServerDown(_server.BaseUrl);
+            _app.SignIn(7);
+        }
+
+        public void Dispose()
+        {
+            _app.Dispose();
+            _server.Dispose();
+        }
 
         // The container scope a screen runs in: its view, and what the device gives that the test changes
         private ILifetimeScope Screen<TView>(TView view, Action<ContainerBuilder> device = null) where TView : class
@@ -248,6 +266,21 @@ namespace VelraNia.Mobile.Tests
 
             Assert.Equal(LocalizedStrings.UnableToSaveCompanyWithoutAName, fake.WaitFor(nameof(IView.OnError))[0]);
             Assert.DoesNotContain(fake.Calls, c => c.Name == nameof(IAddEditCustomerView.ShowLoading));
+        }
+
+        [Fact]
+        public void QuoteAddAsksForACustomerBeforeSaving()
+        {
+            var (view, fake) = FakeView.Create<IQuoteAddEditView>();
+            using var container = Screen(view);
+            var quote = new Quote { Message = "Replace the main valve" };
+
+            container.Resolve<IViewFactory>().GetView<IQuoteAddEditView>(new QuoteAddEditViewParam(quote));
+            fake.Appear(view);
+            fake.Raise(nameof(IQuoteAddEditView.OnSaveTapped), quote);
+
+            Assert.Equal(LocalizedStrings.PleaseAddCustomerBeforeSavingQuote, fake.WaitFor(nameof(IQuoteAddEditView.ShowMessage))[0]);
+            Assert.Empty(container.Resolve<IQuoteService>().GetQuotesAsync().Result);
         }
 
         [Fact]
