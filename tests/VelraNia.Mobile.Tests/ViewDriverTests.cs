@@ -6,8 +6,10 @@ using System.Reactive.Subjects;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Threading.Tasks.Dataflow;
 using Autofac;
 using VelraNia.Mobile.Domain;
+using VelraNia.Mobile.Domain.Attestation;
 using VelraNia.Mobile.Drivers;
 using VelraNia.Mobile.FileResolution;
 using VelraNia.Mobile.Interfaces;
@@ -19,6 +21,8 @@ using VelraNia.Mobile.Services.Tasks;
 using VelraNia.Mobile.UI;
 using VelraNia.Mobile.UI.Customers.AddEditCustomers;
 using VelraNia.Mobile.Services;
+using VelraNia.Mobile.UI.Attestation.Models;
+using VelraNia.Mobile.UI.Attestation.Views;
 using VelraNia.Mobile.UI.Comments;
 using VelraNia.Mobile.UI.Helpers;
 using VelraNia.Mobile.UI.Quotes;
@@ -32,6 +36,7 @@ using VelraNia.Mobile.UI.TimeTracking.JobAndTask;
 using VelraNia.Mobile.UI.TimeTracking.JobPicker;
 using VelraNia.Mobile.UI.TimeTracking.Models;
 using VelraNia.Mobile.UI.TimeTracking.TaskPicker;
+using VelraNia.Mobile.UI.ViewModels;
 using VelraNia.Mobile.UI.Views;
 using VelraNia.Mobile.Views;
 using Xunit;
@@ -281,6 +286,48 @@ namespace VelraNia.Mobile.Tests
 
             Assert.Equal(LocalizedStrings.PleaseAddCustomerBeforeSavingQuote, fake.WaitFor(nameof(IQuoteAddEditView.ShowMessage))[0]);
             Assert.Empty(container.Resolve<IQuoteService>().GetQuotesAsync().Result);
+        }
+
+        [Fact]
+        public void AttestationShowsTheFirstOfItsQuestions()
+        {
+            var (container, fake) = FakeView.Create<IQuestionContainerView>();
+            var (question, _) = FakeView.Create<IQuestionView>();
+            using var scope = Screen(container, device => device.RegisterInstance(question).As<IQuestionView>().ExternallyOwned());
+            var questions = new[]
+            {
+                new UIQuestion(1, "Did you wear a harness?", ResponseType.Text, 1, true, new SingleSelectItem[0]),
+                new UIQuestion(2, "Any injuries today?", ResponseType.Text, 2, true, new SingleSelectItem[0])
+            };
+
+            scope.Resolve<IViewFactory>().GetView<IQuestionContainerView>(new QuestionContainerParams(new BufferBlock<IEnumerable<UserResponse>>(), questions, false));
+            fake.Appear(container);
+
+            Assert.Same(question, fake.WaitFor(nameof(IQuestionContainerView.PushQuestionView))[0]);
+            Assert.Equal(string.Format(LocalizedStrings.IntOfInt, 1, 2), fake.WaitFor(nameof(IQuestionContainerView.SetQuestionViewPositionText))[0]);
+        }
+
+        [Fact]
+        public void SchedulePickerOpensTheTabChosenLast()
+        {
+            var tabs = new SchedulerPickerOptions
+            {
+                TabList = new List<SchedulerTab> { new SchedulerTab(0, "Employees", "", SchedulerPickerType.EMPLOYEE), new SchedulerTab(1, "Jobs", "", SchedulerPickerType.JOB) }
+            };
+            var (first, firstFake) = FakeView.Create<ISchedulerPickerView>();
+            using (var scope = Screen(first))
+            {
+                scope.Resolve<IViewFactory>().GetView<ISchedulerPickerView>(tabs);
+                firstFake.Appear(first);
+                firstFake.Raise(nameof(ISchedulerPickerView.PickerTypeSelection), tabs.TabList[1]);
+            }
+            var (second, secondFake) = FakeView.Create<ISchedulerPickerView>();
+            using var again = Screen(second);
+
+            again.Resolve<IViewFactory>().GetView<ISchedulerPickerView>(tabs);
+            secondFake.Appear(second);
+
+            Assert.Equal(tabs.TabList[1], secondFake.WaitFor(nameof(ISchedulerPickerView.PushJobPickerView))[1]);
         }
 
         [Fact]
