@@ -1,0 +1,58 @@
+using System.Globalization;
+using VelraNia.Mobile.Domain;
+using VelraNia.Mobile.Services.DataPersistence;
+
+namespace VelraNia.Mobile.Services.AppSettings
+{
+    /// <summary>
+    /// The user's app settings, kept in the key-value store.
+    /// </summary>
+    public class SettingsService : ISettingsService
+    {
+        private const string SavedCultureInfoKey = "SavedCultureInfo";
+        private const string ActiveClockNotificationKey = "IsActiveClockNotificationEnabled";
+
+        private readonly IKeyValueStore _keyValueStore;
+
+        public SettingsService(IKeyValueStore keyValueStore)
+        {
+            _keyValueStore = keyValueStore;
+        }
+
+        public ListSortingSetting SortingSetting => GetSetting(ListSortingSetting.KeyName, ListSortingSetting.CreateDefault());
+
+        public string SavedCultureInfo => _keyValueStore.GetString(SavedCultureInfoKey) ?? DeviceCultureInfo;
+
+        public string DeviceCultureInfo { get; set; }
+
+        public bool IsActiveClockNotificationEnabled => _keyValueStore.GetBoolean(ActiveClockNotificationKey, true);
+
+        public T GetSetting<T>(T defaultValue)
+        {
+            return GetSetting(typeof(T).Name, defaultValue);
+        }
+
+        /// <summary>
+        /// Uses the given culture, or the one the user saved before when this one is not to be saved.
+        /// </summary>
+        public void SetCultureInfo(string cultureName, bool save)
+        {
+            if (save)
+            {
+                _keyValueStore.Set(SavedCultureInfoKey, cultureName);
+            }
+
+            var culture = CultureInfo.GetCultureInfo(_keyValueStore.GetString(SavedCultureInfoKey) ?? cultureName);
+            CultureInfo.DefaultThreadCurrentCulture = culture;
+            CultureInfo.DefaultThreadCurrentUICulture = culture;
+            CultureInfo.CurrentCulture = culture;
+            CultureInfo.CurrentUICulture = culture;
+        }
+
+        private T GetSetting<T>(string key, T defaultValue)
+        {
+            var value = _keyValueStore.GetObject(key, defaultValue);
+            return value == null ? defaultValue : value;
+        }
+    }
+}
