@@ -5,17 +5,19 @@ using System.Threading.Tasks;
 using VelraNia.Mobile.Core;
 using VelraNia.Mobile.Core.Customers;
 using VelraNia.Mobile.Core.Employees;
-using VelraNia.Mobile.Core.Jobs;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services.Authentication;
+using VelraNia.Mobile.Services.DataPersistence;
+using VelraNia.Mobile.Services.Jobs;
 using Xunit;
 
 namespace VelraNia.Mobile.Tests
 {
-    // The services over the project's data access on a temporary database, with the device offline
-    public class ServicesTests : IClassFixture<LocalDatabase>
+    // The services over the project's data access on a temporary database: from the app's container, or built
+    // directly with the device offline
+    public class ServicesTests : IClassFixture<LocalDatabase>, IClassFixture<AppContainer>
     {
         private class Offline : INetworkStatus
         {
@@ -25,26 +27,27 @@ namespace VelraNia.Mobile.Tests
         }
 
         private readonly LocalDatabase _db;
+        private readonly AppContainer _app;
 
-        public ServicesTests(LocalDatabase db)
+        public ServicesTests(LocalDatabase db, AppContainer app)
         {
             _db = db;
+            _app = app;
         }
 
         [Fact]
         public async Task AJobRestrictedToListedEmployeesIsOnlyOfferedToThem()
         {
-            _db.Jobs.InsertAll(new[]
+            _app.Resolve<IDataAccess<Job>>().InsertAll(new[]
             {
                 new Job { JobId = 501, Name = "Open", IsActive = true },
                 new Job { JobId = 502, Name = "Listed", IsActive = true, RestrictionTypeEmployee = CSRestrictionType.Restricted, RestrictedEmployeeIds = { 7 } },
                 new Job { JobId = 503, Name = "Excluded", IsActive = true, RestrictionTypeEmployee = CSRestrictionType.Excluded, RestrictedEmployeeIds = { 7 } }
             });
-            var service = new JobService(_db.Jobs, _db.Plain<Group>(), _db.Plain<Employee>(), _db.Plain<Geofence>(), _db.LastUsed,
-                _db.Plain<JobAttachment>(), _db.Plain<Customer>(), _db.Tasks, null, null, new Offline(), null, null, null, null, null);
+            var service = _app.Resolve<IJobService>();
 
-            var forListed = (await service.GetJobsForEmployee(7)).Select(j => j.JobId).Where(id => id > 500).OrderBy(id => id);
-            var forOther = (await service.GetJobsForEmployee(8)).Select(j => j.JobId).Where(id => id > 500).OrderBy(id => id);
+            var forListed = (await service.GetJobsForEmployee(7)).Select(j => j.JobId).OrderBy(id => id);
+            var forOther = (await service.GetJobsForEmployee(8)).Select(j => j.JobId).OrderBy(id => id);
 
             Assert.Equal(new[] { 501, 502 }, forListed);
             Assert.Equal(new[] { 501, 503 }, forOther);
