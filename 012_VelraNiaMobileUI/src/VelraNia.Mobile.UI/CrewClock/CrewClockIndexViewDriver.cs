@@ -16,7 +16,6 @@ using VelraNia.Mobile.Services.Synchronization;
 using VelraNia.Mobile.TimeTracking;
 using VelraNia.Mobile.TimeTracking.States;
 using VelraNia.Mobile.UI.Helpers;
-using VelraNia.Mobile.UI.Navigation.Common;
 using VelraNia.Mobile.UI.Pickers;
 using VelraNia.Mobile.UI.TimeTracking.JobPicker;
 using VelraNia.Mobile.UI.TimeTracking.Models;
@@ -601,7 +600,7 @@ namespace VelraNia.Mobile.UI.CrewClock
                 var index = 0;
                 CrewHeaderSubsList = histories.Select(x =>
                 {
-                    var name = string.Format(LocalizedStrings.CrewFromDate, x.GetDateTimeString());
+                    var name = string.Format(LocalizedStrings.CrewFromDate, x.GetDateTimeString(_employeeService.User.DateTimeFormat));
                     return new CrewHeaderSubjects()
                     {
                         IsSelectedSub = new BehaviorSubject<bool>(false),

@@ -11,7 +11,6 @@ using VelraNia.Mobile.UI.TimeTracking.JobAndTask;
 using VelraNia.Mobile.UI.Quotes;
 using VelraNia.Mobile.UI.Customers;
 using VelraNia.Mobile.UI.Pickers;
-using VelraNia.Mobile.UI.Dashboard;
 using VelraNia.Mobile.Services.Customers;
 using VelraNia.Mobile.UI.Helpers;
 using System.Linq;
@@ -23,7 +22,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
         public int LocalQuoteId { get; set; }
         public int SelectedTabId { get; set; }
 
-        public QuoteDetailsViewParam(int localQuoteId, int selectedTabId)
+        public QuoteDetailsViewParam(int localQuoteId, int selectedTabId = 0)
         {
             LocalQuoteId = localQuoteId;
             SelectedTabId = selectedTabId;

@@ -14,6 +14,7 @@ namespace VelraNia.Mobile.Services.Tasks
         void SyncronizeTasks(SyncPackage<TaskModel> package);
         Task<bool> PushObjectSyncChanged(int taskId);
         Task<List<TaskCode>> GetTasksAsync();
+        IEnumerable<TaskCode> GetTasks();
         Task<(IEnumerable<TaskCode> SortedTasks, IEnumerable<TaskCode> RecentTasks)> GetSortedTasksForEmployeeAndJob(
             int currentEmployeeId, Job job, int[] employeeIdList, EmployeeJobInclusion employeeJobInclusion);
         Task<(IEnumerable<TaskCode> SortedTasks, IEnumerable<TaskCode> RecentTasks)> GetSortedTasksForEmployeeAndJob(

@@ -13,7 +13,16 @@ namespace VelraNia.Mobile.UI.Models
         Thu = 1 << 4,
         Fri = 1 << 5,
         Sat = 1 << 6,
-        Weekdays = Mon | Tue | Wed | Thu | Fri
+        None = 0,
+        Sunday = Sun,
+        Monday = Mon,
+        Tuesday = Tue,
+        Wednesday = Wed,
+        Thursday = Thu,
+        Friday = Fri,
+        Saturday = Sat,
+        Weekdays = Mon | Tue | Wed | Thu | Fri,
+        MondayThruFriday = Weekdays
     }
 
     public enum RepeatCycle
@@ -24,6 +33,10 @@ namespace VelraNia.Mobile.UI.Models
         Weekdays = 2 << 4,
         Monthly = 2 << 1,
         Custom = 2 << 6,
-        WeekDays = Weekdays
+        WeekDays = Weekdays,
+        WeekDaysMonFri = Weekdays,
+        Weekly_MonFri = Weekdays,
+        Weekly_Sun = Weekly,
+        Weekly_Sun_V2 = BiWeekly
     }
 }

@@ -7,9 +7,7 @@ using VelraNia.Mobile.Domain.GpsTrak;
 using VelraNia.Mobile.Drivers;
 using VelraNia.Mobile.Extensions;
 using VelraNia.Mobile.FileResolution;
-using VelraNia.Mobile.Localization;
 using VelraNia.Mobile.Models;
-using VelraNia.Mobile.Models.Messages;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.Services.Attachments;
 using VelraNia.Mobile.Services.Attachments.AttachmentExceptions;
@@ -19,10 +17,7 @@ using VelraNia.Mobile.TimeTracking.States;
 using VelraNia.Mobile.UI.Extensions;
 using VelraNia.Mobile.UI.Helpers;
 using VelraNia.Mobile.UI.TimeTracking.Notes;
-using VelraNia.Mobile.UI.TimeTracking.TimeClock.Events;
-using VelraNia.Mobile.Utilities.Extensions;
 using System.Reactive.Linq;
-using VelraNia.Mobile.UI.Timesheets;
 using VelraNia.Mobile.Services.Authentication;
 using VelraNia.Mobile.Interfaces;
 
@@ -419,7 +414,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.TimeClock
 
         private void SetupAttachments(ClockEventEmployeeState cees)
         {
-            var attachments = _attachmentsHelper.GetOrderedClockEventAttachments(cees.ClockEvent.LocalId, AttachmentRequiredAction.NoAction);
+            var attachments = _attachmentsHelper.GetOrderedClockEventAttachments(cees.ClockEvent.LocalId);
 
             View?.LoadAttachments(attachments.Take(AttachmentsToDisplay));
 
@@ -643,7 +638,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.TimeClock
             catch (Exception ex)
             {
                 View?.OnError(LocalizedStrings.SorryButAnErrorHasOccurred);
-                _reportingService.HandledException(ex, null);
+                _reportingService.HandledException(ex);
             }
 
             View?.HideLoadingDialog();
