@@ -14,7 +14,6 @@ using VelraNia.Mobile.UI.Invoices;
 using VelraNia.Mobile.UI.JobAndCustomerSearch;
 using VelraNia.Mobile.UI.Pickers;
 using VelraNia.Mobile.UI.Pickers.EmployeePicker;
-using VelraNia.Mobile.UI.TimeTracking.Jobs;
 using VelraNia.Mobile.UI.TimeTracking.Models;
 using VelraNia.Mobile.UI.TimeTracking.Quotes;
 using System;
@@ -24,7 +23,6 @@ using System.Threading.Tasks;
 using System.Reactive.Linq;
 using VelraNia.Mobile.Core;
 using VelraNia.Mobile.Extensions;
-using VelraNia.Mobile.Domain.Extensions;
 
 
 namespace VelraNia.Mobile.UI.Helpers
@@ -82,7 +80,7 @@ namespace VelraNia.Mobile.UI.Helpers
             if (!user.IsAuthenticated)
             {
                 var exception = new Exception("User is not authenticated");
-                _reportingService.HandledException(exception, null);
+                _reportingService.HandledException(exception);
 
                 return items;
             }
@@ -423,7 +421,7 @@ namespace VelraNia.Mobile.UI.Helpers
             if (!_getUser().IsAuthenticated)
             {
                 var exception = new Exception("User is not authenticated");
-                _reportingService.HandledException(exception, null);
+                _reportingService.HandledException(exception);
 
                 return items;
             }
@@ -508,7 +506,7 @@ namespace VelraNia.Mobile.UI.Helpers
             if (!_getUser().IsAuthenticated)
             {
                 var exception = new Exception("User is not authenticated");
-                _reportingService.HandledException(exception, null);
+                _reportingService.HandledException(exception);
 
                 return items;
             }

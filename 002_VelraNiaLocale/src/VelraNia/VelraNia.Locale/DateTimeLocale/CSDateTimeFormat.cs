@@ -3,6 +3,7 @@ namespace VelraNia.Locale.DateTimeLocale {
         MDY,
         DMY,
         YMD,
+        Short = MDY,
         mmddyyyy = MDY
     }
 

@@ -10,6 +10,11 @@ namespace VelraNia.Mobile.Services.Timesheets
         Notes = 1 << 2,
         View = None,
         Edit = All,
-        EditNotes = Notes
+        EditNotes = Notes,
+        AdminAccess = All,
+        EditOthers = All,
+        EditOwn = Notes,
+        EmployeeNoteAccess = Notes,
+        AllowedCrUdOwnNotes = Notes
     }
 }
