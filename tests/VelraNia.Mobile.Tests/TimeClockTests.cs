@@ -13,11 +13,11 @@ using VelraNia.Mobile.Core;
 using VelraNia.Mobile.Data;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Domain.GpsTrak;
+using VelraNia.Mobile.FileResolution;
 using VelraNia.Mobile.Geofencing;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services;
-using VelraNia.Mobile.Services.AppSettings;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.Services.Employees;
 using VelraNia.Mobile.Services.Native;
@@ -32,7 +32,7 @@ namespace VelraNia.Mobile.Tests
 {
     // The app's container as the platform builds it: every module of the core, plus what the platform registers itself:
     // the real database on a temporary folder with the generic data access, the configuration, and doubles for the
-    // device (key-value store, network, geofences, location, file storage, settings) and the feature flags.
+    // device (key-value store, network, geofences, location, file storage and picker) and the feature flags.
     public class AppContainer : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "velrania-app-" + Guid.NewGuid().ToString("N"));
@@ -56,11 +56,11 @@ namespace VelraNia.Mobile.Tests
             builder.RegisterType<VelraNiaDatabase>().As<IVelraNiaDatabase>().SingleInstance();
             builder.RegisterGeneric(typeof(SharedSQLiteDataAccess<>)).As(typeof(IDataAccess<>));
             builder.RegisterType<MemoryKeyValueStore>().As<IKeyValueStore>().SingleInstance();
-            builder.RegisterType<OnlineNetwork>().As<INetworkStatus>().SingleInstance();
+            builder.RegisterType<OnlineNetwork>().As<INetworkStatus>().As<INetworkMonitor>().SingleInstance();
             builder.RegisterType<MemoryGeofences>().As<ICSGeofenceService>().SingleInstance();
-            builder.RegisterType<DefaultSettings>().As<ISettingsService>().SingleInstance();
             builder.RegisterType<LocationOff>().As<ILocationService>().SingleInstance();
             builder.RegisterType<NoStorage>().As<IStorageManager>().As<IStorageUtils>().SingleInstance();
+            builder.RegisterType<NoFileSelector>().As<IFileSelector>().SingleInstance();
             builder.RegisterInstance<Serilog.ILogger>(Serilog.Core.Logger.None);
             builder.RegisterInstance(new PlatformInfo("Android", "1.0", "14", "Test device", "VelraNia"));
             builder.RegisterInstance(new FeatureSetFactory<Features>().GetFeatureSetFromProvider(new JsonFeatureProvider(
@@ -152,17 +152,6 @@ namespace VelraNia.Mobile.Tests
         private static Task<CSGeofenceActionStatus> Done(ActionType type) => Task.FromResult(new CSGeofenceActionStatus(false, null, type));
     }
 
-    // The app settings at their defaults (no implementation of the settings service exists yet)
-    public class DefaultSettings : ISettingsService
-    {
-        public ListSortingSetting SortingSetting { get; } = ListSortingSetting.CreateDefault();
-        public string SavedCultureInfo => null;
-        public string DeviceCultureInfo { get; set; }
-        public bool IsActiveClockNotificationEnabled => false;
-        public T GetSetting<T>(T defaultValue) => defaultValue;
-        public void SetCultureInfo(string cultureName, bool save) => DeviceCultureInfo = cultureName;
-    }
-
     // A device whose location services are off
     public class LocationOff : ILocationService
     {
@@ -192,11 +181,22 @@ namespace VelraNia.Mobile.Tests
         public ResizeAndThumbnailResult ResizeAndThumbnail(string filePath, FileContentType originalFileType) => throw new NotSupportedException();
     }
 
-    public class OnlineNetwork : INetworkStatus
+    // No file picker: nothing here selects or opens files
+    public class NoFileSelector : IFileSelector
+    {
+        public Task<FileSelectionResult> SelectFileAsync() => throw new NotSupportedException();
+        public void OpenFile(FileSource fileSource) => throw new NotSupportedException();
+    }
+
+    public class OnlineNetwork : INetworkStatus, INetworkMonitor
     {
         public event EventHandler<NetworkChangedEventArgs> NetworkStatusChanged;
 
         public bool GetInternetReachability() => true;
+
+        public NetworkStatus CurrentStatus { get; } = new NetworkStatus(true, NetworkStatus.Type.Wifi);
+
+        public IDisposable Subscribe(IObserver<NetworkStatus> observer) => Observable.Return(CurrentStatus).Subscribe(observer);
     }
 
     [CollectionDefinition("App container")]

@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using VelraNia.Mobile.Domain;
+using VelraNia.Mobile.Domains;
+using VelraNia.Mobile.Interfaces;
+using VelraNia.Mobile.Services.DataPersistence;
+using VelraNia.Mobile.Services.Jobs;
+using VelraNia.Mobile.Services.Synchronization;
+using Xunit;
+
+namespace VelraNia.Mobile.Tests
+{
+    // The app's container whose Web API clients call a local server: it hands out one job
+    // and stores the clock events posted to it under server ids from 900 on.
+    public class ServerAppContainer : AppContainer
+    {
+        public ServerAppContainer() : this(new LocalHttpServer(Answer))
+        {
+        }
+
+        private ServerAppContainer(LocalHttpServer server) : base(server.BaseUrl)
+        {
+            Server = server;
+        }
+
+        public LocalHttpServer Server { get; }
+
+        private static (int, string) Answer(LocalHttpServer.Request request)
+        {
+            if (request.PathAndQuery.StartsWith("/api/mobile/v2/job/syncpackage"))
+            {
+                return (200, "{ \"SyncDate\": \"2026-03-02T10:00:00Z\", \"Inserts\": [ { \"JobId\": 77, \"Name\": \"Barn\", \"JobNumber\": \"J-77\", \"IsActive\": true } ], \"Updates\": [], \"Deletes\": [] }");
+            }
+            if (request.PathAndQuery.StartsWith("/api/mobile/v2/sync/clockevents/post/clockevents"))
+            {
+                var posted = JArray.Parse(Encoding.UTF8.GetString(request.Body));
+                for (var i = 0; i < posted.Count; i++)
+                {
+                    posted[i]["ClockEventId"] = 900 + i;
+                }
+                return (200, posted.ToString());
+            }
+            return (404, "");
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            Server.Dispose();
+        }
+    }
+
+    [Collection("App container")]
+    public class SynchronizerTests : IClassFixture<ServerAppContainer>
+    {
+        private readonly ServerAppContainer _app;
+
+        public SynchronizerTests(ServerAppContainer app)
+        {
+            _app = app;
+            _app.SignIn(301);
+        }
+
+        [Fact]
+        public async Task JobsArePulledSinceTheLastSync()
+        {
+            var changed = await _app.Resolve<ISynchronizer>().SyncJobs();
+
+            Assert.True(changed);
+            Assert.Equal("Barn", _app.Resolve<IJobService>().GetJob(77).Name);
+            Assert.Contains(_app.Server.Requests, r => r.PathAndQuery.StartsWith("/api/mobile/v2/job/syncpackage?LastSync=06%2F16%2F2014"));
+            Assert.Equal(new DateTime(2026, 3, 2, 10, 0, 0), _app.Resolve<ISyncSettingsService>().GetSettings().LastSyncJobs.ToUniversalTime());
+        }
+
+        [Fact]
+        public async Task AnUnsyncedClockEventIsPostedAndGetsItsServerId()
+        {
+            var clockEvents = _app.Resolve<IDataAccess<ClockEvent>>();
+            clockEvents.Insert(new ClockEvent { EmployeeId = 301, JobId = 77, TaskId = 5, Start = DateTime.UtcNow.AddHours(-1), IsFromThisDevice = true });
+            var synchronizer = _app.Resolve<ISynchronizer>();
+
+            var allSynced = await Task.Run(() => synchronizer.SyncClockEvents());
+
+            Assert.True(allSynced);
+            var posted = JArray.Parse(Encoding.UTF8.GetString(_app.Server.Requests.Last(r => r.Method == "POST").Body));
+            Assert.Equal(77, (int)posted.Single()["JobId"]);
+            var stored = clockEvents.Get(x => x.EmployeeId == 301).Single();
+            Assert.True(stored.IsSynced);
+            Assert.Equal(900, stored.ClockEventId);
+            var queue = await synchronizer.SyncQueueEvent.FirstAsync();
+            Assert.Empty(queue.ClockEvents);
+            Assert.Equal(SyncQueueEventType.QueueCompleted, queue.EventType);
+        }
+    }
+}
