@@ -43,23 +43,6 @@ using Xunit;
 
 namespace VelraNia.Mobile.Tests
 {
-    // No file picker: the screens tested here do not pick files
-    public class NoFileSelector : IFileSelector
-    {
-        public Task<FileSelectionResult> SelectFileAsync() => throw new NotSupportedException();
-        public void OpenFile(FileSource fileSource) => throw new NotSupportedException();
-    }
-
-    // The device's network monitor, on wifi
-    public class WifiMonitor : INetworkMonitor
-    {
-        private readonly BehaviorSubject<NetworkStatus> _status = new BehaviorSubject<NetworkStatus>(new NetworkStatus(true, NetworkStatus.Type.Wifi));
-
-        public NetworkStatus CurrentStatus => _status.Value;
-
-        public IDisposable Subscribe(IObserver<NetworkStatus> observer) => _status.Subscribe(observer);
-    }
-
     // A view as the fragments are: each IObservable member is a subject the test raises, every call is recorded
     public class FakeView : DispatchProxy
     {
