@@ -17,6 +17,7 @@ namespace VelraNia.Mobile.Tests
 {
     // The services over the project's data access on a temporary database: from the app's container, or built
     // directly with the device offline
+    [Collection("App container")]
     public class ServicesTests : IClassFixture<LocalDatabase>, IClassFixture<AppContainer>
     {
         private class Offline : INetworkStatus
@@ -46,11 +47,24 @@ namespace VelraNia.Mobile.Tests
             });
             var service = _app.Resolve<IJobService>();
 
-            var forListed = (await service.GetJobsForEmployee(7)).Select(j => j.JobId).OrderBy(id => id);
-            var forOther = (await service.GetJobsForEmployee(8)).Select(j => j.JobId).OrderBy(id => id);
+            var forListed = (await service.GetJobsForEmployee(7)).Select(j => j.JobId).Where(id => id < 510).OrderBy(id => id);
+            var forOther = (await service.GetJobsForEmployee(8)).Select(j => j.JobId).Where(id => id < 510).OrderBy(id => id);
 
             Assert.Equal(new[] { 501, 502 }, forListed);
             Assert.Equal(new[] { 501, 503 }, forOther);
+        }
+
+        [Fact]
+        public async Task TheJobAnEmployeeLastClockedIntoIsOfferedAsRecent()
+        {
+            _app.Resolve<IDataAccess<Job>>().InsertAll(new[] { new Job { JobId = 511, Name = "Alpha", IsActive = true }, new Job { JobId = 512, Name = "Beta", IsActive = true } });
+            var service = _app.Resolve<IJobService>();
+
+            service.UpdateJobAndTaskLastUsedForEmployee(9, service.GetJob(512), null);
+            var (sorted, recent) = await service.GetSortedJobsForEmployee(9);
+
+            Assert.Equal(new[] { 512 }, recent.Select(j => j.JobId));
+            Assert.Contains(sorted, j => j.JobId == 511);
         }
 
         [Fact]
