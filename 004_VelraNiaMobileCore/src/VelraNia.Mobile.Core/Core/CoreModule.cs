@@ -52,6 +52,9 @@ namespace VelraNia.Mobile.Core
                 ctx.Resolve<IRegistrationApi>(),
                 ctx.Resolve<IReportingService>()))
                 .As<INotificationRegistration>();
+
+            builder.Register(ctx => new SystemClockService()).As<ISystemClockService>()
+                   .SingleInstance();
         }
     }
 }
