@@ -10,6 +10,8 @@ namespace VelraNia.Mobile.UI.Pickers
         Label,
         Employee,
         Quote,
-        Invoice
+        Invoice,
+        Data,
+        ViewMore
     }
 }

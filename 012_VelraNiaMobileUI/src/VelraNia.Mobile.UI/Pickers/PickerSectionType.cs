@@ -43,6 +43,9 @@ namespace VelraNia.Mobile.UI.Pickers
         /// <summary>
         /// This section is for invoices.
         /// </summary>
-        Invoices = 9
+        Invoices = 9,
+        Footer = 10,
+        CustomerFooter = 11,
+        Single = 12
     }
 }

@@ -5,6 +5,7 @@ namespace VelraNia.Mobile.UI.Quotes
         UpdateStatus,
         CreateJob,
         SendQuote,
-        EditQuote
+        EditQuote,
+        Edit = EditQuote
     }
 }

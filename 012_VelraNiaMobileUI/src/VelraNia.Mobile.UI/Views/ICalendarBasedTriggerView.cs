@@ -17,7 +17,8 @@ namespace VelraNia.Mobile.UI.Views
     {
         ClockedIn = 0x0001,
         OnBreak = 0x0002,
-        ClockedOut = 0x0004
+        ClockedOut = 0x0004,
+        Break = OnBreak
     }
 
     public interface ICalendarBasedTriggerView : ITaggedView, IView

@@ -10,7 +10,12 @@ namespace VelraNia.Mobile.UI.TimeTracking.Permissions
         LocationMandatory,
         LocationOptional,
         Notification,
-        Location = LocationMandatory
+        Location = LocationMandatory,
+        LocationPermission = LocationMandatory,
+        GPSTrak = LocationMandatory,
+        BackgroundLocation = LocationOptional,
+        BackgroundLocationPermission = LocationOptional,
+        SelfCheck = LocationOptional
     }
 
     public interface IPermissionDetailsView : IView

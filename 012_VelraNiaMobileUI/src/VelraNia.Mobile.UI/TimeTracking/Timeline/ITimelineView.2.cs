@@ -13,7 +13,13 @@ namespace VelraNia.Mobile.UI.TimeTracking.Timeline
         EndBreak,
         Switch,
         GpsTrakGroup,
-        NewTask
+        NewTask,
+        WorkStart = ClockIn,
+        End = ClockOut,
+        WorkResume = EndBreak,
+        JobSwitch = Switch,
+        GpsTrak = GpsTrakGroup,
+        GpsTrakContainer = GpsTrakGroup
     }
 
     public partial interface ITimelineView : IView

@@ -18,7 +18,8 @@ namespace VelraNia.Mobile.UI.TimeTracking.TimeContainer.View
     {
         Unsynced,
         Synced,
-        Syncing
+        Syncing,
+        Unsync = Unsynced
     }
     public interface ITimeContainerView : ITaggedView, IView, IContainingView
     {
