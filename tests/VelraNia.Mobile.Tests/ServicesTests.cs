@@ -17,6 +17,7 @@ namespace VelraNia.Mobile.Tests
 {
     // The services over the project's data access on a temporary database: from the app's container, or built
     // directly with the device offline
+    [Collection("App container")]
     public class ServicesTests : IClassFixture<LocalDatabase>, IClassFixture<AppContainer>
     {
         private class Offline : INetworkStatus
