@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
-using VelraNia.Mobile.Common;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.Droid.Fragments;
@@ -140,8 +139,8 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.TaskAdd
         }
 
         public void ShowCustomerPickerPlaceHolder(bool show) { }
-        public void ShowCustomerData(bool show, Customer customer) { }
+        public void ShowCustomerData(bool show, Domain.Customer customer) { }
         public void PresentCustomerPicker(Func<Task<IEnumerable<CustomerPickerItem>>> getData, Func<Task<bool>> dataRefreshed) { }
-        public void ShowEditCustomerView(Customer customer) { }
+        public void ShowEditCustomerView(Domain.Customer customer) { }
     }
 }
