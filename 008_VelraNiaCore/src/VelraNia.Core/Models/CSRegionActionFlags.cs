@@ -7,6 +7,8 @@ namespace VelraNia.Mobile.Models
 	{
 		None = 0,
 		RemindEmployee = 1,
-		HasNotification = RemindEmployee
+		HasNotification = RemindEmployee,
+		NOTIFY = RemindEmployee,
+		StampClockEventIn = 2
 	}
 }

@@ -5,6 +5,7 @@ namespace VelraNia.Shared.Models
         PTO = 0,
         Sick = 1,
         Unpaid = 2,
-        Holiday = 3
+        Holiday = 3,
+        Vacation = PTO
     }
 }

@@ -20,6 +20,7 @@ namespace VelraNia.Mobile.Models.RecommendedReminders
     {
         ClockedIn,
         ClockedOut,
-        OnBreak
+        OnBreak,
+        NoTrigger
     }
 }
