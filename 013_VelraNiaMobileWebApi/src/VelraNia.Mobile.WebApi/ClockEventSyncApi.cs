@@ -8,6 +8,8 @@ using Newtonsoft.Json;
 
 namespace VelraNia.Mobile.WebApi
 {
+    using GpsTrakLocationModel = VelraNia.Mobile.Models.GpsTrakLocationModel;
+
     public class ClockEventSyncApi : IClockEventSyncApi
     {
         private const string V2_ROUTE = "api/mobile/v2/sync/clockevents";

@@ -4,6 +4,8 @@ using System.Threading.Tasks;
 
 namespace VelraNia.Mobile.WebApi
 {
+    using GpsTrakLocationModel = VelraNia.Mobile.Models.GpsTrakLocationModel;
+
     public interface IClockEventSyncApi
     {
         /// <summary>

@@ -19,6 +19,8 @@ using VelraNia.Mobile.Domain.GpsTrak;
 
 namespace VelraNia.Mobile.Core.Handlers
 {
+    using GpsTrakLocationModel = VelraNia.Mobile.Models.GpsTrakLocationModel;
+
     public class OneOffSyncHandler : ApplicationHandler
     {
         private readonly IClockEventSyncApi _clockEventSyncApi;

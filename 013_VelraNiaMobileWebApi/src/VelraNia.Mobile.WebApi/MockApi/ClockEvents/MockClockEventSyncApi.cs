@@ -6,6 +6,8 @@ using VelraNia.Mobile.Models;
 
 namespace VelraNia.Mobile.WebApi.MockApi.ClockEvents
 {
+  using GpsTrakLocationModel = VelraNia.Mobile.Models.GpsTrakLocationModel;
+
   public class MockClockEventSyncApi : IClockEventSyncApi
   {
     private MockDataClockEventApi _mockDataClockEventApi = new MockDataClockEventApi();

@@ -1,0 +1,21 @@
+using System;
+
+namespace VelraNia.Mobile.Models
+{
+	public class GpsTrakLocationModel
+	{
+		public decimal Latitude { get; set; }
+
+		public decimal Longitude { get; set; }
+
+		public decimal Accuracy { get; set; }
+
+		public PositionStatus Status { get; set; }
+
+		public DateTime TimeStamp { get; set; }
+
+		public TimeSpan? TimeZoneOffset { get; set; }
+
+		public string TimeZoneId { get; set; }
+	}
+}
