@@ -39,6 +39,23 @@ namespace VelraNia.Mobile.Tests
         }
 
         [Fact]
+        public void EmployeeMapperCarriesTheTokenAndPermissions()
+        {
+            IDomainMapper<Employee, EmployeeModel> mapper = new Core.Employees.EmployeeWebModelDomainMapper(new Core.Employees.EmployeePermissionWebDomainMapper());
+            var model = new EmployeeModel
+            {
+                EmployeeId = 3, Email = "ann@example.com", Password = "token-1", KioskPin = "1234",
+                Permissions = new EmployeePermissionModel { EmployeeId = 3, KioskRole = 1, ViewWhosWorking = true, RestrictEmployeeIds = new List<int> { 4, 5 } }
+            };
+
+            var employee = mapper.MapToEntity(model);
+
+            Assert.Equal(("token-1", "1234"), (employee.Password, employee.KioskPin));
+            Assert.Equal((3, (byte)1, true), (employee.Permissions.EmployeeId, employee.Permissions.KioskRole, employee.Permissions.ViewWhosWorking));
+            Assert.Equal(new[] { 4, 5 }, employee.Permissions.RestrictEmployeeIds);
+        }
+
+        [Fact]
         public void CustomerMapperKeepsServerAndLocalIdsApart()
         {
             IDomainMapper<Customer, CustomerModel> mapper = new CustomerDomainMapper(new ContactDomainMapper(new ContactPhoneDomainMapper()));
