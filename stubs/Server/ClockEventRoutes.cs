@@ -84,6 +84,32 @@ namespace VelraNia.Stubs.Server
 			return stored;
 		}
 
+		// A timesheet edit is listed in the clock event's Edits and its audit log (GET timesheet/auditlog/{ClockEventEditId})
+		// holds the changed values.
+		private void RecordEdit(JsonObject clockEvent, JsonObject before, JsonObject editor)
+		{
+			var editId = _store.NextId("AuditLogs", "AuditLogId");
+			var now = Json.Now();
+			var changes = new JsonArray();
+			foreach (var field in new[] { "Start", "End", "JobId", "TaskId", "Notes" })
+			{
+				if (JsonNode.DeepEquals(before[field], clockEvent[field]) || SameInstant(before[field], clockEvent[field])) continue;
+				changes.Add(new JsonObject { ["AuditLogId"] = editId, ["PropertyName"] = field, ["OldValue"] = before[field]?.DeepClone(), ["NewValue"] = clockEvent[field]?.DeepClone() });
+			}
+			var edits = clockEvent["Edits"] as JsonArray ?? (JsonArray)(clockEvent["Edits"] = new JsonArray());
+			edits.Add(new JsonObject
+			{
+				["ClockEventEditId"] = editId, ["ClockEventId"] = clockEvent["ClockEventId"]?.DeepClone(), ["EmployeeId"] = editor["EmployeeId"]?.DeepClone(),
+				["FirstName"] = editor["FirstName"]?.DeepClone(), ["LastName"] = editor["LastName"]?.DeepClone(), ["DateCreated"] = now
+			});
+			_store.Insert("AuditLogs", new JsonObject
+			{
+				["AuditLogId"] = editId,
+				["Description"] = $"Time entry edited by {Json.Str(editor["FirstName"])} {Json.Str(editor["LastName"])}",
+				["Changes"] = changes
+			}, "AuditLogId");
+		}
+
 		private IEnumerable<JsonObject> VisibleInProgress(HttpContext ctx)
 		{
 			var me = Me(ctx);
@@ -162,7 +188,9 @@ namespace VelraNia.Stubs.Server
 				{
 					var stored = posted == null ? null : _store.Find(ClockEvents, "ClockEventId", Json.Int(posted["ClockEventId"]) ?? 0);
 					if (stored == null) return Results.NotFound();
+					var before = (JsonObject)stored.DeepClone();
 					SaveClockEvent(posted, MyId(ctx));
+					RecordEdit(stored, before, Me(ctx));
 					return Results.Ok();
 				}
 			});

@@ -484,7 +484,7 @@ namespace VelraNia.Stubs.Server
 					{
 						var stored = Store.HasId(q, "QuoteId") ? _store.Find("Quotes", "QuoteId", Json.Str(q["QuoteId"])) : null;
 						if (stored == null) q["QuoteDisplayId"] ??= NextDisplayId("QuoteDisplayIdAuto");
-						foreach (var answer in AssignIds("Quotes", q, QuoteLevels)) answers.Add(answer);
+						foreach (var answer in AssignIds("Quotes", q, QuoteLevels)) answers.Add(answer.DeepClone());
 						_store.Upsert("Quotes", stored, q, "QuoteId", true);
 					}
 				}
@@ -573,7 +573,7 @@ namespace VelraNia.Stubs.Server
 					{
 						var stored = Store.HasId(i, "InvoiceId") ? _store.Find("Invoices", "InvoiceId", Json.Str(i["InvoiceId"])) : null;
 						if (stored == null) i["InvoiceDisplayId"] ??= NextDisplayId("InvoiceDisplayIdAuto");
-						foreach (var answer in AssignIds("Invoices", i, InvoiceLevels)) answers.Add(answer);
+						foreach (var answer in AssignIds("Invoices", i, InvoiceLevels)) answers.Add(answer.DeepClone());
 						_store.Upsert("Invoices", stored, i, "InvoiceId", true);
 					}
 				}

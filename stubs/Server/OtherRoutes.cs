@@ -318,7 +318,7 @@ namespace VelraNia.Stubs.Server
 					posted["EmployeeId"] = MyId(ctx);
 					posted["CompanyId"] = _store.Object("Company")["CompanyId"]?.DeepClone();
 					posted["Status"] = 0;
-					posted["Policy"] = policy.DeepClone();
+					posted["Policy"] = (policy["Policy"] ?? policy).DeepClone();
 					var stored = _store.Insert("TimeOffRequests", posted, "TimeOffRequestId");
 					return Ok(new JsonObject { ["Status"] = 0, ["Payload"] = Json.Str(stored["TimeOffRequestId"]) });
 				}

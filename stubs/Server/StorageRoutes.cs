@@ -129,7 +129,7 @@ namespace VelraNia.Stubs.Server
 					}
 					if (comp == "blocklist")
 					{
-						var ids = XDocument.Parse(System.Text.Encoding.UTF8.GetString(bytes)).Root.Elements().Select(e => e.Value).ToList();
+						var ids = XDocument.Load(new MemoryStream(bytes)).Root.Elements().Select(e => e.Value).ToList();
 						bytes = ids.SelectMany(id => _blocks.TryRemove(key + "\n" + id, out var block) ? block : Array.Empty<byte>()).ToArray();
 					}
 					else if (comp != null)

@@ -92,7 +92,7 @@ namespace VelraNia.Stubs.Server
 		}
 
 		public static bool HasId(JsonObject record, string idField) =>
-			record[idField] is JsonValue v && (Json.Int(v) is int i ? i > 0 : v.TryGetValue<string>(out var s) && Guid.TryParse(s, out var g) && g != Guid.Empty);
+			record[idField] is JsonValue v && (Json.Int(v) is int i ? i > 0 : v.TryGetValue<string>(out var s) && s.Length > 0 && s != Guid.Empty.ToString());
 
 		// Adds a record, giving it a server id if it has none, and stamps it as created now.
 		public JsonObject Insert(string name, JsonObject record, string idField, bool guidId = false)
