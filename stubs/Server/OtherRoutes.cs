@@ -374,6 +374,12 @@ namespace VelraNia.Stubs.Server
 				lock (_store.Lock) return Ok(Clone(_store.Live("DeviceInstallations")));
 			});
 
+			// The web pages the app's configuration links to (sign-up, forgot password, GPS help) are plain notes here.
+			foreach (var (page, text) in new[] { ("/account/signup", "Sign-up is done by the company administrator."), ("/account/forgotpassword", "Use \"e-mail me a link\" in the app, or ask your administrator."), ("/help/gps", "Your location is recorded when you clock in and out, and while you are clocked in if your company asks for it.") })
+			{
+				app.MapGet(page, () => Results.Content($"<html><body><p>{text}</p></body></html>", "text/html"));
+			}
+
 			// Weather forecast, darksky-shaped: {route}{key}/{lat},{lon}?exclude=... The hours and days in the data file are
 			// laid out from the current hour and today.
 			foreach (var prefix in new[] { "/forecast", "/weather" })
