@@ -187,15 +187,15 @@ namespace VelraNia.Stubs.Server
 
 			// Schedule
 			var schedule = Api + "/schedule";
-			app.MapGet(schedule + "/employee/{employeeId:int}/week/{weekIndex:int}", (int employeeId, int weekIndex) =>
+			app.MapGet(schedule + "/employee/{employeeId:int}", (int employeeId, int? weekIndex) =>
 			{
-				lock (_store.Lock) return Ok(ScheduleWeek(s => Json.Int(s["EmployeeId"]) == employeeId, weekIndex));
+				lock (_store.Lock) return Ok(ScheduleWeek(s => Json.Int(s["EmployeeId"]) == employeeId, weekIndex ?? 0));
 			});
-			app.MapGet(schedule + "/job/{jobId:int}/week/{weekIndex:int}", (int jobId, int weekIndex) =>
+			app.MapGet(schedule + "/job/{jobId:int}", (int jobId, int? weekIndex) =>
 			{
-				lock (_store.Lock) return Ok(ScheduleWeek(s => Json.Int(s["JobId"]) == jobId, weekIndex));
+				lock (_store.Lock) return Ok(ScheduleWeek(s => Json.Int(s["JobId"]) == jobId, weekIndex ?? 0));
 			});
-			app.MapGet(schedule, (HttpContext ctx) =>
+			app.MapGet(schedule + "/get", (HttpContext ctx) =>
 			{
 				lock (_store.Lock)
 				{
@@ -217,16 +217,16 @@ namespace VelraNia.Stubs.Server
 				if (!Permitted(ctx, "EditSchedules")) return Error(400, "You do not have permission to edit these employee's schedules.");
 				var posted = Json.Obj(await Body(ctx));
 				if (posted == null) return Results.BadRequest();
-				var futureOnly = string.Equals(ctx.Request.Query["updateFutureOnly"], "true", StringComparison.OrdinalIgnoreCase);
+				var futureOnly = string.Equals(ctx.Request.Query["UpdateFutureOnly"], "true", StringComparison.OrdinalIgnoreCase);
 				lock (_store.Lock) return Ok(Clone(SaveSchedule(posted, true, futureOnly)));
 			});
 			app.MapPost(schedule + "/notifications", (HttpContext ctx) =>
 			{
 				var q = ctx.Request.Query;
-				Console.WriteLine($"Schedule change notifications for the last {q["sinceDays"]} days (email {q["sendEmail"]}, push {q["sendPushNotification"]}) not sent: no mail or push here");
+				Console.WriteLine($"Schedule change notifications for the last {q["SinceDays"]} days (email {q["SendEmail"]}, push {q["SendPushNotification"]}) not sent: no mail or push here");
 				return Results.Ok();
 			});
-			foreach (var (path, field, following) in new[] { ("/delete/{id:int}", "ScheduleEventId", false), ("/delete/following/{id:int}", "ScheduleEventId", true), ("/delete/series/{id:int}", "ScheduleEventRecurrenceId", false) })
+			foreach (var (path, field, following) in new[] { ("/delete/{id:int}", "ScheduleEventId", false), ("/delete/{id:int}/following", "ScheduleEventId", true), ("/delete/series/{id:int}", "ScheduleEventRecurrenceId", false) })
 			{
 				app.MapDelete(schedule + path, (int id, HttpContext ctx) =>
 				{
@@ -247,16 +247,11 @@ namespace VelraNia.Stubs.Server
 
 			// Timesheets
 			var timesheet = Api + "/timesheet";
-			app.MapGet(timesheet + "/{employeeId:int}", (int employeeId, HttpContext ctx) =>
+			app.MapGet(timesheet + "/get/{employeeId:int}", (int employeeId, int? weekIndex, HttpContext ctx) =>
 			{
-				var (weekStart, weekEnd) = Week(0);
+				var (weekStart, weekEnd) = Week(weekIndex ?? 0);
 				var from = Json.Parse(ctx.Request.Query["From"]) ?? weekStart;
 				var to = Json.Parse(ctx.Request.Query["To"]) ?? weekEnd;
-				lock (_store.Lock) return Ok(TimeSheet(employeeId, from, to));
-			});
-			app.MapGet(timesheet + "/{employeeId:int}/week/{weekIndex:int}", (int employeeId, int weekIndex) =>
-			{
-				var (from, to) = Week(weekIndex);
 				lock (_store.Lock) return Ok(TimeSheet(employeeId, from, to));
 			});
 			app.MapGet(timesheet + "/auditlog/{id:int}", (int id) =>
@@ -286,11 +281,11 @@ namespace VelraNia.Stubs.Server
 			{
 				var q = ctx.Request.Query;
 				int Q(string name, int fallback) => int.TryParse(q[name], out var v) ? v : fallback;
-				var policyId = Q("policyId", 0);
-				var type = Q("type", -1);
-				var employeeId = Q("employeeId", MyId(ctx));
-				var page = Math.Max(Q("pageNumber", 1), 1);
-				var count = Q("count", 20);
+				var policyId = Q("PolicyId", 0);
+				var type = Q("Type", -1);
+				var employeeId = Q("EmployeeId", MyId(ctx));
+				var page = Math.Max(Q("PageNumber", 1), 1);
+				var count = Q("Count", 20);
 				lock (_store.Lock)
 				{
 					var requests = _store.Live("TimeOffRequests").Where(r => Json.Int(r["EmployeeId"]) == employeeId
@@ -299,7 +294,7 @@ namespace VelraNia.Stubs.Server
 					return Ok(Clone(requests));
 				}
 			});
-			app.MapGet(timeoff + "/request/{id:int}", (int id) =>
+			app.MapGet(timeoff + "/requests/{id:int}", (int id) =>
 			{
 				lock (_store.Lock)
 				{
@@ -307,7 +302,7 @@ namespace VelraNia.Stubs.Server
 					return request == null ? Results.NotFound() : Ok(request.DeepClone());
 				}
 			});
-			app.MapPost(timeoff + "/request", async (HttpContext ctx) =>
+			app.MapPost(timeoff + "/requests/create", async (HttpContext ctx) =>
 			{
 				var posted = Json.Obj(await Body(ctx));
 				lock (_store.Lock)
@@ -323,7 +318,7 @@ namespace VelraNia.Stubs.Server
 					return Ok(new JsonObject { ["Status"] = 0, ["Payload"] = Json.Str(stored["TimeOffRequestId"]) });
 				}
 			});
-			app.MapPost(timeoff + "/request/{id:int}/cancel", (int id, HttpContext ctx) =>
+			app.MapPost(timeoff + "/requests/{id:int}/cancel", (int id, HttpContext ctx) =>
 			{
 				lock (_store.Lock)
 				{
@@ -335,7 +330,7 @@ namespace VelraNia.Stubs.Server
 			});
 
 			// App versions, feedback, device registration
-			app.MapGet(Api + "/version", () =>
+			app.MapGet(Api + "/version/get", () =>
 			{
 				lock (_store.Lock) return Ok(_store.Object("AppVersions").DeepClone());
 			});

@@ -92,15 +92,6 @@ namespace VelraNia.Stubs.Server
 				return Ok(answers);
 			});
 
-			app.MapGet(storage + "/item", (HttpContext ctx) =>
-			{
-				var route = (string)ctx.Request.Query["route"] ?? "";
-				var path = Uri.TryCreate(route, UriKind.Absolute, out var uri) ? uri.AbsolutePath : route.Split('?')[0];
-				var key = Uri.UnescapeDataString(path).TrimStart('/');
-				if (key.StartsWith("blobs/")) key = key.Substring(6);
-				return _blobs.TryGetValue(key, out var blob) ? Results.Bytes(blob.Data, blob.ContentType) : Results.NotFound();
-			});
-
 			app.MapMethods("/blobs/{**path}", new[] { "GET", "HEAD", "PUT", "DELETE" }, async (string path, HttpContext ctx) =>
 			{
 				var request = ctx.Request;
