@@ -107,7 +107,7 @@ namespace VelraNia.Stubs.Server
 		}
 
 		private static int AssociationType(string value) =>
-			int.TryParse(value, out var n) ? n : (value ?? "").ToUpperInvariant() switch { "JOB" => 1, "CUSTOMER" => 2, "QUOTE" => 3, "INVOICE" => 4, _ => 0 };
+			int.TryParse(value, out var n) ? n : (value ?? "").ToUpperInvariant() switch { "JOB" => 1, "CUSTOMER" => 2, "QUOTE" => 3, "INVOICE" => 4, "EQUIPMENT" => 5, "NOTE" => 6, _ => 0 };
 
 		private JsonObject FindContact(int contactId, out JsonObject customer)
 		{
