@@ -56,8 +56,6 @@ namespace VelraNia.Stubs.Server
 			return answers;
 		}
 
-		private JsonObject PublicEmployee(JsonObject employee) => EmployeeView(employee);
-
 		private static bool Permitted(HttpContext ctx, params string[] permissions) =>
 			Me(ctx)["Permissions"] is JsonObject p && permissions.Any(name => Json.Bool(p[name]));
 
@@ -127,9 +125,10 @@ namespace VelraNia.Stubs.Server
 		{
 			// Employees
 			var employee = Api + "/employee";
-			MapActive(app, employee, "Employees", PublicEmployee);
-			MapSync(app, employee + "/syncpackage", "Employees", PublicEmployee);
-			MapGetById(app, employee, "Employees", "EmployeeId", PublicEmployee);
+			// Other employees are sent without password or token.
+			MapActive(app, employee, "Employees", e => EmployeeView(e));
+			MapSync(app, employee + "/syncpackage", "Employees", e => EmployeeView(e));
+			MapGetById(app, employee, "Employees", "EmployeeId", e => EmployeeView(e));
 			app.MapPost(employee + "/notificationsettings", async (HttpContext ctx) =>
 			{
 				var posted = Json.Obj(await Body(ctx)) ?? new JsonObject();

@@ -8,7 +8,6 @@ using VelraNia.Stubs.Server;
 
 var builder = WebApplication.CreateBuilder(args);
 var dataPath = builder.Configuration["data"] ?? throw new ArgumentException("Give the data file: --data <file.json>");
-builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamingPolicy = null);
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
 builder.Logging.AddFilter("Microsoft.Hosting.Lifetime", LogLevel.Information);
 
