@@ -368,6 +368,12 @@ namespace VelraNia.Stubs.Server
 			{
 				lock (_store.Lock) return Ok(Clone(_store.Live("DeviceInstallations")));
 			});
+			// Test pushes (notification, sync, clock event, ...): there is no push service here, so they are only printed.
+			app.MapPost(registration + "/test/{**kind}", (string kind) =>
+			{
+				Console.WriteLine($"Test push {kind} not sent: no push service here");
+				return Results.Ok();
+			});
 
 			// The web pages the app's configuration links to (sign-up, forgot password, GPS help) are plain notes here.
 			foreach (var (page, text) in new[] { ("/account/signup", "Sign-up is done by the company administrator."), ("/account/forgotpassword", "Use \"e-mail me a link\" in the app, or ask your administrator."), ("/help/gps", "Your location is recorded when you clock in and out, and while you are clocked in if your company asks for it.") })
