@@ -21,8 +21,8 @@ namespace AndroidX.Core.Content
 	public static class ContextCompat
 	{
 		public static Permission CheckSelfPermission(Context context, string permission) => Permission.Granted;
-		public static Color GetColor(Context context, int id) => new Color(ResourceTable.GetColor(id));
-		public static ColorStateList GetColorStateList(Context context, int id) => ColorStateList.ValueOf(GetColor(context, id));
+		public static int GetColor(Context context, int id) => ResourceTable.GetColor(id);
+		public static ColorStateList GetColorStateList(Context context, int id) => ColorStateList.ValueOf(new Color(GetColor(context, id)));
 		public static Drawable GetDrawable(Context context, int id) => new Drawable { ResourceId = id };
 	}
 

@@ -8,7 +8,7 @@ namespace VelraNia.Mobile.Droid.Helpers
     {
         public static string GetConfigurationCultureInfo(Configuration configuration)
         {
-            Locale locale = null;
+            Java.Util.Locale locale = null;
 
             if (configuration != null)
             {

@@ -96,6 +96,9 @@ namespace VelraNia.Mobile.Droid.Helpers
         }
 
         public static IEnumerable<string> FilterForDeniedSelfCheckPermissions(this Context context,
+            params string[] permissionList) => FilterForDeniedSelfCheckPermissions(context, (IEnumerable<string>)permissionList);
+
+        public static IEnumerable<string> FilterForDeniedSelfCheckPermissions(this Context context,
             IEnumerable<string> permissionList)
         {
             foreach (var permission in permissionList)

@@ -109,7 +109,7 @@ namespace VelraNia.Mobile.Droid.Comments
             }
             catch (System.Exception ex)
             {
-                _reportingService.HandledException(ex, null);
+                _reportingService.HandledException(ex);
             }
         }
 
@@ -499,7 +499,7 @@ namespace VelraNia.Mobile.Droid.Comments
             }
             catch (System.Exception ex)
             {
-                _reportingService.HandledException(ex, null);
+                _reportingService.HandledException(ex);
             }
             return Task.CompletedTask;
         }
@@ -613,7 +613,7 @@ namespace VelraNia.Mobile.Droid.Comments
             }
             catch (System.Exception ex)
             {
-                _reportingService.HandledException(ex, null);
+                _reportingService.HandledException(ex);
             }
         }
 
