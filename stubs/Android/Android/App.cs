@@ -406,6 +406,7 @@ namespace Android.App
 		public int Year { get; private set; }
 		public int MonthOfYear { get; private set; }
 		public int DayOfMonth { get; private set; }
+		public DatePicker DatePicker { get; } = new DatePicker(Application.Context);
 
 		public void PickDate(int year, int monthOfYear, int dayOfMonth)
 		{

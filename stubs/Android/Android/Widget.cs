@@ -204,6 +204,14 @@ namespace Android.Widget
 		}
 	}
 
+	/// <summary>Keeps the earliest and latest dates it allows (milliseconds since the epoch).</summary>
+	public class DatePicker : FrameLayout
+	{
+		public DatePicker(Context context) : base(context) { }
+
+		public long MinDate { get; set; }
+	}
+
 	public class CheckBox : CompoundButton
 	{
 		public CheckBox(Context context) : base(context) { }

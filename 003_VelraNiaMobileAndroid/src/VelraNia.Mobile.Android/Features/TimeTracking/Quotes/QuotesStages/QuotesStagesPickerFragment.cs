@@ -14,6 +14,7 @@ using System;
 using System.Reactive;
 using System.Reactive.Subjects;
 using VelraNia.Mobile.Services;
+using VelraNia.Mobile.Droid.Common;
 
 namespace VelraNia.Mobile.Droid.Features.TimeTracking.Quotes.QuotesStages
 {
