@@ -1,5 +1,6 @@
 using Autofac;
 using VelraNia.Mobile.UI.Comments;
+using VelraNia.Mobile.UI.Customers;
 using VelraNia.Mobile.Droid.Customer;
 
 namespace VelraNia.Mobile.Droid.Comments
