@@ -9,7 +9,8 @@ namespace VelraNia.Mobile.Domain
   {
     [JsonConstructor]
     public Configuration(PlatformInfo platformInfo, EnvironmentInfo[] environments, ReminderConfiguration reminders, SupportConfiguration support, string env,
-                         int timeChangeThresholdMinutes, string appName, string forgotPasswordLink, string signupLink, string understandingGpsLink, string appSiteName, string appSiteUrl)
+                         int timeChangeThresholdMinutes, string appName, string forgotPasswordLink, string signupLink, string understandingGpsLink, string appSiteName, string appSiteUrl,
+                         TimeSpan searchBoxControlBuffer = default)
     {
       var environment = environments.FirstOrDefault(_ => _.Name == env);
       if(environment == null)
@@ -29,6 +30,7 @@ namespace VelraNia.Mobile.Domain
       AppSiteName = appSiteName;
       AppSiteUrl = appSiteUrl;
       Support = support;
+      SearchBoxControlBuffer = searchBoxControlBuffer;
     }
 
     public string AppName { get; }
@@ -39,6 +41,7 @@ namespace VelraNia.Mobile.Domain
     public string AppSiteName { get; }
     public string AppSiteUrl { get; }
     public SupportConfiguration Support { get; }
+    public TimeSpan SearchBoxControlBuffer { get; }
     public ReminderConfiguration Reminders { get; }
     public EnvironmentInfo Environment { get; }
 
