@@ -5,6 +5,10 @@ namespace VelraNia.Mobile.Services.Models
         NA,
         ONLY_USER,
         NOT_USER,
-        ALL
+        ALL,
+        UseCurrentUserOnly = ONLY_USER,
+        DoNotUseCurrentUser = NOT_USER,
+        IncludeCurrentUserIfAvailable = ALL,
+        No = NA
     }
 }
