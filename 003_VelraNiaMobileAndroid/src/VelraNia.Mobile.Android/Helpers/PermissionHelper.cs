@@ -10,6 +10,9 @@ namespace VelraNia.Mobile.Droid.Helpers
     public static class PermissionHelper
     {
         public static IEnumerable<string> CheckSelfExternalFilePermissions(this Context context,
+            params string[] additionalPermissions) => CheckSelfExternalFilePermissions(context, (IEnumerable<string>)additionalPermissions);
+
+        public static IEnumerable<string> CheckSelfExternalFilePermissions(this Context context,
             IEnumerable<string> additionalPermissions = null)
         {
             List<string> permissions = new()

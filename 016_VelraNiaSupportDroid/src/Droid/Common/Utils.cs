@@ -22,7 +22,7 @@ using Uri = Android.Net.Uri;
 
 namespace VelraNia.Mobile.Droid.Common
 {
-    public static class Utils
+    public class Utils
     {
         public const string OutputFileKey = "output_file";
 
@@ -100,7 +100,7 @@ namespace VelraNia.Mobile.Droid.Common
             }
         }
 
-        public static FileSelectionResult GetFileFromUri(this Uri uri, IStorageUtils storageUtils)
+        public static FileSelectionResult GetFileFromUri(Uri uri, IStorageUtils storageUtils)
         {
             var fileResolverFactory = new FileResolverFactory();
             

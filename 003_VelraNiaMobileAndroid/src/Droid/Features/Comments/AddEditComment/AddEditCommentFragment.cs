@@ -183,7 +183,7 @@ namespace VelraNia.Mobile.Droid.Features.Comments
                     return;
                 }
                 _cameraOutputUri = Utils.ScanMediaFromFileIfOldVersion(Context, _file, _cameraOutputUri);
-                _onUserSelectedAttachmentReceived.OnNext(new []{ _cameraOutputUri.GetFileFromUri(_storageUtils) });
+                _onUserSelectedAttachmentReceived.OnNext(new []{ Utils.GetFileFromUri(_cameraOutputUri, _storageUtils) });
             }
             catch (System.Exception e)
             {
