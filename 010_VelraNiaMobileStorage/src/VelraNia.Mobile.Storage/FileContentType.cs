@@ -133,7 +133,13 @@ namespace VelraNia.Mobile.Storage
             Calendar,
             Contact,
             Slides,
-            Other = 100
+            Folder,
+            Other = 100,
+            Document = Text,
+            PDF = Pdf,
+            Spreadsheet = Sheet,
+            VCard = Contact,
+            Presentation = Slides
         }
     }
 
