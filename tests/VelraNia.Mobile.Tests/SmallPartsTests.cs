@@ -98,7 +98,7 @@ namespace VelraNia.Mobile.Tests
             }
 
             public override Task<CSGeofenceActionStatus> AddGeofenceAsync(GeofenceModel options) => AddGeofencesAsync(new[] { options });
-            public override IEnumerable<GeofenceModel> GetCurrentGeofences() => Fences;
+            public override Task<IEnumerable<GeofenceModel>> GetCurrentGeofences() => Task.FromResult<IEnumerable<GeofenceModel>>(Fences);
             public override Task<bool> StartServices() => Task.FromResult(true);
             public override Task<bool> ShutdownServices() => Task.FromResult(true);
             public override Task<CSGeofenceActionStatus> RefreshAsync() => throw new NotSupportedException();
@@ -123,8 +123,8 @@ namespace VelraNia.Mobile.Tests
             await CSGeofenceManager.Service.AddGeofencesAsync(new[] { Fence("office", 51.5, -0.12), Fence("yard", 48.85, 2.35) });
             await CSGeofenceManager.Service.AddGeofencesAsync(new[] { Fence("office", 51.6, -0.12), Fence("depot", 40.7, -74.0) });
 
-            Assert.Equal(new[] { "depot", "office", "yard" }, CSGeofenceManager.Service.GetCurrentGeofences().Select(f => f.Identifier).OrderBy(i => i));
-            Assert.Equal(51.6, CSGeofenceManager.Service.GetCurrentGeofences().Single(f => f.Identifier == "office").Latitude);
+            Assert.Equal(new[] { "depot", "office", "yard" }, (await CSGeofenceManager.Service.GetCurrentGeofences()).Select(f => f.Identifier).OrderBy(i => i));
+            Assert.Equal(51.6, (await CSGeofenceManager.Service.GetCurrentGeofences()).Single(f => f.Identifier == "office").Latitude);
             Assert.Equal(new[] { "yard", "office" }, service.Closest(2, 48.0, 2.0).Select(f => f.Identifier));
 
             var crossings = new List<(string, CSTransitionType)>();

@@ -133,7 +133,7 @@ namespace VelraNia.Mobile.Tests
         public Task<CSGeofenceActionStatus> AddGeofenceAsync(GeofenceModel options) => AddGeofencesAsync(new[] { options });
         public Task<CSGeofenceActionStatus> RefreshAsync() => Done(ActionType.Refresh);
         public Task<CSGeofenceActionStatus> RemoveAllGeofencesAsync() => RemoveGeofencesAsync(_fences.Keys.ToArray());
-        public IEnumerable<GeofenceModel> GetCurrentGeofences() => _fences.Values.ToList();
+        public Task<IEnumerable<GeofenceModel>> GetCurrentGeofences() => Task.FromResult<IEnumerable<GeofenceModel>>(_fences.Values.ToList());
 
         public Task<CSGeofenceActionStatus> AddGeofencesAsync(IEnumerable<GeofenceModel> options)
         {

@@ -16,7 +16,9 @@ namespace VelraNia.Mobile.Domain
         {
             Unkown = 0,
             Wifi = 1,
-            MobileData = 2
+            MobileData = 2,
+            Mobile = MobileData,
+            None = Unkown
         }
     }
 }

@@ -7,7 +7,7 @@ namespace VelraNia.Mobile.Services
     /// <summary>
     /// Marks a property that <see cref="ServiceInjector"/> fills from the container.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Method)]
     public class InjectAttribute : Attribute
     {
     }
@@ -41,6 +41,15 @@ namespace VelraNia.Mobile.Services
                 }
             }
         }
+
+        public static void InjectMethod(object target)
+        {
+            foreach (var method in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (method.IsDefined(typeof(InjectAttribute)))
+                    method.Invoke(target, Array.ConvertAll(method.GetParameters(), p => _scope.Resolve(p.ParameterType)));
+            }
+        }
     }
 
     public static class ServiceInjectorExtensions
@@ -48,6 +57,11 @@ namespace VelraNia.Mobile.Services
         public static void InjectProperties(this object target)
         {
             ServiceInjector.InjectProperties(target);
+        }
+
+        public static void InjectMethod(this object target)
+        {
+            ServiceInjector.InjectMethod(target);
         }
     }
 }

@@ -20,6 +20,7 @@ using VelraNia.Mobile.Services.DataPersistence;
 using Serilog;
 using ActionType = VelraNia.Mobile.Geofencing.ActionType;
 using Geofence = VelraNia.Mobile.Domain.Geofence;
+using Location = Android.Locations.Location;
 
 namespace VelraNia.Mobile.Droid.Implementations
 {

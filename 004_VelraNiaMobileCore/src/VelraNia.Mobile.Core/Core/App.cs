@@ -21,6 +21,9 @@ namespace VelraNia.Mobile.Core
         public IObservable<VisibilityState> CurrentVisibility => _visibilitySubject;
         public static bool IsInitialized => Instance != null;
         public static Domain.Employee User => Instance._resolver.Resolve<IEmployeeService>().User;
+        public static IReportingService Reporting => Instance._resolver.Resolve<IReportingService>();
+        public static Services.UserFeedback.IFeedbackService FeedbackService => Instance._resolver.Resolve<Services.UserFeedback.IFeedbackService>();
+        public static Services.Jobs.IJobService JobService => Instance._resolver.Resolve<Services.Jobs.IJobService>();
 
         public App(ILifetimeScope resolver)
         {

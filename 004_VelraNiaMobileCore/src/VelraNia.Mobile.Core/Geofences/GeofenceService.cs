@@ -35,7 +35,7 @@ namespace VelraNia.Mobile.Core.Geofences
 
             if (user != null)
             {
-                var currentGeofenceList = _csGeofenceService.GetCurrentGeofences().ToList();
+                var currentGeofenceList = (await _csGeofenceService.GetCurrentGeofences()).ToList();
 
                 HashSet<string> geofenceKeysToRemove = new HashSet<string>();
                 List<GeofenceModel> geofenceModelsToRegister = new List<GeofenceModel>();

@@ -12,6 +12,8 @@ namespace VelraNia.Mobile.Domain
         OrderedTextBullet = ORDERED_LIST,
         UnorderedTextBullet = UNORDERED_LIST,
         NumberedList = ORDERED_LIST,
-        BulletedList = UNORDERED_LIST
+        BulletedList = UNORDERED_LIST,
+        Item = ORDERED_LIST,
+        Bullet = UNORDERED_LIST
     }
 }

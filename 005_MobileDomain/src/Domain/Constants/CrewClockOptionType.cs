@@ -7,6 +7,7 @@ namespace VelraNia.Mobile.Domain
         SwitchCrew = 2,
         StartBreak = 3,
         EndBreak = 4,
-        ClockOut = 5
+        ClockOut = 5,
+        SelectEmployees = 6
     }
 }

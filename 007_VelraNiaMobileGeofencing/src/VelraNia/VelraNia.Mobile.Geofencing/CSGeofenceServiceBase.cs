@@ -10,6 +10,8 @@ namespace VelraNia.Mobile.Geofencing
 	{
 		protected IGeofenceStore DataStore { get; }
 
+		protected IGeofenceStore GeofenceStore => DataStore;
+
 		public bool IsInitialized { get; protected set; }
 
 		public event GeofenceBoundsCrossedEventHandler OnBoundsCrossed;
@@ -29,7 +31,7 @@ namespace VelraNia.Mobile.Geofencing
 
 		public abstract Task<CSGeofenceActionStatus> AddGeofencesAsync(IEnumerable<GeofenceModel> options);
 
-		public abstract IEnumerable<GeofenceModel> GetCurrentGeofences();
+		public abstract Task<IEnumerable<GeofenceModel>> GetCurrentGeofences();
 
 		public abstract Task<CSGeofenceActionStatus> RefreshAsync();
 

@@ -20,7 +20,7 @@ namespace VelraNia.Mobile.Geofencing
 
 		Task<CSGeofenceActionStatus> RemoveAllGeofencesAsync();
 
-		IEnumerable<GeofenceModel> GetCurrentGeofences();
+		Task<IEnumerable<GeofenceModel>> GetCurrentGeofences();
 
 		Task<CSGeofenceActionStatus> RefreshAsync();
 

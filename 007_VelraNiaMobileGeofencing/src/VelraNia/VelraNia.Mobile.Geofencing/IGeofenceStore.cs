@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using VelraNia.Mobile.Models;
 
 namespace VelraNia.Mobile.Geofencing
@@ -9,12 +10,12 @@ namespace VelraNia.Mobile.Geofencing
 
 		void AddOrUpdateGeofences(IEnumerable<GeofenceModel> geofences);
 
-		void DeleteGeofences(IEnumerable<string> keys);
+		Task DeleteGeofences(IEnumerable<string> keys);
 
-		GeofenceModel GetStoredGeofence(string key);
+		Task<GeofenceModel> GetStoredGeofence(string key);
 
-		IEnumerable<GeofenceModel> GetStoredGeofences();
+		Task<IEnumerable<GeofenceModel>> GetStoredGeofences();
 
-		void ClearAllGeofences();
+		Task ClearAllGeofences();
 	}
 }

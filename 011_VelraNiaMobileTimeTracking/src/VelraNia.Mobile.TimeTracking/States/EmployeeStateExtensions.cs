@@ -43,15 +43,15 @@ namespace VelraNia.Mobile.TimeTracking.States
             return subContext.Any(x => x.HasRunningTime());
         }
 
-        public static T OnState<T>(this EmployeeState state, T onClockedIn = default, T onClockedOut = default, T onBreak = default)
+        public static T OnState<T>(this EmployeeState state, T onClockEvent = default, T onIdle = default, T onBreak = default)
         {
             if (state is null)
                 throw new ArgumentNullException(nameof(state));
 
             switch (state)
             {
-                case ClockedInState x: return onClockedIn;
-                case ClockedOutState x: return onClockedOut;
+                case ClockedInState x: return onClockEvent;
+                case ClockedOutState x: return onIdle;
                 case OnBreakState x: return onBreak;
                 default: throw new ArgumentException($"Don't know state {state}.");
             }

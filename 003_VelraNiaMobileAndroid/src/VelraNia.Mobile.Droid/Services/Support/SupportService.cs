@@ -16,9 +16,11 @@ namespace VelraNia.Mobile.Droid.Services.Support
         private readonly string _supportPhone;
         private readonly string _supportEmail;
         private readonly string _supportChat;
+        private readonly IChatLauncher _chatLauncher;
 
-        public SupportService(Func<Context> getContext, Configuration config)
+        public SupportService(Func<Context> getContext, Configuration config, IChatLauncher chatLauncher = null)
         {
+            _chatLauncher = chatLauncher;
             _getContext = getContext;
             _supportPhone = config.Support.PhoneNumber;
             _supportEmail = config.Support.Email;
@@ -72,5 +74,7 @@ namespace VelraNia.Mobile.Droid.Services.Support
             context.StartActivity(intent);
             return true;
         }
+
+        IChatLauncher ISupportService.GetChatLauncher() => _chatLauncher;
     }
 }

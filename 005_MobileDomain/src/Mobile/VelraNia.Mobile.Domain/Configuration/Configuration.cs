@@ -47,18 +47,32 @@ namespace VelraNia.Mobile.Domain
 
     public class SupportConfiguration
     {
-      public SupportConfiguration(string phoneNumber, string email, string chatLink, IEnumerable<WorkingHours> workingHours)
+      public SupportConfiguration(string phoneNumber, string email, string chatLink, IEnumerable<WorkingHours> workingHours, IntercomConfiguration intercom = null)
       {
         PhoneNumber = phoneNumber;
         Email = email;
         ChatLink = chatLink;
         HoursOfOperation = workingHours.ToList();
+        Intercom = intercom;
       }
 
       public string PhoneNumber { get; }
       public string Email { get; }
       public string ChatLink { get; }
       public IReadOnlyCollection<WorkingHours> HoursOfOperation { get; }
+      public IntercomConfiguration Intercom { get; }
+
+      public class IntercomConfiguration
+      {
+        public IntercomConfiguration(string apiKey, string appId)
+        {
+          ApiKey = apiKey;
+          AppId = appId;
+        }
+
+        public string ApiKey { get; }
+        public string AppId { get; }
+      }
 
       public class WorkingHours
       {

@@ -28,7 +28,8 @@ namespace VelraNia.Mobile.Models {
         Home = 2,
         Other = 3,
         Fax = 4,
-        Office = Work
+        Office = Work,
+        Business = Work
     }
 
     public enum CustomerType : byte {
@@ -36,7 +37,11 @@ namespace VelraNia.Mobile.Models {
         Business = 1,
         Personal = Individual,
         Person = Individual,
-        Company = Business
+        Company = Business,
+        Residential = Individual,
+        Commercial = Business,
+        Client = Individual,
+        Vendor = Business
     }
 
     public enum EmailNotificationType : byte {
@@ -123,7 +128,9 @@ namespace VelraNia.Mobile.Models {
     public enum QuoteDiscountType : byte {
         None = 0,
         Percentage = 1,
-        FixedAmount = 2
+        FixedAmount = 2,
+        Percent = Percentage,
+        FlatRate = FixedAmount
     }
 
     [Flags]
@@ -134,7 +141,9 @@ namespace VelraNia.Mobile.Models {
         Accepted = 1 << 3,
         NotAccepted = 1 << 4,
         Canceled = 1 << 5,
-        Sent = 1 << 6
+        Sent = 1 << 6,
+        Created = Draft,
+        Cancelled = Canceled
     }
 
     #endregion

@@ -5,6 +5,10 @@ namespace VelraNia.Mobile.UI.Models
         PTO,
         Sick,
         Unpaid,
-        Holiday
+        Holiday,
+        FixedPay,
+        Revenue,
+        Required,
+        Paid = PTO
     }
 }

@@ -5,6 +5,9 @@ namespace VelraNia.Mobile.UI.Models
         Pending,
         Approved,
         Declined,
-        Taken
+        Taken,
+        Part_Approved,
+        Requested = Pending,
+        Upcoming = Approved
     }
 }

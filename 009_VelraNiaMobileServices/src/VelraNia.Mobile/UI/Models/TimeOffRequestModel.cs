@@ -41,5 +41,7 @@ namespace VelraNia.Mobile.UI.Models
         public DateTime End { get; set; }
 
         public double Minutes { get; set; }
+
+        public TimeOffRequestModel Parent { get; set; }
     }
 }
