@@ -10,6 +10,7 @@ using VelraNia.Mobile.Core;
 using VelraNia.Mobile.Droid.Extensions;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services;
+using VelraNia.Mobile.TimeTracking.States;
 using VelraNia.Mobile.UI;
 using Java.IO;
 using Newtonsoft.Json;

@@ -37,6 +37,7 @@ namespace VelraNia.Mobile.Geofencing
 	{
 		Create,
 		Remove,
-		Refresh
+		Refresh,
+		Unknown
 	}
 }

@@ -12,5 +12,7 @@ namespace VelraNia.Mobile.TimeTracking.States
         public string LocalPath { get; set; }
 
         public DateTime DateCaptured { get; set; }
+
+        public CSFaceCaptureStatus FaceCaptureStatus { get; set; }
     }
 }

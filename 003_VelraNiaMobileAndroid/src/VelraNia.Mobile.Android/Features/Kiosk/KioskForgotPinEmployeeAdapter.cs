@@ -4,6 +4,7 @@ using System.Linq;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using VelraNia.Mobile.Domain;
+using VelraNia.Mobile.Droid.Common;
 using View = Android.Views.View;
 using VelraNia.Mobile.Services.Extensions;
 using Resource = VelraNia.Mobile.Droid.Resource;

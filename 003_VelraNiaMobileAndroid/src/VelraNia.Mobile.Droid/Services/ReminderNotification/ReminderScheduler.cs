@@ -135,7 +135,7 @@ namespace VelraNia.Mobile.Droid.Services.ReminderNotifications
                 long totalMill = 0;
 
                 DateTime now = DateTime.UtcNow;
-                switch (trigger.BehaviorState)
+                switch ((BehaviorState)trigger.BehaviorState)
                 {
                     case BehaviorState.ClockedIn:
                         if (currentEmployeeState is ClockedInState iss)

@@ -1,6 +1,7 @@
 using AndroidX.RecyclerView.Widget;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.UI;
+using VelraNia.Mobile.Droid.Features.JobPicker;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -18,6 +18,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Subjects;
+using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.Droid.Common.Attachments;
 using AttachmentDetailsUI = VelraNia.Mobile.UI.Attachments;
 
