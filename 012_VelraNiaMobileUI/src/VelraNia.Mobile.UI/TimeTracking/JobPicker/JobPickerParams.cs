@@ -21,5 +21,17 @@ namespace VelraNia.Mobile.UI.TimeTracking.JobPicker
         {
             ShowEmbeddedSearchBar = showEmbeddedSearchBar;
         }
+
+        // The job picker activity's form, called with named arguments: no unselect or previous selection row on this picker.
+        public JobPickerParams(Action<JobPickerItem> selected,
+            Func<Task<IEnumerable<JobPickerItem>>> getItemsAsync,
+            Action<JobPickerItem> unSelect,
+            Func<Task<bool>> refreshItemsAsync,
+            bool previousPickerSelectionVisibility,
+            string previousPickerSelectionText,
+            PickerType pickerType)
+            : this(getItemsAsync, selected, null, refreshItemsAsync, pickerType: pickerType)
+        {
+        }
     }
 }
