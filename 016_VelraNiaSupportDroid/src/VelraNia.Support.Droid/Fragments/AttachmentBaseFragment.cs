@@ -41,6 +41,9 @@ namespace VelraNia.Mobile.Droid.Common
         [Inject]
         public AttachmentService AttachmentService { get; set; }
 
+        [Inject]
+        public VelraNia.Mobile.Storage.IStorageUtils StorageUtils { get; set; }
+
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -169,7 +172,7 @@ namespace VelraNia.Mobile.Droid.Common
                             {
                                 ShowAttachmentProgress();
 
-                                fileResults = Utils.GetFilesFromIntent(data);
+                                fileResults = Utils.GetFilesFromIntent(data, StorageUtils);
 
                                 await AttachmentService
                                     .CreateAttachments(fileResults);
@@ -202,7 +205,7 @@ namespace VelraNia.Mobile.Droid.Common
                 Activity.SendBroadcast(mediaScanIntent);
 
                 var androidFileResolverFactory = new FileResolverFactory();
-                using (var resolver = androidFileResolverFactory.GetFileResolver(fileUri))
+                using (var resolver = androidFileResolverFactory.GetFileResolver(fileUri, StorageUtils))
                 {
                     var fileResult = resolver.GetFile();
                     await AttachmentService.CreateAttachments(new[] { fileResult });

@@ -5,7 +5,8 @@ namespace VelraNia.Mobile.Droid.Common
     public enum ActivityType
     {
         Notes = 0,
-        NotesAndAttachment = 1
+        NotesAndAttachment = 1,
+        Undefined = Notes
     }
 
     public interface IOnNotesSelectedListener
