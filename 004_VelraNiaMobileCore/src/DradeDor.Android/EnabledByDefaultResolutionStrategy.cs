@@ -12,7 +12,7 @@ namespace VelraNia.Mobile.Core
 
 		FeatureState IFeatureResolutionStrategy<Features>.ResolveFeatureStatus(Features unknownFeature, IReadOnlyCollection<FeatureInfo<Features>> manifest)
 		{
-			return FeatureState.On;
+			return FeatureState.Enabled;
 		}
 	}
 }
