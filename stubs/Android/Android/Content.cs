@@ -442,6 +442,13 @@ namespace Android.Content
 		public int Which { get; }
 	}
 
+	public class DialogMultiChoiceClickEventArgs : DialogClickEventArgs
+	{
+		public DialogMultiChoiceClickEventArgs(int which, bool isChecked) : base(which) { IsChecked = isChecked; }
+
+		public bool IsChecked { get; }
+	}
+
 	public interface IServiceConnection
 	{
 		void OnServiceConnected(ComponentName name, IBinder service);
@@ -527,6 +534,8 @@ namespace Android.Content.Res
 		public int GetColor(int id, Theme theme) => ResourceTable.GetColor(id);
 		public int GetDimensionPixelSize(int id) => ResourceTable.GetDimensionPixelSize(id);
 		public Drawable GetDrawable(int id) => new Drawable { ResourceId = id };
+		public string GetResourceName(int resid) => AndroidHost.PackageName + ":" + ResourceTable.GetTypeName(resid) + "/" + ResourceTable.GetName(resid);
+		public string GetResourceEntryName(int resid) => ResourceTable.GetName(resid);
 
 		/// <summary>Java's %s, %d, %1$s ... as .NET composite formatting.</summary>
 		private static string JavaFormat(string format, object[] args)

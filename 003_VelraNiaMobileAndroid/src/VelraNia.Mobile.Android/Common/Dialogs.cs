@@ -48,27 +48,27 @@ namespace VelraNia.Mobile.Droid.Common
             return ErrorAlert(context, LocalizedStrings.SorryButAnErrorHasOccurred);
         }
 
-        public static AlertDialog AlertWithContinuation(Context context, string title, string message, Action continuation, string buttonText = null)
+        public static AlertDialog AlertWithContinuation(Context context, string title, string message, Action continuation, string button2 = null)
         {
             return new AlertDialog.Builder(context)
                 .SetTitle(title)
                 .SetMessage(message)
                 .SetCancelable(false)
-                .SetPositiveButton(buttonText ?? LocalizedStrings.Ok, (s, e) => continuation?.Invoke())
+                .SetPositiveButton(button2 ?? LocalizedStrings.Ok, (s, e) => continuation?.Invoke())
                 .Create();
         }
 
         /// <summary>
         ///     Calls back with true when the confirm button is pressed, false when the cancel button is.
         /// </summary>
-        public static AlertDialog Confirm(Context context, string title, string message, string confirmText, Action<bool> callback = null, string cancelText = null)
+        public static AlertDialog Confirm(Context context, string title, string message, string positiveText, Action<bool> positiveAction = null, string negativeText = null)
         {
             return new AlertDialog.Builder(context)
                 .SetTitle(title)
                 .SetMessage(message)
                 .SetCancelable(false)
-                .SetPositiveButton(confirmText ?? LocalizedStrings.Ok, (s, e) => callback?.Invoke(true))
-                .SetNegativeButton(cancelText ?? LocalizedStrings.Cancel, (s, e) => callback?.Invoke(false))
+                .SetPositiveButton(positiveText ?? LocalizedStrings.Ok, (s, e) => positiveAction?.Invoke(true))
+                .SetNegativeButton(negativeText ?? LocalizedStrings.Cancel, (s, e) => positiveAction?.Invoke(false))
                 .Create();
         }
 
@@ -115,6 +115,32 @@ namespace VelraNia.Mobile.Droid.Common
         public static TimePickerDialog PickTime(Context context, TimeSpan time, Action<TimeSpan> onTimePicked)
         {
             return new TimePickerDialog(context, (s, e) => onTimePicked?.Invoke(new TimeSpan(e.HourOfDay, e.Minute, 0)), time.Hours, time.Minutes, false);
+        }
+
+        public static AlertDialog SingleSelect(Context context, string title, int selectedIndex, Action<int, string> onSelected, params string[] items)
+        {
+            return new AlertDialog.Builder(context)
+                .SetTitle(title)
+                .SetSingleChoiceItems(items, selectedIndex, (s, e) =>
+                {
+                    onSelected?.Invoke(e.Which, items[e.Which]);
+                    (s as IDialogInterface)?.Dismiss();
+                })
+                .SetNegativeButton(LocalizedStrings.Cancel, (s, e) => { })
+                .Create();
+        }
+
+        /// <summary>
+        ///     Calls back with the items selected when the OK button is pressed.
+        /// </summary>
+        public static AlertDialog MultiSelect<T>(Context context, string title, Action<IEnumerable<MultiSelectItem<T>>> onDone, params MultiSelectItem<T>[] items)
+        {
+            return new AlertDialog.Builder(context)
+                .SetTitle(title)
+                .SetMultiChoiceItems(items.Select(i => i.Text).ToArray(), items.Select(i => i.IsSelected).ToArray(), (s, e) => items[e.Which].IsSelected = e.IsChecked)
+                .SetPositiveButton(LocalizedStrings.Ok, (s, e) => onDone?.Invoke(items.Where(i => i.IsSelected).ToList()))
+                .SetNegativeButton(LocalizedStrings.Cancel, (s, e) => { })
+                .Create();
         }
 
         public static AlertDialog IconActionSheet(Context context, string titleText, params ActionSheetItem[] actions)
