@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Runtime;
 using Autofac;
+using Autofac.Features.AttributeFilters;
 using VelraNia.FeatureFlags;
 using VelraNia.FeatureFlags.Providers;
 using VelraNia.Mobile.Core;
+using VelraNia.Mobile.Interfaces;
 
 namespace VelraNia.Mobile.Droid
 {
@@ -32,12 +36,24 @@ namespace VelraNia.Mobile.Droid
 
             builder.RegisterInstance(installation).As<PlatformInstallation>();
             builder.RegisterInstance(new PlatformInfo(installation.OS, installation.AppVersion, installation.OSVersion, installation.DeviceModel, installation.AppName));
+            builder.RegisterAssemblyTypes(installation.PlatformAssemblies.Distinct().ToArray())
+                .AssignableTo<ApplicationHandler>()
+                .As<ApplicationHandler>()
+                .WithAttributeFiltering()
+                .SingleInstance();
+            builder.Register(ctx => App.Instance).AsSelf();
+            builder.Register(ctx => new ReportingService(ctx.Resolve<IReportingTransport>())).AsSelf();
             builder.RegisterInstance(new FeatureSetFactory<Mobile.Core.Features>(new EnabledByDefaultResolutionStrategy())
                 .GetFeatureSetFromProvider(new JsonFeatureProvider("{}")));
 
             // Building the container activates the ServiceInjector (CoreModule)
             var container = builder.Build();
             new App(container);
+
+            foreach (var handler in container.Resolve<IEnumerable<ApplicationHandler>>())
+            {
+                handler.OnInitialize(container);
+            }
 
             App.Instance.OnStart();
         }
