@@ -10,6 +10,9 @@ namespace VelraNia.Mobile.Droid.Helpers
     public static class PermissionHelper
     {
         public static IEnumerable<string> CheckSelfExternalFilePermissions(this Context context,
+            params string[] additionalPermissions) => CheckSelfExternalFilePermissions(context, (IEnumerable<string>)additionalPermissions);
+
+        public static IEnumerable<string> CheckSelfExternalFilePermissions(this Context context,
             IEnumerable<string> additionalPermissions = null)
         {
             List<string> permissions = new()
@@ -94,6 +97,9 @@ namespace VelraNia.Mobile.Droid.Helpers
 
             return isBetween;
         }
+
+        public static IEnumerable<string> FilterForDeniedSelfCheckPermissions(this Context context,
+            params string[] permissionList) => FilterForDeniedSelfCheckPermissions(context, (IEnumerable<string>)permissionList);
 
         public static IEnumerable<string> FilterForDeniedSelfCheckPermissions(this Context context,
             IEnumerable<string> permissionList)
