@@ -20,7 +20,7 @@ namespace VelraNia.Mobile.Geofencing
 
 		Task<CSGeofenceActionStatus> RemoveAllGeofencesAsync();
 
-		IEnumerable<GeofenceModel> GetCurrentGeofences();
+		Task<IEnumerable<GeofenceModel>> GetCurrentGeofences();
 
 		Task<CSGeofenceActionStatus> RefreshAsync();
 
@@ -37,6 +37,7 @@ namespace VelraNia.Mobile.Geofencing
 	{
 		Create,
 		Remove,
-		Refresh
+		Refresh,
+		Unknown
 	}
 }
