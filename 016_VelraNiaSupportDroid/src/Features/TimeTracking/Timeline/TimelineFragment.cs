@@ -142,7 +142,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.Timeline
             {
                 if (_adapter.DataItems?.Count > 0)
                 {
-                    var item = _adapter.DataItems.FirstOrDefault(a => a.Type == CellType.ClockIn || a.Type == CellType.GpsTrakSection);
+                    var item = _adapter.DataItems.Values.FirstOrDefault(a => a.Type == CellType.ClockEvent || a.Type == CellType.GpsTrakSection);
 
                     if (item != null)
                     {
