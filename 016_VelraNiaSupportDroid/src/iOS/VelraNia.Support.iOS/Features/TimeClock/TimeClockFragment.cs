@@ -133,6 +133,9 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeClock
         [Inject]
         private IDialogsFactory DialogsFactory { get; set; }
 
+        [Inject]
+        private VelraNia.Mobile.Storage.IStorageUtils StorageUtils { get; set; }
+
         private enum ToButtonState
         {
             Reset,
@@ -383,7 +386,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeClock
                     {
                         if (resultCode == (int)Result.Ok)
                         {
-                            var files = Mobile.Droid.Common.Utils.GetFilesFromIntent(data);
+                            var files = Mobile.Droid.Common.Utils.GetFilesFromIntent(data, StorageUtils);
                             _onAttachmentAdded.OnNext(files);
                         }
                     }
@@ -794,7 +797,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeClock
                 if (resultCode == (int)Result.Ok)
                 {
                     _cameraOutputUri = Mobile.Droid.Common.Utils.ScanMediaFromFileIfOldVersion(Context, _cameraOutputFile, _cameraOutputUri);
-                    _onAttachmentAdded.OnNext(new[] { Mobile.Droid.Common.Utils.GetFileFromUri(_cameraOutputUri) });
+                    _onAttachmentAdded.OnNext(new[] { Mobile.Droid.Common.Utils.GetFileFromUri(_cameraOutputUri, StorageUtils) });
                     return;
                 }
 
