@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace VelraNia.Mobile.Droid.Features.TimeOff.TimeOffRequest
 {
@@ -38,5 +39,10 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff.TimeOffRequest
         void OnFromDateSet(DateTime fromDate);
 
         void OnToDateSet(DateTime toDate);
+    }
+
+    public interface IOnDaysItemHandler
+    {
+        void OnDaysAdded(List<TimeOffSelectHoursAdapter.ItemDay> days);
     }
 }
