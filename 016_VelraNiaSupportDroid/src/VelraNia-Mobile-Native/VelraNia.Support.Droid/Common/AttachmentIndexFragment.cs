@@ -61,6 +61,9 @@ namespace VelraNia.Mobile.Droid.Common
         [Inject]
         Mobile.Interfaces.IDialogsFactory DialogsFactory { get; set; }
 
+        [Inject]
+        Mobile.Storage.IStorageUtils StorageUtils { get; set; }
+
         private Android.Net.Uri _cameraOutputUri;
 
         private RecyclerView _attachmentRecyclerView;
@@ -209,7 +212,7 @@ namespace VelraNia.Mobile.Droid.Common
 
         public void OpenAttachmentDetails(AttachmentModel attachment)
         {
-            var attachmentDetailsParams = new AttachmentDetailsParams(attachment);
+            var attachmentDetailsParams = new AttachmentDetailsParams(attachment, AttachmentSourceType.ClockAttachment);
             var fragment = ViewFactory.GetView<IAttachmentDetailsView>(attachmentDetailsParams) as AttachmentDetailsFragment;
             NavigationHelper.Push(fragment, "attachment_details", "Attachment Details");
         }
@@ -284,7 +287,7 @@ namespace VelraNia.Mobile.Droid.Common
                     {
                         if (resultCode == (int)Result.Ok)
                         {
-                            var selectedFiles = Utils.GetFilesFromIntent(data);
+                            var selectedFiles = Utils.GetFilesFromIntent(data, StorageUtils);
                             _userSelectedAttachmentReceived.OnNext(selectedFiles);
                         }
 
@@ -327,7 +330,7 @@ namespace VelraNia.Mobile.Droid.Common
                 }
 
                 _cameraOutputUri = Utils.ScanMediaFromFileIfOldVersion(Context, _file, _cameraOutputUri);
-                _userSelectedAttachmentReceived.OnNext(new[] { Utils.GetFileFromUri(_cameraOutputUri) });
+                _userSelectedAttachmentReceived.OnNext(new[] { Utils.GetFileFromUri(_cameraOutputUri, StorageUtils) });
             }
             catch (System.Exception ex)
             {
