@@ -394,7 +394,7 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
             bundle.PutBoolean("CAN_EDIT_EMPLOYEE_KEY", canEditTimeSheet);
             
             var fragment = new ScheduleDetailsFragment { Arguments = bundle };
-            NavigationHelper.Push(fragment, "scheduler_details", LocalizedStrings.ScheduleDetails, animate: true);
+            NavigationHelper.Push(fragment, "scheduler_details", LocalizedStrings.ScheduleDetails);
         }
 
         public void Clear()

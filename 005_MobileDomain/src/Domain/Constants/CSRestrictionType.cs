@@ -7,6 +7,8 @@ namespace VelraNia.Mobile.Domain
         Excluded = 2,
         Unrestricted = None,
         ListedGroups = Restricted,
-        NotListedGroups = Excluded
+        NotListedGroups = Excluded,
+        OnlyRestrictedTasks = Restricted,
+        AllExceptRestrictedTasks = Excluded
     }
 }

@@ -339,7 +339,7 @@ namespace VelraNia.Mobile.Droid.Features.Quotes
 
         private void DismissKeyboard()
         {
-            Extensions.DismissKeyboard(_quoteIdTextView, Activity);
+            Common.Extensions.DismissKeyboard(_quoteIdTextView, Activity);
         }
 
         public void PopView(bool isPushedFromCustomerPicker)

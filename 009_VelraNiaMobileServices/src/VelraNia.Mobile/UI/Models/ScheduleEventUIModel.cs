@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using VelraNia.Mobile.UI.Extensions;
 
 namespace VelraNia.Mobile.UI.Models
 {
@@ -67,6 +69,12 @@ namespace VelraNia.Mobile.UI.Models
         public EventRecurrence Recurrence { get; set; }
 
         public bool DoesRepeat => Recurrence != null;
+
+        public bool HasAddress => !string.IsNullOrWhiteSpace(StreetCombined) || !string.IsNullOrWhiteSpace(City) || !string.IsNullOrWhiteSpace(PostalCode);
+
+        public string JobNameAndNumber => string.Join(" - ", new[] { JobName, JobNumber }.Where(s => !string.IsNullOrWhiteSpace(s)).Select(s => s.Trim()));
+
+        public string When => this.GetWhenString();
 
         public class EventRecurrence
         {

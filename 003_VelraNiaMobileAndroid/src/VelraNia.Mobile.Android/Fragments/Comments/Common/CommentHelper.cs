@@ -115,7 +115,7 @@ namespace VelraNia.Mobile.Droid.Comments
             return message;
         }
 
-        public static string GetCommentPlainText(IEnumerable<CommentMessagePart> parts)
+        public static string GetCommentPlainText(this IEnumerable<CommentMessagePart> parts)
         {
             StringBuilder stringBuilder = new StringBuilder();
 

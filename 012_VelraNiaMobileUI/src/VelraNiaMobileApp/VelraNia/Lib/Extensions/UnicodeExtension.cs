@@ -16,7 +16,7 @@ namespace VelraNia.Mobile.UI.Extensions
             return si.SubstringByTextElements(0, 1);
         }
 
-        public static Tuple<int, int> GetSelection(string text, int startIndex, int endIndex)
+        public static Tuple<int, int> GetSelection(this string text, int startIndex, int endIndex)
         {
             var result = new Tuple<int, int>(0, 0);
             if (!string.IsNullOrWhiteSpace(text))
