@@ -263,5 +263,23 @@ namespace VelraNia.Mobile.Tests
 
             Assert.Same(_app.Resolve<ITimeClock>(), screen.TimeClock);
         }
+
+        private class BootTask
+        {
+            public ITimeClock Received;
+
+            [Inject]
+            private void Update(ITimeClock timeClock) => Received = timeClock;
+        }
+
+        [Fact]
+        public void TheServiceInjectorCallsInjectMethodsWithServicesFromTheContainer()
+        {
+            var task = new BootTask();
+
+            task.InjectMethod();
+
+            Assert.Same(_app.Resolve<ITimeClock>(), task.Received);
+        }
     }
 }
