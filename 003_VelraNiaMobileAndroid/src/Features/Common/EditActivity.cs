@@ -56,10 +56,10 @@ namespace VelraNia.Mobile.Droid.Common
 			return intent;
 		}
 
-		public static Intent GetScheduleAddIntent(Context packageContext, int? selectedEmployee, int selectedJobId = 0)
+		public static Intent GetScheduleAddIntent(Context packageContext, int? selectedEmployee = null, int pageJobId = 0)
 		{
 			var intent = GetIntent(packageContext, EditActivityType.ScheduleAdd, null,
-				!selectedEmployee.HasValue ? new int[0] : new[] {selectedEmployee.Value}, selectedJobId);
+				!selectedEmployee.HasValue ? new int[0] : new[] {selectedEmployee.Value}, pageJobId);
 			return intent;
 		}
 
