@@ -18,6 +18,7 @@ namespace VelraNia.Mobile.Services.Employees
         Task<IEnumerable<CrewHistory>> GetAllCrewHistories();
         Task DeleteCrewHistories(IEnumerable<CrewHistory> crewHistories);
         Task<IEnumerable<Employee>> GetManagedEmployeesAsync();
+        Task<IEnumerable<Employee>> GetKioskUsers(string pin = null);
         Task<IEnumerable<Group>> GetManagedGroupsAsync();
         Task<Employee> GetEmployeeAsync(int employeeId);
         Task<int> SaveEmployeeAsync(Employee employee);

@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
-using VelraNia.Mobile.Droid.Storage;
 using VelraNia.Mobile.Droid.Navigation;
 using VelraNia.Mobile.UI;
 

@@ -1,0 +1,128 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using VelraNia.Mobile.Services;
+using VelraNia.Mobile.Services.Employees;
+using VelraNia.Mobile.TimeTracking;
+using VelraNia.Mobile.TimeTracking.States;
+using VelraNia.Mobile.UI;
+
+namespace VelraNia.Mobile.Droid.Features.Kiosk
+{
+    public class KioskEntryFragment : KioskBaseFragment, PinPadFragment.IOnPinEnteredListener
+    {
+        private const int MaxInvalidAttempts = 3;
+        private const int LockoutSeconds = 30;
+
+        [Inject] private IEmployeeService _employeeService { get; set; }
+        [Inject] private ITimeClock _timeClock { get; set; }
+        [Inject] private IReportingService _reportingService { get; set; }
+
+        private int _invalidAttempts;
+
+        public KioskEntryFragment()
+        {
+            this.InjectProperties();
+        }
+
+        protected override int GetLayoutId()
+        {
+            return Resource.Layout.fragment_kiosk_entry;
+        }
+
+        public override void OnViewCreated(View view, Bundle savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+
+            if (savedInstanceState is null)
+            {
+                ChildFragmentManager.BeginTransaction()
+                    .Replace(Resource.Id.kiosk_entry_pin_pad, PinPadFragment.CreateInstance())
+                    .CommitNow();
+            }
+
+            var pinPad = ChildFragmentManager.FindFragmentById(Resource.Id.kiosk_entry_pin_pad) as PinPadFragment;
+            pinPad?.SetOnPinEnteredListener(this);
+        }
+
+        public async Task OnPinEnteredAsync(string pin)
+        {
+            var kioskActivity = KioskActivity;
+
+            if (kioskActivity.IsExitRequested)
+            {
+                kioskActivity.IsExitRequested = false;
+
+                if (pin == kioskActivity.Admin?.User?.KioskPin)
+                {
+                    kioskActivity.ExitKiosk();
+                }
+
+                return;
+            }
+
+            try
+            {
+                kioskActivity.BeginWork();
+
+                var employee = (await _employeeService.GetKioskUsers(pin)).FirstOrDefault();
+
+                if (employee is null)
+                {
+                    _invalidAttempts++;
+
+                    if (_invalidAttempts >= MaxInvalidAttempts)
+                    {
+                        _invalidAttempts = 0;
+                        kioskActivity.Push(KioskLockoutFragment.CreateInstance(LockoutSeconds));
+                    }
+
+                    return;
+                }
+
+                _invalidAttempts = 0;
+                kioskActivity.CurrentUser = employee;
+
+                if (_timeClock[employee] is ClockEventEmployeeState clockedIn)
+                {
+                    await _timeClock.ClockOut(clockedIn);
+                    kioskActivity.CurrentUser = null;
+                    Toast.MakeText(Context, $"{employee.FullName}: {LocalizedStrings.ClockedOut}", ToastLength.Short).Show();
+                }
+            }
+            catch (Exception e)
+            {
+                _reportingService.HandledException(e);
+            }
+            finally
+            {
+                kioskActivity.EndWork();
+            }
+        }
+
+        public void OnHelpButtonPressed()
+        {
+            StartActivity(KioskHelpActivity.CreateIntent(Context));
+        }
+
+        public override void OnSetUIOptions(KioskActivity.UIOptions options)
+        {
+            base.OnSetUIOptions(options);
+
+            options.ShowMainLogoPanel = true;
+            options.ShowLogoExitButton = true;
+            options.ShowCurrentUser = false;
+            options.ShowInfoPanel = true;
+            options.ShowNavigation = false;
+            options.ShowBackButton = false;
+        }
+
+        public override bool OnBackButtonPressed()
+        {
+            return true;
+        }
+    }
+}
