@@ -646,7 +646,7 @@ namespace VelraNia.Mobile.Droid
                                 await _timeClock.ClockOut(clockEventEmployeeState);
                                 var forcedClockedOutMsg = new ForceClockedOutMessage(
                                     this,
-                                    (byte) ForceClockedOutReasons.LocationPermissionsNotHonored,
+                                    ForceClockedOutMessage.ReasonLocationPermissionsChanged,
                                     _employeeService.User.EmployeeId,
                                     clockEventEmployeeState.ClockEvent.ClockEventId);
                                 _applicationMessageDispatcher.Post(forcedClockedOutMsg);
@@ -853,7 +853,7 @@ namespace VelraNia.Mobile.Droid
                         }
                     }
                     
-                    await _timeClock.ClockIn(user.EmployeeId, currentJob, selectedTask, (byte)FieldSignEventLocation.ScanQr);
+                    await _timeClock.ClockIn(user.EmployeeId, currentJob, selectedTask, CSClockEventType.Mobile);
                 }
             }
             catch ( Exception unhandledException )
@@ -1305,7 +1305,7 @@ namespace VelraNia.Mobile.Droid
 
         #endregion
 
-        public void SetRoot(IMenuItem menuItem)
+        public void SetRoot(IMenuItem menuItem = null)
         {
             RunOnUiThread(() =>
             {
@@ -1318,13 +1318,13 @@ namespace VelraNia.Mobile.Droid
                     SupportActionBar.Hide();
                     _drawer?.SetDrawerLockMode(DrawerLayout.LockModeLockedClosed);
                     var user = _getUser() as AuthenticatedUser;
-                    var param = new SignInPrompt.SignInPromptParams()
+                    var param = new UI.SignInPrompt.SignInPromptParams()
                     {
-                        PromptType = SignInPrompt.PromptType.LoginSettings,
+                        PromptType = UI.SignInPrompt.PromptType.LoginSettings,
                         IsGPSTrakEnabled = user.Permissions.GpsTrakEnabled,
                         IsLocationRequired = user.Permissions.LocationServicesRequired
                     };
-                    var fragment = _viewFactory.GetView<SignInPrompt.ISignInPromptView>(param) as Fragment;
+                    var fragment = _viewFactory.GetView<UI.SignInPrompt.ISignInPromptView>(param) as Fragment;
                     SupportFragmentManager.BeginTransaction().Replace(Resource.Id.container_view, fragment, "permission_details").Commit();
                     return;
                 }

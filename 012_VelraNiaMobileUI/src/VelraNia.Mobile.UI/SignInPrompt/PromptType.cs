@@ -3,6 +3,7 @@ namespace VelraNia.Mobile.UI.SignInPrompt
     public enum PromptType
     {
         Location,
-        Notification
+        Notification,
+        LoginSettings
     }
 }

@@ -12,6 +12,7 @@ namespace VelraNia.Mobile.Models
 		Kiosk,
 		TimeOff,
 		Support,
-		Notification
+		Notification,
+		Quote
     }
 }

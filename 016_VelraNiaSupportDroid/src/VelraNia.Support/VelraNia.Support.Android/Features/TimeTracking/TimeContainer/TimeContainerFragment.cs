@@ -38,6 +38,11 @@ using VelraNia.Mobile.Droid.Fragments;
 using VelraNia.Mobile.UI.Views;
 using VelraNia.Mobile.Droid.Navigation;
 using AndroidX.Fragment.App;
+using VelraNia.Mobile.UI.Customers;
+using VelraNia.Mobile.UI.JobAndCustomerSearch;
+using VelraNia.Mobile.UI.Pickers;
+using VelraNia.Mobile.UI.TimeTracking.Models;
+using VelraNia.Mobile.Droid.Customer;
 
 namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeContainer
 {
@@ -45,6 +50,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeContainer
     {
         [Inject] private IViewFactory ViewFactory { get; set; }
         [Inject] private IJobHelper JobHelper { get; set; }
+        [Inject] private IPickerHelper PickerHelper { get; set; }
         [Inject] private IDialogsFactory DialogsFactory { get; set; }
         [Inject] private INetworkStatus NetworkStatus { get; set; }
 
@@ -146,18 +152,18 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeContainer
 
         public void PushJobPickerView()
         {
-            var param = new JobPickerParams<JobTaskGroup<Job>>(async () =>
+            var param = new JobPickerParams(async () =>
                 {
                     return await Task.Run(async () =>
                     {
-                        return await JobHelper.GetGroupedJobsForEmployee();
+                        return await PickerHelper.GetJobItems(true, PickerType.JobPicker);
                     });
                 }, j =>
                     {
-                        _onJobSelected.OnNext(j);
-                    });
+                        _onJobSelected.OnNext(j.Job);
+                    }, null, null);
 
-            var jobPickerView = ViewFactory.GetJobTaskView<IJobPickerView, JobTaskGroup<Job>>(param) as JobPickerFragment;
+            var jobPickerView = ViewFactory.GetPickerView<IJobPickerView, JobPickerItem>(param) as JobPickerFragment;
             NavigationHelper.Push(jobPickerView, "job_picker", "Select a Job");
         }
 
@@ -216,14 +222,37 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeContainer
 
         public void PushJobSearchView(JobSearchViewParams param)
         {
-            var view = ViewFactory.GetJobTaskView<IJobSearchIndexView, JobTaskGroup<Job>>(param) as JobSearchIndexFragment;
+            var view = ViewFactory.GetPickerView<IJobSearchIndexView, JobPickerItem>(param) as JobSearchIndexFragment;
             NavigationHelper.Push(view, "job_search", "");
         }
 
-        public void PushTaskPickerView(TaskPickerParams<JobTaskGroup<TaskCode>> param)
+        public void PushTaskPickerView(TaskPickerParams param)
         {
-            var taskPicker = ViewFactory.GetJobTaskView<ITaskPickerView, JobTaskGroup<TaskCode>>(param) as TaskPickerFragment;
+            var taskPicker = ViewFactory.GetPickerView<ITaskPickerView, TaskPickerItem>(param) as TaskPickerFragment;
             NavigationHelper.Push(taskPicker, "task_picker", "Select a Task");
+        }
+
+        public void PushJobCustomerContainerView(JobCustomerContainerViewParam paramz)
+        {
+            var view = ViewFactory.GetView<IJobCustomerContainerView>(paramz) as Fragment;
+            NavigationHelper.Push(view, "job_customer_search", "");
+        }
+
+        public void PushCustomerDetailsView(CustomerDetailsViewParam paramz)
+        {
+            var customerDetailsView = ViewFactory.GetView<ICustomerDetails>(paramz) as CustomerDetailsFragment;
+            NavigationHelper.Push(customerDetailsView, "customer_details", LocalizedStrings.CustomerDetails);
+        }
+
+        public void PopView()
+        {
+            NavigationHelper.Pop();
+        }
+
+        public void ShowAnnouncement()
+        {
+            var view = ViewFactory.GetView<IAnnouncementView>() as Fragment;
+            NavigationHelper.Push(view, "announcement", "");
         }
 
         public void PopToRoot()
