@@ -42,6 +42,9 @@ namespace VelraNia.Stubs.Device
 
 			AndroidHost.PackageName = (string)manifest.Root.Attribute("package");
 			AndroidHost.DataDirectory = args.Length > 0 ? args[0] : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "velrania-device");
+			// The app keeps its database and log in the personal folder ($HOME/Documents): on this device, in the data directory.
+			Directory.CreateDirectory(Path.Combine(AndroidHost.DataDirectory, "Documents"));
+			Environment.SetEnvironmentVariable("HOME", Path.GetFullPath(AndroidHost.DataDirectory));
 
 			var appAssembly = Assembly.Load("VelraNia.Mobile.Droid");
 			var application = manifest.Root.Element("application");
