@@ -55,6 +55,30 @@ namespace VelraNia.Mobile.Tests
         }
 
         [Fact]
+        public async Task AnAttachmentIsRecordedThenUploadedToItsBlobWithTheServersToken()
+        {
+            LocalHttpServer server = null;
+            using (server = new LocalHttpServer(request =>
+                request.PathAndQuery.StartsWith("/api/mobile/v2/storage/attachment") ? (200, "{ \"AttachmentId\": \"6f1c0c8e-4b7a-4f43-9d3e-2f0f1b2b7a11\", \"BlobName\": \"6f1c-notes.txt\" }")
+                : request.PathAndQuery.StartsWith("/api/mobile/v2/storage/info") ? (200, "{ \"Endpoint\": \"" + server.BaseUrl + "blobs\", \"ContainerName\": \"company1\", \"SASToken\": \"?sv=2018-03-28&sig=abc\" }")
+                : (201, "")))
+            {
+                var storageApi = new StorageApi(WebApiOf(server));
+                var manager = new Storage.StorageManager(new Core.Attachments.BlobService(storageApi), new Core.Attachments.StorageDataAccess(storageApi));
+
+                var result = await manager.UploadBlobAsync(Storage.AttachmentSource.FromByteArray(Encoding.UTF8.GetBytes("notes"), "notes.txt", null));
+
+                Assert.Equal(Guid.Parse("6f1c0c8e-4b7a-4f43-9d3e-2f0f1b2b7a11"), result.AttachmentId);
+                Assert.Equal("/api/mobile/v2/storage/attachment", server.Requests[0].PathAndQuery);
+                Assert.Equal(5, (int)BodyOf(server.Requests[0])["SizeBytes"]);
+                var upload = server.Requests.Single(r => r.Method == "PUT");
+                Assert.Equal("/blobs/company1/6f1c-notes.txt", upload.PathAndQuery.Split('?')[0]);
+                Assert.Contains("sig=abc", upload.PathAndQuery);
+                Assert.Equal("notes", Encoding.UTF8.GetString(upload.Body));
+            }
+        }
+
+        [Fact]
         public async Task ClockEventIsPostedToTheSyncRoute()
         {
             using (var server = new LocalHttpServer(request => (200, "[ { \"ClockEventId\": 41, \"EmployeeId\": 7 } ]")))

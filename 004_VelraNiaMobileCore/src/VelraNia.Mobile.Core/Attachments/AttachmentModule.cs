@@ -26,6 +26,10 @@ namespace VelraNia.Mobile.Core.Attachments
                 return new AttachmentCreationResultDomainMapper();
             }).As<IDomainMapper<Domain.Attachment, Storage.AttachmentCreationResult>>();
 
+            builder.Register(ctx => new Storage.StorageManager(new BlobService(ctx.Resolve<WebApi.IStorageApi>()), new StorageDataAccess(ctx.Resolve<WebApi.IStorageApi>())))
+                   .As<Storage.IStorageManager>()
+                   .SingleInstance();
+
             builder.Register(ctx =>
             {
                 var attachmentCreationResultDataAccess = ctx.Resolve<Services.DataPersistence.IDataAccess<Domain.Attachment>>();
