@@ -168,51 +168,11 @@ namespace AndroidX.AppCompat.Widget
 		}
 	}
 
-	/// <summary>SetQuery is typing into the search box: the query listener hears it.</summary>
-	public class SearchView : LinearLayout
+	/// <summary>The AppCompat search box behaves as the framework one: SetQuery is typing into it.</summary>
+	public class SearchView : Android.Widget.SearchView
 	{
-		private IOnQueryTextListener _queryListener;
-		private IOnCloseListener _closeListener;
-
 		public SearchView(Context context) : base(context) { }
 		public SearchView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-
-		public string Query { get; private set; } = string.Empty;
-		public string QueryHint { get; set; }
-		public bool Iconified { get; set; } = true;
-
-		public void SetOnQueryTextListener(IOnQueryTextListener listener) => _queryListener = listener;
-		public void SetOnCloseListener(IOnCloseListener listener) => _closeListener = listener;
-		public void SetIconifiedByDefault(bool iconified) => Iconified = iconified;
-
-		public void SetQuery(string query, bool submit)
-		{
-			Query = query ?? string.Empty;
-			_queryListener?.OnQueryTextChange(Query);
-			if (!submit)
-				return;
-			_queryListener?.OnQueryTextSubmit(Query);
-		}
-
-		/// <summary>The close (x) button.</summary>
-		public void PerformClose()
-		{
-			if (_closeListener?.OnClose() == true)
-				return;
-			SetQuery(string.Empty, false);
-			Iconified = true;
-		}
-
-		public interface IOnQueryTextListener
-		{
-			bool OnQueryTextChange(string newText);
-			bool OnQueryTextSubmit(string query);
-		}
-
-		public interface IOnCloseListener
-		{
-			bool OnClose();
-		}
 	}
 
 	public class AppCompatButton : Button
