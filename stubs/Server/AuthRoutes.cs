@@ -21,6 +21,23 @@ namespace VelraNia.Stubs.Server
 		private JsonObject EmployeeByEmail(string email) =>
 			_store.Live("Employees").FirstOrDefault(e => string.Equals(Json.Str(e["Email"]), email?.Trim(), StringComparison.OrdinalIgnoreCase));
 
+		// The e-mailed links (sign-in, password change): a one-hour token for the employee, printed since no mail is sent.
+		private async Task<IResult> SendLinkToken(HttpContext ctx, string what)
+		{
+			var body = Json.Obj(await Body(ctx)) ?? new JsonObject();
+			lock (_store.Lock)
+			{
+				var employee = EmployeeByEmail(Json.Str(body["Email"]));
+				if (employee != null)
+				{
+					var token = NewToken();
+					_linkTokens[token] = (Json.Int(employee["EmployeeId"]) ?? 0, DateTime.UtcNow.AddHours(1));
+					Console.WriteLine($"{what} for {Json.Str(employee["Email"])}: token {token}");
+				}
+			}
+			return Results.Ok();
+		}
+
 		// The employee as the app receives it: password replaced by the token (or removed), company name and ids filled in.
 		private JsonObject EmployeeView(JsonObject employee, string token = null)
 		{
@@ -65,21 +82,7 @@ namespace VelraNia.Stubs.Server
 				}
 			});
 
-			app.MapPost(auth + "/link", async (HttpContext ctx) =>
-			{
-				var body = Json.Obj(await Body(ctx)) ?? new JsonObject();
-				lock (_store.Lock)
-				{
-					var employee = EmployeeByEmail(Json.Str(body["Email"]));
-					if (employee != null)
-					{
-						var token = NewToken();
-						_linkTokens[token] = (Json.Int(employee["EmployeeId"]) ?? 0, DateTime.UtcNow.AddHours(1));
-						Console.WriteLine($"Login link for {Json.Str(employee["Email"])}: token {token}");
-					}
-				}
-				return Results.Ok();
-			});
+			app.MapPost(auth + "/link", (HttpContext ctx) => SendLinkToken(ctx, "Login link"));
 
 			app.MapPost(auth + "/login/link", async (HttpContext ctx) =>
 			{
@@ -111,21 +114,7 @@ namespace VelraNia.Stubs.Server
 				lock (_store.Lock) return Ok(_store.Object("Company").DeepClone());
 			});
 
-			app.MapPost(auth + "/password/link", async (HttpContext ctx) =>
-			{
-				var body = Json.Obj(await Body(ctx)) ?? new JsonObject();
-				lock (_store.Lock)
-				{
-					var employee = EmployeeByEmail(Json.Str(body["Email"]));
-					if (employee != null)
-					{
-						var token = NewToken();
-						_linkTokens[token] = (Json.Int(employee["EmployeeId"]) ?? 0, DateTime.UtcNow.AddHours(1));
-						Console.WriteLine($"Password change link for {Json.Str(employee["Email"])}: token {token}");
-					}
-				}
-				return Results.Ok();
-			});
+			app.MapPost(auth + "/password/link", (HttpContext ctx) => SendLinkToken(ctx, "Password change link"));
 
 			app.MapGet(auth + "/password/token", (HttpContext ctx) =>
 			{
