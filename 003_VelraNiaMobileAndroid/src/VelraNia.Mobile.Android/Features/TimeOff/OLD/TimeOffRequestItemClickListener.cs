@@ -13,11 +13,11 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff.TimeOffRequest
     {
         private readonly int _requestId;
 
-        [Services.Inject]
-        private Services.TimeOff.ITimeOffService _timeOffService { get; set; }
-        [Services.Inject]
-        private Services.IReportingService _reportingService { get; set; }
-        [Services.Inject]
+        [Mobile.Services.Inject]
+        private Mobile.Services.TimeOff.ITimeOffService _timeOffService { get; set; }
+        [Mobile.Services.Inject]
+        private Mobile.Services.IReportingService _reportingService { get; set; }
+        [Mobile.Services.Inject]
         private ILogger _logger { get; set; }
 
         public TimeOffRequestItemClickListener(int requestId)

@@ -1,0 +1,9 @@
+using VelraNia.Mobile.Droid.Features.JobPicker;
+
+namespace VelraNia.Mobile.Droid.Common
+{
+    public interface IOnTaskSelectedListener
+    {
+        void OnTaskSelected(JobTaskPickedEventArgs e);
+    }
+}
