@@ -16,7 +16,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff.TimeOffRequest
         [Mobile.Services.Inject]
         private Mobile.Services.TimeOff.ITimeOffService _timeOffService { get; set; }
         [Mobile.Services.Inject]
-        private Mobile.Services.IReportingService _reportingService { get; set; }
+        private Mobile.IReportingService _reportingService { get; set; }
         [Mobile.Services.Inject]
         private ILogger _logger { get; set; }
 
