@@ -25,7 +25,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff.TimeOffRequest
             _requestId = requestId;
 
             //Inject dependency
-            Services.ServiceInjector.InjectProperties(this);
+            Mobile.Services.ServiceInjector.InjectProperties(this);
         }
 
         async void View.IOnClickListener.OnClick(View v)

@@ -180,7 +180,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
                                                          tod.Parent = _;
                                                          return tod;
                                                      })).Select(tor => new TimeOffRequestHoliday { DayModel = tor });
-                var grouped = clockEventsDetails.Concat(requestsDetails).Concat(requestsDetailsHoliday).OrderBy(a => a.Start).GroupBy(a => {
+                var grouped = clockEventsDetails.Concat<ListItemModelStart>(requestsDetails).Concat(requestsDetailsHoliday).OrderBy(a => a.Start).GroupBy(a => {
                     return a.Start.DayOfWeek.GetDayOfWeekString() + " " + new CSDateTimeLocale(a.Start,
                                         _employeeService.User.DateTimeFormat).FormattedAs(_selectedWeekFormat);
                 });

@@ -44,6 +44,7 @@ using Google.Android.Material.TextField;
 using Newtonsoft.Json;
 using static VelraNia.Mobile.Droid.Common.Dialogs;
 using Uri = Android.Net.Uri;
+using ClockEventModel = VelraNia.Mobile.UI.Models.ClockEventModel;
 
 namespace VelraNia.Mobile.Droid.Features.TimeSheets
 {
