@@ -111,11 +111,13 @@ namespace VelraNia.Mobile.Tests
             }
         }
 
-        private readonly LocalHttpServer _server = new LocalHttpServer(r => (503, ""));
+        private readonly LocalHttpServer _server;
         private readonly AppContainer _app;
+        private Func<LocalHttpServer.Request, (int, string)> _answer = r => (503, "");
 
         public ViewDriverTests()
         {
+            _server = new LocalHttpServer(r => _answer(r));
             _app = new ServerDown(_server.BaseUrl);
             _app.SignIn(7);
         }
@@ -257,6 +259,26 @@ namespace VelraNia.Mobile.Tests
         }
 
         [Fact]
+        public void CustomerAddStoresTheCustomerWithTheServersId()
+        {
+            _answer = r => r.PathAndQuery.StartsWith("/api/mobile/v2/customer/createList")
+                ? (200, "[{\"RemoteId\":1,\"ServerId\":77,\"RecordLevel\":0}]")
+                : (503, "");
+            var (view, fake) = FakeView.Create<IAddEditCustomerView>();
+            using var container = Screen(view);
+            var customer = new Customer { Type = CustomerType.Company, BusinessName = "Acme Pipes", Contacts = new List<Contact>() };
+
+            container.Resolve<IViewFactory>().GetView<IAddEditCustomerView>(new AddEditCustomerViewParam(customer));
+            fake.Appear(view);
+            fake.Raise(nameof(IAddEditCustomerView.SaveTapped), customer);
+
+            Assert.Equal(LocalizedStrings.CustomerSavedSuccessfully, fake.WaitFor(nameof(IAddEditCustomerView.ShowMessage))[0]);
+            var stored = container.Resolve<ICustomerService>().GetCustomerByLocalId(customer.Id);
+            Assert.Equal(77, stored.CustomerId);
+            Assert.True(stored.IsSynced);
+        }
+
+        [Fact]
         public void QuoteAddAsksForACustomerBeforeSaving()
         {
             var (view, fake) = FakeView.Create<IQuoteAddEditView>();
@@ -269,6 +291,27 @@ namespace VelraNia.Mobile.Tests
 
             Assert.Equal(LocalizedStrings.PleaseAddCustomerBeforeSavingQuote, fake.WaitFor(nameof(IQuoteAddEditView.ShowMessage))[0]);
             Assert.Empty(container.Resolve<IQuoteService>().GetQuotesAsync().Result);
+        }
+
+        [Fact]
+        public void QuoteAddStoresTheQuoteAndTakesTheServersId()
+        {
+            var serverId = Guid.NewGuid();
+            _answer = r => r.PathAndQuery.StartsWith("/api/mobile/v2/quote/createList")
+                ? (200, "[{\"RemoteId\":1,\"ServerGuid\":\"" + serverId + "\",\"RecordLevel\":0}]")
+                : (503, "");
+            var (view, fake) = FakeView.Create<IQuoteAddEditView>();
+            using var container = Screen(view);
+            var quote = new Quote { Message = "Replace the main valve", Customer = new Customer { Id = 3, CustomerId = 12, Type = CustomerType.Company, BusinessName = "Acme Pipes" } };
+
+            container.Resolve<IViewFactory>().GetView<IQuoteAddEditView>(new QuoteAddEditViewParam(quote));
+            fake.Appear(view);
+            fake.Raise(nameof(IQuoteAddEditView.OnSaveTapped), quote);
+
+            fake.WaitFor(nameof(IQuoteAddEditView.PopView));
+            var stored = Assert.Single(container.Resolve<IQuoteService>().GetQuotesAsync().Result);
+            Assert.Equal(serverId, stored.QuoteId);
+            Assert.True(stored.IsSynced);
         }
 
         [Fact]
