@@ -248,6 +248,44 @@ namespace VelraNia.Mobile.Tests
             Assert.Equal(stored[0].LocalId, stored[1].LocalPreviousClockEventId);
         }
 
+        private class GpsTrak : Services.GpsTrak.IGpsTrakService
+        {
+            public System.Reactive.Subjects.Subject<GpsTrakLocation> PostedPositions { get; } = new System.Reactive.Subjects.Subject<GpsTrakLocation>();
+
+            public bool ShouldBeTracking { get; set; }
+        }
+
+        [Fact]
+        public async Task GpsTrakTracksAMobileClockInAndBindsItsPositions()
+        {
+            var employee = _app.SignIn(202);
+            var permission = new EmployeePermission { EmployeeId = employee.EmployeeId, LocationInBackground = true };
+            _app.Resolve<IEmployeeService>().SaveEmployeePermission(permission);
+            _app.Resolve<IEmployeeService>().LogInUser(employee, permission);
+            var job = new Job { JobId = 32, Name = "Deck", JobNumber = "J-32", IsActive = true };
+            var task = new TaskCode { TaskId = 43, Name = "Joists", Code = "JO", IsActive = true };
+            _app.Resolve<IJobService>().SaveJob(job);
+            _app.Resolve<ITaskService>().SaveTask(task);
+            var timeClock = _app.Resolve<ITimeClock>();
+            await timeClock.ReloadAsync(ContextEventType.Login);
+            var gpsTrak = new GpsTrak();
+            new Core.Handlers.GpsTrakHandler(timeClock, gpsTrak, _app.Resolve<IEmployeeService>(), Serilog.Core.Logger.None, _app.Resolve<IReportingService>())
+                .OnInitialize(_app.Container);
+
+            await timeClock.ClockIn(employee.EmployeeId, job, task, ClockEvent.EventTypeMobile);
+            for (var i = 0; i < 60 && !gpsTrak.ShouldBeTracking; i++) await Task.Delay(50);
+            gpsTrak.PostedPositions.OnNext(new GpsTrakLocation(45.5, -122.6, 8, DateTime.UtcNow, false));
+
+            Assert.True(gpsTrak.ShouldBeTracking);
+            ClockEvent stored = null;
+            for (var i = 0; i < 60 && !(stored?.Locations?.Count > 0); i++)
+            {
+                await Task.Delay(50);
+                stored = _app.Resolve<IDataAccess<ClockEvent>>().Get(x => x.EmployeeId == employee.EmployeeId).Single();
+            }
+            Assert.Equal(45.5, Assert.Single(stored.Locations).Latitude);
+        }
+
         private class ClockScreen
         {
             [Inject]
