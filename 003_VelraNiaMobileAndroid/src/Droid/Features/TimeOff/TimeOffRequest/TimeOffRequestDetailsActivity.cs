@@ -237,7 +237,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff.TimeOffRequest
 
         private async void SendRequest()
         {
-            AlertDialog progress = Dialogs.IndeterminateProgress(this, LocalizedStrings.PleaseWait);
+            var progress = Dialogs.IndeterminateProgress(this, LocalizedStrings.PleaseWait);
             progress.Show();
 
             try

@@ -43,6 +43,7 @@ using Google.Android.Material.FloatingActionButton;
 using Google.Android.Material.TextField;
 using Newtonsoft.Json;
 using static VelraNia.Mobile.Droid.Common.Dialogs;
+using VelraNia.Mobile.WebApi;
 using Uri = Android.Net.Uri;
 using ClockEventModel = VelraNia.Mobile.UI.Models.ClockEventModel;
 
@@ -222,15 +223,16 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
                 var preSelected = _selectedEmployees?.ToArray() ?? Array.Empty<int>();
 
                 var canEdit = await _employeeService.IsPermitted(Permission.Edit);
-                var canEditOther = await _employeeService.IsPermitted(Permission.Edit, forEmployeeId: _funcUser().EmployeeId);
-                var mustUse = canEdit.ResolveStatus(hasPermission: canEditOther);
+                var canEditOther = await _employeeService.IsPermitted(Permission.Edit, employeeId: _funcUser().EmployeeId);
+                var mustUse = MustUseEmployeeExtensions.ResolveStatus(canEdit, canEditSelf: canEditOther);
                 
                 var intent = EmployeePickerMultiActivity.CreateIntent(
-                    context: Context,
-                    showGroups: false,
-                    required: !_isEdit,
+                    ctx: Context,
+                    includeGroups: false,
+                    enableMultiSelection: !_isEdit,
                     mustUse,
-                    preSelected);
+                    preSelected,
+                    Array.Empty<int>());
 
                 _selectEmployeeLauncher.Launch(intent);
             }));
@@ -279,7 +281,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
                     {
                         ClockEventId = _clockEvent.ClockEventId,
                         End = breakEnd,
-                        EndPosition = new PositionModel {PositionStatus = PositionStatus.NoLocationAvailable},
+                        EndPosition = new PositionModel {PositionStatus = PositionStatus.NotAvailable},
                         Start = breakStart
                     };
 
@@ -876,7 +878,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
                 ClearError(_employeeError);
                 _selectedEmployees = employeeIds.ToHashSet();
                 var employees = await _employeeService.GetEmployeesAsync(employeeIds).ConfigureAwait(true);
-                _selectedEmployeesFragment.SetItems(employees);
+                _selectedEmployeesFragment.SetItems(employees, null);
                 _hasChanges = true;
             }
             catch (Exception e)
@@ -893,7 +895,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
                 var employee = await _employeeService.GetEmployeeAsync(_clockEvent.EmployeeId);
                 if (employee != null)
                 {
-                    _selectedEmployeesFragment.SetItems(new[] { employee });
+                    _selectedEmployeesFragment.SetItems(new[] { employee }, null);
                 }
             }
             else
@@ -901,7 +903,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
                 var employees = await _employeeService.GetEmployeesAsync(_selectedEmployees);
                 if (!employees.IsNullOrEmpty())
                 {
-                    _selectedEmployeesFragment.SetItems(employees);
+                    _selectedEmployeesFragment.SetItems(employees, null);
                 }
             }
         }
@@ -963,14 +965,14 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
                 {
                     switch (job.RestrictionTypeTask)
                     {
-                        case CSRestrictionType.Exclusive:
+                        case CSRestrictionType.AllExceptRestrictedTasks:
                             if (job.RestrictedTaskIds.Contains(_selectedTask.TaskId))
                             {
                                 SetTask(null);
                                 Toast.MakeText(Context, LocalizedStrings.TaskRemovedDueToSelectedJobRestrictions, ToastLength.Short).Show();
                             }
                             break;
-                        case CSRestrictionType.Inclusive:
+                        case CSRestrictionType.OnlyRestrictedTasks:
                             if (!job.RestrictedTaskIds.Contains(_selectedTask.TaskId))
                             {
                                 SetTask(null);
@@ -1154,8 +1156,8 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
             {
                 Start = startDateTime,
                 End = endDateTime,
-                EndPosition = new PositionModel {PositionStatus = PositionStatus.NoLocationAvailable},
-                StartPosition = new PositionModel {PositionStatus = PositionStatus.NoLocationAvailable},
+                EndPosition = new PositionModel {PositionStatus = PositionStatus.NotAvailable},
+                StartPosition = new PositionModel {PositionStatus = PositionStatus.NotAvailable},
                 ActingEmployeeId = employeeId
             };
         }
