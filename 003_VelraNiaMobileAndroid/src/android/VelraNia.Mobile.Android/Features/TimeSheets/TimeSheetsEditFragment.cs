@@ -19,6 +19,7 @@ using VelraNia.FeatureFlags;
 using VelraNia.Locale.DateTimeLocale;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid.Common;
+using VelraNia.Mobile.Droid.Features.JobPicker;
 using VelraNia.Mobile.Droid.Helpers;
 using VelraNia.Mobile.Extensions;
 using VelraNia.Mobile.FileResolution;
