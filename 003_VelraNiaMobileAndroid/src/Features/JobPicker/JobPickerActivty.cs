@@ -1,5 +1,6 @@
 namespace VelraNia.Mobile.Droid.Features.JobPicker
 {
+    using System;
     using Android.App;
     using Android.Content;
     using Android.OS;
@@ -28,6 +29,9 @@ namespace VelraNia.Mobile.Droid.Features.JobPicker
         public const string JobIdKey = "JobId";
 
         public const int DefaultEmployeeId = -1;
+
+        public static event EventHandler<JobPickedEventArgs> JobPicked;
+        public static event EventHandler JobPickCanceled;
 
         [Inject]
         private IJobService _jobService { get; set; }
@@ -78,6 +82,7 @@ namespace VelraNia.Mobile.Droid.Features.JobPicker
             toolbar.NavigationClick += (s, e) =>
             {
                 this.SetResult(Result.Canceled);
+                JobPickCanceled?.Invoke(this, EventArgs.Empty);
                 this.Finish();
             };
         
@@ -93,6 +98,7 @@ namespace VelraNia.Mobile.Droid.Features.JobPicker
                         returnData.PutExtra(JobIdKey, jobItem.Job.JobId);
 
                         this.SetResult(Result.Ok, returnData);
+                        JobPicked?.Invoke(this, new JobPickedEventArgs(jobItem.Job));
                         this.Finish();
                     },
                     unSelect: null,
@@ -114,6 +120,7 @@ namespace VelraNia.Mobile.Droid.Features.JobPicker
             OnBackPressedDispatcher.AddCallback(this, new OnBackPressedCallBackAction(() => 
             {
                 this.SetResult(Result.Canceled);
+                JobPickCanceled?.Invoke(this, EventArgs.Empty);
                 this.Finish();
             }));
         }

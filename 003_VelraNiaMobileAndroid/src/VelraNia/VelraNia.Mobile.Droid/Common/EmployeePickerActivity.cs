@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Animation;
@@ -15,6 +16,9 @@ using Android.Views;
 using Android.OS;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.Core.View;
+using VelraNia.Mobile.Services;
+using VelraNia.Mobile.Services.Groups;
+using VelraNia.Mobile.Services.Models;
 
 namespace VelraNia.Mobile.Droid.Common
 {
@@ -41,6 +45,9 @@ namespace VelraNia.Mobile.Droid.Common
 
 		private bool _multiSelectionEnabled;
 
+		[Inject]
+		private IGroupService _groupService { get; set; }
+
 		public static event EventHandler<EmployeePickedEventArgs> EmployeesSelected;
 		public static event EventHandler EmployeeSelectionCancelled;
 
@@ -58,6 +65,7 @@ namespace VelraNia.Mobile.Droid.Common
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
 			base.OnCreate(savedInstanceState);
+			ServiceInjector.InjectProperties(this);
 
 			var includeGroups = Intent.GetBooleanExtra(IncludeGroupsExtra, false);
 			_multiSelectionEnabled = Intent.GetBooleanExtra(EnableMultiSelection, false);
@@ -98,7 +106,7 @@ namespace VelraNia.Mobile.Droid.Common
 				_recycler.SetAdapter(_recyclerAdapter);
 				_recyclerAdapter.ItemsSelected += async (s, e) =>
 				{
-					var allGroups = await GroupService.GetGroupsAsync();
+					var allGroups = await Task.Run(() => _groupService.GetGroups());
 					var empIdsFromGroups = allGroups.Where(x => e.Selection.Where(sel => sel.Selection == EmployeePickerRecyclerAdapter.SelectionType.Group).Select(sel => sel.Id).Contains(x.GroupId)).SelectMany(x => x.EmployeeIds);
 					var empIds = empIdsFromGroups.Concat(e.Selection.Where(x => x.Selection == EmployeePickerRecyclerAdapter.SelectionType.Employee).Select(x => x.Id)).Distinct();
 					EmployeesSelected?.Invoke(this, new EmployeePickedEventArgs(empIds));
@@ -149,7 +157,7 @@ namespace VelraNia.Mobile.Droid.Common
 					{
 						if (groupIds != null && groupIds.Any())
 						{
-							var empIdsFromGroups = (await GroupService.GetGroupsAsync()).Where(x => groupIds.Contains(x.GroupId)).SelectMany(x => x.EmployeeIds);
+							var empIdsFromGroups = (await Task.Run(() => _groupService.GetGroups())).Where(x => groupIds.Contains(x.GroupId)).SelectMany(x => x.EmployeeIds);
 							var empIdsCombined = empIds.Concat(empIdsFromGroups);
 							EmployeesSelected?.Invoke(this, new EmployeePickedEventArgs(empIdsCombined));
 						}

@@ -7,6 +7,7 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using VelraNia.Mobile.Domain;
+using VelraNia.Mobile.Droid.Features.JobPicker;
 
 namespace VelraNia.Mobile.Droid.Common
 {

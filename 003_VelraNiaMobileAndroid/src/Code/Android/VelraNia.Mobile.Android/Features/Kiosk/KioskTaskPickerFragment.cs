@@ -102,7 +102,7 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
             _pushObjectEventObs?.Dispose();
             _pushObjectEventObs = _pushObjectEventNotification.Queue.Subscribe(async state =>
             {
-                if (state.IsType(MobileAppObjectSyncType.TaskCode))
+                if (state.IsType(MobileAppObjectSyncType.Task))
                 {
                     var taskCodes = await Task.Run(async () =>
                     {
@@ -191,8 +191,7 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
                 _jobTaskPickerAdapter = new JobTaskPickerAdapter(
                     _availableTaskList,
                     _recentTaskList,
-                    listener: _taskPickerListener,
-                    shouldNavigateToTake5: true);
+                    taskPickerListener: _taskPickerListener);
 
                 _tasks.SetAdapter(_jobTaskPickerAdapter);
                 _tasks.SetLayoutManager(new LinearLayoutManager(this.Context));
