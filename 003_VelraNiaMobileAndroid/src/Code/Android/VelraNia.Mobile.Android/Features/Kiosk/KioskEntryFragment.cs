@@ -1,18 +1,24 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Android.App;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
+using AndroidX.Activity.Result;
+using VelraNia.Mobile.Domain;
+using VelraNia.Mobile.Droid.Common;
+using VelraNia.Mobile.Droid.Features.JobPicker;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.Services.Employees;
+using VelraNia.Mobile.Services.Jobs;
 using VelraNia.Mobile.TimeTracking;
 using VelraNia.Mobile.TimeTracking.States;
 using VelraNia.Mobile.UI;
 
 namespace VelraNia.Mobile.Droid.Features.Kiosk
 {
-    public class KioskEntryFragment : KioskBaseFragment, PinPadFragment.IOnPinEnteredListener
+    public class KioskEntryFragment : KioskBaseFragment, PinPadFragment.IOnPinEnteredListener, IOnTaskSelectedListener
     {
         private const int MaxInvalidAttempts = 3;
         private const int LockoutSeconds = 30;
@@ -20,8 +26,11 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
         [Inject] private IEmployeeService _employeeService { get; set; }
         [Inject] private ITimeClock _timeClock { get; set; }
         [Inject] private IReportingService _reportingService { get; set; }
+        [Inject] private IJobService _jobService { get; set; }
 
         private int _invalidAttempts;
+        private ActivityResultLauncher _pickJobLauncher;
+        private Job _job;
 
         public KioskEntryFragment()
         {
@@ -31,6 +40,12 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
         protected override int GetLayoutId()
         {
             return Resource.Layout.fragment_kiosk_entry;
+        }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            _pickJobLauncher = ActivityResultHelper.RegisterCallback(this, OnJobPickedCallback);
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
@@ -92,6 +107,10 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
                     kioskActivity.CurrentUser = null;
                     Toast.MakeText(Context, $"{employee.FullName}: {LocalizedStrings.ClockedOut}", ToastLength.Short).Show();
                 }
+                else
+                {
+                    _pickJobLauncher.Launch(JobPickerActivity.CreateIntent(Context, employee.EmployeeId, new[] { employee.EmployeeId }));
+                }
             }
             catch (Exception e)
             {
@@ -100,6 +119,43 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
             finally
             {
                 kioskActivity.EndWork();
+            }
+        }
+
+        private void OnJobPickedCallback(object sender, ActivityResult activityResult)
+        {
+            if (activityResult.ResultCode != (int)Result.Ok)
+            {
+                KioskActivity.CurrentUser = null;
+                return;
+            }
+
+            _job = _jobService.GetJob(activityResult.Data.GetIntExtra(JobPickerActivity.JobIdKey, 0));
+
+            var taskPicker = KioskTaskPickerFragment.CreateInstance(_job.JobId);
+            taskPicker.SetOnTaskSelectedListener(this);
+            KioskActivity.Push(taskPicker);
+        }
+
+        public async void OnTaskSelected(JobTaskPickedEventArgs e)
+        {
+            var kioskActivity = KioskActivity;
+            var employee = kioskActivity.CurrentUser;
+
+            try
+            {
+                kioskActivity.BeginWork();
+                await _timeClock.ClockIn(employee.EmployeeId, _job, (TaskCode)e.Item.Data, CSClockEventType.Kiosk);
+                Toast.MakeText(Context, $"{employee.FullName}: {LocalizedStrings.ClockedIn}", ToastLength.Short).Show();
+            }
+            catch (Exception ex)
+            {
+                _reportingService.HandledException(ex);
+            }
+            finally
+            {
+                kioskActivity.EndWork();
+                kioskActivity.EndSessionAndReturn();
             }
         }
 
