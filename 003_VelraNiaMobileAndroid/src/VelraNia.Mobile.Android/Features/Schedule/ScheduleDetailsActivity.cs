@@ -129,7 +129,7 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
 			_employeeId = Intent.GetIntExtra(EmployeeIdKey, 0);
 			_isOptionalTask = Intent.GetBooleanExtra(IsOptionalTaskKey, false);
 			if(_isOptionalTask)
-				_task = TaskService.GetTaskById(_schedule.TaskId);
+				_task = TaskService.GetTaskById(_schedule.TaskId.GetValueOrDefault());
 
 			SetContentView(Resource.Layout.activity_schedule_details);
 
@@ -270,7 +270,7 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
 			if (!_isOptionalTask || _task == null)
 			{
 				// The default expectancy is to use a specific task for the job (barcodes, leave as many options as possible.
-				var picker = new TaskPicker(this);
+				var picker = new Droid.Common.TaskPicker(this);
 				_task = await picker.PickTaskRestrictedToJobAndEmployee(_schedule.JobId, _employeeId);
 			}
 

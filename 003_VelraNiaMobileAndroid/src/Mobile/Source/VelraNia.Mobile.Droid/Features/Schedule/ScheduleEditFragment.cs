@@ -1005,7 +1005,7 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
 
         private async void HandleSave()
         {
-            var text = await _jobService.CheckEmployeeJobPermissions(_scheduleModel.SelectedEmployeeIds, _scheduleModel.SelectedGroupIds, _scheduleModel.SelectedJobId, _scheduleModel.SelectedTaskId);
+            var text = await _jobService.CheckEmployeeJobPermissions(_scheduleModel.SelectedEmployeeIds, _scheduleModel.SelectedGroupIds, _scheduleModel.SelectedJobId);
 
             if (!string.IsNullOrEmpty(text))
             {
@@ -1021,6 +1021,32 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
             }
             else
                 await Save();
+        }
+
+        private async Task Save()
+        {
+            _scheduleModel.DoesRepeat = _pendingRepeatOption;
+
+            if (!_isEdit)
+            {
+                HandleActionResults(await _scheduleService.CreateScheduleEvent(_scheduleModel));
+            }
+            else if (_scheduleModel.ScheduleEventRecurrenceId == null)
+            {
+                HandleActionResults(await _scheduleService.UpdateSchedule(_scheduleModel));
+            }
+            else
+            {
+                new UpdateDialog(async selection =>
+                {
+                    if (selection == UpdateDialog.OnlyThis)
+                    {
+                        _scheduleModel.DoesRepeat = false;
+                    }
+
+                    HandleActionResults(await _scheduleService.UpdateSchedule(_scheduleModel, selection == UpdateDialog.FutureInSeries));
+                }).Show(Activity.SupportFragmentManager, "UPDATE");
+            }
         }
 
         private void SetError(TextView target, string message)
