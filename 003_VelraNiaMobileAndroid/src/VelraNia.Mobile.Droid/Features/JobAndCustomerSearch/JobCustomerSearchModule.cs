@@ -7,7 +7,6 @@ namespace VelraNia.Mobile.Droid.Features.JobAndCustomerSearch
     {
         protected override void Load(ContainerBuilder builder)
         {
-            builder.Register(ctx => new JobCustomerContainerFragment()).As<IJobCustomerContainerView>().ExternallyOwned();
             builder.Register(ctx => new JobCustomerSearchFragment()).As<IJobCustomerSearchView>().ExternallyOwned();
         }
     }
