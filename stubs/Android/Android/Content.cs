@@ -281,6 +281,27 @@ namespace Android.Content
 		public ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;
 		public Android.Net.Uri Insert(Android.Net.Uri url, ContentValues values) => null;
 		public int Delete(Android.Net.Uri url, string where, string[] selectionArgs) => 0;
+
+		private static readonly Dictionary<(string Account, string Authority), bool> _syncAutomatically = new Dictionary<(string, string), bool>();
+		private static readonly Dictionary<(string Account, string Authority), int> _syncable = new Dictionary<(string, string), int>();
+
+		public static bool GetSyncAutomatically(Android.Accounts.Account account, string authority)
+		{
+			lock (_syncAutomatically)
+				return _syncAutomatically.TryGetValue((account.Name, authority), out var sync) && sync;
+		}
+
+		public static void SetSyncAutomatically(Android.Accounts.Account account, string authority, bool sync)
+		{
+			lock (_syncAutomatically)
+				_syncAutomatically[(account.Name, authority)] = sync;
+		}
+
+		public static void SetIsSyncable(Android.Accounts.Account account, string authority, int syncable)
+		{
+			lock (_syncable)
+				_syncable[(account.Name, authority)] = syncable;
+		}
 	}
 
 	public interface ISharedPreferences

@@ -335,7 +335,29 @@ namespace Android.Accounts
 				return true;
 			}
 		}
+
+		public Account[] GetAccountsByType(string type)
+		{
+			lock (_accounts)
+				return _accounts.Where(a => a.Type == type).ToArray();
+		}
+
+		public bool RemoveAccountExplicitly(Account account)
+		{
+			lock (_accounts)
+				return _accounts.RemoveAll(a => a.Name == account.Name && a.Type == account.Type) > 0;
+		}
+
+		public IAccountManagerFuture RemoveAccount(Account account, IAccountManagerCallback callback, Handler handler)
+		{
+			RemoveAccountExplicitly(account);
+			return null;
+		}
 	}
+
+	public interface IAccountManagerCallback { }
+
+	public interface IAccountManagerFuture { }
 }
 
 namespace Android.Animation

@@ -251,6 +251,7 @@ namespace Android.OS
 		JellyBeanMr2 = 18,
 		Kitkat = 19,
 		Lollipop = 21,
+		LollipopMr1 = 22,
 		M = 23,
 		N = 24,
 		O = 26,

@@ -5,6 +5,7 @@ using System.Reactive.Linq;
 using Android.App;
 using Android.Content;
 using Android.OS;
+using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid.Services.ActiveClockNotification;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.Services.AppSettings;
@@ -33,6 +34,23 @@ namespace VelraNia.Mobile.Droid.Handlers
 
 			currentUser.CombineLatest(enableActiveClockNotification, (emp, isEnabled) => (emp, isEnabled))
 				.Subscribe(OnUserChanged);
+		}
+
+		void OnUserChanged((Employee emp, bool isEnabled) change)
+		{
+			_stateSub?.Dispose();
+			_stateSub = null;
+
+			if (change.emp == null || !change.isEnabled)
+			{
+				StopNotification();
+				return;
+			}
+
+			var employeeId = change.emp.EmployeeId;
+			_stateSub = _timeClock.ContextEvent
+				.Select(evt => evt.Context[employeeId])
+				.Subscribe(OnUserStateChanged);
 		}
 		
 		private void OnUserStateChanged(EmployeeState employeeState)

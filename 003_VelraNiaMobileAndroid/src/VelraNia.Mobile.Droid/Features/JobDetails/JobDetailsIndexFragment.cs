@@ -202,7 +202,7 @@ namespace VelraNia.Mobile.Droid.Features.JobDetails
             base.OnResume();
             
             var activity = Activity as MainActivity;
-            activity?.ReplaceToolbar(toolbar: _toolbar, imageResource: null);
+            activity?.ReplaceToolbar(toolbar: _toolbar, resourceId: null);
         }
         
         protected override void OnViewReady(View view, Bundle savedInstanceState)
