@@ -5047,5 +5047,11 @@ namespace VelraNia.Mobile.UI {
                 return ResourceManager.GetString("YouWillStayClockedInAndYourResponsesWillNotBeSaved", resourceCulture);
             }
         }
+
+        public static string All {
+            get {
+                return ResourceManager.GetString("All", resourceCulture);
+            }
+        }
     }
 }

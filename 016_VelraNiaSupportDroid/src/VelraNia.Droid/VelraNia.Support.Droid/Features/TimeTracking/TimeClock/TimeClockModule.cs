@@ -9,6 +9,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeClock
         protected override void Load(ContainerBuilder builder)
         {
             builder.RegisterType<TimeClockFragment>().As<ITimeClockView>().ExternallyOwned();
+            builder.RegisterType<AnnouncementFragment>().As<IAnnouncementView>().ExternallyOwned();
         }
     }
 }

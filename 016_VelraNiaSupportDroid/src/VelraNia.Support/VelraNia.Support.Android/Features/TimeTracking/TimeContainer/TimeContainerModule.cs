@@ -1,4 +1,6 @@
 using Autofac;
+using VelraNia.Mobile.Droid.Features.JobAndCustomerSearch;
+using VelraNia.Mobile.UI.JobAndCustomerSearch;
 using VelraNia.Mobile.UI.TimeTracking.TimeContainer.View;
 
 namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeContainer
@@ -8,6 +10,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeContainer
         protected override void Load(ContainerBuilder builder)
         {
             builder.RegisterType<TimeContainerFragment>().As<ITimeContainerView>().ExternallyOwned();
+            builder.RegisterType<JobCustomerContainerFragment>().As<IJobCustomerContainerView>().ExternallyOwned();
         }
     }
 }
