@@ -1320,7 +1320,7 @@ namespace VelraNia.Mobile.Droid
                     var user = _getUser() as AuthenticatedUser;
                     var param = new UI.SignInPrompt.SignInPromptParams()
                     {
-                        PromptType = UI.SignInPrompt.PromptType.LoginSettings,
+                        PromptType = UI.SignInPrompt.PromptType.Location,
                         IsGPSTrakEnabled = user.Permissions.GpsTrakEnabled,
                         IsLocationRequired = user.Permissions.LocationServicesRequired
                     };
