@@ -14,6 +14,7 @@ using Android.Widget;
 using VelraNia.Locale.DateTimeLocale;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid.Common;
+using VelraNia.Mobile.Droid.Features.JobPicker;
 using VelraNia.Mobile.Extensions;
 using VelraNia.Mobile.Helpers;
 using VelraNia.Mobile.Services;
