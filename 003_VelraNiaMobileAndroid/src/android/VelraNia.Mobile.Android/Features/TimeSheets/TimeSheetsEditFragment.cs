@@ -19,6 +19,7 @@ using VelraNia.FeatureFlags;
 using VelraNia.Locale.DateTimeLocale;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid.Common;
+using VelraNia.Mobile.Droid.Features.JobPicker;
 using VelraNia.Mobile.Droid.Helpers;
 using VelraNia.Mobile.Extensions;
 using VelraNia.Mobile.FileResolution;
@@ -43,7 +44,9 @@ using Google.Android.Material.FloatingActionButton;
 using Google.Android.Material.TextField;
 using Newtonsoft.Json;
 using static VelraNia.Mobile.Droid.Common.Dialogs;
+using VelraNia.Mobile.WebApi;
 using Uri = Android.Net.Uri;
+using ClockEventModel = VelraNia.Mobile.UI.Models.ClockEventModel;
 
 namespace VelraNia.Mobile.Droid.Features.TimeSheets
 {
@@ -221,15 +224,16 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
                 var preSelected = _selectedEmployees?.ToArray() ?? Array.Empty<int>();
 
                 var canEdit = await _employeeService.IsPermitted(Permission.Edit);
-                var canEditOther = await _employeeService.IsPermitted(Permission.Edit, forEmployeeId: _funcUser().EmployeeId);
-                var mustUse = canEdit.ResolveStatus(hasPermission: canEditOther);
+                var canEditOther = await _employeeService.IsPermitted(Permission.Edit, employeeId: _funcUser().EmployeeId);
+                var mustUse = MustUseEmployeeExtensions.ResolveStatus(canEdit, canEditSelf: canEditOther);
                 
                 var intent = EmployeePickerMultiActivity.CreateIntent(
-                    context: Context,
-                    showGroups: false,
-                    required: !_isEdit,
+                    ctx: Context,
+                    includeGroups: false,
+                    enableMultiSelection: !_isEdit,
                     mustUse,
-                    preSelected);
+                    preSelected,
+                    Array.Empty<int>());
 
                 _selectEmployeeLauncher.Launch(intent);
             }));
@@ -278,7 +282,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
                     {
                         ClockEventId = _clockEvent.ClockEventId,
                         End = breakEnd,
-                        EndPosition = new PositionModel {PositionStatus = PositionStatus.NoLocationAvailable},
+                        EndPosition = new PositionModel {PositionStatus = PositionStatus.NotAvailable},
                         Start = breakStart
                     };
 
@@ -875,7 +879,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
                 ClearError(_employeeError);
                 _selectedEmployees = employeeIds.ToHashSet();
                 var employees = await _employeeService.GetEmployeesAsync(employeeIds).ConfigureAwait(true);
-                _selectedEmployeesFragment.SetItems(employees);
+                _selectedEmployeesFragment.SetItems(employees, null);
                 _hasChanges = true;
             }
             catch (Exception e)
@@ -892,7 +896,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
                 var employee = await _employeeService.GetEmployeeAsync(_clockEvent.EmployeeId);
                 if (employee != null)
                 {
-                    _selectedEmployeesFragment.SetItems(new[] { employee });
+                    _selectedEmployeesFragment.SetItems(new[] { employee }, null);
                 }
             }
             else
@@ -900,7 +904,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
                 var employees = await _employeeService.GetEmployeesAsync(_selectedEmployees);
                 if (!employees.IsNullOrEmpty())
                 {
-                    _selectedEmployeesFragment.SetItems(employees);
+                    _selectedEmployeesFragment.SetItems(employees, null);
                 }
             }
         }
@@ -962,14 +966,14 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
                 {
                     switch (job.RestrictionTypeTask)
                     {
-                        case CSRestrictionType.Exclusive:
+                        case CSRestrictionType.AllExceptRestrictedTasks:
                             if (job.RestrictedTaskIds.Contains(_selectedTask.TaskId))
                             {
                                 SetTask(null);
                                 Toast.MakeText(Context, LocalizedStrings.TaskRemovedDueToSelectedJobRestrictions, ToastLength.Short).Show();
                             }
                             break;
-                        case CSRestrictionType.Inclusive:
+                        case CSRestrictionType.OnlyRestrictedTasks:
                             if (!job.RestrictedTaskIds.Contains(_selectedTask.TaskId))
                             {
                                 SetTask(null);
@@ -1153,8 +1157,8 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
             {
                 Start = startDateTime,
                 End = endDateTime,
-                EndPosition = new PositionModel {PositionStatus = PositionStatus.NoLocationAvailable},
-                StartPosition = new PositionModel {PositionStatus = PositionStatus.NoLocationAvailable},
+                EndPosition = new PositionModel {PositionStatus = PositionStatus.NotAvailable},
+                StartPosition = new PositionModel {PositionStatus = PositionStatus.NotAvailable},
                 ActingEmployeeId = employeeId
             };
         }
