@@ -45,6 +45,7 @@ namespace VelraNia.Mobile.Droid
             builder.Register(ctx => new ReportingService(ctx.Resolve<IReportingTransport>())).AsSelf();
             builder.RegisterInstance(new FeatureSetFactory<Mobile.Core.Features>(new EnabledByDefaultResolutionStrategy())
                 .GetFeatureSetFromProvider(new JsonFeatureProvider("{}")));
+            builder.RegisterModule<AndroidModule>();
 
             // Building the container activates the ServiceInjector (CoreModule)
             var container = builder.Build();

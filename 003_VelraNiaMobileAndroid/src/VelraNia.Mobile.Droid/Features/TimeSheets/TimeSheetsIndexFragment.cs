@@ -1,0 +1,93 @@
+using System;
+using Android.OS;
+using Android.Views;
+using AndroidX.ViewPager2.Adapter;
+using AndroidX.ViewPager2.Widget;
+using VelraNia.Mobile.Services;
+using VelraNia.Mobile.Services.Employees;
+using VelraNia.Mobile.Services.Timesheets;
+using Fragment = AndroidX.Fragment.App.Fragment;
+
+namespace VelraNia.Mobile.Droid.Features.TimeSheets
+{
+    public class TimeSheetsIndexFragment : Fragment
+    {
+        [Inject] private IEmployeeService _employeeService { get; set; }
+        [Inject] private IReportingService _reportingService { get; set; }
+
+        private ViewPager2 _pager;
+
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            this.InjectProperties();
+
+            return inflater.Inflate(Resource.Layout.fragment_timesheets_index, container, false);
+        }
+
+        public override async void OnViewCreated(View view, Bundle savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+
+            _pager = view.FindViewById<ViewPager2>(Resource.Id.timeSheetsViewPager);
+
+            try
+            {
+                var employeeId = _employeeService.User.EmployeeId;
+                var canEdit = await _employeeService.IsPermitted(Permission.Edit, employeeId);
+
+                var accessControl = TimesheetsAccessControl.None;
+                if (canEdit)
+                {
+                    accessControl |= TimesheetsAccessControl.Edit;
+                }
+
+                if (_employeeService.User.Permissions?.EditOwnTimeNotes ?? false)
+                {
+                    accessControl |= TimesheetsAccessControl.EditNotes;
+                }
+
+                var adapter = new TimeSheetsIndexViewPagerAdapter(this, employeeId, canEdit, accessControl);
+                _pager.Adapter = adapter;
+                _pager.SetCurrentItem(adapter.ItemCount - 1, false);
+            }
+            catch (Exception e)
+            {
+                _reportingService.HandledException(e);
+            }
+        }
+
+        private class TimeSheetsIndexViewPagerAdapter : FragmentStateAdapter
+        {
+            private const int WeekCount = 53;
+
+            private readonly int _employeeId;
+            private readonly bool _canEdit;
+            private readonly TimesheetsAccessControl _accessControl;
+
+            public override int ItemCount => WeekCount;
+
+            public TimeSheetsIndexViewPagerAdapter(Fragment fragment, int employeeId, bool canEdit, TimesheetsAccessControl accessControl) : base(fragment)
+            {
+                _employeeId = employeeId;
+                _canEdit = canEdit;
+                _accessControl = accessControl;
+            }
+
+            public override Fragment CreateFragment(int index)
+            {
+                var bundle = new Bundle();
+                bundle.PutInt(TimeSheetsIndexPageFragment.CompanyWeekIndexKey, index - (WeekCount - 1));
+                bundle.PutInt(TimeSheetsIndexPageFragment.EmployeeIdKey, _employeeId);
+                bundle.PutBoolean(TimeSheetsIndexPageFragment.CanEditEmployeeKey, _canEdit);
+                bundle.PutBoolean(TimeSheetsIndexPageFragment.CanMoveForwardKey, index + 1 < WeekCount);
+                bundle.PutBoolean(TimeSheetsIndexPageFragment.CanMoveBackKey, index > 0);
+                bundle.PutInt(TimeSheetsIndexPageFragment.TimesheetAccessControlKey, (int)_accessControl);
+
+                return new TimeSheetsIndexPageFragment
+                {
+                    Arguments = bundle
+                };
+            }
+        }
+    }
+}
