@@ -87,7 +87,7 @@ namespace VelraNia.Stubs.Device
 			}
 			catch (Exception e)
 			{
-				Console.WriteLine($"! {e.GetType().Name}: {e.Message}");
+				Console.WriteLine($"! {e.GetType().Name}: {e.Message}"); if (Environment.GetEnvironmentVariable("DEVICE_TRACE") != null) Console.WriteLine(e);
 				return false;
 			}
 		}

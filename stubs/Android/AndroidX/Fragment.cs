@@ -529,12 +529,14 @@ namespace AndroidX.Fragment.App
 			MoveToState(fragment, HostState);
 		}
 
-		/// <summary>Brings each fragment here to the host's state (called when the host's state changes).</summary>
+		/// <summary>Brings each fragment here to the host's state (called when the host's state changes), then runs the
+		/// transactions committed meanwhile, as a state change does on Android.</summary>
 		internal void DispatchState()
 		{
 			var target = HostState;
 			foreach (var fragment in _added.ToList())
 				MoveToState(fragment, target);
+			ExecutePendingTransactions();
 		}
 
 		private void MoveToState(Fragment fragment, int target)
