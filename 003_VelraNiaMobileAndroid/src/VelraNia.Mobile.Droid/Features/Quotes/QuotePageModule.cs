@@ -6,6 +6,7 @@ using VelraNia.Mobile.Droid.Features.TimeTracking.Quotes.QuoteSearch;
 using VelraNia.Mobile.Droid.Features.TimeTracking.Quotes.QuotesStages;
 using VelraNia.Mobile.Droid.Features.TimeTracking.Quotes.QuoteSummary;
 using VelraNia.Mobile.UI.Quotes;
+using VelraNia.Mobile.UI.Quotes.LineItem;
 using VelraNia.Mobile.UI.TimeTracking.Quotes;
 
 namespace VelraNia.Mobile.Droid.Features.Quotes
@@ -17,6 +18,9 @@ namespace VelraNia.Mobile.Droid.Features.Quotes
             builder.Register(ctx => new QuoteMainFragment()).As<IQuoteMainView>().ExternallyOwned();
             builder.Register(ctx => new QuoteSearchIndexFragment()).As<IQuotePickerView>().ExternallyOwned();
             builder.Register(ctx => new QuoteDetailsFragment()).As<IQuoteDetailsView>().ExternallyOwned();
+            builder.Register(ctx => new QuoteAddEditFragment()).As<IQuoteAddEditView>().ExternallyOwned();
+            builder.Register(ctx => new QuoteLineItemAddEditFragment()).As<IQuoteLineItemAddEditView>().ExternallyOwned();
+            builder.Register(ctx => new QuoteSendFragment()).As<IQuoteSendView>().ExternallyOwned();
             builder.Register(ctx => new QuoteSummaryFragment()).As<IQuoteSummaryView>().ExternallyOwned();
             builder.Register(ctx => new QuotesStagesPickerFragment()).As<IQuotesStatusPickerView>().ExternallyOwned();
             builder.Register(ctx => new QuoteRequestedChangesFragment()).As<IQuoteRequestedChangesView>().ExternallyOwned();
