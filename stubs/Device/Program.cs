@@ -109,7 +109,9 @@ namespace VelraNia.Stubs.Device
 					if (AndroidHost.ShownPopupMenu?.PerformItemClick(itemId) == true)
 						break;
 					var drawer = AllViews().OfType<NavigationView>().FirstOrDefault(n => ((Menu)n.Menu).FindItem(itemId) != null);
-					if (!(drawer?.SelectItem(itemId) ?? AndroidHost.SelectMenuItem(itemId)))
+					if (drawer != null)
+						drawer.SelectItem(itemId);
+					else if (!AndroidHost.SelectMenuItem(itemId))
 						throw new InvalidOperationException($"No menu item {parts[1]}.");
 					break;
 				case "row":
@@ -196,7 +198,8 @@ namespace VelraNia.Stubs.Device
 				var text = (view as TextView)?.Text;
 				if (view is NavigationView navigation)
 				{
-					Console.WriteLine($"{id}: " + string.Join(", ", ((Menu)navigation.Menu).Items.Where(i => i.IsVisible).Select(i => $"{ResourceTable.GetName(i.ItemId)} \"{i.Title}\"")));
+					Console.WriteLine($"{id}: " + string.Join(", ", ((Menu)navigation.Menu).Items.Where(i => i.IsVisible).Select(i => $"{ResourceTable.GetName(i.ItemId)} \"{i.Title}\""
+						+ (i.SubMenu is Menu entries ? " [" + string.Join(", ", entries.Items.Where(e => e.IsVisible).Select(e => $"{ResourceTable.GetName(e.ItemId)} \"{e.Title}\"")) + "]" : string.Empty))));
 					continue;
 				}
 				if (id == null && string.IsNullOrEmpty(text))

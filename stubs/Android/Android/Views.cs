@@ -363,6 +363,8 @@ namespace Android.Views
 				return root;
 			}
 			var view = Build(element);
+			if (root != null)
+				view.LayoutParameters = LayoutParamsFor(root, element);
 			if (root != null && attachToRoot)
 			{
 				root.AddView(view);
@@ -399,7 +401,25 @@ namespace Android.Views
 					AddChild(parent, child);
 				return;
 			}
-			parent.AddView(Build(element));
+			var view = Build(element);
+			view.LayoutParameters = LayoutParamsFor(parent, element);
+			parent.AddView(view);
+		}
+
+		/// <summary>The layout parameters of the parent's own kind, with the width and height the layout gives, as a
+		/// parent makes them for each child it inflates.</summary>
+		private static ViewGroup.LayoutParams LayoutParamsFor(ViewGroup parent, XElement element)
+		{
+			int Size(string name)
+			{
+				var value = (string)element.Attribute(XName.Get(name, AndroidNs));
+				return value == "match_parent" || value == "fill_parent" ? ViewGroup.LayoutParams.MatchParent : value == "wrap_content" ? ViewGroup.LayoutParams.WrapContent : 0;
+			}
+			var kind = parent.GetType();
+			while (kind.GetNestedType("LayoutParams") == null)
+				kind = kind.BaseType;
+			var type = kind.GetNestedType("LayoutParams");
+			return (ViewGroup.LayoutParams)Activator.CreateInstance(type, Size("layout_width"), Size("layout_height"));
 		}
 
 		private View Build(XElement element)

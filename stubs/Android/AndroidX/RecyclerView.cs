@@ -424,7 +424,7 @@ namespace AndroidX.ViewPager2.Adapter
 			if (_shown != null)
 				transaction.Remove(_shown);
 			_shown = fragment;
-			transaction.Add(holder.ItemView.Id, fragment, "f" + position).Commit();
+			transaction.Add(holder.ItemView.Id, fragment, "f" + position).CommitNow();
 		}
 
 		private sealed class PageHolder : AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder

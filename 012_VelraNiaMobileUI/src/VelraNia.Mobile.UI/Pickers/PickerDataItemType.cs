@@ -10,8 +10,6 @@ namespace VelraNia.Mobile.UI.Pickers
         Label,
         Employee,
         Quote,
-        Invoice,
-        Data,
-        ViewMore
+        Invoice
     }
 }

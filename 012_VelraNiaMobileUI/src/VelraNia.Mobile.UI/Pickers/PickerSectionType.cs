@@ -45,7 +45,6 @@ namespace VelraNia.Mobile.UI.Pickers
         /// </summary>
         Invoices = 9,
         Footer = 10,
-        CustomerFooter = 11,
         Single = 12
     }
 }

@@ -109,10 +109,10 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking
                                 case PickerDataItemType.Job:
                                     return JobCustomerSearch_JobViewType;
 
-                                case PickerDataItemType.Data:
+                                case PickerDataItemType.Button:
                                     return AddButtonsViewType;
 
-                                case PickerDataItemType.ViewMore:
+                                case PickerDataItemType.Label:
                                     return LabelViewType;
 
                                 default:
@@ -120,10 +120,10 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking
                             }
                         }
 
-                        if (cellItem.Item is CustomerPickerItem cp && cp.PickerType == PickerType.CustomerSearch && cp.ItemType == PickerDataItemType.Data)
+                        if (cellItem.Item is CustomerPickerItem cp && cp.PickerType == PickerType.CustomerSearch && cp.ItemType == PickerDataItemType.Button)
                             return AddButtonsViewType;
 
-                        if (cellItem.Item is JobPickerItem jb && jb.PickerType == PickerType.JobAndCustomerSearch && jb.ItemType == PickerDataItemType.Data)
+                        if (cellItem.Item is JobPickerItem jb && jb.PickerType == PickerType.JobAndCustomerSearch && jb.ItemType == PickerDataItemType.Button)
                             return AddButtonsViewType;
 
                         return CellViewType;
@@ -277,7 +277,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking
 
                             if (viewHolder is LabelItemViewHolder labelItemViewHolder)
                             {
-                                if (jobCustomerCellItem.Item.SectionType == PickerSectionType.CustomerFooter)
+                                if (jobCustomerCellItem.Item.SectionType == PickerSectionType.Customers)
                                 {
                                     labelItemViewHolder.Bind(LocalizedStrings.ViewMoreCustomers);
                                     labelItemViewHolder.ItemView.SetOnClickListener(new OnClickListener(SearchMoreTap));

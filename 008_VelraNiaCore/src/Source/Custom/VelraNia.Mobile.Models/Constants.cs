@@ -141,7 +141,7 @@ namespace VelraNia.Mobile.Models {
         Accepted = 1 << 3,
         NotAccepted = 1 << 4,
         Canceled = 1 << 5,
-        Sent = 1 << 6,
+        Sent = Pending,
         Created = Draft,
         Cancelled = Canceled
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using VelraNia.Mobile.Drivers;
 using VelraNia.Mobile.Domain.Authentication;
 using VelraNia.Mobile.Interfaces;
@@ -27,7 +28,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
             _quote = param.Quote;
             _getUser = getUser;
             _viewFactory = viewFactory;
-            _quoteStatuses = new ReadOnlyCollection<QuoteStatusType>((QuoteStatusType[])Enum.GetValues(typeof(QuoteStatusType)));
+            _quoteStatuses = new ReadOnlyCollection<QuoteStatusType>(((QuoteStatusType[])Enum.GetValues(typeof(QuoteStatusType))).Distinct().ToList());
 
             SetView(view);
         }

@@ -36,6 +36,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
         private CSTimeOffRequestStatus _requestStatus = CSTimeOffRequestStatus.Pending;
         private TimeOffPolicyAdapter _adapter;
         private IDisposable _requestTypeSubscription;
+        private IDisposable _requestClickSubscription;
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
@@ -52,6 +53,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
         public override void OnDestroyView()
         {
             _requestTypeSubscription?.Dispose();
+            _requestClickSubscription?.Dispose();
 
             base.OnDestroyView();
         }
@@ -119,6 +121,9 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
                 _requestTypeSubscription?.Dispose();
                 _adapter = new TimeOffPolicyAdapter(policy, requests);
                 _requestTypeSubscription = _adapter.RequestTypeSubject.Subscribe(_ => SelectRequestStatus());
+                _requestClickSubscription?.Dispose();
+                _requestClickSubscription = _adapter.RequestClickSubject.Subscribe(click =>
+                    StartActivity(TimeOffRequestDetailsActivity.GetIntent(Context, policy, click.Item2)));
                 RecyclerView.SetAdapter(_adapter);
             }
             catch (Exception e)
