@@ -494,6 +494,15 @@ namespace Android.Views
 				view.Enabled = false;
 			if (Get("clickable") == "true")
 				view.Clickable = true;
+			var background = Get("background");
+			if (background != null && ResourceTable.GetTypeName(ResourceTable.ParseReference(background)) == "drawable")
+			{
+				var drawable = ResourceTable.ParseReference(background);
+				var file = ResourceTable.FindFile(drawable);
+				view.Background = file != null && file.EndsWith(".xml") && XDocument.Load(file).Root.Name.LocalName == "shape"
+					? new GradientDrawable { ResourceId = drawable }
+					: new Drawable { ResourceId = drawable };
+			}
 			var tag = Get("tag");
 			if (tag != null)
 				view.Tag = new Java.Lang.String(ResourceTable.ResolveText(tag));
