@@ -156,12 +156,16 @@ namespace AndroidX.Fragment.App
 		internal virtual void PerformStart() => OnStart();
 		internal virtual void PerformStop() => OnStop();
 
+		/// <summary>Raised when the view is destroyed (a pager adapter removes its pages then).</summary>
+		internal event Action ViewDestroyed;
+
 		internal virtual void PerformDestroyView()
 		{
 			OnDestroyView();
 			if (View?.Parent is ViewGroup parent)
 				parent.RemoveView(View);
 			View = null;
+			ViewDestroyed?.Invoke();
 		}
 	}
 

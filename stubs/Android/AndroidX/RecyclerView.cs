@@ -409,7 +409,12 @@ namespace AndroidX.ViewPager2.Adapter
 		private readonly FragmentManager _manager;
 		private AndroidX.Fragment.App.Fragment _shown;
 
-		protected FragmentStateAdapter(AndroidX.Fragment.App.Fragment fragment) { _manager = fragment.ChildFragmentManager; }
+		/// <summary>As on Android, the pages' fragments go when the host fragment's view goes.</summary>
+		protected FragmentStateAdapter(AndroidX.Fragment.App.Fragment fragment)
+		{
+			_manager = fragment.ChildFragmentManager;
+			fragment.ViewDestroyed += RemoveShownPage;
+		}
 		protected FragmentStateAdapter(FragmentActivity activity) { _manager = activity.SupportFragmentManager; }
 
 		public abstract AndroidX.Fragment.App.Fragment CreateFragment(int position);
@@ -425,6 +430,14 @@ namespace AndroidX.ViewPager2.Adapter
 				transaction.Remove(_shown);
 			_shown = fragment;
 			transaction.Add(holder.ItemView.Id, fragment, "f" + position).CommitNow();
+		}
+
+		private void RemoveShownPage()
+		{
+			if (_shown == null)
+				return;
+			_manager.BeginTransaction().Remove(_shown).CommitNow();
+			_shown = null;
 		}
 
 		private sealed class PageHolder : AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder
