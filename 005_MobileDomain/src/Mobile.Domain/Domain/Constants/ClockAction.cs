@@ -8,7 +8,7 @@ namespace VelraNia.Mobile.Domain
         Switch = 3,
         StartBreak = 4,
         EndBreak = 5,
-        Start = 6,
-        Stop = 7
+        Start = ClockIn,
+        Stop = ClockOut
     }
 }
