@@ -108,7 +108,7 @@ namespace VelraNia.Mobile.Droid.Features.JobPicker
                     pickerType: PickerType.Job
                 );
 
-            var jobPicker = _viewFactory.GetPickerView<IJobPickerView, JobPickerItem>(jobPickerParams) as AndroidX.Fragment.App.Fragment;
+            var jobPicker = _viewFactory.GetPickerView<IJobPickerView, JobPickerItem>(jobPickerParams) as JobPickerFragment;
 
             this.SupportFragmentManager
                     .BeginTransaction()
