@@ -60,15 +60,21 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
 
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
         {
-            if (_policies.Count > 1)
+            if (_policies.Count > 0)
             {
                 inflater.Inflate(Resource.Menu.timeoff_index_menu, menu);
-                menu.FindItem(Resource.Id.timeoff_policy).SetTitle(_policies[_policyIndex].Policy.PolicyName);
+                menu.FindItem(Resource.Id.timeoff_policy).SetTitle(_policies[_policyIndex].Policy.PolicyName).SetVisible(_policies.Count > 1);
             }
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
+            if (item.ItemId == Resource.Id.timeoff_request)
+            {
+                StartActivity(TimeOffRequestDetailsActivity.GetIntent(Context, _policies[_policyIndex], null));
+                return true;
+            }
+
             if (item.ItemId == Resource.Id.timeoff_policy)
             {
                 var names = _policies.Select(p => p.Policy.PolicyName).ToArray();
