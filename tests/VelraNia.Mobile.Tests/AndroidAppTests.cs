@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Autofac;
+using Newtonsoft.Json.Linq;
+using VelraNia.Mobile.Domain;
+using VelraNia.Mobile.Droid;
+using VelraNia.Mobile.Services.DataPersistence;
+using VelraNia.Mobile.UI;
+using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+
+namespace VelraNia.Mobile.Tests
+{
+    // Runs a class's tests in the order they are written
+    public class DeclarationOrder : ITestCaseOrderer
+    {
+        public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase
+            => testCases.OrderBy(t => ((IReflectionMethodInfo)t.TestMethod.Method).MethodInfo.MetadataToken);
+    }
+
+    // The Android app on the device as the crew member uses it, against the server stand-in with the sample data:
+    // signing in, clocking in on a job and task from the time clock, requesting a day off. The app starts once for the
+    // class; the tests run in the order written, and those after the first sign in themselves when run alone.
+    [Collection("App container")]
+    [TestCaseOrderer("VelraNia.Mobile.Tests.DeclarationOrder", "VelraNia.Mobile.Tests")]
+    public class AndroidAppTests : IClassFixture<DeviceApp>
+    {
+        private const int Amy = 3;
+        private readonly DeviceApp _app;
+
+        public AndroidAppTests(DeviceApp app)
+        {
+            _app = app;
+        }
+
+        [Fact]
+        public void SignInAsksForTheEmailThenOpensTheMainScreenWithItsDrawer()
+        {
+            _app.Tap("loginPasswordBtn");
+            _app.Tap("login_sign_in_btn");
+            Assert.Equal(LocalizedStrings.EnterValidEmail, _app.Dialog?.Message);
+            _app.Do(() => _app.Dialog.PerformButtonClick((int)DialogButtonType.Positive));
+
+            _app.Type("login_email", "amy.crew@example.com");
+            _app.Type("login_password", "Harbor-crew-3");
+            _app.Tap("login_sign_in_btn");
+            _app.Wait();
+
+            Assert.IsType<MainActivity>(_app.CurrentActivity);
+            Assert.Equal("Timesheets", _app.DrawerItem("opt_timeSheets")?.Title);
+        }
+
+        private ClockEvent ClockedIn() => _app.Scope.Resolve<IDataAccess<ClockEvent>>().Get(x => x.EmployeeId == Amy && x.End == null).SingleOrDefault();
+
+        [Fact]
+        public void ClockingInOnAJobAndTaskIsStoredAndSyncedToTheServer()
+        {
+            _app.SignIn();
+            _app.Tap("clockin_clockinbutton");
+            _app.Row("jobPicker_recyclerView", 1);
+            _app.Row("recycler_view", 1);
+            _app.WaitUntil(() => ClockedIn()?.IsSynced == true);
+
+            Assert.Equal("On the clock", _app.Text("timeclock_clockin_status_text"));
+            Assert.Equal((101, 301), (ClockedIn().JobId, ClockedIn().TaskId));
+            var onServer = Assert.Single(JArray.Parse(_app.GetFromServer($"clockevents/get/inprogress?employeeId={Amy}")));
+            Assert.Equal((101, 301), ((int)onServer["JobId"], (int)onServer["TaskId"]));
+        }
+
+        [Fact]
+        public void AFullDayOffRequestedFromTheTimeOffScreenReachesTheServer()
+        {
+            _app.SignIn();
+            _app.Menu("opt_timeoffs");
+            _app.Menu("timeoff_request");
+            _app.Tap("rbFullDays");
+            _app.Tap("btn_action");
+            _app.Tap("btn_action");
+            _app.Tap("btn_action");
+
+            Assert.IsType<MainActivity>(_app.CurrentActivity);
+            var pending = Assert.Single(JArray.Parse(_app.GetFromServer($"timeoff/requests?EmployeeId={Amy}&Type=0")));
+            Assert.Equal(8, (double)pending["HoursTotal"]);
+        }
+    }
+}
