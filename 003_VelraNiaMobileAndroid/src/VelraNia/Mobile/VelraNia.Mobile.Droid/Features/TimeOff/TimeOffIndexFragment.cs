@@ -50,6 +50,14 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
             LoadPolicies();
         }
 
+        public override void OnResume()
+        {
+            base.OnResume();
+
+            // back from a request screen: the requests may have changed
+            ShowPolicy();
+        }
+
         public override void OnDestroyView()
         {
             _requestTypeSubscription?.Dispose();
