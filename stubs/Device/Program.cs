@@ -1,7 +1,7 @@
 // The device stand-in: a console program that does the Android host's part for the app and no more. It reads the
 // app's manifest, creates its Application class and launcher activity on the Android host stand-in (stubs/Android),
 // runs the main thread, prints the current screen as text (each visible view with its id and text, list rows,
-// dialogs, the menu, the last toast) and takes typed commands from standard input.
+// dialogs, the menu, the last toast, the notifications shown) and takes typed commands from standard input.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,10 +28,10 @@ namespace VelraNia.Stubs.Device
   type <id> <text>        put text into the field with that id
   menu <id>               choose a menu item (popup menu, navigation drawer or options menu)
   row <list id> <n>       tap row n (from 0) of a list, or choose item n of a drop-down
-  dialog <button|n>       press a dialog button (positive, negative, neutral) or choose item n
+  dialog <button|n|hh:mm> press a dialog button (positive, negative, neutral), choose item n, or set a time picker
   back                    press the back button
   up                      press the toolbar's up button
-  wait [ms]               let the app work for a while (default 2000)
+  wait [ms]               let the app work for a while (default 2000); alarms that come due meanwhile go off
   quit                    stop the device";
 
 		public static int Main(string[] args)
@@ -111,7 +111,7 @@ namespace VelraNia.Stubs.Device
 					var drawer = AllViews().OfType<NavigationView>().FirstOrDefault(n => ((Menu)n.Menu).FindItem(itemId) != null);
 					if (drawer != null)
 						drawer.SelectItem(itemId);
-					else if (!AndroidHost.SelectMenuItem(itemId))
+					else if (!AndroidHost.SelectMenuItem(itemId) && (AndroidHost.CurrentActivity?.Menu as Menu)?.FindItem(itemId) == null)
 						throw new InvalidOperationException($"No menu item {parts[1]}.");
 					break;
 				case "row":
@@ -125,7 +125,9 @@ namespace VelraNia.Stubs.Device
 					break;
 				case "dialog":
 					var dialog = AndroidHost.Dialogs.LastOrDefault() as AlertDialog ?? throw new InvalidOperationException("No dialog is shown.");
-					if (int.TryParse(parts[1], out var item))
+					if (dialog is TimePickerDialog picker && TimeSpan.TryParse(parts[1], out var time))
+						picker.PickTime(time.Hours, time.Minutes);
+					else if (int.TryParse(parts[1], out var item))
 						dialog.PerformItemClick(item);
 					else
 						dialog.PerformButtonClick((int)Enum.Parse<DialogButtonType>(parts[1], true));
@@ -188,7 +190,16 @@ namespace VelraNia.Stubs.Device
 			if (AndroidHost.LastToast != null)
 				Console.WriteLine($"toast: {AndroidHost.LastToast}");
 			AndroidHost.ClearToasts();
+
+			lock (AndroidHost.Notifications)
+			{
+				foreach (var shown in AndroidHost.Notifications.Where(n => !_notificationsPrinted.Contains(n.Value)))
+					Console.WriteLine($"notification: {shown.Value.Title} | {shown.Value.Text}");
+				_notificationsPrinted = AndroidHost.Notifications.Values.ToHashSet();
+			}
 		}
+
+		private static HashSet<Notification> _notificationsPrinted = new HashSet<Notification>();
 
 		private static void PrintViews(View root)
 		{

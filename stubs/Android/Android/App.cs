@@ -646,7 +646,7 @@ namespace Android.App
 		ElapsedRealtime = 3,
 	}
 
-	/// <summary>Keeps the alarms that are set (AndroidHost.Alarms); the device program may fire them with PendingIntent.Send.</summary>
+	/// <summary>Keeps the alarms that are set (AndroidHost.Alarms); the host sends each when it comes due.</summary>
 	public class AlarmManager : Java.Lang.Object
 	{
 		public const long IntervalDay = 86400000L;

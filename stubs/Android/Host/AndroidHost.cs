@@ -88,8 +88,40 @@ namespace Android.Runtime
 		/// <summary>Posts work to the main thread.</summary>
 		public static void Post(Action action) => Looper.MainLooper.Post(action);
 
-		/// <summary>Runs the main thread's due work; returns how many items ran.</summary>
-		public static int RunPending() => Looper.MainLooper.RunPending();
+		private static long Now(AlarmType type) => type == AlarmType.ElapsedRealtime || type == AlarmType.ElapsedRealtimeWakeup
+			? SystemClock.ElapsedRealtime()
+			: DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+
+		private static long MillisUntilNextAlarm()
+		{
+			lock (Alarms)
+				return Alarms.Count == 0 ? long.MaxValue : Alarms.Min(a => Math.Max(0, a.TriggerAt - Now(a.Type)));
+		}
+
+		/// <summary>Sends the alarms that have come due (a repeating one is set again for its next time), then runs the
+		/// main thread's due work; returns how many items ran.</summary>
+		public static int RunPending()
+		{
+			var due = new List<PendingIntent>();
+			lock (Alarms)
+			{
+				for (var i = Alarms.Count - 1; i >= 0; i--)
+				{
+					var alarm = Alarms[i];
+					var now = Now(alarm.Type);
+					if (alarm.TriggerAt > now)
+						continue;
+					due.Add(alarm.Operation);
+					if (alarm.Interval > 0)
+						Alarms[i] = (alarm.Type, alarm.TriggerAt + alarm.Interval * ((now - alarm.TriggerAt) / alarm.Interval + 1), alarm.Interval, alarm.Operation);
+					else
+						Alarms.RemoveAt(i);
+				}
+			}
+			foreach (var operation in due)
+				operation.Send();
+			return due.Count + Looper.MainLooper.RunPending();
+		}
 
 		/// <summary>Runs the main thread's work until none has come due for quietMillis (or timeoutMillis have passed):
 		/// lets the app settle after a command, including awaited network calls.</summary>
@@ -100,7 +132,14 @@ namespace Android.Runtime
 			{
 				if (RunPending() > 0)
 					continue;
-				if (!Looper.MainLooper.WaitForWork((int)Math.Min(quietMillis, Math.Max(0, end - System.Environment.TickCount64))))
+				var wait = Math.Min(quietMillis, Math.Max(0, end - System.Environment.TickCount64));
+				var untilAlarm = MillisUntilNextAlarm();
+				if (untilAlarm < wait)
+				{
+					Looper.MainLooper.WaitForWork((int)untilAlarm);
+					continue;
+				}
+				if (!Looper.MainLooper.WaitForWork((int)wait))
 					return;
 			}
 		}

@@ -7,6 +7,7 @@ using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using VelraNia.Mobile.Drivers;
 using VelraNia.Mobile.Droid.Common;
+using VelraNia.Mobile.Droid.Features.Reminders;
 using VelraNia.Mobile.Droid.Navigation;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.Services.AppSettings;
@@ -124,6 +125,7 @@ namespace VelraNia.Mobile.Droid.Features.Settings
 
         public void OnEmployeeReminderTapped(SettingsItem item)
         {
+            StartActivity(ReminderActivity.CreateIntent(Context));
         }
 
         public void OnEmailSettingsTapped(SettingsItem item)
