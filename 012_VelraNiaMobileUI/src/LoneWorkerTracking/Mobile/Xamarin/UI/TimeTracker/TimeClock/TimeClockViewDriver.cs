@@ -322,6 +322,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.TimeClock
                         _dailyDuration = null;
                         await SetInitialClockState(eecees);
                         break;
+                    case ContextEventType.InitialLoad:
                     case ContextEventType.ClockedInChange:
                     case ContextEventType.OnBreakChange:
                     case ContextEventType.ClockedOutChange:
