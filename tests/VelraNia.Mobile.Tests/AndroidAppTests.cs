@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
+using Android.Views;
 using Autofac;
 using Newtonsoft.Json.Linq;
 using VelraNia.Mobile.Domain;
@@ -21,12 +22,14 @@ namespace VelraNia.Mobile.Tests
     }
 
     // The Android app on the device as the crew member uses it, against the server stand-in with the sample data:
-    // signing in, clocking in on a job and task from the time clock, requesting a day off. The app starts once for the
-    // class; the tests run in the order written, and those after the first sign in themselves when run alone.
+    // signing in, clocking in on a job and task from the time clock, requesting a day off; then as the admin editing a
+    // timesheet entry, and on the yard's kiosk a foreman clocking in by PIN. The app starts once for the class; the tests
+    // run in the order written, and those after the first sign in themselves (as another employee after signing out).
     [Collection("App container")]
     [TestCaseOrderer("VelraNia.Mobile.Tests.DeclarationOrder", "VelraNia.Mobile.Tests")]
     public class AndroidAppTests : IClassFixture<DeviceApp>
     {
+        private const int Luis = 2;
         private const int Amy = 3;
         private readonly DeviceApp _app;
 
@@ -83,6 +86,36 @@ namespace VelraNia.Mobile.Tests
             Assert.IsType<MainActivity>(_app.CurrentActivity);
             var pending = Assert.Single(JArray.Parse(_app.GetFromServer($"timeoff/requests?EmployeeId={Amy}&Type=0")));
             Assert.Equal(8, (double)pending["HoursTotal"]);
+        }
+
+        [Fact]
+        public void ANoteEditedOnATimesheetEntryIsSavedOnTheServer()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            _app.Menu("opt_timeSheets");
+            _app.WaitUntil(() => _app.Find<View>("timesheetItemBtnEdit") != null);
+            _app.Tap("timesheetItemBtnEdit");
+            _app.WaitUntil(() => _app.Find<View>("timesheets_edit_edit_text_notes") != null);
+            _app.Type("timesheets_edit_edit_text_notes", "Picked up lumber");
+            _app.Menu("menu_save");
+
+            Assert.IsType<MainActivity>(_app.CurrentActivity);
+            Assert.Equal("Picked up lumber", (string)JObject.Parse(_app.GetFromServer("clockevents/get/604/mn2"))["Notes"]);
+        }
+
+        [Fact]
+        public void AForemanClocksInOnTheKioskByPinOnAJobAndTask()
+        {
+            _app.SignIn("yard.kiosk@example.com", "Harbor-kiosk-4");
+            _app.Menu("opt_kioskClock");
+            foreach (var digit in "2468")
+                _app.Tap("pin_pad_" + digit);
+            _app.Row("jobPicker_recyclerView", 0);
+            _app.Row("ktp_tasks", 1);
+            _app.WaitUntil(() => _app.GetFromServer($"clockevents/get/inprogress?employeeId={Luis}") != "[]");
+
+            var onServer = Assert.Single(JArray.Parse(_app.GetFromServer($"clockevents/get/inprogress?employeeId={Luis}")));
+            Assert.Equal((5, 101, 301), ((int)onServer["EventType"], (int)onServer["JobId"], (int)onServer["TaskId"]));
         }
     }
 }

@@ -8,6 +8,7 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Xml.Linq;
 using Android.App;
+using Android.Content;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
@@ -117,10 +118,10 @@ namespace VelraNia.Mobile.Tests
 
         public void Wait(int quietMillis = 2000) => Do(() => { }, quietMillis, 30000);
 
-        /// <summary>Lets the app work until the condition holds (or about half a minute has passed).</summary>
-        public void WaitUntil(Func<bool> condition)
+        /// <summary>Lets the app work until the condition holds (or about half a minute, or tries half seconds, have passed).</summary>
+        public void WaitUntil(Func<bool> condition, int tries = 60)
         {
-            for (var i = 0; i < 60 && !condition(); i++) Do(() => { }, 300, 500);
+            for (var i = 0; i < tries && !condition(); i++) Do(() => { }, 300, 500);
         }
 
         public T Find<T>(string idName) where T : View
@@ -162,19 +163,34 @@ namespace VelraNia.Mobile.Tests
             });
         }
 
-        /// <summary>Signs in as the sample crew member, if not yet signed in, and lets the main screen share the location.</summary>
-        public void SignIn()
+        /// <summary>Signs in as the employee (the sample crew member unless told), if not yet signed in, and lets the main
+        /// screen share the location. Someone else signed in signs out first.</summary>
+        public void SignIn(string email = "amy.crew@example.com", string password = "Harbor-crew-3")
         {
+            if (App.User?.Email is string signedIn && signedIn != email)
+                SignOut();
             if (CurrentActivity is Droid.Features.Login.LoginActivity)
             {
                 Tap("loginPasswordBtn");
-                Type("login_email", "amy.crew@example.com");
-                Type("login_password", "Harbor-crew-3");
+                Type("login_email", email);
+                Type("login_password", password);
                 Tap("login_sign_in_btn");
                 Wait();
             }
             if (Find<View>("sign_in_ask_btn") != null)
                 Tap("sign_in_ask_btn");
+        }
+
+        /// <summary>Signs out from the last row of the settings, then opens the app again, which shows the sign-in (the main
+        /// screen stays as it is after signing out).</summary>
+        public void SignOut()
+        {
+            Menu("opt_settings");
+            Row("recycler_view", Find<RecyclerView>("recycler_view").GetAdapter().ItemCount - 1);
+            Do(() => Dialog.PerformButtonClick((int)DialogButtonType.Positive));
+            WaitUntil(() => App.User == null, 120);
+            Do(AndroidHost.FinishAll);
+            Do(() => AndroidHost.Launch(typeof(MainActivity)));
         }
 
         /// <summary>Asks the server stand-in as the signed-in employee.</summary>
