@@ -506,9 +506,6 @@ namespace Android.Views
 			var tag = Get("tag");
 			if (tag != null)
 				view.Tag = new Java.Lang.String(ResourceTable.ResolveText(tag));
-			var background = ResourceTable.FindFile(ResourceTable.ParseReference(Get("background")));
-			if (background != null)
-				view.Background = XElement.Load(background).Name.LocalName == "shape" ? new GradientDrawable() : new Drawable();
 			if (view is Android.Widget.TextView text)
 			{
 				var value = Get("text");
