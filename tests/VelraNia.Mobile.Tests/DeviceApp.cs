@@ -181,16 +181,13 @@ namespace VelraNia.Mobile.Tests
                 Tap("sign_in_ask_btn");
         }
 
-        /// <summary>Signs out from the last row of the settings, then opens the app again, which shows the sign-in (the main
-        /// screen stays as it is after signing out).</summary>
+        /// <summary>Signs out from the last row of the settings; the app shows the sign-in.</summary>
         public void SignOut()
         {
             Menu("opt_settings");
             Row("recycler_view", Find<RecyclerView>("recycler_view").GetAdapter().ItemCount - 1);
             Do(() => Dialog.PerformButtonClick((int)DialogButtonType.Positive));
-            WaitUntil(() => App.User == null, 120);
-            Do(AndroidHost.FinishAll);
-            Do(() => AndroidHost.Launch(typeof(MainActivity)));
+            WaitUntil(() => App.User == null && CurrentActivity is Droid.Features.Login.LoginActivity, 120);
         }
 
         /// <summary>Asks the server stand-in as the signed-in employee.</summary>

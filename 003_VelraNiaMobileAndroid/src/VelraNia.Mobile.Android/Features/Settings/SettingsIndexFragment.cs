@@ -115,6 +115,7 @@ namespace VelraNia.Mobile.Droid.Features.Settings
                 if (result)
                 {
                     await _authenticator.LogoutUser();
+                    (Activity as MainActivity)?.ShowLogin(false);
                 }
             }, LocalizedStrings.Cancel).Show();
         }
