@@ -219,6 +219,7 @@ namespace VelraNia.Mobile.Droid
 
             // Sub views
             builder.Register(ctx => new SupportIndexFragment()).As<ISupportIndexView>().ExternallyOwned();
+            builder.Register(ctx => new Features.Settings.LanguageSettingsFragment()).As<UI.Settings.Language.ILanguageSettingsView>().ExternallyOwned();
             builder.Register(ctx => new SupportIndexViewDriver(
                     ctx.Resolve<ISupportIndexView>(),
                     ctx.Resolve<ISupportService>(),

@@ -14,6 +14,7 @@ using VelraNia.Mobile.Services.AppSettings;
 using VelraNia.Mobile.Services.Authentication;
 using VelraNia.Mobile.UI;
 using VelraNia.Mobile.UI.Settings.EmailSettings;
+using VelraNia.Mobile.UI.Settings.Language;
 using VelraNia.Mobile.UI.Sync;
 using VelraNia.Mobile.Views;
 using Fragment = AndroidX.Fragment.App.Fragment;
@@ -136,6 +137,7 @@ namespace VelraNia.Mobile.Droid.Features.Settings
 
         public void OnLanguageTapped(SettingsItem item)
         {
+            NavigationHelper.Push(_viewFactory.GetView<ILanguageSettingsView>() as Fragment, "language_settings", LocalizedStrings.Language);
         }
 
         private class SettingsAdapter : RecyclerView.Adapter
