@@ -22,7 +22,7 @@ namespace VelraNia.Mobile.Tests
     }
 
     // The Android app on the device as the crew member uses it, against the server stand-in with the sample data:
-    // signing in, clocking in on a job and task from the time clock, requesting a day off; then as the admin editing a
+    // signing in, clocking in on a job and task from the time clock, requesting a day off, a reminder going off; then as the admin editing a
     // timesheet entry, and on the yard's kiosk a foreman clocking in by PIN. The app starts once for the class; the tests
     // run in the order written, and those after the first sign in themselves (as another employee after signing out).
     [Collection("App container")]
@@ -86,6 +86,25 @@ namespace VelraNia.Mobile.Tests
             Assert.IsType<MainActivity>(_app.CurrentActivity);
             var pending = Assert.Single(JArray.Parse(_app.GetFromServer($"timeoff/requests?EmployeeId={Amy}&Type=0")));
             Assert.Equal(8, (double)pending["HoursTotal"]);
+        }
+
+        [Fact]
+        public void AReminderSetForTheNextMinuteShowsItsNotificationThen()
+        {
+            _app.SignIn();
+            _app.Menu("opt_settings");
+            _app.Row("recycler_view", 9);
+            _app.Tap("fab");
+            _app.Type("reminder_name", "Stretch");
+            _app.Tap("ReminderTime");
+            var at = System.DateTime.Now.AddMinutes(1);
+            _app.Do(() => ((Android.App.TimePickerDialog)_app.Dialog).PickTime(at.Hour, at.Minute));
+            _app.Menu("save");
+            _app.WaitUntil(() => Android.Runtime.AndroidHost.Notifications.Values.Any(n => n.Title == "Stretch"), 300);
+
+            Assert.Contains(Android.Runtime.AndroidHost.Notifications.Values, n => n.Title == "Stretch");
+            _app.Do(Android.Runtime.AndroidHost.PressBack);
+            Assert.IsType<MainActivity>(_app.CurrentActivity);
         }
 
         [Fact]

@@ -73,7 +73,7 @@ namespace VelraNia.Mobile.Droid.Features.Reminders
         }
 
         public void CloseActivityOrNavigateBack() {
-           var frag = this.SupportFragmentManager.FindFragmentById(Resource.Id.main_layout);
+           var frag = this.SupportFragmentManager.FindFragmentById(Resource.Id.main_fragment_container);
             
            if(frag is ReminderIndexFragment) {
                this.SetResult(Android.App.Result.Canceled);
