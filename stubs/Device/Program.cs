@@ -109,10 +109,9 @@ namespace VelraNia.Stubs.Device
 					if (AndroidHost.ShownPopupMenu?.PerformItemClick(itemId) == true)
 						break;
 					var drawer = AllViews().OfType<NavigationView>().FirstOrDefault(n => ((Menu)n.Menu).FindItem(itemId) != null);
-					var inOptions = (AndroidHost.CurrentActivity?.Menu as Menu)?.FindItem(itemId) != null;
 					if (drawer != null)
 						drawer.SelectItem(itemId);
-					else if (!AndroidHost.SelectMenuItem(itemId) && !inOptions)
+					else if (!AndroidHost.SelectMenuItem(itemId))
 						throw new InvalidOperationException($"No menu item {parts[1]}.");
 					break;
 				case "row":

@@ -156,10 +156,9 @@ namespace VelraNia.Mobile.Tests
             Do(() =>
             {
                 var drawer = Find<NavigationView>("navigation_view");
-                var inOptions = (CurrentActivity?.Menu as Android.Views.Menu)?.FindItem(itemId) != null;
                 if (drawer?.Menu.FindItem(itemId) != null)
                     drawer.SelectItem(itemId);
-                else if (!AndroidHost.SelectMenuItem(itemId) && !inOptions)
+                else if (!AndroidHost.SelectMenuItem(itemId))
                     throw new InvalidOperationException($"No menu item {idName}.");
             });
         }

@@ -263,14 +263,17 @@ namespace Android.Runtime
 			activity.OptionsMenu = show || menu.Size() > 0 ? menu : null;
 		}
 
-		/// <summary>Selects an item of the current activity's options menu, as a tap on it.</summary>
+		/// <summary>Selects an item of the current activity's options menu, as a tap on it; false when the menu has no such
+		/// enabled item (whether a screen handled the tap is the app's business).</summary>
 		public static bool SelectMenuItem(int itemId)
 		{
 			var activity = CurrentActivity;
 			var item = activity?.OptionsMenu?.FindItem(itemId);
 			if (item == null || !item.IsEnabled)
 				return false;
-			return activity.OnOptionsItemSelected(item) || activity.DispatchOptionsItemSelected(item);
+			if (!activity.OnOptionsItemSelected(item))
+				activity.DispatchOptionsItemSelected(item);
+			return true;
 		}
 
 		/// <summary>The up (home) button of the action bar.</summary>
