@@ -6,15 +6,20 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Globalization;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Android.App;
 using Android.Content;
+using Android.Gms.Location;
+using Android.Locations;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Google.Android.Material.Navigation;
+using Google.Android.Material.Tabs;
 
 namespace VelraNia.Stubs.Device
 {
@@ -31,13 +36,25 @@ namespace VelraNia.Stubs.Device
   dialog <button|n|hh:mm> press a dialog button (positive, negative, neutral), choose item n, or set a time picker
   back                    press the back button
   up                      press the toolbar's up button
-  wait [ms]               let the app work for a while (default 2000); alarms that come due meanwhile go off
+  search <id> <text>      type into a search box (a view, or the search of an options-menu item)
+  tab <id> <n>            choose tab n (from 0) of a tab bar
+  location <lat> <lng>    give the device a location fix
+  location <on|off>       turn location services on or off
+  geofence <id> <enter|dwell|exit>  cross a geofence the app has added
+  action <title>          press that action of a notification shown
+  pick <file>             answer the app's next file, gallery or camera request with a file of this machine
+  open <url>              open an address as a tap on a link does (a VIEW intent to the app's activity for it)
+  wait [ms]               let the app work for that long (without ms: until it has been quiet for 2000); alarms that
+                          come due meanwhile go off
   quit                    stop the device";
+
+		private static XDocument _manifest;
+		private static Assembly _appAssembly;
 
 		public static int Main(string[] args)
 		{
 			var appDir = Path.Combine(AppContext.BaseDirectory, "app");
-			var manifest = XDocument.Load(Path.Combine(appDir, "AndroidManifest.xml"));
+			var manifest = _manifest = XDocument.Load(Path.Combine(appDir, "AndroidManifest.xml"));
 			ResourceTable.Load(Path.Combine(appDir, "R.txt"), Path.Combine(appDir, "res"));
 
 			AndroidHost.PackageName = (string)manifest.Root.Attribute("package");
@@ -46,7 +63,7 @@ namespace VelraNia.Stubs.Device
 			Directory.CreateDirectory(Path.Combine(AndroidHost.DataDirectory, "Documents"));
 			Environment.SetEnvironmentVariable("HOME", Path.GetFullPath(AndroidHost.DataDirectory));
 
-			var appAssembly = Assembly.Load("VelraNia.Mobile.Droid");
+			var appAssembly = _appAssembly = Assembly.Load("VelraNia.Mobile.Droid");
 			var application = manifest.Root.Element("application");
 			var launcher = application.Elements("activity").First(a => a.Descendants("category").Any(c => (string)c.Attribute(AndroidNs + "name") == "android.intent.category.LAUNCHER"));
 
@@ -138,13 +155,94 @@ namespace VelraNia.Stubs.Device
 				case "up":
 					AndroidHost.NavigateUp();
 					break;
+				case "search":
+					var searchId = ResourceTable.GetId("id", parts[1]);
+					var search = AllViews().OfType<SearchView>().FirstOrDefault(v => v.Id == searchId)
+						?? AndroidHost.CurrentActivity?.Menu?.FindItem(searchId)?.ActionView as SearchView
+						?? throw new InvalidOperationException($"No SearchView with id {parts[1]} on the screen.");
+					search.SetQuery(parts.Length > 2 ? parts[2] : string.Empty, false);
+					break;
+				case "tab":
+					(FindView<TabLayout>(parts[1]).GetTabAt(int.Parse(parts[2])) ?? throw new InvalidOperationException($"No tab {parts[2]}.")).Select();
+					break;
+				case "location":
+					if (parts[1] == "on" || parts[1] == "off")
+					{
+						LocationManager.ProvidersEnabled = parts[1] == "on";
+						AndroidHost.SendBroadcast(new Intent("android.location.PROVIDERS_CHANGED"));
+						break;
+					}
+					var coordinates = parts[2].Split(' ');
+					FusedLocationProviderClient.Publish(new Location("fused")
+					{
+						Latitude = double.Parse(parts[1], CultureInfo.InvariantCulture),
+						Longitude = double.Parse(coordinates[0], CultureInfo.InvariantCulture),
+						Accuracy = 10,
+						Time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
+					});
+					break;
+				case "geofence":
+					var transition = parts[2] == "enter" ? Geofence.GeofenceTransitionEnter : parts[2] == "dwell" ? Geofence.GeofenceTransitionDwell : Geofence.GeofenceTransitionExit;
+					if (!GeofencingClient.Trigger(parts[1], transition))
+						throw new InvalidOperationException($"No geofence {parts[1]}; the app has added: {string.Join(", ", GeofencingClient.Geofences.Select(g => g.RequestId))}.");
+					break;
+				case "action":
+					var title = string.Join(' ', parts.Skip(1));
+					PendingIntent pressed;
+					lock (AndroidHost.Notifications)
+						pressed = AndroidHost.Notifications.Values.SelectMany(n => n.Actions).FirstOrDefault(a => a.Title == title).Intent;
+					(pressed ?? throw new InvalidOperationException($"No notification shows the action {title}.")).Send();
+					break;
+				case "pick":
+					var file = string.Join(' ', parts.Skip(1));
+					AndroidHost.NextPickedFile = File.Exists(file) ? Path.GetFullPath(file) : throw new FileNotFoundException($"No file {file}.");
+					break;
+				case "open":
+					var address = Android.Net.Uri.Parse(parts[1]);
+					var opener = _manifest.Root.Element("application").Elements("activity").FirstOrDefault(a => a.Elements("intent-filter").Any(f => Opens(f, address)))
+						?? throw new InvalidOperationException($"No activity of the app opens {parts[1]}.");
+					var view = new Intent(Intent.ActionView, address) { ComponentType = FindType(_appAssembly, (string)opener.Attribute(AndroidNs + "name")) };
+					AndroidHost.StartActivity(view.AddCategory(Intent.CategoryBrowsable), null, -1, null);
+					break;
 				case "wait":
-					AndroidHost.RunUntilIdle(parts.Length > 1 ? int.Parse(parts[1]) : 2000, 30000);
+					if (parts.Length > 1)
+						AndroidHost.RunUntilIdle(int.Parse(parts[1]), int.Parse(parts[1]));
+					else
+						AndroidHost.RunUntilIdle(2000, 30000);
 					break;
 				default:
 					Console.WriteLine(Help);
 					break;
 			}
+		}
+
+		/// <summary>Whether the intent filter of the manifest takes a VIEW of the address, as Android matches it: the action, then
+		/// the scheme, the host (a leading "*" matches any start) and port, and the path (path, pathPrefix or pathPattern) of
+		/// its data elements.</summary>
+		private static bool Opens(XElement filter, Android.Net.Uri address)
+		{
+			string Value(XElement element, string name) => (string)element.Attribute(AndroidNs + name);
+			var data = filter.Elements("data").ToList();
+			if (!filter.Elements("action").Any(a => Value(a, "name") == Intent.ActionView) || !data.Any(d => Value(d, "scheme") == address.Scheme))
+				return false;
+			var hosts = data.Where(d => Value(d, "host") != null).ToList();
+			if (hosts.Count == 0)
+				return true;
+			bool HostMatches(string host) => host.StartsWith("*") ? address.Host?.EndsWith(host.Substring(1)) == true : address.Host == host;
+			if (!hosts.Any(d => HostMatches(Value(d, "host")) && (Value(d, "port") == null || int.Parse(Value(d, "port")) == address.Port)))
+				return false;
+			var path = address.Path ?? string.Empty;
+			var paths = data.SelectMany(d => new[] { ("path", Value(d, "path")), ("pathPrefix", Value(d, "pathPrefix")), ("pathPattern", Value(d, "pathPattern")) }).Where(p => p.Item2 != null).ToList();
+			return paths.Count == 0 || paths.Any(p => p.Item1 == "path" ? path == p.Item2 : p.Item1 == "pathPrefix" ? path.StartsWith(p.Item2) : Regex.IsMatch(path, "^" + GlobToRegex(p.Item2) + "$", RegexOptions.Singleline));
+		}
+
+		/// <summary>Android's simple glob: "." is any character, "*" repeats the one before it (".*" is anything), "\" quotes.</summary>
+		private static string GlobToRegex(string pattern)
+		{
+			var regex = new System.Text.StringBuilder();
+			for (var i = 0; i < pattern.Length; i++)
+				regex.Append(pattern[i] == '\\' && i + 1 < pattern.Length ? Regex.Escape(pattern[++i].ToString()) : pattern[i] == '.' || pattern[i] == '*' ? pattern[i].ToString() : Regex.Escape(pattern[i].ToString()));
+			return regex.ToString();
 		}
 
 		private static IEnumerable<View> AllViews()
@@ -187,6 +285,9 @@ namespace VelraNia.Stubs.Device
 				PrintViews(dialog.Window.DecorView);
 			}
 
+			if (AndroidHost.ShownPopupMenu?.Menu is Menu popup)
+				Console.WriteLine("popup: " + string.Join(", ", popup.Items.Where(i => i.IsVisible).Select(i => $"{ResourceTable.GetName(i.ItemId)} \"{i.Title}\"")));
+
 			if (AndroidHost.LastToast != null)
 				Console.WriteLine($"toast: {AndroidHost.LastToast}");
 			AndroidHost.ClearToasts();
@@ -194,12 +295,27 @@ namespace VelraNia.Stubs.Device
 			lock (AndroidHost.Notifications)
 			{
 				foreach (var shown in AndroidHost.Notifications.Where(n => !_notificationsPrinted.Contains(n.Value)))
-					Console.WriteLine($"notification: {shown.Value.Title} | {shown.Value.Text}");
+					Console.WriteLine($"notification: {shown.Value.Title} | {shown.Value.Text}" + string.Concat(shown.Value.Actions.Select(a => $" [{a.Title}]")));
 				_notificationsPrinted = AndroidHost.Notifications.Values.ToHashSet();
 			}
+
+			var sent = AndroidHost.ExternalIntents;
+			foreach (var intent in sent.Skip(_intentsPrinted))
+				Console.WriteLine("intent: " + Describe(intent));
+			_intentsPrinted = sent.Count;
 		}
 
 		private static HashSet<Notification> _notificationsPrinted = new HashSet<Notification>();
+		private static int _intentsPrinted;
+
+		/// <summary>An intent sent to another app: its action, data, type and extras (a chooser's: those of the intent it offers).</summary>
+		private static string Describe(Intent intent)
+		{
+			if (intent.Action == Intent.ActionChooser && intent.GetParcelableExtra(Intent.ExtraIntent) is Intent offered)
+				return Describe(offered);
+			var extras = intent.Extras?.KeySet().Select(k => $" {k}=" + (intent.Extras.GetValue(k) is string[] list ? "[" + string.Join(", ", list) + "]" : intent.Extras.GetValue(k)?.ToString()));
+			return $"{intent.Action} {intent.Data}" + (intent.Type == null ? string.Empty : $" type={intent.Type}") + string.Concat(extras ?? Enumerable.Empty<string>());
+		}
 
 		private static void PrintViews(View root)
 		{
@@ -211,6 +327,11 @@ namespace VelraNia.Stubs.Device
 				{
 					Console.WriteLine($"{id}: " + string.Join(", ", ((Menu)navigation.Menu).Items.Where(i => i.IsVisible).Select(i => $"{ResourceTable.GetName(i.ItemId)} \"{i.Title}\""
 						+ (i.SubMenu is Menu entries ? " [" + string.Join(", ", entries.Items.Where(e => e.IsVisible).Select(e => $"{ResourceTable.GetName(e.ItemId)} \"{e.Title}\"")) + "]" : string.Empty))));
+					continue;
+				}
+				if (view is TabLayout tabs)
+				{
+					Console.WriteLine($"{id}: " + string.Join(", ", tabs.Tabs.Select(t => $"[{t.Position}] \"{t.Text}\"" + (t.IsSelected ? " *" : string.Empty))));
 					continue;
 				}
 				if (id == null && string.IsNullOrEmpty(text))

@@ -485,6 +485,8 @@ namespace Android.App
 
 	public abstract class Service : ContextWrapper
 	{
+		private int _foregroundId;
+
 		protected Service() { }
 		protected Service(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
@@ -501,7 +503,17 @@ namespace Android.App
 		public void StartForeground(int id, Notification notification)
 		{
 			ForegroundNotification = notification;
+			_foregroundId = id;
 			AndroidHost.Notifications[id] = notification;
+		}
+
+		/// <summary>Leaves the foreground, removing its notification if asked (the host does when the service stops).</summary>
+		public void StopForeground(bool removeNotification)
+		{
+			if (removeNotification && ForegroundNotification != null)
+				lock (AndroidHost.Notifications)
+					AndroidHost.Notifications.Remove(_foregroundId);
+			ForegroundNotification = null;
 		}
 
 		public void StopSelf() => AndroidHost.StopService(this);

@@ -13,6 +13,7 @@ using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;
+using MediaStore = Android.Provider.MediaStore;
 
 namespace Android.Content
 {
@@ -108,6 +109,7 @@ namespace Android.Content
 		public const string ActionTimeChanged = "android.intent.action.TIME_SET";
 		public const string ActionTimezoneChanged = "android.intent.action.TIMEZONE_CHANGED";
 		public const string ActionView = "android.intent.action.VIEW";
+		public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
 		public const string CategoryLauncher = "android.intent.category.LAUNCHER";
 		public const string CategoryOpenable = "android.intent.category.OPENABLE";
 		public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
@@ -253,6 +255,7 @@ namespace Android.Content
 		public void Put(string key, int value) => _values[key] = value;
 		public void Put(string key, long value) => _values[key] = value;
 		public void Put(string key, bool value) => _values[key] = value;
+		public string GetAsString(string key) => _values.TryGetValue(key, out var value) ? value?.ToString() : null;
 	}
 
 	public static class ContentUris
@@ -272,15 +275,84 @@ namespace Android.Content
 		public abstract int Update(Android.Net.Uri uri, ContentValues values, string selection, string[] selectionArgs);
 	}
 
-	/// <summary>Content URIs: "file" URIs are files of this machine; nothing else holds content here.</summary>
+	/// <summary>Content URIs: "content://media/..." rows are the device's media store (files of its shared storage, added by
+	/// Insert: _id, _display_name, mime_type, _data, _size); any other URI ("file", a file provider's) names a file of this
+	/// machine by its path.</summary>
 	public sealed class ContentResolver : Java.Lang.Object
 	{
 		public static ContentResolver Instance { get; } = new ContentResolver();
 
-		public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(uri.Path);
-		public ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;
-		public Android.Net.Uri Insert(Android.Net.Uri url, ContentValues values) => null;
-		public int Delete(Android.Net.Uri url, string where, string[] selectionArgs) => 0;
+		private static readonly Dictionary<long, ContentValues> _media = new Dictionary<long, ContentValues>();
+
+		public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(FilePath(uri));
+		public Stream OpenOutputStream(Android.Net.Uri uri) => File.Create(FilePath(uri));
+
+		public ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
+		{
+			var row = MediaRow(uri, selection == "_id=?" ? selectionArgs?[0] : null);
+			if (row == null)
+				return null;
+			var path = row.GetAsString(MediaStore.MediaColumns.Data);
+			var columns = new[] { "_id", MediaStore.MediaColumns.DisplayName, MediaStore.MediaColumns.MimeType, MediaStore.MediaColumns.Data, MediaStore.MediaColumns.Size };
+			return new RowCursor(columns, columns.Select(c => c == MediaStore.MediaColumns.Size ? (File.Exists(path) ? new FileInfo(path).Length.ToString() : "0") : row.GetAsString(c)).ToArray());
+		}
+
+		public Android.Net.Uri Insert(Android.Net.Uri url, ContentValues values)
+		{
+			if (url.Authority != "media")
+				return null;
+			var folder = Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, values.GetAsString(MediaStore.MediaColumns.RelativePath) ?? Android.OS.Environment.DirectoryPictures);
+			Directory.CreateDirectory(folder);
+			lock (_media)
+			{
+				var id = _media.Count == 0 ? 1 : _media.Keys.Max() + 1;
+				var row = new ContentValues();
+				row.Put("_id", id);
+				row.Put(MediaStore.MediaColumns.DisplayName, values.GetAsString(MediaStore.MediaColumns.DisplayName));
+				row.Put(MediaStore.MediaColumns.MimeType, values.GetAsString(MediaStore.MediaColumns.MimeType));
+				row.Put(MediaStore.MediaColumns.Data, Path.Combine(folder, values.GetAsString(MediaStore.MediaColumns.DisplayName)));
+				_media[id] = row;
+				return ContentUris.WithAppendedId(url, id);
+			}
+		}
+
+		public int Delete(Android.Net.Uri url, string where, string[] selectionArgs)
+		{
+			var row = MediaRow(url, null);
+			if (row == null)
+				return 0;
+			lock (_media)
+				_media.Remove(long.Parse(row.GetAsString("_id")));
+			File.Delete(row.GetAsString(MediaStore.MediaColumns.Data));
+			return 1;
+		}
+
+		/// <summary>The media store's row that the URI (or the id selected) names, if any.</summary>
+		private static ContentValues MediaRow(Android.Net.Uri uri, string selectedId)
+		{
+			if (uri.Authority != "media" || !long.TryParse(selectedId ?? uri.LastPathSegment, out var id))
+				return null;
+			lock (_media)
+				return _media.TryGetValue(id, out var row) ? row : null;
+		}
+
+		private static string FilePath(Android.Net.Uri uri) => MediaRow(uri, null)?.GetAsString(MediaStore.MediaColumns.Data) ?? uri.Path;
+
+		/// <summary>One row of named columns.</summary>
+		private sealed class RowCursor : Java.Lang.Object, ICursor
+		{
+			private readonly string[] _columns;
+			private readonly string[] _values;
+
+			public RowCursor(string[] columns, string[] values) { _columns = columns; _values = values; }
+
+			public bool MoveToFirst() => true;
+			public int GetColumnIndex(string columnName) => Array.IndexOf(_columns, columnName);
+			public string[] GetColumnNames() => _columns;
+			public string GetString(int columnIndex) => _values[columnIndex];
+			public long GetLong(int columnIndex) => long.TryParse(_values[columnIndex], out var value) ? value : 0;
+			public void Dispose() { }
+		}
 
 		private static readonly Dictionary<(string Account, string Authority), bool> _syncAutomatically = new Dictionary<(string, string), bool>();
 		private static readonly Dictionary<(string Account, string Authority), int> _syncable = new Dictionary<(string, string), int>();
@@ -533,8 +605,8 @@ namespace Android.Content.PM
 		public PackageInfo GetPackageInfo(string packageName, int flags) => new PackageInfo { PackageName = packageName, VersionName = AndroidHost.VersionName, VersionCode = AndroidHost.VersionCode };
 		public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) => GetPackageInfo(packageName, (int)flags);
 		public Resources GetResourcesForApplication(string packageName) => Resources.System;
-		public IList<ResolveInfo> QueryIntentActivities(Intent intent, int flags) => new List<ResolveInfo>();
-		public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => new List<ResolveInfo>();
+		public IList<ResolveInfo> QueryIntentActivities(Intent intent, int flags) => intent.ResolveActivity(this) == null ? new List<ResolveInfo>() : new List<ResolveInfo> { new ResolveInfo() };
+		public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => QueryIntentActivities(intent, (int)flags);
 	}
 }
 

@@ -40,7 +40,30 @@ namespace Android.Net
 			}
 		}
 
-		public string Path
+		public string Host
+		{
+			get
+			{
+				var host = Authority?.Substring(Authority.IndexOf('@') + 1);
+				var colon = host?.LastIndexOf(':') ?? -1;
+				return colon < 0 ? host : host.Substring(0, colon);
+			}
+		}
+
+		/// <summary>The port given in the address, or -1.</summary>
+		public int Port
+		{
+			get
+			{
+				var host = Authority?.Substring(Authority.IndexOf('@') + 1);
+				var colon = host?.LastIndexOf(':') ?? -1;
+				return colon >= 0 && int.TryParse(host.Substring(colon + 1), out var port) ? port : -1;
+			}
+		}
+
+		public string Path => EncodedPath == null ? null : System.Uri.UnescapeDataString(EncodedPath);
+
+		private string EncodedPath
 		{
 			get
 			{
@@ -53,11 +76,34 @@ namespace Android.Net
 					return string.Empty;
 				var path = rest.Substring(slash);
 				var query = path.IndexOfAny(new[] { '?', '#' });
-				return System.Uri.UnescapeDataString(query < 0 ? path : path.Substring(0, query));
+				return query < 0 ? path : path.Substring(0, query);
 			}
 		}
 
-		public string LastPathSegment => Path?.Split('/').LastOrDefault(s => s.Length > 0);
+		/// <summary>The decoded segments of the path (an encoded "/" stays inside its segment).</summary>
+		public IList<string> PathSegments => (EncodedPath ?? string.Empty).Split('/').Where(s => s.Length > 0).Select(System.Uri.UnescapeDataString).ToList();
+		public string LastPathSegment => PathSegments.LastOrDefault();
+
+		public string Query => EncodedQuery == null ? null : System.Uri.UnescapeDataString(EncodedQuery);
+
+		private string EncodedQuery
+		{
+			get
+			{
+				var start = _text.IndexOf('?');
+				var end = start < 0 ? -1 : _text.IndexOf('#', start);
+				return start < 0 ? null : end < 0 ? _text.Substring(start + 1) : _text.Substring(start + 1, end - start - 1);
+			}
+		}
+
+		/// <summary>The decoded value of the first query parameter with that name ('+' is a space), or null.</summary>
+		public string GetQueryParameter(string key)
+		{
+			var pair = EncodedQuery?.Split('&').Select(p => p.Split('=', 2)).FirstOrDefault(p => Decode(p[0]) == key);
+			return pair == null ? null : pair.Length > 1 ? Decode(pair[1]) : string.Empty;
+		}
+
+		private static string Decode(string text) => System.Uri.UnescapeDataString(text.Replace('+', ' '));
 
 		public static Uri Parse(string uriString) => new Uri(uriString);
 		public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
@@ -282,7 +328,13 @@ namespace Android.Provider
 
 	public static class DocumentsContract
 	{
-		public static string GetDocumentId(Android.Net.Uri documentUri) => documentUri.LastPathSegment;
+		/// <summary>The document's id: the segment after "document" ("content://authority/document/primary%3ADownload%2Fa.pdf" gives "primary:Download/a.pdf").</summary>
+		public static string GetDocumentId(Android.Net.Uri documentUri)
+		{
+			var segments = documentUri.PathSegments;
+			var document = segments.IndexOf("document");
+			return document >= 0 && document + 1 < segments.Count ? segments[document + 1] : throw new ArgumentException("Invalid URI: " + documentUri);
+		}
 	}
 
 	public static class Settings

@@ -202,6 +202,7 @@ namespace Android.OS
 		}
 
 		public bool ContainsKey(string key) => _values.ContainsKey(key);
+		public ICollection<string> KeySet() => _values.Keys.ToList();
 		public void PutAll(Bundle other) { foreach (var pair in other._values) _values[pair.Key] = pair.Value; }
 
 		public Java.Lang.Object Get(string key)

@@ -582,6 +582,8 @@ namespace Android.Widget
 				AndroidHost.ShownPopupMenu = null;
 		}
 
+		/// <summary>A tap on the item: true when this menu holds it (it takes the choice, whether the app's listener returns
+		/// true or not).</summary>
 		public bool PerformItemClick(int itemId)
 		{
 			var item = Menu.FindItem(itemId);
@@ -589,9 +591,8 @@ namespace Android.Widget
 				return false;
 			Dismiss();
 			var handled = _listener?.OnMenuItemClick(item) == true;
-			var args = new MenuItemClickEventArgs(handled, item);
-			MenuItemClick?.Invoke(this, args);
-			return handled || args.Handled;
+			MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(handled, item));
+			return true;
 		}
 
 		public interface IOnMenuItemClickListener
@@ -636,9 +637,12 @@ namespace Android.Widget
 		}
 	}
 
-	/// <summary>Shows the time since Base (SystemClock.ElapsedRealtime) as its text when asked to tick.</summary>
+	/// <summary>Shows the time since Base (SystemClock.ElapsedRealtime) as its text: started, it ticks at once and then every
+	/// second on the main looper, while it is in the window of an activity or dialog, until it is stopped.</summary>
 	public class Chronometer : TextView
 	{
+		private int _run;
+
 		public Chronometer(Context context) : base(context) { }
 		public Chronometer(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
@@ -646,8 +650,26 @@ namespace Android.Widget
 		public bool IsRunning { get; private set; }
 		public IOnChronometerTickListener OnChronometerTickListener { get; set; }
 
-		public void Start() { IsRunning = true; Tick(); }
+		public void Start()
+		{
+			if (IsRunning)
+				return;
+			IsRunning = true;
+			var run = ++_run;
+			Tick();
+			PostDelayed(() => TickEverySecond(run), 1000);
+		}
+
 		public void Stop() => IsRunning = false;
+
+		private void TickEverySecond(int run)
+		{
+			var root = RootView;
+			if (!IsRunning || run != _run || !AndroidHost.Activities.Any(a => a.Window.DecorView == root) && !AndroidHost.Dialogs.Any(d => d.Window.DecorView == root))
+				return;
+			Tick();
+			PostDelayed(() => TickEverySecond(run), 1000);
+		}
 
 		/// <summary>Updates the text to the elapsed time and tells the listeners.</summary>
 		public void Tick()

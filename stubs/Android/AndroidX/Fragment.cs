@@ -12,6 +12,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
+using Android.Widget;
 using AndroidX.Activity;
 using AndroidX.Activity.Result;
 using AndroidX.Activity.Result.Contract;
@@ -72,6 +73,7 @@ namespace AndroidX.Fragment.App
 		internal FragmentManager Manager;
 		internal bool IsOnBackStack;
 		private FragmentManager _children;
+		private Dictionary<int, object> _savedViewState;
 
 		public Fragment() { }
 		protected Fragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
@@ -151,6 +153,29 @@ namespace AndroidX.Fragment.App
 				OnViewCreated(View, null);
 			}
 			OnActivityCreated(null);
+			RestoreViewState();
+		}
+
+		/// <summary>What Android keeps of the views with ids while the fragment has no view (the text of an EditText, whether a
+		/// CompoundButton is checked), to give it back to the views made again.</summary>
+		private void SaveViewState()
+		{
+			_savedViewState = View?.Descendants().Where(v => v.Id > 0 && (v is EditText || v is CompoundButton)).GroupBy(v => v.Id)
+				.ToDictionary(g => g.Key, g => g.Last() is CompoundButton check ? (object)check.Checked : ((TextView)g.Last()).Text);
+		}
+
+		private void RestoreViewState()
+		{
+			if (_savedViewState == null || View == null)
+				return;
+			foreach (var view in View.Descendants().Where(v => _savedViewState.ContainsKey(v.Id)).ToList())
+			{
+				if (view is CompoundButton check && _savedViewState[view.Id] is bool isChecked)
+					check.Checked = isChecked;
+				else if (view is EditText edit && _savedViewState[view.Id] is string text)
+					edit.Text = text;
+			}
+			_savedViewState = null;
 		}
 
 		internal virtual void PerformStart() => OnStart();
@@ -161,6 +186,7 @@ namespace AndroidX.Fragment.App
 
 		internal virtual void PerformDestroyView()
 		{
+			SaveViewState();
 			OnDestroyView();
 			if (View?.Parent is ViewGroup parent)
 				parent.RemoveView(View);

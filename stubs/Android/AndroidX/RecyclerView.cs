@@ -61,8 +61,13 @@ namespace AndroidX.RecyclerView.Widget
 				listener.OnScrolled(this, dx, dy);
 		}
 
-		/// <summary>A tap on row n (its item view).</summary>
-		public bool PerformRowClick(int position) => FindViewHolderForAdapterPosition(position)?.ItemView.PerformClick() == true;
+		/// <summary>A tap on row n as a finger gives it: to the item view if the app listens to it, else to the first shown view
+		/// in the row that the app listens to.</summary>
+		public bool PerformRowClick(int position)
+		{
+			var item = FindViewHolderForAdapterPosition(position)?.ItemView;
+			return (item?.Descendants().FirstOrDefault(v => v.IsShown && v.HasClickHandlers) ?? item)?.PerformClick() == true;
+		}
 
 		/// <summary>Asks the adapter for every row again.</summary>
 		internal void Refresh()

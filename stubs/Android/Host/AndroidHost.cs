@@ -60,6 +60,10 @@ namespace Android.Runtime
 		/// <summary>Intents started that name no class of the app (view a URL, dial, pick a file, ...).</summary>
 		public static IReadOnlyList<Intent> ExternalIntents { get { lock (_externalIntents) return _externalIntents.ToList(); } }
 
+		/// <summary>A file of this machine that the device's other apps answer the next file, gallery or camera request with, as
+		/// the user picks it there (null: such a request is cancelled).</summary>
+		public static string NextPickedFile { get; set; }
+
 		/// <summary>The popup menu shown now, if any.</summary>
 		public static PopupMenu ShownPopupMenu { get; internal set; }
 
@@ -153,10 +157,48 @@ namespace Android.Runtime
 				lock (_externalIntents)
 					_externalIntents.Add(intent);
 				if (onResult != null)
-					Post(() => onResult(Result.Canceled, null));
+				{
+					var (result, data) = AnswerFromOtherApp(intent);
+					Post(() => onResult(result, data));
+				}
 				return;
 			}
 			Post(() => LaunchNow(intent, onResult));
+		}
+
+		/// <summary>What the other app answers: a file request (GET_CONTENT), the gallery (PICK) or the camera (IMAGE_CAPTURE),
+		/// also behind a chooser, gets NextPickedFile as Android's apps give it (the documents provider's URI of the file put in
+		/// Download, the media store's URI of the file put in Pictures, or the photo written to the output URI the app passed);
+		/// anything else is cancelled.</summary>
+		private static (Result, Intent) AnswerFromOtherApp(Intent intent)
+		{
+			var target = intent.Action == Intent.ActionChooser ? intent.GetParcelableExtra(Intent.ExtraIntent) as Intent ?? intent : intent;
+			var file = NextPickedFile;
+			if (file == null || target.Action != Intent.ActionGetContent && target.Action != Intent.ActionPick && target.Action != Android.Provider.MediaStore.ActionImageCapture)
+				return (Result.Canceled, null);
+			NextPickedFile = null;
+			var name = Path.GetFileName(file);
+			if (target.Action == Intent.ActionGetContent)
+			{
+				var download = Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "Download");
+				Directory.CreateDirectory(download);
+				File.Copy(file, Path.Combine(download, name), true);
+				return (Result.Ok, new Intent().SetData(Android.Net.Uri.Parse("content://com.android.externalstorage.documents/document/" + System.Uri.EscapeDataString("primary:Download/" + name))));
+			}
+			var output = target.GetParcelableExtra(Android.Provider.MediaStore.ExtraOutput) as Android.Net.Uri;
+			var uri = output;
+			if (uri == null)
+			{
+				var values = new ContentValues();
+				values.Put(Android.Provider.MediaStore.MediaColumns.DisplayName, name);
+				values.Put(Android.Provider.MediaStore.MediaColumns.MimeType, Android.Webkit.MimeTypeMap.Singleton.GetMimeTypeFromExtension(Path.GetExtension(name).TrimStart('.')));
+				values.Put(Android.Provider.MediaStore.MediaColumns.RelativePath, Android.OS.Environment.DirectoryPictures);
+				uri = ContentResolver.Instance.Insert(Android.Provider.MediaStore.Images.Media.ExternalContentUri, values);
+			}
+			using (var source = File.OpenRead(file))
+			using (var destination = ContentResolver.Instance.OpenOutputStream(uri))
+				source.CopyTo(destination);
+			return (Result.Ok, output == null ? new Intent().SetData(uri) : null);
 		}
 
 		private static void LaunchNow(Intent intent, Action<Result, Intent> onResult)
@@ -372,6 +414,7 @@ namespace Android.Runtime
 					if (!_services.Remove(service.GetType()))
 						return;
 				service.OnDestroy();
+				service.StopForeground(true);
 			});
 		}
 
