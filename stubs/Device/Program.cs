@@ -1,12 +1,13 @@
 // The device stand-in: a console program that does the Android host's part for the app and no more. It reads the
 // app's manifest, creates its Application class and launcher activity on the Android host stand-in (stubs/Android),
 // runs the main thread, prints the current screen as text (each visible view with its id and text, list rows,
-// dialogs, the menu, the last toast, the notifications shown) and takes typed commands from standard input.
+// tab bars, dialogs, the menus, the last toast, the notifications shown with their actions, the intents sent to other
+// apps) and takes typed commands from standard input.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Globalization;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;

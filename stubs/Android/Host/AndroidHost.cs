@@ -1,6 +1,7 @@
 // Stand-in for the Android host: the host's own state and entry points for the device program. It holds the
 // application, the activity stack, the shown dialogs and toasts, started services, registered receivers,
-// notifications and alarms, and runs activity starts and finishes (with their lifecycle) on the main looper.
+// notifications and alarms, and runs activity starts and finishes (with their lifecycle) on the main looper; the
+// device's other apps answer a file, gallery or camera request with the file the device program picks.
 using System;
 using System.Collections.Generic;
 using System.IO;
