@@ -1,7 +1,13 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
 using Android.Content;
+using Android.Gms.Location;
+using Android.Runtime;
 using Android.Views;
+using Android.Widget;
 using Autofac;
 using Newtonsoft.Json.Linq;
 using VelraNia.Mobile.Domain;
@@ -135,6 +141,64 @@ namespace VelraNia.Mobile.Tests
 
             var onServer = Assert.Single(JArray.Parse(_app.GetFromServer($"clockevents/get/inprogress?employeeId={Luis}")));
             Assert.Equal((5, 101, 301), ((int)onServer["EventType"], (int)onServer["JobId"], (int)onServer["TaskId"]));
+        }
+
+        [Fact]
+        public void ALocationFixListsTheNearbyJobsFirstInTheJobPicker()
+        {
+            _app.SignIn();
+            _app.Do(() => FusedLocationProviderClient.Publish(new Android.Locations.Location("fused") { Latitude = 45.5232, Longitude = -122.6766, Accuracy = 10 }));
+            _app.Tap("clockin_clockinbutton");
+            _app.WaitUntil(() => _app.Find<View>("jobPicker_recyclerView") != null);
+
+            Assert.Equal(("Nearby jobs", "Alder Street duplex"), (_app.Text("headerTextView"), _app.Text("job_name_tv")));
+            _app.Row("jobPicker_recyclerView", 1);
+            _app.Row("recycler_view", 1);
+        }
+
+        [Fact]
+        public void APhotoTakenAndAFileChosenForTheRunningClockEventReachTheServersBlobStore()
+        {
+            _app.SignIn();
+            var photo = Path.Combine(Path.GetTempPath(), "site.jpg");
+            File.WriteAllBytes(photo, Convert.FromHexString("FFD8FFE000104A46494600010100000100010000FFDB004300" + string.Concat(Enumerable.Repeat("01", 64))
+                + "FFC0000B080001000101011100FFC400140001" + new string('0', 32) + "FFC400141001" + new string('0', 32) + "FFDA0008010100003F003FFFD9"));
+            var report = Path.Combine(Path.GetTempPath(), "report.pdf");
+            File.WriteAllText(report, "%PDF-1.4\n%%EOF\n");
+            foreach (var (file, option) in new[] { (photo, "attachment_index_take_picture"), (report, "attachment_index_add_files") })
+            {
+                _app.Tap("timeclock_add_attachment_button");
+                AndroidHost.NextPickedFile = file;
+                _app.Tap(option);
+            }
+            JToken Attachments() => JArray.Parse(_app.GetFromServer($"clockevents/get/inprogress?employeeId={Amy}")).Single()["Attachments"];
+            _app.WaitUntil(() => Attachments().Count() == 2);
+
+            using var client = new HttpClient();
+            var blobs = Attachments().Select(a => client.GetByteArrayAsync((string)a["BlobUrl"]).Result).ToList();
+            Assert.Contains(blobs, b => b.SequenceEqual(File.ReadAllBytes(photo)));
+            Assert.Contains(blobs, b => b.SequenceEqual(File.ReadAllBytes(report)));
+        }
+
+        [Fact]
+        public void LeavingTheGeofenceOfTheJobOnTheClockShowsLeftJob()
+        {
+            _app.SignIn();
+            _app.Do(() => GeofencingClient.Trigger("job_101", Android.Gms.Location.Geofence.GeofenceTransitionExit));
+            _app.WaitUntil(() => AndroidHost.Notifications.Values.Any(n => n.Title == "Left job"));
+
+            Assert.Contains(AndroidHost.Notifications.Values, n => n.Title == "Left job");
+        }
+
+        [Fact]
+        public void TheClockedInNotificationsTakeBreakActionStartsABreak()
+        {
+            _app.SignIn();
+            _app.Do(() => AndroidHost.Notifications.Values.SelectMany(n => n.Actions).Single(a => a.Title == "Take break").Intent.Send());
+            _app.WaitUntil(() => _app.Find<TextView>("timeclock_clockin_status_text")?.Text == "On break");
+
+            Assert.Equal("On break", _app.Text("timeclock_clockin_status_text"));
+            Assert.Contains(AndroidHost.Notifications.Values, n => n.Actions.Any(a => a.Title == "End break"));
         }
     }
 }
