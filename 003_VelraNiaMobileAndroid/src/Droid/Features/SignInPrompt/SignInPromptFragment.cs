@@ -69,6 +69,11 @@ namespace VelraNia.Mobile.Droid.Features.SignInPrompt
                 PromptPermission();
             }));
 
+            _skipTextView.SetOnClickListener(new OnClickListener(v =>
+            {
+                _permissionGrantedSub.OnNext(false);
+            }));
+
             _skipTextView.Text = LocalizedStrings.Skip;
             _headerTextView.Text = LocalizedStrings.StayConnected;
             _bodyTextView.Text = LocalizedStrings.ShareLocationWithYourTeamWhileYoureOnTheClock;
