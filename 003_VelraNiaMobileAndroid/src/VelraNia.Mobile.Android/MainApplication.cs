@@ -44,7 +44,7 @@ namespace VelraNia.Mobile.Droid
             builder.Register(ctx => App.Instance).AsSelf();
             builder.Register(ctx => new ReportingService(ctx.Resolve<IReportingTransport>())).AsSelf();
             builder.RegisterInstance(new FeatureSetFactory<Mobile.Core.Features>(new EnabledByDefaultResolutionStrategy())
-                .GetFeatureSetFromProvider(new JsonFeatureProvider("{}")));
+                .GetFeatureSetFromProvider(new JsonFeatureProvider("{ \"Invoicing\": \"Disabled\" }")));
             builder.RegisterModule<AndroidModule>();
 
             // Building the container activates the ServiceInjector (CoreModule)
