@@ -1113,6 +1113,11 @@ namespace VelraNia.Mobile.Droid
             DoRestoreVersionCheck();
             SetNotificationState(_keyValueStore.GetBoolean("HasNewNotification", false));
             NavigationHelper.PopIfPending();
+
+            if (_employeeService.User != null && App.FeedbackService.ShouldAskFeedback())
+            {
+                new FeedbackScoreFragment().Show(SupportFragmentManager, "feedback_score");
+            }
         }
 
         protected override void OnPause()

@@ -45,6 +45,7 @@ namespace VelraNia.Mobile.Droid.Common
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            ServiceInjector.InjectProperties(this);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
