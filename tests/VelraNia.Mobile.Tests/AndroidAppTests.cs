@@ -4,10 +4,13 @@ using Android.Content;
 using Android.Views;
 using Autofac;
 using Newtonsoft.Json.Linq;
+using VelraNia.Mobile.Core;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid;
+using VelraNia.Mobile.Droid.Features.Login;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.UI;
+using VelraNia.Mobile.WebApi;
 using Xunit;
 using Xunit.Abstractions;
 using Xunit.Sdk;
@@ -135,6 +138,20 @@ namespace VelraNia.Mobile.Tests
 
             var onServer = Assert.Single(JArray.Parse(_app.GetFromServer($"clockevents/get/inprogress?employeeId={Luis}")));
             Assert.Equal((5, 101, 301), ((int)onServer["EventType"], (int)onServer["JobId"], (int)onServer["TaskId"]));
+        }
+
+        [Fact]
+        public void ATokenTheServerNoLongerKnowsSignsOutToTheLoginThatSaysItExpired()
+        {
+            _app.SignIn();
+            _app.Scope.Resolve<IRequestHeaders>()[CSRequestHeaders.TokenHeader] = "forgotten-by-the-server";
+            _app.Menu("opt_timeSheets");
+            _app.WaitUntil(() => _app.Dialog?.Message == LocalizedStrings.YourLoginHasExpiredOrChanged);
+
+            Assert.Null(App.User);
+            Assert.Single(Android.Runtime.AndroidHost.Activities.OfType<LoginActivity>());
+            Assert.Equal(LocalizedStrings.YourLoginHasExpiredOrChanged, _app.Dialog?.Message);
+            _app.Do(() => _app.Dialog.PerformButtonClick((int)DialogButtonType.Positive));
         }
     }
 }

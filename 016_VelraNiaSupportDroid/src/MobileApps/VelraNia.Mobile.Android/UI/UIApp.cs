@@ -15,11 +15,13 @@ namespace VelraNia.Mobile.UI
             _dialogsFactory = dialogsFactory;
 
             messageDispatch.OfType<UnauthorizedMessage>()
+                .Throttle(TimeSpan.FromSeconds(1))
                 .Subscribe(OnUnauthorized);
         }
 
         private void OnUnauthorized(UnauthorizedMessage message)
         {
+            (_dialogsFactory.GetDialogs() as Droid.MainActivity)?.ShowLogin(true);
         }
     }
 }
