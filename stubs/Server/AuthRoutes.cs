@@ -1,6 +1,8 @@
 // Stand-in for the VelraNia server: sign-in routes (api/mobile/v2/auth). A login checks the e-mail and password held
 // for the employee and returns the employee with a new token in EmployeeModel.Password; later calls send it back in
-// the "Token" header with the "Email" header. E-mailed links are not mailed: the link token is printed here.
+// the "Token" header with the "Email" header. E-mailed links are not mailed: they are printed here, the sign-in link as
+// an address under the app's site (this server's own address, the appSiteUrl of the app's local configuration) ending in
+// the link's token, "/signin/{token}", which the app takes; the password change link as its token.
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using System.Text.Json.Nodes;
@@ -22,7 +24,7 @@ namespace VelraNia.Stubs.Server
 			_store.Live("Employees").FirstOrDefault(e => string.Equals(Json.Str(e["Email"]), email?.Trim(), StringComparison.OrdinalIgnoreCase));
 
 		// The e-mailed links (sign-in, password change): a one-hour token for the employee, printed since no mail is sent.
-		private async Task<IResult> SendLinkToken(HttpContext ctx, string what)
+		private async Task<IResult> SendLinkToken(HttpContext ctx, string what, string sitePath = null)
 		{
 			var body = Json.Obj(await Body(ctx)) ?? new JsonObject();
 			lock (_store.Lock)
@@ -32,7 +34,8 @@ namespace VelraNia.Stubs.Server
 				{
 					var token = NewToken();
 					_linkTokens[token] = (Json.Int(employee["EmployeeId"]) ?? 0, DateTime.UtcNow.AddHours(1));
-					Console.WriteLine($"{what} for {Json.Str(employee["Email"])}: token {token}");
+					Console.WriteLine($"{what} for {Json.Str(employee["Email"])}: "
+						+ (sitePath == null ? $"token {token}" : $"{ctx.Request.Scheme}://{ctx.Request.Host}{sitePath}{token}"));
 				}
 			}
 			return Results.Ok();
@@ -82,7 +85,7 @@ namespace VelraNia.Stubs.Server
 				}
 			});
 
-			app.MapPost(auth + "/link", (HttpContext ctx) => SendLinkToken(ctx, "Login link"));
+			app.MapPost(auth + "/link", (HttpContext ctx) => SendLinkToken(ctx, "Login link", "/signin/"));
 
 			app.MapPost(auth + "/login/link", async (HttpContext ctx) =>
 			{

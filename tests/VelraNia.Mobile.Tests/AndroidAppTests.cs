@@ -153,5 +153,24 @@ namespace VelraNia.Mobile.Tests
             Assert.Equal(LocalizedStrings.YourLoginHasExpiredOrChanged, _app.Dialog?.Message);
             _app.Do(() => _app.Dialog.PerformButtonClick((int)DialogButtonType.Positive));
         }
+
+        [Fact]
+        public void TheSignInLinkOpenedFromTheMailSignsIn()
+        {
+            if (App.User != null)
+                _app.SignOut();
+            _app.Tap("loginEmailBtn");
+            _app.Type("login_link_email", "luis.foreman@example.com");
+            _app.Tap("login_send_link_btn");
+            const string mailed = "Login link for luis.foreman@example.com: ";
+            _app.WaitUntil(() => _app.ServerOutput.Any(l => l.StartsWith(mailed)));
+            var link = _app.ServerOutput.Last(l => l.StartsWith(mailed)).Substring(mailed.Length);
+            _app.Do(() => Android.Runtime.AndroidHost.StartActivity(new Intent(_app.CurrentActivity, typeof(LinkLoginActivity))
+                .SetAction(Intent.ActionView).SetData(Android.Net.Uri.Parse(link)), null, -1, null));
+            _app.WaitUntil(() => App.User != null && _app.CurrentActivity is MainActivity);
+
+            Assert.Equal("luis.foreman@example.com", App.User?.Email);
+            Assert.IsType<MainActivity>(_app.CurrentActivity);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -33,6 +34,7 @@ namespace VelraNia.Mobile.Tests
         private readonly string _home = Environment.GetEnvironmentVariable("HOME");
         private readonly BlockingCollection<Action> _mainThreadWork = new BlockingCollection<Action>();
         private readonly Process _server;
+        private readonly ConcurrentQueue<string> _serverOutput = new ConcurrentQueue<string>();
 
         private class Injected
         {
@@ -51,7 +53,7 @@ namespace VelraNia.Mobile.Tests
             var listening = new ManualResetEventSlim();
             _server.EnableRaisingEvents = true;
             _server.Exited += (sender, e) => listening.Set();
-            _server.OutputDataReceived += (sender, line) => { if (line.Data?.Contains("Now listening on") == true) listening.Set(); };
+            _server.OutputDataReceived += (sender, line) => { if (line.Data?.Contains("Now listening on") == true) listening.Set(); if (line.Data != null) _serverOutput.Enqueue(line.Data); };
             _server.BeginOutputReadLine();
             if (!listening.Wait(30000) || _server.HasExited)
             {
@@ -88,6 +90,9 @@ namespace VelraNia.Mobile.Tests
         public ILifetimeScope Scope { get; }
 
         public Android.App.Activity CurrentActivity => AndroidHost.CurrentActivity;
+
+        /// <summary>The lines the server stand-in has printed (the links it would mail among them).</summary>
+        public IEnumerable<string> ServerOutput => _serverOutput;
 
         public AlertDialog Dialog => AndroidHost.Dialogs.LastOrDefault() as AlertDialog;
 

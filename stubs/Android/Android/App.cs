@@ -681,6 +681,7 @@ namespace Android.App
 		public ConfigChanges ConfigurationChanges { get; set; }
 		public SoftInput WindowSoftInputMode { get; set; }
 		public Type ParentActivity { get; set; }
+		public bool Exported { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
@@ -701,6 +702,11 @@ namespace Android.App
 		public IntentFilterAttribute(string[] actions) { Actions = actions; }
 
 		public string[] Actions { get; }
+		public string[] Categories { get; set; }
+		public string DataScheme { get; set; }
+		public string DataHost { get; set; }
+		public string DataPort { get; set; }
+		public string DataPathPrefix { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly, AllowMultiple = true)]
