@@ -10,10 +10,13 @@ using Android.Views;
 using Android.Widget;
 using Autofac;
 using Newtonsoft.Json.Linq;
+using VelraNia.Mobile.Core;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid;
+using VelraNia.Mobile.Droid.Features.Login;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.UI;
+using VelraNia.Mobile.WebApi;
 using Xunit;
 using Xunit.Abstractions;
 using Xunit.Sdk;
@@ -199,6 +202,39 @@ namespace VelraNia.Mobile.Tests
 
             Assert.Equal("On break", _app.Text("timeclock_clockin_status_text"));
             Assert.Contains(AndroidHost.Notifications.Values, n => n.Actions.Any(a => a.Title == "End break"));
+        }
+
+        [Fact]
+        public void ATokenTheServerNoLongerKnowsSignsOutToTheLoginThatSaysItExpired()
+        {
+            _app.SignIn();
+            _app.Scope.Resolve<IRequestHeaders>()[CSRequestHeaders.TokenHeader] = "forgotten-by-the-server";
+            _app.Menu("opt_timeSheets");
+            _app.WaitUntil(() => _app.Dialog?.Message == LocalizedStrings.YourLoginHasExpiredOrChanged);
+
+            Assert.Null(App.User);
+            Assert.Single(Android.Runtime.AndroidHost.Activities.OfType<LoginActivity>());
+            Assert.Equal(LocalizedStrings.YourLoginHasExpiredOrChanged, _app.Dialog?.Message);
+            _app.Do(() => _app.Dialog.PerformButtonClick((int)DialogButtonType.Positive));
+        }
+
+        [Fact]
+        public void TheSignInLinkOpenedFromTheMailSignsIn()
+        {
+            if (App.User != null)
+                _app.SignOut();
+            _app.Tap("loginEmailBtn");
+            _app.Type("login_link_email", "luis.foreman@example.com");
+            _app.Tap("login_send_link_btn");
+            const string mailed = "Login link for luis.foreman@example.com: ";
+            _app.WaitUntil(() => _app.ServerOutput.Any(l => l.StartsWith(mailed)));
+            var link = _app.ServerOutput.Last(l => l.StartsWith(mailed)).Substring(mailed.Length);
+            _app.Do(() => Android.Runtime.AndroidHost.StartActivity(new Intent(_app.CurrentActivity, typeof(LinkLoginActivity))
+                .SetAction(Intent.ActionView).SetData(Android.Net.Uri.Parse(link)), null, -1, null));
+            _app.WaitUntil(() => App.User != null && _app.CurrentActivity is MainActivity);
+
+            Assert.Equal("luis.foreman@example.com", App.User?.Email);
+            Assert.IsType<MainActivity>(_app.CurrentActivity);
         }
     }
 }
