@@ -46,7 +46,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
                     accessControl |= TimesheetsAccessControl.EditNotes;
                 }
 
-                var adapter = new TimeSheetsIndexViewPagerAdapter(this, employeeId, canEdit, accessControl);
+                var adapter = new TimeSheetsIndexViewPagerAdapter(this, employeeId, accessControl != TimesheetsAccessControl.None, accessControl);
                 _pager.Adapter = adapter;
                 _pager.SetCurrentItem(adapter.ItemCount - 1, false);
             }
