@@ -76,7 +76,7 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
 
             _onPageChangeCallbackAction = new OnPageChangeCallbackAction(position => { _currentPagePosition = position; });
 
-            _pager = view.FindViewById<ViewPager2>(Resource.Id.view_pager);
+            _pager = view.FindViewById<ViewPager2>(Resource.Id.schedulePages);
             _pager.OffscreenPageLimit = 1; // disperse page creation/deletion when colors are selected
             _pager.RegisterOnPageChangeCallback(_onPageChangeCallbackAction);
 
