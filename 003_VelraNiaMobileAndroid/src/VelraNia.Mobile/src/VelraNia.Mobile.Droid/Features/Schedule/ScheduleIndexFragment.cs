@@ -168,6 +168,13 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
         {
             base.OnResume();
 
+            if (!_canResolved)
+            {
+                _canView = await _employeeService.IsPermitted(2);
+                _canEdit = await _employeeService.IsPermitted(3);
+                _canResolved = true;
+            }
+
             if (_currentPickerItem == null)
             {
                 _currentPickerItem = new SchedulerPickerItem(_currentEmployee.EmployeeId,
