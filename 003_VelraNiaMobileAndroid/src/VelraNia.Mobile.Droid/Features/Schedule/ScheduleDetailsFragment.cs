@@ -618,7 +618,7 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
             {
                 switch (v.Id)
                 {
-                    case Resource.Id.deleteChoseSchedule_third_block:
+                    case Resource.Id.deleteChoseSchedule_header_block:
                         _onSelected?.Invoke(DeleteThisInstanceSelection);
                         break;
                     
@@ -626,7 +626,7 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
                         _onSelected?.Invoke(DeleteFollowingSelection);
                         break;
                     
-                    case Resource.Id.deleteChoseSchedule_header_block:
+                    case Resource.Id.deleteChoseSchedule_third_block:
                         _onSelected?.Invoke(DeleteAllInSeriesSelection);
                         break;
                 }

@@ -517,10 +517,10 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
                     case Resource.Id.option1:
                         _selectionMade?.Invoke(OnlyThis);
                         break;
-                    case Resource.Id.option2:
+                    case Resource.Id.option3:
                         _selectionMade?.Invoke(AllInSeries);
                         break;
-                    case Resource.Id.option3:
+                    case Resource.Id.option2:
                         _selectionMade?.Invoke(FutureInSeries);
                         break;
                 }
