@@ -91,7 +91,8 @@ namespace VelraNia.Stubs.Server
 		}
 
 		// A posted ScheduleEventPostModel becomes one ScheduleModel per employee, repeated every Recurrence.Days days
-		// (Cycle times, or until Recurrence.EndsOn) when DoesRepeat.
+		// (Cycle times, or until Recurrence.EndsOn) when DoesRepeat. An update changes the one shift, or when it still
+		// repeats the shifts of its series (from this one on when UpdateFutureOnly).
 		private List<JsonObject> SaveSchedule(JsonObject posted, bool update, bool futureOnly)
 		{
 			var employees = (posted["EmployeeIds"] as JsonArray)?.Select(Json.Int).Where(i => i != null).Select(i => i.Value).ToList() ?? new List<int>();
@@ -101,8 +102,8 @@ namespace VelraNia.Stubs.Server
 			{
 				var stored = _store.Find("ScheduleEvents", "ScheduleEventId", Json.Int(posted["ScheduleEventId"]) ?? 0);
 				var recurrenceId = stored == null ? null : Json.Int(stored["ScheduleEventRecurrenceId"]);
-				var affected = recurrenceId == null || !futureOnly ? new[] { stored }.Where(s => s != null).ToList()
-					: _store.Live("ScheduleEvents").Where(s => Json.Int(s["ScheduleEventRecurrenceId"]) == recurrenceId && Json.Date(s["Start"]) >= Json.Date(stored["Start"])).ToList();
+				var affected = recurrenceId == null || !Json.Bool(posted["DoesRepeat"]) ? new[] { stored }.Where(s => s != null).ToList()
+					: _store.Live("ScheduleEvents").Where(s => Json.Int(s["ScheduleEventRecurrenceId"]) == recurrenceId && (!futureOnly || Json.Date(s["Start"]) >= Json.Date(stored["Start"]))).ToList();
 				var shift = start - (Json.Date(stored?["Start"]) ?? start);
 				var length = end - start;
 				foreach (var s in affected)
