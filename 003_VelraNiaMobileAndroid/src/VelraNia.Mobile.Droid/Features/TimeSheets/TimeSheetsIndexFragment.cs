@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using Android.OS;
 using Android.Views;
+using AndroidX.SwipeRefreshLayout.Widget;
 using AndroidX.ViewPager2.Adapter;
 using AndroidX.ViewPager2.Widget;
 using VelraNia.Mobile.Services;
@@ -16,6 +18,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
         [Inject] private IReportingService _reportingService { get; set; }
 
         private ViewPager2 _pager;
+        private bool _paused;
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
@@ -53,6 +56,28 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
             catch (Exception e)
             {
                 _reportingService.HandledException(e);
+            }
+        }
+
+        public override void OnPause()
+        {
+            base.OnPause();
+
+            _paused = true;
+        }
+
+        public override void OnResume()
+        {
+            base.OnResume();
+
+            // back from the editor (or another screen): the week pages load their time again, as pulling to refresh does
+            if (_paused)
+            {
+                _paused = false;
+                foreach (var page in ChildFragmentManager.Fragments.OfType<SwipeRefreshLayout.IOnRefreshListener>())
+                {
+                    page.OnRefresh();
+                }
             }
         }
 

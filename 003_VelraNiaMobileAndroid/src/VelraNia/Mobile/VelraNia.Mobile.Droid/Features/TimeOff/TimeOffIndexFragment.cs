@@ -46,16 +46,14 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
 
             HasOptionsMenu = true;
             RecyclerView.SetLayoutManager(new LinearLayoutManager(Context));
-
-            LoadPolicies();
         }
 
         public override void OnResume()
         {
             base.OnResume();
 
-            // back from a request screen: the requests may have changed
-            ShowPolicy();
+            // first shown, or back from a request screen: the requests and the policy's totals may have changed
+            LoadPolicies();
         }
 
         public override void OnDestroyView()
@@ -107,9 +105,9 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
         {
             try
             {
-                var policies = await _timeOffService.GetEmployeeTimeOffPolicies(_employeeService.User.EmployeeId);
+                var policies = await _timeOffService.GetEmployeeTimeOffPolicies(_employeeService.User.EmployeeId, true);
                 _policies = policies?.ToList() ?? new List<TimeOffEmployeePolicyModel>();
-                _policyIndex = 0;
+                _policyIndex = _policyIndex < _policies.Count ? _policyIndex : 0;
 
                 Activity?.InvalidateOptionsMenu();
                 ShowPolicy();
@@ -179,7 +177,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
 
         private async System.Threading.Tasks.Task<IEnumerable<TimeOffRequestModel>> GetRequests(TimeOffEmployeePolicyModel policy)
         {
-            var requests = await _timeOffService.GetTimeOffRequests(policy.TimeOffPolicyId, _requestStatus, policy.EmployeeId, 1, PageSize);
+            var requests = await _timeOffService.GetTimeOffRequests(policy.TimeOffPolicyId, _requestStatus, policy.EmployeeId, 1, PageSize, true);
             return requests ?? Enumerable.Empty<TimeOffRequestModel>();
         }
 
