@@ -1,13 +1,17 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
 using Android.Views;
+using Android.Widget;
 using Autofac;
 using Newtonsoft.Json.Linq;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid;
 using VelraNia.Mobile.Services.DataPersistence;
+using VelraNia.Mobile.Services.Scheduling;
 using VelraNia.Mobile.UI;
+using VelraNia.Mobile.UI.Models;
 using Xunit;
 using Xunit.Abstractions;
 using Xunit.Sdk;
@@ -135,6 +139,150 @@ namespace VelraNia.Mobile.Tests
 
             var onServer = Assert.Single(JArray.Parse(_app.GetFromServer($"clockevents/get/inprogress?employeeId={Luis}")));
             Assert.Equal((5, 101, 301), ((int)onServer["EventType"], (int)onServer["JobId"], (int)onServer["TaskId"]));
+        }
+
+        [Fact]
+        public void AnEmployeeWhoMayEditOnlyHerNotesSavesTheNoteOfHerOwnEntry()
+        {
+            _app.SignIn();
+            _app.Menu("opt_timeSheets");
+            _app.WaitUntil(() => _app.Find<View>("timesheetItemBtnEdit") != null, 10);
+            if (_app.Find<View>("timesheetItemBtnEdit") == null)
+                _app.Tap("timeSheetsBackActionView"); // her sample entries are on the two days before today
+            _app.WaitUntil(() => _app.Find<View>("timesheetItemBtnEdit") != null);
+            _app.Tap("timesheetItemBtnEdit");
+            _app.WaitUntil(() => _app.Find<View>("timesheets_edit_edit_text_notes") != null);
+            _app.Type("timesheets_edit_edit_text_notes", "Left early for the inspection");
+            _app.Menu("menu_save");
+
+            Assert.IsType<MainActivity>(_app.CurrentActivity);
+            Assert.Contains(JArray.Parse(_app.GetFromServer("clockevents/get")), c => (string)c["Notes"] == "Left early for the inspection");
+        }
+
+        private string WeekShown()
+        {
+            _app.WaitUntil(() => _app.Find<TextView>("selectedWeek")?.Text is string week && week != LocalizedStrings.LoadingDotDotDot);
+            return _app.Text("selectedWeek");
+        }
+
+        [Fact]
+        public void TheScheduleArrowsMoveToTheNextWeekAndBack()
+        {
+            _app.SignIn();
+            _app.Menu("opt_schedule");
+            var thisWeek = WeekShown();
+            _app.Tap("forwardImg");
+            var nextWeek = WeekShown();
+            _app.Tap("backImg");
+
+            Assert.NotEqual(thisWeek, nextWeek);
+            Assert.Equal(thisWeek, WeekShown());
+        }
+
+        [Fact]
+        public void TheTimesheetShowsTheNewTotalWhenComingBackFromAnEdit()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            _app.Menu("opt_timeSheets");
+            _app.WaitUntil(() => _app.Find<View>("timesheetItemBtnEdit") != null);
+            var total = _app.Text("dayTotalTotalView");
+            _app.Tap("timesheetItemBtnEdit");
+            _app.WaitUntil(() => _app.Find<View>("timesheets_edit_button_pick_end_time") != null);
+            _app.Tap("timesheets_edit_button_pick_end_time");
+            _app.Do(() => ((Android.App.TimePickerDialog)_app.Dialog).PickTime(1, 0));
+            _app.Menu("menu_save");
+            _app.WaitUntil(() => _app.Find<TextView>("dayTotalTotalView")?.Text != total);
+
+            Assert.NotEqual(total, _app.Text("dayTotalTotalView"));
+        }
+
+        [Fact]
+        public void TheScheduleShowsItsAddButtonToTheAdminWhenItFirstOpens()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            _app.Menu("opt_schedule");
+            WeekShown();
+
+            Assert.NotNull(_app.Find<View>("addTimeBtn"));
+        }
+
+        private List<string> ShiftStarts(int weekIndex)
+            => JObject.Parse(_app.GetFromServer($"schedule/employee/1?WeekIndex={weekIndex}"))["Schedules"].Select(s => (string)s["Start"]).ToList();
+
+        // The app's schedule service makes the admin a weekly series on the first two days of the week that many weeks
+        // ahead (the server stand-in repeats it every Recurrence.Days = 1 day, Cycle = 2 times); the schedule shows that
+        // week and the second shift's details.
+        private void OpenTheSecondShiftOfANewSeries(int weekIndex)
+        {
+            var weekStart = (DateTime)JObject.Parse(_app.GetFromServer($"schedule/employee/1?WeekIndex={weekIndex}"))["WeekStart"];
+            var created = _app.Scope.Resolve<IScheduleService>().CreateScheduleEvent(new ScheduleEditModel
+            {
+                SelectedEmployeeIds = new[] { 1 }, SelectedJobId = 101, StartDate = weekStart.Date, EndDate = weekStart.Date,
+                StartTime = TimeSpan.FromHours(8), EndTime = TimeSpan.FromHours(12),
+                DoesRepeat = true, Cycle = RepeatCycle.Weekly, RepeatDays = RepeatDaysFlags.Sunday, RepeatEndsOn = weekStart.Date.AddDays(6)
+            }).Result;
+            Assert.Equal(2, created.Data.Count());
+            _app.Menu("opt_timeSheets");
+            _app.Menu("opt_schedule"); // from another screen, so that it opens on this week
+            for (var i = 0; i < weekIndex; i++)
+            {
+                WeekShown();
+                _app.Tap("forwardImg");
+            }
+            _app.Row("scheduleListView", 3);
+        }
+
+        [Fact]
+        public void OnlyThisInstanceDeletesOneShiftOfASeries()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            OpenTheSecondShiftOfANewSeries(1);
+            _app.Menu("task_code_menu_delete");
+            _app.Tap("deleteChoseSchedule_header_block");
+            _app.WaitUntil(() => ShiftStarts(1).Count < 2);
+
+            Assert.Single(ShiftStarts(1));
+        }
+
+        [Fact]
+        public void FutureShiftsInSeriesLeavesTheEarlierShiftsAsTheyWere()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            OpenTheSecondShiftOfANewSeries(2);
+            var before = ShiftStarts(2);
+            _app.Menu("task_code_menu_edit");
+            _app.Tap("start_time");
+            _app.Do(() => ((Android.App.TimePickerDialog)_app.Dialog).PickTime(9, 0));
+            _app.Menu("action_save");
+            _app.Tap("option2");
+            _app.WaitUntil(() => !ShiftStarts(2).SequenceEqual(before));
+
+            var after = ShiftStarts(2);
+            Assert.Equal(before[0], after[0]);
+            Assert.NotEqual(before[1], after[1]);
+        }
+
+        [Fact]
+        public void TheTimeOffScreenShowsARequestSentAndThenCancelledWhenComingBack()
+        {
+            _app.SignIn();
+            _app.Menu("opt_timeoffs");
+            _app.WaitUntil(() => _app.Find<View>("requestedHoursValue") != null);
+            var requested = _app.Text("requestedHoursValue");
+            _app.Menu("timeoff_request");
+            _app.Tap("rbFullDays");
+            _app.Tap("btn_action");
+            _app.Tap("btn_action");
+            _app.Tap("btn_action");
+            _app.WaitUntil(() => _app.Find<TextView>("requestedHoursValue")?.Text != requested);
+            var withTheRequest = _app.Text("requestedHoursValue");
+            _app.Do(() => ((View)_app.Find<View>("policyConDate").Parent).PerformClick());
+            _app.Tap("cancel_request");
+            _app.Do(() => _app.Dialog.PerformButtonClick((int)DialogButtonType.Positive));
+            _app.WaitUntil(() => _app.Find<TextView>("requestedHoursValue")?.Text != withTheRequest);
+
+            Assert.NotEqual(requested, withTheRequest);
+            Assert.Equal(requested, _app.Text("requestedHoursValue"));
         }
     }
 }

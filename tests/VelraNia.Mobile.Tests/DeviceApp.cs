@@ -181,9 +181,16 @@ namespace VelraNia.Mobile.Tests
                 Tap("sign_in_ask_btn");
         }
 
-        /// <summary>Signs out from the last row of the settings; the app shows the sign-in.</summary>
+        /// <summary>Signs out from the last row of the settings (leaving the kiosk first, by its exit button and the
+        /// kiosk admin's PIN); the app shows the sign-in.</summary>
         public void SignOut()
         {
+            if (CurrentActivity is Droid.Features.Kiosk.KioskActivity kiosk)
+            {
+                Tap("kiosk_logo_exit_button");
+                foreach (var digit in kiosk.Admin.User.KioskPin)
+                    Tap("pin_pad_" + digit);
+            }
             Menu("opt_settings");
             Row("recycler_view", Find<RecyclerView>("recycler_view").GetAdapter().ItemCount - 1);
             Do(() => Dialog.PerformButtonClick((int)DialogButtonType.Positive));
