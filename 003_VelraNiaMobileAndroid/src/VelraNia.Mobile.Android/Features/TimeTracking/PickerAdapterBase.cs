@@ -123,7 +123,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking
                         if (cellItem.Item is CustomerPickerItem cp && cp.PickerType == PickerType.CustomerSearch && cp.ItemType == PickerDataItemType.Button)
                             return AddButtonsViewType;
 
-                        if (cellItem.Item is JobPickerItem jb && jb.PickerType == PickerType.JobAndCustomerSearch && jb.ItemType == PickerDataItemType.Button)
+                        if (cellItem.Item is JobPickerItem jb && jb.PickerType == PickerType.JobSearch && jb.ItemType == PickerDataItemType.Button)
                             return AddButtonsViewType;
 
                         return CellViewType;
