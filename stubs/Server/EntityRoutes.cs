@@ -158,7 +158,7 @@ namespace VelraNia.Stubs.Server
 				lock (_store.Lock)
 				{
 					posted.Remove("JobId");
-					posted["IsActive"] ??= true;
+					posted["IsActive"] = true;
 					var stored = _store.Insert("Jobs", posted, "JobId");
 					if (stored["JobAddress"] is JsonObject address)
 					{
@@ -184,7 +184,18 @@ namespace VelraNia.Stubs.Server
 							stored["JobStage"] = posted["JobStage"]?.DeepClone();
 							Store.Touch(stored);
 						}
-						else _store.Update(stored, posted, "JobId");
+						else
+						{
+							// The app's job editor posts a new JobModel: only what it edits is taken, the rest is kept.
+							var addressId = stored["JobAddress"]?["JobAddressId"]?.DeepClone();
+							foreach (var field in new[] { "Name", "JobNumber", "JobAddress", "CustomerId", "Description", "JobColor" }) stored[field] = posted[field]?.DeepClone();
+							if (stored["JobAddress"] is JsonObject address)
+							{
+								address["JobId"] = stored["JobId"]?.DeepClone();
+								address["JobAddressId"] = addressId ?? _store.NextId("Jobs", "JobAddressId");
+							}
+							Store.Touch(stored);
+						}
 						return Ok(stored.DeepClone());
 					}
 				});
@@ -204,7 +215,7 @@ namespace VelraNia.Stubs.Server
 				lock (_store.Lock)
 				{
 					posted.Remove("TaskId");
-					posted["IsActive"] ??= true;
+					posted["IsActive"] = true;
 					return Ok(_store.Insert("Tasks", posted, "TaskId").DeepClone());
 				}
 			});
