@@ -481,6 +481,7 @@ namespace VelraNia.Mobile.Droid.Implementations
                     await _geofenceClient.RemoveGeofencesAsync(_pendingIntent);
                     await StopHighAccuracyBackgroundUpdates();
                     await ShutdownServices();
+                    _geofenceIdentifierHashSet.Clear();
                     return new CSGeofenceActionStatus(false, "No Geofences to register.", ActionType.Refresh);
                 }
 
