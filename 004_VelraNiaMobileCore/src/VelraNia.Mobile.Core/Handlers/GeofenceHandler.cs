@@ -71,6 +71,7 @@ namespace VelraNia.Mobile.Core.Handlers
 			{
 				case CSTransitionType.Enter:
 				case CSTransitionType.InitialEnter:
+				case CSTransitionType.Dwell:
 					this.SendArrivedNotification(userState, geofence, job);
 					break;
 				case CSTransitionType.Exit:
