@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
+using Autofac;
 using VelraNia.Mobile.Domain.ApplicationMessages;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Services;
@@ -12,7 +13,7 @@ using Serilog;
 
 namespace VelraNia.Mobile.Core.Handlers
 {
-	public class ClockTimeoutHandler
+	public class ClockTimeoutHandler : ApplicationHandler
 	{
 		private readonly ITimeClock _timeClock;
 		private readonly ApplicationMessageDispatcher _messageDispatcher;
@@ -26,6 +27,11 @@ namespace VelraNia.Mobile.Core.Handlers
 			_reportingService = reportingServcie;
 			_logger = logger;
 			_timeClock = timeClock;
+		}
+
+		/// <inheritdoc />
+		public override void OnInitialize(IComponentContext context)
+		{
 			_timeClock.ContextEvent.Throttle(TimeSpan.FromSeconds(30)).Subscribe(OnContextChange);
 		}
 
