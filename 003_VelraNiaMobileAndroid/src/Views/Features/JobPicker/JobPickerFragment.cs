@@ -44,6 +44,7 @@ namespace VelraNia.Mobile.Droid.Features.JobPicker
         private ProgressBar _progressBar;
         private SearchView _searchView;
         private LinearLayout _searchViewContainer;
+        private TextView _searchResultsLabel;
 
         public IObservable<object> AddButtonTapped { get { return _addbuttonTapSub; } }
 
@@ -88,6 +89,7 @@ namespace VelraNia.Mobile.Droid.Features.JobPicker
             _searchView.SetIconifiedByDefault(false);
             _searchView.ClearFocus();
             _searchViewContainer = view.FindViewById<LinearLayout>(Resource.Id.jobPicker_searchViewContainer);
+            _searchResultsLabel = view.FindViewById<TextView>(Resource.Id.searchResultsLabel);
             _fab.SetOnClickListener(new OnClickListener((v) =>
             {
                 _addbuttonTapSub.OnNext(this);
@@ -186,6 +188,11 @@ namespace VelraNia.Mobile.Droid.Features.JobPicker
 
         public void SetSearchResultsLabelText(string text, bool show)
         {
+            Activity?.RunOnUiThread(() =>
+            {
+                _searchResultsLabel.Text = text;
+                _searchResultsLabel.Visibility = show ? ViewStates.Visible : ViewStates.Gone;
+            });
         }
 
 
