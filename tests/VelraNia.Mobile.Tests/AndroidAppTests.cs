@@ -8,6 +8,8 @@ using Android.Gms.Location;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
+using AndroidX.RecyclerView.Widget;
+using Google.Android.Material.Tabs;
 using Autofac;
 using Newtonsoft.Json.Linq;
 using VelraNia.Mobile.Domain;
@@ -199,6 +201,124 @@ namespace VelraNia.Mobile.Tests
 
             Assert.Equal("On break", _app.Text("timeclock_clockin_status_text"));
             Assert.Contains(AndroidHost.Notifications.Values, n => n.Actions.Any(a => a.Title == "End break"));
+        }
+
+        private void OpenJobsTabOfTheSearch()
+        {
+            _app.Menu("toolbar_timeclock_search");
+            _app.Do(() => _app.Find<TabLayout>("job_customer_container_tabs").Tabs.Single(t => t.Text == LocalizedStrings.Jobs).Select());
+            _app.WaitUntil(() => _app.Find<RecyclerView>("recycler_view_with_refresh_control")?.GetAdapter()?.ItemCount > 0);
+        }
+
+        private static int RowOf(RecyclerView list, string text) => list.ViewHolders.ToList().FindIndex(h => h.ItemView.Descendants().OfType<TextView>().Any(t => t.Text == text));
+
+        [Fact]
+        public void TheJobsTabOfTheSearchListsTheJobsThenTheAddJobButton()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            OpenJobsTabOfTheSearch();
+
+            var rows = _app.Find<RecyclerView>("recycler_view_with_refresh_control").ViewHolders;
+            var names = rows.Select(r => r.ItemView.FindViewById<TextView>(ResourceTable.GetId("id", "job_name_tv"))?.Text).Where(n => n != null).ToList();
+            Assert.Contains("Alder Street duplex", names);
+            Assert.DoesNotContain("", names);
+            Assert.NotNull(rows.Last().ItemView.FindViewById<Button>(ResourceTable.GetId("id", "AddJobButton")));
+            _app.Do(AndroidHost.PressBack);
+        }
+
+        [Fact]
+        public void AnEditedJobKeepsItsStageGeofenceAndRestrictionsAndStaysActive()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            OpenJobsTabOfTheSearch();
+            _app.Row("recycler_view_with_refresh_control", RowOf(_app.Find<RecyclerView>("recycler_view_with_refresh_control"), "Marsh residence deck"));
+            _app.Menu("menu_job_details_edit");
+            _app.Type("edit_description", "New cedar deck, stairs and rail.");
+            _app.Menu("toolbar_save");
+
+            var job = JObject.Parse(_app.GetFromServer("job/get/102"));
+            Assert.Equal("New cedar deck, stairs and rail.", (string)job["Description"]);
+            Assert.Equal((true, 1, "job_102"), ((bool)job["IsActive"], (int)job["JobStage"]["StageId"], (string)job["Geofence"]["Identifier"]));
+            Assert.Equal(new[] { 301, 303 }, job["RestrictTaskIdsList"].Values<int>());
+            Assert.Equal(102, (int)job["JobAddress"]["JobId"]);
+            _app.Do(AndroidHost.PressBack);
+            _app.Do(AndroidHost.PressBack);
+        }
+
+        [Fact]
+        public void AJobAndATaskAddedFromThePickersAreListedThere()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            _app.Tap("clockin_clockinbutton");
+            _app.WaitUntil(() => _app.Find<RecyclerView>("jobPicker_recyclerView")?.GetAdapter()?.ItemCount > 0);
+            _app.Tap("jobPicker_fab");
+            _app.Type("edit_name", "Harbor fence");
+            _app.Menu("toolbar_save");
+            _app.WaitUntil(() => RowOf(_app.Find<RecyclerView>("jobPicker_recyclerView"), "Harbor fence") > 0);
+            Assert.True(RowOf(_app.Find<RecyclerView>("jobPicker_recyclerView"), "Harbor fence") > 0);
+            _app.Row("jobPicker_recyclerView", RowOf(_app.Find<RecyclerView>("jobPicker_recyclerView"), "Harbor fence"));
+            _app.Tap("add_btn");
+            _app.Type("name", "Fence posts");
+            _app.Menu("save");
+            _app.WaitUntil(() => RowOf(_app.Find<RecyclerView>("recycler_view"), "Fence posts") >= 0);
+
+            Assert.True(RowOf(_app.Find<RecyclerView>("recycler_view"), "Fence posts") >= 0);
+            _app.Do(AndroidHost.PressBack);
+            _app.Do(AndroidHost.PressBack);
+        }
+
+        [Fact]
+        public void TheJobAndTaskPickersShowNoAddButtonToACrewMemberWhoMayNotAdd()
+        {
+            _app.SignIn();
+            _app.Tap("clockin_clockinbutton");
+            _app.WaitUntil(() => _app.Find<RecyclerView>("jobPicker_recyclerView")?.GetAdapter()?.ItemCount > 0);
+            Assert.Null(_app.Find<View>("jobPicker_fab"));
+            _app.Row("jobPicker_recyclerView", 1);
+            _app.WaitUntil(() => _app.Find<RecyclerView>("recycler_view")?.GetAdapter()?.ItemCount > 0);
+
+            Assert.Null(_app.Find<View>("add_btn"));
+            _app.Do(AndroidHost.PressBack);
+            _app.Do(AndroidHost.PressBack);
+        }
+
+        [Fact]
+        public void TheJobPickerSaysSoWhenASearchFindsNoJob()
+        {
+            _app.SignIn();
+            _app.Tap("clockin_clockinbutton");
+            _app.WaitUntil(() => _app.Find<RecyclerView>("jobPicker_recyclerView")?.GetAdapter()?.ItemCount > 0);
+            _app.Do(() => _app.Find<AndroidX.AppCompat.Widget.SearchView>("jobPicker_searchView").SetQuery("Lighthouse", false));
+
+            Assert.Equal(LocalizedStrings.NoMatchingJobs, _app.Text("searchResultsLabel"));
+            _app.Do(AndroidHost.PressBack);
+        }
+
+        [Fact]
+        public void DwellingAtAJobsGeofenceShowsItsOnSiteNotification()
+        {
+            _app.SignIn();
+
+            Assert.True(GeofencingClient.Trigger("job_101", Android.Gms.Location.Geofence.GeofenceTransitionDwell));
+            _app.WaitUntil(() => AndroidHost.Notifications.Values.Any(n => n.Title == "On site"), 20);
+            Assert.Contains(AndroidHost.Notifications.Values, n => n.Title == "On site" && n.Text.Contains("Alder Street duplex"));
+        }
+
+        [Fact]
+        public void AClockInArmsTheAutomaticClockOutAfterTheMaximumTime()
+        {
+            _app.SignIn();
+            if (ClockedIn() == null)
+            {
+                _app.Tap("clockin_clockinbutton");
+                _app.Row("jobPicker_recyclerView", 1);
+                _app.Row("recycler_view", 1);
+            }
+            var handler = _app.Scope.Resolve<IEnumerable<Core.ApplicationHandler>>().OfType<Core.Handlers.ClockTimeoutHandler>().Single();
+            var timers = (System.Collections.IDictionary)typeof(Core.Handlers.ClockTimeoutHandler).GetField("_listeners", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(handler);
+            _app.WaitUntil(() => timers.Contains(ClockedIn().LocalId), 90);
+
+            Assert.True(timers.Contains(ClockedIn().LocalId));
         }
     }
 }
