@@ -383,6 +383,8 @@ namespace VelraNia.Mobile.Tests
 
             Assert.NotEqual(requested, withTheRequest);
             Assert.Equal(requested, _app.Text("requestedHoursValue"));
+        }
+
         private void OpenJobsTabOfTheSearch()
         {
             _app.Menu("toolbar_timeclock_search");
