@@ -854,8 +854,8 @@ namespace VelraNia.Mobile.UI.CrewClock
                         IsSelectedObs = a.IsSelectedSub,
                         EmployeeStateObs = a.EmployeeStateSub
                     }).ToList();
-                    await AssembleListGroup(CrewMemObservablesList);
                 }
+                await AssembleListGroup(CrewMemObservablesList);
             });
         }
 

@@ -297,6 +297,7 @@ namespace VelraNia.Mobile.UI.CrewClock
 
 
                 View?.ShowSuccess(LocalizedStrings.CrewClockedIn);
+                View?.HideLoading();
                 View?.PopToCrewClockIndexView();
 
             }
@@ -347,6 +348,7 @@ namespace VelraNia.Mobile.UI.CrewClock
                 await _timeClock.ClockOut(contextEvents);
 
                 View?.ShowSuccess(LocalizedStrings.ClockedOut);
+                View?.HideLoading();
                 View?.PopToCrewClockIndexView();
 
             }
@@ -370,6 +372,7 @@ namespace VelraNia.Mobile.UI.CrewClock
                 await _timeClock.ClockIn(_selectedEmp, _chosenJob, _chosenTask, CSClockEventType.Crew, _notes, null, _attachments, _employeeService.User.EmployeeId);
 
                 View?.ShowSuccess(LocalizedStrings.CrewSwitched);
+                View?.HideLoading();
                 View?.PopToCrewClockIndexView();
             }
             catch (Exception e)

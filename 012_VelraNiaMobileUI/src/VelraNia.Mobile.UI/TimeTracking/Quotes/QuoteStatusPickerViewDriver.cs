@@ -108,6 +108,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
             {
                 if (hasChanged)
                     await _param.QuoteStatusChanged(_quote);
+                View?.HideLoading();
                 View?.PopView();
             }
 
