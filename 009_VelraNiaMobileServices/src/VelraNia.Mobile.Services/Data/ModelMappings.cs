@@ -1241,6 +1241,18 @@ namespace VelraNia.Mobile.Data
                 case GpsTrakLocation.LocationStatus.Error:
                     return PositionStatus.Error;
 
+                case GpsTrakLocation.LocationStatus.NotPermitted:
+                    return PositionStatus.NotPermitted;
+
+                case GpsTrakLocation.LocationStatus.NotEnabled:
+                    return PositionStatus.NotEnabled;
+
+                case GpsTrakLocation.LocationStatus.MockLocationDetected:
+                    return PositionStatus.MockLocationDetected;
+
+                case GpsTrakLocation.LocationStatus.Invalid:
+                    return PositionStatus.NotAvailable;
+
                 default:
                     throw new ArgumentException($"Unknown location status of {status}.");
             }
