@@ -5,11 +5,13 @@ using Android.OS;
 using Android.Views;
 using AndroidX.RecyclerView.Widget;
 using VelraNia.Locale.DateTimeLocale;
+using VelraNia.Mobile.Droid.Comments;
 using VelraNia.Mobile.Services;
 using VelraNia.Mobile.Services.Employees;
 using VelraNia.Mobile.TimeTracking;
 using VelraNia.Mobile.TimeTracking.States;
 using VelraNia.Mobile.UI;
+using VelraNia.Mobile.UI.Comments;
 using Fragment = AndroidX.Fragment.App.Fragment;
 
 namespace VelraNia.Mobile.Droid.Features.WhosWorkingNow
@@ -19,6 +21,7 @@ namespace VelraNia.Mobile.Droid.Features.WhosWorkingNow
         [Inject] private ITimeClock _timeClock { get; set; }
         [Inject] private IEmployeeService _employeeService { get; set; }
         [Inject] private IReportingService _reportingService { get; set; }
+        [Inject] private IViewFactory _viewFactory { get; set; }
 
         private WhosWorkingNowRecylerViewAdapter _adapter;
         private IDisposable _contextSubscription;
@@ -35,6 +38,7 @@ namespace VelraNia.Mobile.Droid.Features.WhosWorkingNow
             base.OnViewCreated(view, savedInstanceState);
 
             _adapter = new WhosWorkingNowRecylerViewAdapter(_reportingService);
+            _adapter.ViewDetailsRequested += OnViewDetailsRequested;
 
             var list = view.FindViewById<RecyclerView>(Resource.Id.recycler_view);
             list.SetLayoutManager(new LinearLayoutManager(Context));
@@ -57,6 +61,12 @@ namespace VelraNia.Mobile.Droid.Features.WhosWorkingNow
             _contextSubscription = null;
 
             base.OnPause();
+        }
+
+        private async void OnViewDetailsRequested(object sender, WhosWorkingNowEmployeeModel employee)
+        {
+            var details = _viewFactory.GetView<IMentionDetailsView>(new MentionDetailsParam { Employee = await _employeeService.GetEmployeeAsync(employee.EmployeeId) }) as CommentIndexMentionDetailsFragment;
+            details.Show(ChildFragmentManager, "Employee Details");
         }
 
         private async void SetData()
