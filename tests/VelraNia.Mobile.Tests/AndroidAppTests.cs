@@ -2,10 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
 using Android.Views;
+using AndroidX.RecyclerView.Widget;
 using Autofac;
 using Newtonsoft.Json.Linq;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid;
+using VelraNia.Mobile.Droid.Features.Kiosk;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.UI;
 using Xunit;
@@ -23,7 +25,9 @@ namespace VelraNia.Mobile.Tests
 
     // The Android app on the device as the crew member uses it, against the server stand-in with the sample data:
     // signing in, clocking in on a job and task from the time clock, requesting a day off, a reminder going off; then as the admin editing a
-    // timesheet entry, and on the yard's kiosk a foreman clocking in by PIN. The app starts once for the class; the tests
+    // timesheet entry, and on the yard's kiosk a foreman clocking in by PIN with a note and the kiosk help listing the
+    // employees; then as the foreman a crew break, who's working now and a crew clock-out, and as the admin a quote's
+    // status. The app starts once for the class; the tests
     // run in the order written, and those after the first sign in themselves (as another employee after signing out).
     [Collection("App container")]
     [TestCaseOrderer("VelraNia.Mobile.Tests.DeclarationOrder", "VelraNia.Mobile.Tests")]
@@ -131,10 +135,100 @@ namespace VelraNia.Mobile.Tests
                 _app.Tap("pin_pad_" + digit);
             _app.Row("jobPicker_recyclerView", 0);
             _app.Row("ktp_tasks", 1);
+            _app.Type("NotesEditText", "Gate code 4410");
+            _app.Tap("saveButton");
             _app.WaitUntil(() => _app.GetFromServer($"clockevents/get/inprogress?employeeId={Luis}") != "[]");
 
             var onServer = Assert.Single(JArray.Parse(_app.GetFromServer($"clockevents/get/inprogress?employeeId={Luis}")));
             Assert.Equal((5, 101, 301), ((int)onServer["EventType"], (int)onServer["JobId"], (int)onServer["TaskId"]));
+            Assert.Equal("Gate code 4410", (string)onServer["Notes"]);
+        }
+
+        [Fact]
+        public void TheKioskHelpListsTheKioskEmployees()
+        {
+            _app.SignIn("yard.kiosk@example.com", "Harbor-kiosk-4");
+            if (!(_app.CurrentActivity is KioskActivity))
+                _app.Menu("opt_kioskClock");
+            _app.Tap("pin_pad_help");
+            _app.WaitUntil(() => _app.Find<RecyclerView>("kiosk_help_employees")?.GetAdapter()?.ItemCount > 0);
+
+            Assert.Equal(4, _app.Find<RecyclerView>("kiosk_help_employees").GetAdapter().ItemCount);
+            Assert.Equal("Dana Reyes", _app.Text("loginDropDownEmployeeNameText"));
+            _app.Do(Android.Runtime.AndroidHost.PressBack);
+        }
+
+        private int BreaksOnServer(int employeeId) => JArray.Parse(_app.GetFromServer($"clockevents/get/inprogress?employeeId={employeeId}")).Sum(e => ((JArray)e["Breaks"]).Count);
+
+        private void ChooseInDialog(string item) => _app.Do(() => _app.Dialog.PerformItemClick(Enumerable.Range(0, _app.Dialog.Adapter.Count).First(i => _app.Dialog.Adapter.GetItem(i).ToString() == item)));
+
+        [Fact]
+        public void ACrewBreakTakenWithoutALocationIsOnTheServerAtOnce()
+        {
+            if (_app.CurrentActivity is KioskActivity)
+            {
+                _app.Tap("kiosk_logo_exit_button");
+                foreach (var digit in "9999")
+                    _app.Tap("pin_pad_" + digit);
+            }
+            _app.SignIn("luis.foreman@example.com", "Harbor-crew-2");
+            _app.Menu("opt_crewClock");
+            _app.Row("crewClockRecView", 2);
+            _app.Menu("action_save");
+            ChooseInDialog(LocalizedStrings.StartCrewBreak);
+            Android.Locations.LocationManager.ProvidersEnabled = false;
+            try
+            {
+                _app.Do(() => _app.Dialog.PerformButtonClick((int)DialogButtonType.Positive));
+                _app.WaitUntil(() => BreaksOnServer(Luis) > 0, 20);
+            }
+            finally
+            {
+                Android.Locations.LocationManager.ProvidersEnabled = true;
+            }
+
+            Assert.Equal(1, BreaksOnServer(Luis));
+        }
+
+        [Fact]
+        public void WhosWorkingNowViewDetailsShowsTheEmployee()
+        {
+            _app.SignIn("luis.foreman@example.com", "Harbor-crew-2");
+            _app.Menu("opt_whosworkingnow");
+            _app.WaitUntil(() => _app.Find<View>("viewDetailsButton") != null);
+            var name = _app.Text("employeeName");
+            _app.Tap("viewDetailsButton");
+
+            Assert.Equal(name, _app.Text("TextView_EmployeeName"));
+            _app.Tap("CommentDetailView_imageView_close");
+        }
+
+        [Fact]
+        public void TheCrewClockedOutFromTheConfirmPageIsListedAgainWithNoDialogLeft()
+        {
+            _app.SignIn("luis.foreman@example.com", "Harbor-crew-2");
+            _app.Menu("opt_crewClock");
+            _app.Row("crewClockRecView", 2);
+            _app.Menu("action_save");
+            ChooseInDialog(LocalizedStrings.ClockCrewOut);
+            _app.Tap("clock_in_button");
+            _app.WaitUntil(() => _app.Find<RecyclerView>("crewClockRecView")?.GetAdapter()?.ItemCount > 0);
+
+            Assert.Equal(3, _app.Find<RecyclerView>("crewClockRecView").GetAdapter().ItemCount);
+            Assert.DoesNotContain(Android.Runtime.AndroidHost.Dialogs.OfType<Android.App.AlertDialog>(), d => d.Message == LocalizedStrings.ClockingOut);
+        }
+
+        [Fact]
+        public void AQuoteStatusChosenLeavesNoProgressDialog()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            _app.Menu("opt_quote");
+            _app.Row("recycler_view", 0);
+            _app.Menu("update_status");
+            _app.Row("quotes_stages_recyclerview", 3);
+
+            Assert.Equal("Accepted", _app.Text("quoteStatusLabel"));
+            Assert.DoesNotContain(Android.Runtime.AndroidHost.Dialogs.OfType<Android.App.AlertDialog>(), d => d.Message == LocalizedStrings.UpdatingQuoteStatusDotDotDot);
         }
     }
 }

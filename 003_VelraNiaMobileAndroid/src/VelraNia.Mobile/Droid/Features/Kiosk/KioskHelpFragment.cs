@@ -2,6 +2,10 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
+using AndroidX.RecyclerView.Widget;
+using System.Linq;
+using VelraNia.Mobile.Services;
+using VelraNia.Mobile.Services.Employees;
 using VelraNia.Mobile.UI;
 using Fragment = AndroidX.Fragment.App.Fragment;
 
@@ -9,6 +13,8 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
 {
     public class KioskHelpFragment : Fragment
     {
+        [Inject] private IEmployeeService _employeeService { get; set; }
+
         public static KioskHelpFragment CreateInstance()
         {
             var fragment = new KioskHelpFragment();
@@ -22,9 +28,10 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
             return view;
         }
 
-        public override void OnViewCreated(View view, Bundle savedInstanceState)
+        public override async void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
+            ServiceInjector.InjectProperties(this);
 
             var title = view.FindViewById<TextView>(Resource.Id.title_clock_help);
             title.Text = LocalizedStrings.KioskClockHelp;
@@ -34,6 +41,12 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
 
             var contact = view.FindViewById<TextView>(Resource.Id.txtCompanyHelp);
             contact.Text = LocalizedStrings.ForSupportAndAssistanceFeelFreeToCallUsAtNumberOrEmailUsAString;
+
+            var adapter = new KioskForgotPinEmployeeAdapter();
+            var employees = view.FindViewById<RecyclerView>(Resource.Id.kiosk_help_employees);
+            employees.SetLayoutManager(new LinearLayoutManager(Context));
+            employees.SetAdapter(adapter);
+            adapter.SetBaseEmployees((await _employeeService.GetKioskUsers()).Select(x => new EmployeeAppModel(x)).ToList());
         }
     }
 }

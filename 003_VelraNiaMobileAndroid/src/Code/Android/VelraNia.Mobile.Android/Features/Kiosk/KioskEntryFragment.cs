@@ -18,7 +18,7 @@ using VelraNia.Mobile.UI;
 
 namespace VelraNia.Mobile.Droid.Features.Kiosk
 {
-    public class KioskEntryFragment : KioskBaseFragment, PinPadFragment.IOnPinEnteredListener, IOnTaskSelectedListener
+    public class KioskEntryFragment : KioskBaseFragment, PinPadFragment.IOnPinEnteredListener, IOnTaskSelectedListener, KioskNoteEditFragment.IOnNotesSavedListener
     {
         private const int MaxInvalidAttempts = 3;
         private const int LockoutSeconds = 30;
@@ -31,6 +31,7 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
         private int _invalidAttempts;
         private ActivityResultLauncher _pickJobLauncher;
         private Job _job;
+        private TaskCode _task;
 
         public KioskEntryFragment()
         {
@@ -137,7 +138,16 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
             KioskActivity.Push(taskPicker);
         }
 
-        public async void OnTaskSelected(JobTaskPickedEventArgs e)
+        public void OnTaskSelected(JobTaskPickedEventArgs e)
+        {
+            _task = (TaskCode)e.Item.Data;
+
+            var noteEdit = new KioskNoteEditFragment(null, KioskActivity);
+            noteEdit.SetOnNotesSavedListener(this);
+            KioskActivity.Push(noteEdit);
+        }
+
+        public async Task OnNotesSaved(string fullNotes)
         {
             var kioskActivity = KioskActivity;
             var employee = kioskActivity.CurrentUser;
@@ -145,7 +155,7 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
             try
             {
                 kioskActivity.BeginWork();
-                await _timeClock.ClockIn(employee.EmployeeId, _job, (TaskCode)e.Item.Data, CSClockEventType.Kiosk);
+                await _timeClock.ClockIn(employee.EmployeeId, _job, _task, CSClockEventType.Kiosk, fullNotes);
                 Toast.MakeText(Context, $"{employee.FullName}: {LocalizedStrings.ClockedIn}", ToastLength.Short).Show();
             }
             catch (Exception ex)
