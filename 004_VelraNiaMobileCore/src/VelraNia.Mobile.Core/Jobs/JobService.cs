@@ -171,6 +171,7 @@ namespace VelraNia.Mobile.Core.Jobs
             if (customer == null && job.CustomerId.HasValue)
             {
                 customer = _customerService.GetCustomerByServerId(job.CustomerId.Value);
+                job.LocalCustomerId = customer?.Id;
             }
 
             job.Customer = customer;
