@@ -425,7 +425,8 @@ namespace VelraNia.Mobile.UI.Customers
                 var commentsParam = new CommentEntityParams(
                     CommentAssociationType.Customer,
                     id: _customerParamz.CustomerId.Value,
-                    commentId: _customerParamz.CommentId);
+                    commentId: _customerParamz.CommentId,
+                    customerId: _customer.Id);
 
                 var jobParams = new JobEntityParams((jobPickerItem) =>
                 {
