@@ -5,7 +5,7 @@ using System.Reactive.Subjects;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using VelraNia.Mobile.UI.Notification;
+using VelraNia.Mobile.UI.Settings.EmailSettings;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.Droid.Fragments;
 

@@ -8,7 +8,7 @@ namespace VelraNia.Mobile.Droid.Features.Notifications
         protected override void Load(ContainerBuilder builder)
         {
             builder.RegisterType<NotificationIndexFragment>().As<INotificationView>().ExternallyOwned();
-            builder.RegisterType<EmailSettingsFragment>().As<IEmailSettingsView>().ExternallyOwned();
+            builder.RegisterType<EmailSettingsFragment>().As<VelraNia.Mobile.UI.Settings.EmailSettings.IEmailSettingsView>().ExternallyOwned();
         }
     }
 }
