@@ -225,8 +225,9 @@ namespace VelraNia.Stubs.Server
 						foreach (var contact in At(c, "Contacts")) contact.Remove("ContactId");
 						var ids = AssignIds("Customers", c, CustomerLevels);
 						foreach (var phone in At(c, "Contacts.Phones").Where(p => !Store.HasId(p, "ContactPhoneId"))) phone["ContactPhoneId"] = _store.NextId("Customers", "ContactPhoneId");
-						var individual = At(c, "Contacts").FirstOrDefault(x => Json.Int(x["RemoteId"]) is int r && r == Json.Int(c["IndividualContactId"]));
+						var individual = At(c, "Contacts").FirstOrDefault(x => Json.Int(x["RemoteId"]) is int r && r == Json.Int(c["RemoteIndividualContactId"]));
 						if (individual != null) c["IndividualContactId"] = individual["ContactId"]?.DeepClone();
+						c.Remove("RemoteIndividualContactId");
 						_store.Insert("Customers", c, "CustomerId");
 						foreach (var answer in ids) answers.Add(answer.DeepClone());
 					}
@@ -525,7 +526,7 @@ namespace VelraNia.Stubs.Server
 							q["StatusChangeDate"] = Json.Now();
 							Store.Touch(q);
 						}
-						ids.Add(stored["QuoteStatusHistoryId"]?.DeepClone());
+						ids.Add(history["RemoteId"]?.DeepClone());
 					}
 				}
 				return Ok(ids);
