@@ -222,6 +222,16 @@ namespace VelraNia.Mobile.Tests
             _app.Do(Android.Runtime.AndroidHost.PressBack);
         }
 
+        [Fact]
+        public void TheKioskServiceReadsTheServersForecastAtTheDevicesLocation()
+        {
+            _app.SignIn("yard.kiosk@example.com", "Harbor-kiosk-4");
+            _app.Do(() => FusedLocationProviderClient.Publish(new Android.Locations.Location("fused") { Latitude = 45.5232, Longitude = -122.6766, Accuracy = 10 }));
+            var weather = _app.Scope.Resolve<Services.Kiosk.IKioskService>().GetWeatherForNow().Result;
+
+            Assert.NotNull(weather.Hourly?.Summary);
+        }
+
         private int BreaksOnServer(int employeeId) => JArray.Parse(_app.GetFromServer($"clockevents/get/inprogress?employeeId={employeeId}")).Sum(e => ((JArray)e["Breaks"]).Count);
 
         private void ChooseInDialog(string item) => _app.Do(() => _app.Dialog.PerformItemClick(Enumerable.Range(0, _app.Dialog.Adapter.Count).First(i => _app.Dialog.Adapter.GetItem(i).ToString() == item)));

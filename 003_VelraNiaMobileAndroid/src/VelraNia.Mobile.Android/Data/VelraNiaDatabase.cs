@@ -4,13 +4,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Threading.Tasks;
 using VelraNia.Mobile.Core;
 using VelraNia.Mobile.Domain;
+using VelraNia.Mobile.Services.Kiosk;
 using SQLite;
 
 namespace VelraNia.Mobile.Data
 {
-    public class VelraNiaDatabase : IVelraNiaDatabase
+    public class VelraNiaDatabase : IVelraNiaDatabase, IKioskDataAccess
     {
         // Database Filename
         private const string DBFileName = "VelraNiaSQLite.db3";
@@ -129,6 +131,8 @@ namespace VelraNia.Mobile.Data
                 _database.CreateTable<QuoteStatusHistory>();
                 _database.CreateTable<QuoteSettings>();
                 _database.CreateTable<TaxRate>();
+                _database.CreateTable<HourlyForecastData>();
+                _database.CreateTable<DailyForecastData>();
             }
         }
 
@@ -416,6 +420,38 @@ namespace VelraNia.Mobile.Data
             {
                 return _database.Query(new TableMapping(tableType), sql);
             }
+        }
+
+        Task<List<DailyForecastData>> IKioskDataAccess.GetDailyForcastData()
+        {
+            return Task.Run(() =>
+            {
+                lock (Locker)
+                    return _database.Table<DailyForecastData>().ToList();
+            });
+        }
+
+        Task<List<HourlyForecastData>> IKioskDataAccess.GetHourlyForcastData()
+        {
+            return Task.Run(() =>
+            {
+                lock (Locker)
+                    return _database.Table<HourlyForecastData>().ToList();
+            });
+        }
+
+        Task IKioskDataAccess.ResetWeatherData(IEnumerable<DailyForecastData> daily, IEnumerable<HourlyForecastData> hourly)
+        {
+            return Task.Run(() =>
+            {
+                lock (Locker)
+                {
+                    _database.DeleteAll<HourlyForecastData>();
+                    _database.DeleteAll<DailyForecastData>();
+                    _database.InsertAll(hourly);
+                    _database.InsertAll(daily);
+                }
+            });
         }
     }
 }

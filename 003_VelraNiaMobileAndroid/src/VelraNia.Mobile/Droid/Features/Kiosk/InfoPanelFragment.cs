@@ -11,6 +11,7 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
     public class InfoPanelFragment : Fragment
     {
         TextView _date;
+        TextView _time;
         IDisposable _counterSub;
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -24,11 +25,12 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
             base.OnViewCreated(view, savedInstanceState);
 
             _date = view.FindViewById<TextView>(Resource.Id.kiosk_date);
+            _time = view.FindViewById<TextView>(Resource.Id.kiosk_time);
             UpdateDate();
 
-            // update the date every 15 minutes.
+            // update the date and time every minute.
             _counterSub?.Dispose();
-            _counterSub = System.Reactive.Linq.Observable.Interval(TimeSpan.FromMinutes(15)).Subscribe(x =>
+            _counterSub = System.Reactive.Linq.Observable.Interval(TimeSpan.FromMinutes(1)).Subscribe(x =>
             {
                 Activity.RunOnUiThread(() => {
                     UpdateDate();
@@ -43,6 +45,7 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
             var month = now.ToString("MMMM", CultureInfo.InvariantCulture);
             var date = now.Day;
             _date.Text = $"{dayOfWeek},\n{month} {date}";
+            _time.Text = now.GetShortTimeString();
         }
 
         public override void OnDestroy()
