@@ -510,6 +510,17 @@ namespace VelraNia.Mobile.Tests
         }
 
         [Fact]
+        public void TheKioskPanelShowsTheServersForecastAtTheDevicesLocation()
+        {
+            _app.SignIn("yard.kiosk@example.com", "Harbor-kiosk-4");
+            _app.Do(() => FusedLocationProviderClient.Publish(new Android.Locations.Location("fused") { Latitude = 45.5232, Longitude = -122.6766, Accuracy = 10 }));
+            _app.Menu("opt_kioskClock");
+            _app.WaitUntil(() => !string.IsNullOrEmpty(_app.Find<TextView>("kiosk_weather")?.Text));
+
+            Assert.Matches(@"^\d+° [A-Z][a-z ]+$", _app.Text("kiosk_weather"));
+        }
+
+        [Fact]
         public void TheKioskHelpListsTheKioskEmployees()
         {
             _app.SignIn("yard.kiosk@example.com", "Harbor-kiosk-4");
@@ -521,16 +532,6 @@ namespace VelraNia.Mobile.Tests
             Assert.Equal(4, _app.Find<RecyclerView>("kiosk_help_employees").GetAdapter().ItemCount);
             Assert.Equal("Dana Reyes", _app.Text("loginDropDownEmployeeNameText"));
             _app.Do(Android.Runtime.AndroidHost.PressBack);
-        }
-
-        [Fact]
-        public void TheKioskServiceReadsTheServersForecastAtTheDevicesLocation()
-        {
-            _app.SignIn("yard.kiosk@example.com", "Harbor-kiosk-4");
-            _app.Do(() => FusedLocationProviderClient.Publish(new Android.Locations.Location("fused") { Latitude = 45.5232, Longitude = -122.6766, Accuracy = 10 }));
-            var weather = _app.Scope.Resolve<Services.Kiosk.IKioskService>().GetWeatherForNow().Result;
-
-            Assert.NotNull(weather.Hourly?.Summary);
         }
 
         private int BreaksOnServer(int employeeId) => JArray.Parse(_app.GetFromServer($"clockevents/get/inprogress?employeeId={employeeId}")).Sum(e => ((JArray)e["Breaks"]).Count);

@@ -60,6 +60,8 @@ namespace Android.Content
 		public void StartActivity(Type type) => StartActivity(new Intent(this, type));
 
 		public virtual ComponentName StartService(Intent service) => AndroidHost.StartService(service);
+		public virtual bool BindService(Intent service, IServiceConnection conn, Bind flags) => AndroidHost.BindService(service, conn);
+		public virtual void UnbindService(IServiceConnection conn) { }
 		public virtual ComponentName StartForegroundService(Intent service) => AndroidHost.StartService(service);
 		public virtual bool StopService(Intent service) => AndroidHost.StopService(service);
 
@@ -541,6 +543,12 @@ namespace Android.Content
 		public DialogMultiChoiceClickEventArgs(int which, bool isChecked) : base(which) { IsChecked = isChecked; }
 
 		public bool IsChecked { get; }
+	}
+
+	[Flags]
+	public enum Bind
+	{
+		AutoCreate = 1,
 	}
 
 	public interface IServiceConnection

@@ -396,6 +396,30 @@ namespace Android.Runtime
 			return intent.Component;
 		}
 
+		public static bool BindService(Intent intent, IServiceConnection connection)
+		{
+			var type = intent.ComponentType;
+			if (type == null)
+				return false;
+			Post(() =>
+			{
+				Service service;
+				bool created = false;
+				lock (_services)
+				{
+					if (!_services.TryGetValue(type, out service))
+					{
+						_services[type] = service = (Service)Activator.CreateInstance(type, true);
+						created = true;
+					}
+				}
+				if (created)
+					service.OnCreate();
+				connection.OnServiceConnected(intent.Component, service.OnBind(intent));
+			});
+			return true;
+		}
+
 		public static bool StopService(Intent intent)
 		{
 			Service service;

@@ -1,18 +1,22 @@
 using AndroidX.Fragment.App;
+using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
+using VelraNia.Mobile.Models;
 using VelraNia.Mobile.UI.Extensions;
 using System;
 using System.Globalization;
 
 namespace VelraNia.Mobile.Droid.Features.Kiosk
 {
-    public class InfoPanelFragment : Fragment
+    public class InfoPanelFragment : Fragment, KioskWeatherService.IOnWeatherStateChangedListener
     {
         TextView _date;
         TextView _time;
+        TextView _weather;
         IDisposable _counterSub;
+        KioskWeatherService.ServiceConnection _weatherConnection;
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
@@ -26,7 +30,18 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
 
             _date = view.FindViewById<TextView>(Resource.Id.kiosk_date);
             _time = view.FindViewById<TextView>(Resource.Id.kiosk_time);
+            _weather = view.FindViewById<TextView>(Resource.Id.kiosk_weather);
             UpdateDate();
+
+            var weatherIntent = new Intent(Activity, typeof(KioskWeatherService));
+            Activity.StartService(weatherIntent);
+            _weatherConnection = new KioskWeatherService.ServiceConnection();
+            _weatherConnection.ServiceConnected += (sender, e) =>
+            {
+                _weatherConnection.Binder.Service.SetOnWeatherChangedListener(this);
+                OnWeatherChanged(_weatherConnection.Binder.Service.CurrentWeather);
+            };
+            Activity.BindService(weatherIntent, _weatherConnection, Bind.AutoCreate);
 
             // update the date and time every minute.
             _counterSub?.Dispose();
@@ -48,10 +63,31 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
             _time.Text = now.GetShortTimeString();
         }
 
+        public void OnWeatherUpdating()
+        {
+        }
+
+        public void OnWeatherChanged(WeatherModel weather)
+        {
+            if (weather?.Hourly == null)
+                return;
+
+            Activity?.RunOnUiThread(() =>
+            {
+                _weather.Text = $"{Math.Round(weather.Hourly.Temp)}° {weather.Hourly.Summary}";
+            });
+        }
+
         public override void OnDestroy()
         {
             _counterSub?.Dispose();
             _counterSub = null;
+
+            if (_weatherConnection != null)
+            {
+                Activity?.UnbindService(_weatherConnection);
+                _weatherConnection = null;
+            }
 
             base.OnDestroy();
         }
