@@ -136,5 +136,156 @@ namespace VelraNia.Mobile.Tests
             var onServer = Assert.Single(JArray.Parse(_app.GetFromServer($"clockevents/get/inprogress?employeeId={Luis}")));
             Assert.Equal((5, 101, 301), ((int)onServer["EventType"], (int)onServer["JobId"], (int)onServer["TaskId"]));
         }
+
+        [Fact]
+        public void EmailSettingsChosenAreSavedOnTheServerAndShownAgain()
+        {
+            LeaveKiosk();
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            _app.Menu("opt_settings");
+            _app.Row("recycler_view", 10);
+            _app.Do(() => _app.Find<Android.Widget.Spinner>("email_settings_followed_options_spinner").SetSelection(1));
+            _app.Tap("email_settings_save_button");
+            _app.Do(() => _app.Dialog.PerformButtonClick((int)DialogButtonType.Positive));
+            _app.Do(Android.Runtime.AndroidHost.PressBack);
+            _app.Row("recycler_view", 10);
+
+            Assert.Equal(1, _app.Find<Android.Widget.Spinner>("email_settings_followed_options_spinner").SelectedItemPosition);
+            Assert.Equal((int)Models.EmailNotificationType.Daily, (int)JObject.Parse(_app.GetFromServer("employee/get/1"))["FollowedOption"]);
+            BackToTimeClock();
+        }
+
+        [Fact]
+        public void ACustomersQuotesTabListsItsQuotes()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            OpenSearchResult("Marsh", 3);
+            Android.Runtime.AndroidHost.ClearToasts();
+            _app.Do(() => _app.Find<Google.Android.Material.Tabs.TabLayout>("tabsControl").GetTabAt(1).Select());
+            _app.WaitUntil(() => _app.Find<View>("QuoteCustomerAndRefNumber") != null);
+
+            Assert.Equal("1001", _app.Text("QuoteCustomerAndRefNumber"));
+            Assert.Null(Android.Runtime.AndroidHost.LastToast);
+            BackToTimeClock();
+        }
+
+        [Fact]
+        public void AJobsDetailsShowItsCustomerAndContactsAndAQuoteCreatedFromItKeepsTheCustomer()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            OpenSearchResult("Alder", 1);
+
+            Assert.Equal("Alder Street Holdings", _app.Text("job_details_index__customer_text"));
+            Assert.Contains("CONTACTS", _app.Find<Google.Android.Material.Tabs.TabLayout>("tabsControl").Tabs.Select(t => t.Text));
+            _app.Menu("menu_job_details_create_quote");
+            Assert.Equal("Alder Street Holdings", _app.Text("qaeCustomerNameTextView"));
+            BackToTimeClock();
+        }
+
+        [Fact]
+        public void AJobsCommentsAreListedAndOneIsEditedThenDeletedFromItsMenu()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            OpenSearchResult("Alder", 1);
+            TapText("Comment");
+            _app.Type("comment_text", "Lumber arrives Monday");
+            _app.Tap("ok");
+
+            Assert.Equal(new[] { "Dana Reyes", "Luis Okafor" }, Texts("name"));
+            Assert.Equal(new[] { "Lumber arrives Monday", "North wall is ready for inspection." }, Texts("text"));
+            Assert.All(Texts("date"), date => Assert.NotEmpty(date));
+            _app.Tap("more");
+            _app.Do(() => Android.Runtime.AndroidHost.ShownPopupMenu.PerformItemClick(Resource.Id.action_edit));
+            _app.Type("comment_text", _app.Text("comment_text") + " at 7");
+            _app.Tap("ok");
+            Assert.Equal("Lumber arrives Monday at 7", Texts("text").First());
+            _app.Tap("more");
+            _app.Do(() => Android.Runtime.AndroidHost.ShownPopupMenu.PerformItemClick(Resource.Id.action_delete));
+            _app.Do(() => _app.Dialog.PerformButtonClick((int)DialogButtonType.Positive));
+            Assert.Equal(new[] { "North wall is ready for inspection." }, Texts("text"));
+            BackToTimeClock();
+        }
+
+        [Fact]
+        public void AnotherEmployeeIsChosenForATimesheetEntryFromTheEmployeeList()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            _app.Menu("opt_timeSheets");
+            _app.WaitUntil(() => _app.Find<View>("timesheetItemBtnEdit") != null);
+            _app.Tap("timesheetItemBtnEdit");
+            _app.WaitUntil(() => _app.Find<View>("timesheets_edit_button_change_employee") != null);
+            _app.Tap("timesheets_edit_button_change_employee");
+            _app.Row("employees_recycler", 2);
+
+            Assert.Equal("Luis Okafor", _app.Text("masterclock_view_employee_chip_full_name"));
+            _app.Do(Android.Runtime.AndroidHost.PressBack);
+            _app.Do(() => _app.Dialog.PerformButtonClick((int)DialogButtonType.Positive));
+            _app.Menu("opt_timeclock");
+        }
+
+        [Fact]
+        public void AQuotesStatusChangeIsPostedOnce()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            var history = _app.Scope.Resolve<IDataAccess<QuoteStatusHistory>>();
+            history.InsertOrReplace(new QuoteStatusHistory { Id = 50, QuoteId = 1, Status = Models.QuoteStatusType.Accepted, DateCreated = System.DateTime.UtcNow });
+
+            _app.Scope.Resolve<Services.IQuoteService>().SendQuotes().Wait();
+
+            Assert.Empty(history.Get());
+        }
+
+        [Fact]
+        public void ACommentMentioningLuisReachesHisNotificationFeed()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            OpenSearchResult("Alder", 1);
+            TapText("Comment");
+            _app.Tap("button_mention");
+            _app.Row("mentionSearchRv", 2);
+            _app.Type("comment_text", _app.Text("comment_text") + "please check the sills");
+            _app.Tap("ok");
+            BackToTimeClock();
+            _app.SignIn("luis.foreman@example.com", "Harbor-crew-2");
+            _app.Menu("opt_notification");
+            _app.WaitUntil(() => _app.Find<View>("notification_item_initials_text") != null);
+
+            Assert.Equal("DR", _app.Text("notification_item_initials_text"));
+            Assert.Equal("@Luis Okafor please check the sills", _app.Text("notification_item_description"));
+        }
+
+        private IEnumerable<string> Texts(string idName)
+        {
+            var id = Android.Runtime.ResourceTable.GetId("id", idName);
+            return _app.CurrentActivity.Window.DecorView.Descendants().OfType<Android.Widget.TextView>().Where(v => v.Id == id && v.IsShown).Select(v => v.Text).ToList();
+        }
+
+        private void TapText(string text)
+            => _app.Do(() => _app.CurrentActivity.Window.DecorView.Descendants().OfType<Android.Widget.TextView>().First(v => v.IsShown && v.Text == text).PerformClick());
+
+        /// <summary>Searches the jobs and customers from the time clock and opens the found row.</summary>
+        private void OpenSearchResult(string query, int row)
+        {
+            _app.Menu("toolbar_timeclock_search");
+            _app.Do(() => _app.Find<Android.Widget.SearchView>("search_view").SetQuery(query, false));
+            _app.Row("recycler_view", row);
+            _app.Wait();
+        }
+
+        /// <summary>Leaves the kiosk a test before left open, with the kiosk's own PIN.</summary>
+        private void LeaveKiosk()
+        {
+            if (_app.Find<View>("kiosk_logo_exit_button") == null)
+                return;
+            _app.Tap("kiosk_logo_exit_button");
+            foreach (var digit in "9999")
+                _app.Tap("pin_pad_" + digit);
+        }
+
+        private void BackToTimeClock()
+        {
+            for (var i = 0; i < 5 && _app.Find<View>("clockin_clockinbutton") == null; i++)
+                _app.Do(Android.Runtime.AndroidHost.PressBack);
+        }
     }
 }
