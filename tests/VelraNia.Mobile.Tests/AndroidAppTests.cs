@@ -604,7 +604,6 @@ namespace VelraNia.Mobile.Tests
         [Fact]
         public void EmailSettingsChosenAreSavedOnTheServerAndShownAgain()
         {
-            LeaveKiosk();
             _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
             _app.Menu("opt_settings");
             _app.Row("recycler_view", 10);
@@ -734,16 +733,6 @@ namespace VelraNia.Mobile.Tests
             _app.Do(() => _app.Find<Android.Widget.SearchView>("search_view").SetQuery(query, false));
             _app.Row("recycler_view", row);
             _app.Wait();
-        }
-
-        /// <summary>Leaves the kiosk a test before left open, with the kiosk's own PIN.</summary>
-        private void LeaveKiosk()
-        {
-            if (_app.Find<View>("kiosk_logo_exit_button") == null)
-                return;
-            _app.Tap("kiosk_logo_exit_button");
-            foreach (var digit in "9999")
-                _app.Tap("pin_pad_" + digit);
         }
 
         private void BackToTimeClock()
