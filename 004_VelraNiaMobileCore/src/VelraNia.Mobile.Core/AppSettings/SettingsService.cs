@@ -32,6 +32,11 @@ namespace VelraNia.Mobile.Services.AppSettings
             return GetSetting(typeof(T).Name, defaultValue);
         }
 
+        public void SetSetting<T>(T value)
+        {
+            _keyValueStore.SetObject(typeof(T).Name, value);
+        }
+
         /// <summary>
         /// Uses the given culture, or the one the user saved before when this one is not to be saved.
         /// </summary>

@@ -5,6 +5,7 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
+using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Drivers;
 using VelraNia.Mobile.Droid.Common;
 using VelraNia.Mobile.Droid.Features.Reminders;
@@ -26,6 +27,7 @@ namespace VelraNia.Mobile.Droid.Features.Settings
         [Inject] private IViewFactory _viewFactory { get; set; }
         [Inject] private IAuthenticator _authenticator { get; set; }
         [Inject] private IReportingService _reportingService { get; set; }
+        [Inject] private ISettingsService _settingsService { get; set; }
 
         private SettingsIndexViewDriver _driver;
         private SettingsAdapter _adapter;
@@ -95,10 +97,23 @@ namespace VelraNia.Mobile.Droid.Features.Settings
 
         public void OnSortingTapped(SettingsItem item)
         {
+            var sorting = _settingsService.SortingSetting;
+            Dialogs.SingleSelect(Context, item.Title, (int)sorting.SortingType, async (index, _) =>
+            {
+                sorting.SortingType = (SortingType)index;
+                _settingsService.SetSetting(sorting);
+                await _driver.LoadSettings();
+            }, SettingsIndexViewDriver.SortingTypeStrings).Show();
         }
 
         public void OnNearbyJobsSelectionTapped(SettingsItem item)
         {
+            var nearby = _settingsService.GetSetting(NearbyJobsSetting.Default);
+            Dialogs.SingleSelect(Context, item.Title, nearby.IsEnabled ? 0 : 1, async (index, _) =>
+            {
+                _settingsService.SetSetting(new NearbyJobsSetting(index == 0, nearby.MaxCount, nearby.JobDistance, nearby.JobDistanceIsMiles));
+                await _driver.LoadSettings();
+            }, LocalizedStrings.Enabled, LocalizedStrings.Disabled).Show();
         }
 
         public void OnCompanySettingsTapped(SettingsItem item)

@@ -14,6 +14,8 @@ namespace VelraNia.Mobile.Services.AppSettings
 
         T GetSetting<T>(T defaultValue);
 
+        void SetSetting<T>(T value);
+
         void SetCultureInfo(string cultureName, bool save);
     }
 }
