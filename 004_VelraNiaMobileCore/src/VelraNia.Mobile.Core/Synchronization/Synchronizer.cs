@@ -37,6 +37,7 @@ namespace VelraNia.Mobile.Core.Synchronization
     {
         private readonly IDataAccess<CompanySettings> _companySettingsDataAccess;
         private readonly INetworkStatus _networkStatus;
+        private readonly IKeyValueStore _keyValueStore;
         private readonly IJobApi _jobApi;
         private readonly ITaskApi _taskApi;
         private readonly IGroupApi _groupApi;
@@ -111,6 +112,7 @@ namespace VelraNia.Mobile.Core.Synchronization
         {
             _companySettingsDataAccess = companySettingsDataAccess;
             _networkStatus = networkStatus;
+            _keyValueStore = keyValueStore;
             _jobApi = jobApi;
             _taskApi = taskApi;
             _groupApi = groupApi;
@@ -173,6 +175,7 @@ namespace VelraNia.Mobile.Core.Synchronization
             await SyncCustomers();
             await SyncNewComments();
             await _quoteService.SyncNewQuotesAsync();
+            await _quoteService.UpdateQuoteSettingsAsync();
             await _invoiceService.SyncNewInvoicesAsync();
 
             await _timeClock.ReloadAsync(ContextEventType.Synced);
@@ -395,6 +398,10 @@ namespace VelraNia.Mobile.Core.Synchronization
             }
 
             var allSynced = await _clockEventSyncAdapter.Push(DateTime.UtcNow);
+            if (allSynced)
+            {
+                _keyValueStore.Set(Common.KeyValueStoreKeys.LastClockEventsPostedDateKey, DateTime.UtcNow);
+            }
             var left = PublishSyncQueue(allSynced ? SyncQueueEventType.QueueCompleted : (SyncQueueEventType?)null);
             if (left < queued)
             {
