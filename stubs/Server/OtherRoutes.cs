@@ -375,8 +375,8 @@ namespace VelraNia.Stubs.Server
 				return Results.Ok();
 			});
 
-			// The web pages the app's configuration links to (sign-up, forgot password, GPS help) are plain notes here.
-			foreach (var (page, text) in new[] { ("/account/signup", "Sign-up is done by the company administrator."), ("/account/forgotpassword", "Use \"e-mail me a link\" in the app, or ask your administrator."), ("/help/gps", "Your location is recorded when you clock in and out, and while you are clocked in if your company asks for it.") })
+			// The web pages the app's configuration links to (sign-up, forgot password, GPS help, support chat) are plain notes here.
+			foreach (var (page, text) in new[] { ("/account/signup", "Sign-up is done by the company administrator."), ("/account/forgotpassword", "Use \"e-mail me a link\" in the app, or ask your administrator."), ("/help/gps", "Your location is recorded when you clock in and out, and while you are clocked in if your company asks for it."), ("/support/chat", "Live help: a support agent answers here during live help hours.") })
 			{
 				app.MapGet(page, () => Results.Content($"<html><body><p>{text}</p></body></html>", "text/html"));
 			}
