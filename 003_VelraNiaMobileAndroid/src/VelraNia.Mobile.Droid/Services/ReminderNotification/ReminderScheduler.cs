@@ -412,7 +412,7 @@ namespace VelraNia.Mobile.Droid.Services.ReminderNotifications
         private DateTime GetNextOccurrance(DateTime now, DayOfWeek target)
         {
             int daysUntilTarget = target - now.DayOfWeek;
-            if (daysUntilTarget < 0)
+            if (daysUntilTarget < 0 || (daysUntilTarget == 0 && now < DateTime.Now))
             {
                 daysUntilTarget += 7;
             }
