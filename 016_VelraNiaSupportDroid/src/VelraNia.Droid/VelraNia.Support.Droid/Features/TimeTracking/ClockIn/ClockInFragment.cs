@@ -105,12 +105,12 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.ClockInView
 
         public void ShowTimelinebutton(bool show)
         {
-            Activity.RunOnUiThread(() => { _timelineBtn.Visibility = show ? ViewStates.Visible : ViewStates.Gone; });
+            Activity?.RunOnUiThread(() => { _timelineBtn.Visibility = show ? ViewStates.Visible : ViewStates.Gone; });
         }
 
         public void ShowTodaysTotal(bool enable, string text)
         {
-            Activity.RunOnUiThread(() =>
+            Activity?.RunOnUiThread(() =>
             {
                 if (enable)
                 {

@@ -319,6 +319,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.TimeClock
                 switch (evt.EventType)
                 {
                     case ContextEventType.ClockOut: //Clock Out
+                    case ContextEventType.ClockIn:
                         _dailyDuration = null;
                         await SetInitialClockState(eecees);
                         break;
