@@ -8,12 +8,16 @@ using Android.Gms.Location;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
+using AndroidX.RecyclerView.Widget;
 using Autofac;
 using Newtonsoft.Json.Linq;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Droid;
+using VelraNia.Mobile.Droid.Navigation;
 using VelraNia.Mobile.Services.DataPersistence;
+using VelraNia.Mobile.Services.Jobs;
 using VelraNia.Mobile.UI;
+using VelraNia.Mobile.UI.Quotes;
 using Xunit;
 using Xunit.Abstractions;
 using Xunit.Sdk;
@@ -199,6 +203,105 @@ namespace VelraNia.Mobile.Tests
 
             Assert.Equal("On break", _app.Text("timeclock_clockin_status_text"));
             Assert.Contains(AndroidHost.Notifications.Values, n => n.Actions.Any(a => a.Title == "End break"));
+        }
+
+        [Fact]
+        public void TheListSortingChosenInTheSettingsIsShownAndSortsTheJobs()
+        {
+            _app.SignIn();
+            _app.Menu("opt_settings");
+            _app.Row("recycler_view", 7);
+            _app.Do(() => _app.Dialog.PerformItemClick(1));
+            var shown = _app.Find<RecyclerView>("recycler_view").Descendants().OfType<TextView>().Select(v => v.Text).ToList();
+            var firstJob = _app.Scope.Resolve<IJobService>().GetSortedJobsForEmployee(Amy).Result.SortedJobs.First().Name;
+            _app.Row("recycler_view", 7);
+            _app.Do(() => _app.Dialog.PerformItemClick(0));
+
+            Assert.Equal("Name descending", shown[shown.IndexOf("List sorting and recent items") + 1]);
+            Assert.Equal("Shop and yard", firstJob);
+        }
+
+        [Fact]
+        public void AQuotesSendScreenStartsWithTheSubjectAndMessageOfTheQuoteSettings()
+        {
+            _app.SignIn();
+            var quote = _app.Scope.Resolve<IDataAccess<Quote>>().Get().First();
+            _app.Do(() => NavigationHelper.Push(_app.Scope.Resolve<IViewFactory>().GetView<IQuoteSendView>(new QuoteSendParam(quote)) as AndroidX.Fragment.App.Fragment, "QuoteSend", "Send quote"));
+
+            Assert.Equal(("Your quote from Harbor Lane Builders", "Please find your quote attached."), (_app.Text("textViewEmailSubject"), _app.Text("editTextEmailBody")));
+            _app.Do(() => NavigationHelper.Pop());
+        }
+
+        [Fact]
+        public void AWeeklyReminderWhoseTimeHasPassedTodayWaitsForNextWeek()
+        {
+            _app.SignIn();
+            _app.Menu("opt_settings");
+            _app.Row("recycler_view", 9);
+            _app.Tap("fab");
+            _app.Type("reminder_name", "Weekly check");
+            _app.Tap("RepeatType");
+            _app.Do(() => _app.Dialog.PerformItemClick(2));
+            var at = DateTime.Now.AddMinutes(-5);
+            _app.Tap("RepeatOnDays");
+            _app.Do(() => _app.Dialog.PerformItemClick((int)at.DayOfWeek));
+            _app.Do(() => _app.Dialog.PerformButtonClick((int)DialogButtonType.Positive));
+            _app.Tap("ReminderTime");
+            _app.Do(() => ((Android.App.TimePickerDialog)_app.Dialog).PickTime(at.Hour, at.Minute));
+            _app.Menu("save");
+            _app.Wait();
+
+            Assert.DoesNotContain(AndroidHost.Notifications.Values, n => n.Title == "Weekly check");
+            _app.Do(AndroidHost.PressBack);
+        }
+
+        [Fact]
+        public void ASurveyCannotBeCompletedWithoutItsRequiredAnswer()
+        {
+            _app.SignIn();
+            _app.Menu("opt_timeclock");
+            _app.Tap("timeclock_clockout_button");
+            _app.Tap("timeclock_expand_clock_button");
+            _app.Tap("surveyFirstTimeContinueButton");
+            _app.Tap("attestationQuestionAdvance");
+
+            Assert.Equal("2 of 2", _app.Text("surveyCurrentViewPositionTextView"));
+            Assert.Null(_app.Find<View>("surveyCompleteButton"));
+            _app.Tap("surveyBackToPriorView");
+            _app.Tap("choiceItem");
+            _app.Tap("surveyCompleteButton");
+            _app.WaitUntil(() => _app.Find<View>("clockin_clockinbutton") != null);
+        }
+
+        [Fact]
+        public void LeavingTheTaskPickerThroughTheDrawerShowsTheTimeClockAgain()
+        {
+            _app.SignIn();
+            _app.Tap("clockin_clockinbutton");
+            _app.Row("jobPicker_recyclerView", 1);
+            _app.WaitUntil(() => _app.Find<View>("taskName") != null);
+            _app.Menu("opt_timeSheets");
+            _app.Menu("opt_timeclock");
+
+            Assert.NotNull(_app.Find<View>("clockin_clockinbutton"));
+        }
+
+        [Fact]
+        public void TheClockCardShowsTheTaskSwitchedTo()
+        {
+            _app.SignIn();
+            _app.Tap("clockin_clockinbutton");
+            _app.Row("jobPicker_recyclerView", 1);
+            _app.Row("recycler_view", 1);
+            _app.WaitUntil(() => _app.Find<View>("timeclock_switch_button") != null);
+            var first = ClockedIn().LocalId;
+            _app.Tap("timeclock_switch_button");
+            _app.Row("jobPicker_recyclerView", 1);
+            _app.Row("recycler_view", 4);
+            _app.WaitUntil(() => ClockedIn()?.LocalId != first && _app.Find<TextView>("timeclock_clockin_task_text")?.Text == ClockedIn().TaskName);
+
+            Assert.Equal(("Alder Street duplex", ClockedIn().TaskName), (_app.Text("jobcell_job_name"), _app.Text("timeclock_clockin_task_text")));
+            Assert.NotEqual("Framing", ClockedIn().TaskName);
         }
     }
 }

@@ -96,5 +96,17 @@ namespace VelraNia.Mobile.Tests
             Assert.Empty(queue.ClockEvents);
             Assert.Equal(SyncQueueEventType.QueueCompleted, queue.EventType);
         }
+
+        [Fact]
+        public async Task TheTimeOfTheLastPushIsKeptForTheSettings()
+        {
+            var synchronizer = _app.Resolve<ISynchronizer>();
+            var before = DateTime.UtcNow;
+
+            await Task.Run(() => synchronizer.SyncClockEvents());
+
+            var lastPush = _app.Resolve<IKeyValueStore>().GetDateTime(Common.KeyValueStoreKeys.LastClockEventsPostedDateKey);
+            Assert.InRange(lastPush, before, DateTime.UtcNow);
+        }
     }
 }
