@@ -33,13 +33,14 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
             _weather = view.FindViewById<TextView>(Resource.Id.kiosk_weather);
             UpdateDate();
 
+            // bind first, then start the service: its update then reaches this panel
             var weatherIntent = new Intent(Activity, typeof(KioskWeatherService));
-            Activity.StartService(weatherIntent);
             _weatherConnection = new KioskWeatherService.ServiceConnection();
             _weatherConnection.ServiceConnected += (sender, e) =>
             {
                 _weatherConnection.Binder.Service.SetOnWeatherChangedListener(this);
                 OnWeatherChanged(_weatherConnection.Binder.Service.CurrentWeather);
+                Activity?.StartService(weatherIntent);
             };
             Activity.BindService(weatherIntent, _weatherConnection, Bind.AutoCreate);
 
