@@ -43,7 +43,9 @@ namespace VelraNia.Mobile.Tests
     // timesheet entry, and on the yard's kiosk a foreman clocking in by PIN with a note; later the kiosk help listing the
     // employees, as the foreman a crew break, who's working now and a crew clock-out, and as the admin a quote's status.
     // The app starts once for the class; the tests
-    // run in the order written, and those after the first sign in themselves (as another employee after signing out).
+    // run in the order written, and those after the first sign in themselves (as another employee after signing out, which
+    // clocks that one out). Each test brings about the state it needs (a clock-in, the search's All tab) and answers the
+    // dialogs it causes, so that none is left over for the next.
     [Collection("App container")]
     [TestCaseOrderer("VelraNia.Mobile.Tests.DeclarationOrder", "VelraNia.Mobile.Tests")]
     public class AndroidAppTests : IClassFixture<DeviceApp>
@@ -237,16 +239,16 @@ namespace VelraNia.Mobile.Tests
             if (App.User != null)
                 _app.SignOut();
             _app.Tap("loginEmailBtn");
-            _app.Type("login_link_email", "luis.foreman@example.com");
+            _app.Type("login_link_email", "dana.admin@example.com");
             _app.Tap("login_send_link_btn");
-            const string mailed = "Login link for luis.foreman@example.com: ";
+            const string mailed = "Login link for dana.admin@example.com: ";
             _app.WaitUntil(() => _app.ServerOutput.Any(l => l.StartsWith(mailed)));
             var link = _app.ServerOutput.Last(l => l.StartsWith(mailed)).Substring(mailed.Length);
             _app.Do(() => Android.Runtime.AndroidHost.StartActivity(new Intent(_app.CurrentActivity, typeof(LinkLoginActivity))
                 .SetAction(Intent.ActionView).SetData(Android.Net.Uri.Parse(link)), null, -1, null));
             _app.WaitUntil(() => App.User != null && _app.CurrentActivity is MainActivity);
 
-            Assert.Equal("luis.foreman@example.com", App.User?.Email);
+            Assert.Equal("dana.admin@example.com", App.User?.Email);
             Assert.IsType<MainActivity>(_app.CurrentActivity);
         }
 
@@ -495,16 +497,20 @@ namespace VelraNia.Mobile.Tests
             Assert.Contains(AndroidHost.Notifications.Values, n => n.Title == "On site" && n.Text.Contains("Alder Street duplex"));
         }
 
+        private void ClockInIfNotClockedIn()
+        {
+            if (ClockedIn() != null)
+                return;
+            _app.Tap("clockin_clockinbutton");
+            _app.Row("jobPicker_recyclerView", 1);
+            _app.Row("recycler_view", 1);
+        }
+
         [Fact]
         public void AClockInArmsTheAutomaticClockOutAfterTheMaximumTime()
         {
             _app.SignIn();
-            if (ClockedIn() == null)
-            {
-                _app.Tap("clockin_clockinbutton");
-                _app.Row("jobPicker_recyclerView", 1);
-                _app.Row("recycler_view", 1);
-            }
+            ClockInIfNotClockedIn();
             var handler = _app.Scope.Resolve<IEnumerable<Core.ApplicationHandler>>().OfType<Core.Handlers.ClockTimeoutHandler>().Single();
             var timers = (System.Collections.IDictionary)typeof(Core.Handlers.ClockTimeoutHandler).GetField("_listeners", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(handler);
             _app.WaitUntil(() => timers.Contains(ClockedIn().LocalId), 90);
@@ -553,7 +559,7 @@ namespace VelraNia.Mobile.Tests
             try
             {
                 _app.Do(() => _app.Dialog.PerformButtonClick((int)DialogButtonType.Positive));
-                _app.WaitUntil(() => BreaksOnServer(Luis) > 0, 20);
+                _app.WaitUntil(() => BreaksOnServer(Luis) > 0 && _app.Dialog?.Message == LocalizedStrings.CrewOnBreak, 20);
             }
             finally
             {
@@ -561,6 +567,7 @@ namespace VelraNia.Mobile.Tests
             }
 
             Assert.Equal(1, BreaksOnServer(Luis));
+            _app.Do(() => _app.Dialog.PerformButtonClick((int)DialogButtonType.Positive));
         }
 
         [Fact]
@@ -589,6 +596,8 @@ namespace VelraNia.Mobile.Tests
 
             Assert.Equal(3, _app.Find<RecyclerView>("crewClockRecView").GetAdapter().ItemCount);
             Assert.DoesNotContain(Android.Runtime.AndroidHost.Dialogs.OfType<Android.App.AlertDialog>(), d => d.Message == LocalizedStrings.ClockingOut);
+            _app.WaitUntil(() => _app.Dialog?.Message == LocalizedStrings.ClockedOut);
+            _app.Do(() => _app.Dialog.PerformButtonClick((int)DialogButtonType.Positive));
         }
 
         [Fact]
@@ -729,10 +738,12 @@ namespace VelraNia.Mobile.Tests
         private void TapText(string text)
             => _app.Do(() => _app.CurrentActivity.Window.DecorView.Descendants().OfType<Android.Widget.TextView>().First(v => v.IsShown && v.Text == text).PerformClick());
 
-        /// <summary>Searches the jobs and customers from the time clock and opens the found row.</summary>
+        /// <summary>Searches the jobs and customers from the time clock (its All tab) and opens the found row.</summary>
         private void OpenSearchResult(string query, int row)
         {
             _app.Menu("toolbar_timeclock_search");
+            _app.Do(() => _app.Find<TabLayout>("job_customer_container_tabs").GetTabAt(0).Select()); // it opens on the tab chosen last
+            _app.WaitUntil(() => _app.Find<Android.Widget.SearchView>("search_view") != null);
             _app.Do(() => _app.Find<Android.Widget.SearchView>("search_view").SetQuery(query, false));
             _app.Row("recycler_view", row);
             _app.Wait();
@@ -799,6 +810,7 @@ namespace VelraNia.Mobile.Tests
         {
             _app.SignIn();
             _app.Menu("opt_timeclock");
+            ClockInIfNotClockedIn();
             _app.Tap("timeclock_clockout_button");
             _app.Tap("timeclock_expand_clock_button");
             _app.Tap("surveyFirstTimeContinueButton");
@@ -836,11 +848,13 @@ namespace VelraNia.Mobile.Tests
             var first = ClockedIn().LocalId;
             _app.Tap("timeclock_switch_button");
             _app.Row("jobPicker_recyclerView", 1);
-            _app.Row("recycler_view", 4);
-            _app.WaitUntil(() => ClockedIn()?.LocalId != first && _app.Find<TextView>("timeclock_clockin_task_text")?.Text == ClockedIn().TaskName);
+            _app.WaitUntil(() => _app.Find<RecyclerView>("recycler_view")?.Descendants().OfType<TextView>().Any(t => t.Text == "Sheathing") == true);
+            var tasks = _app.Find<RecyclerView>("recycler_view");
+            _app.Row("recycler_view", tasks.GetChildAdapterPosition(Enumerable.Range(0, tasks.ChildCount).Select(tasks.GetChildAt).First(row => row.Descendants().OfType<TextView>().Any(t => t.Text == "Sheathing"))));
+            _app.WaitUntil(() => ClockedIn()?.LocalId != first && _app.Find<TextView>("timeclock_clockin_task_text")?.Text == "Sheathing");
 
-            Assert.Equal(("Alder Street duplex", ClockedIn().TaskName), (_app.Text("jobcell_job_name"), _app.Text("timeclock_clockin_task_text")));
-            Assert.NotEqual("Framing", ClockedIn().TaskName);
+            Assert.Equal(("Alder Street duplex", "Sheathing"), (_app.Text("jobcell_job_name"), _app.Text("timeclock_clockin_task_text")));
+            Assert.Equal("Sheathing", ClockedIn().TaskName);
         }
     }
 }
