@@ -377,22 +377,7 @@ namespace Android.Runtime
 			var type = intent.ComponentType;
 			if (type == null)
 				return null;
-			Post(() =>
-			{
-				Service service;
-				bool created = false;
-				lock (_services)
-				{
-					if (!_services.TryGetValue(type, out service))
-					{
-						_services[type] = service = (Service)Activator.CreateInstance(type, true);
-						created = true;
-					}
-				}
-				if (created)
-					service.OnCreate();
-				service.OnStartCommand(intent, 0, ++_startId);
-			});
+			Post(() => RunningService(type).OnStartCommand(intent, 0, ++_startId));
 			return intent.Component;
 		}
 
@@ -401,23 +386,22 @@ namespace Android.Runtime
 			var type = intent.ComponentType;
 			if (type == null)
 				return false;
-			Post(() =>
-			{
-				Service service;
-				bool created = false;
-				lock (_services)
-				{
-					if (!_services.TryGetValue(type, out service))
-					{
-						_services[type] = service = (Service)Activator.CreateInstance(type, true);
-						created = true;
-					}
-				}
-				if (created)
-					service.OnCreate();
-				connection.OnServiceConnected(intent.Component, service.OnBind(intent));
-			});
+			Post(() => connection.OnServiceConnected(intent.Component, RunningService(type).OnBind(intent)));
 			return true;
+		}
+
+		/// <summary>The service of that class, created (with OnCreate) if it is not running; called on the main thread.</summary>
+		private static Service RunningService(Type type)
+		{
+			Service service;
+			lock (_services)
+			{
+				if (_services.TryGetValue(type, out service))
+					return service;
+				_services[type] = service = (Service)Activator.CreateInstance(type, true);
+			}
+			service.OnCreate();
+			return service;
 		}
 
 		public static bool StopService(Intent intent)
