@@ -9,7 +9,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Android.App;
 using Android.Content;
@@ -218,8 +217,7 @@ namespace VelraNia.Stubs.Device
 		}
 
 		/// <summary>Whether the intent filter of the manifest takes a VIEW of the address, as Android matches it: the action, then
-		/// the scheme, the host (a leading "*" matches any start) and port, and the path (path, pathPrefix or pathPattern) of
-		/// its data elements.</summary>
+		/// the scheme, host and port, and the path (path or pathPrefix) of its data elements.</summary>
 		private static bool Opens(XElement filter, Android.Net.Uri address)
 		{
 			string Value(XElement element, string name) => (string)element.Attribute(AndroidNs + name);
@@ -229,21 +227,11 @@ namespace VelraNia.Stubs.Device
 			var hosts = data.Where(d => Value(d, "host") != null).ToList();
 			if (hosts.Count == 0)
 				return true;
-			bool HostMatches(string host) => host.StartsWith("*") ? address.Host?.EndsWith(host.Substring(1)) == true : address.Host == host;
-			if (!hosts.Any(d => HostMatches(Value(d, "host")) && (Value(d, "port") == null || int.Parse(Value(d, "port")) == address.Port)))
+			if (!hosts.Any(d => Value(d, "host") == address.Host && (Value(d, "port") == null || int.Parse(Value(d, "port")) == address.Port)))
 				return false;
 			var path = address.Path ?? string.Empty;
-			var paths = data.SelectMany(d => new[] { ("path", Value(d, "path")), ("pathPrefix", Value(d, "pathPrefix")), ("pathPattern", Value(d, "pathPattern")) }).Where(p => p.Item2 != null).ToList();
-			return paths.Count == 0 || paths.Any(p => p.Item1 == "path" ? path == p.Item2 : p.Item1 == "pathPrefix" ? path.StartsWith(p.Item2) : Regex.IsMatch(path, "^" + GlobToRegex(p.Item2) + "$", RegexOptions.Singleline));
-		}
-
-		/// <summary>Android's simple glob: "." is any character, "*" repeats the one before it (".*" is anything), "\" quotes.</summary>
-		private static string GlobToRegex(string pattern)
-		{
-			var regex = new System.Text.StringBuilder();
-			for (var i = 0; i < pattern.Length; i++)
-				regex.Append(pattern[i] == '\\' && i + 1 < pattern.Length ? Regex.Escape(pattern[++i].ToString()) : pattern[i] == '.' || pattern[i] == '*' ? pattern[i].ToString() : Regex.Escape(pattern[i].ToString()));
-			return regex.ToString();
+			var paths = data.SelectMany(d => new[] { ("path", Value(d, "path")), ("pathPrefix", Value(d, "pathPrefix")) }).Where(p => p.Item2 != null).ToList();
+			return paths.Count == 0 || paths.Any(p => p.Item1 == "path" ? path == p.Item2 : path.StartsWith(p.Item2));
 		}
 
 		private static IEnumerable<View> AllViews()

@@ -44,7 +44,7 @@ namespace Android.Net
 		{
 			get
 			{
-				var host = Authority?.Substring(Authority.IndexOf('@') + 1);
+				var host = HostAndPort;
 				var colon = host?.LastIndexOf(':') ?? -1;
 				return colon < 0 ? host : host.Substring(0, colon);
 			}
@@ -55,11 +55,13 @@ namespace Android.Net
 		{
 			get
 			{
-				var host = Authority?.Substring(Authority.IndexOf('@') + 1);
+				var host = HostAndPort;
 				var colon = host?.LastIndexOf(':') ?? -1;
 				return colon >= 0 && int.TryParse(host.Substring(colon + 1), out var port) ? port : -1;
 			}
 		}
+
+		private string HostAndPort => Authority?.Substring(Authority.IndexOf('@') + 1);
 
 		public string Path => EncodedPath == null ? null : System.Uri.UnescapeDataString(EncodedPath);
 
@@ -83,27 +85,6 @@ namespace Android.Net
 		/// <summary>The decoded segments of the path (an encoded "/" stays inside its segment).</summary>
 		public IList<string> PathSegments => (EncodedPath ?? string.Empty).Split('/').Where(s => s.Length > 0).Select(System.Uri.UnescapeDataString).ToList();
 		public string LastPathSegment => PathSegments.LastOrDefault();
-
-		public string Query => EncodedQuery == null ? null : System.Uri.UnescapeDataString(EncodedQuery);
-
-		private string EncodedQuery
-		{
-			get
-			{
-				var start = _text.IndexOf('?');
-				var end = start < 0 ? -1 : _text.IndexOf('#', start);
-				return start < 0 ? null : end < 0 ? _text.Substring(start + 1) : _text.Substring(start + 1, end - start - 1);
-			}
-		}
-
-		/// <summary>The decoded value of the first query parameter with that name ('+' is a space), or null.</summary>
-		public string GetQueryParameter(string key)
-		{
-			var pair = EncodedQuery?.Split('&').Select(p => p.Split('=', 2)).FirstOrDefault(p => Decode(p[0]) == key);
-			return pair == null ? null : pair.Length > 1 ? Decode(pair[1]) : string.Empty;
-		}
-
-		private static string Decode(string text) => System.Uri.UnescapeDataString(text.Replace('+', ' '));
 
 		public static Uri Parse(string uriString) => new Uri(uriString);
 		public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
