@@ -848,9 +848,8 @@ namespace VelraNia.Mobile.Tests
             var first = ClockedIn().LocalId;
             _app.Tap("timeclock_switch_button");
             _app.Row("jobPicker_recyclerView", 1);
-            _app.WaitUntil(() => _app.Find<RecyclerView>("recycler_view")?.Descendants().OfType<TextView>().Any(t => t.Text == "Sheathing") == true);
-            var tasks = _app.Find<RecyclerView>("recycler_view");
-            _app.Row("recycler_view", tasks.GetChildAdapterPosition(Enumerable.Range(0, tasks.ChildCount).Select(tasks.GetChildAt).First(row => row.Descendants().OfType<TextView>().Any(t => t.Text == "Sheathing"))));
+            _app.WaitUntil(() => _app.Find<RecyclerView>("recycler_view") is RecyclerView tasks && RowOf(tasks, "Sheathing") >= 0);
+            _app.Row("recycler_view", RowOf(_app.Find<RecyclerView>("recycler_view"), "Sheathing"));
             _app.WaitUntil(() => ClockedIn()?.LocalId != first && _app.Find<TextView>("timeclock_clockin_task_text")?.Text == "Sheathing");
 
             Assert.Equal(("Alder Street duplex", "Sheathing"), (_app.Text("jobcell_job_name"), _app.Text("timeclock_clockin_task_text")));
