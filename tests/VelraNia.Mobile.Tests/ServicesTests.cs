@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using VelraNia.Mobile.Core;
@@ -8,9 +9,11 @@ using VelraNia.Mobile.Core.Employees;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Interfaces;
 using VelraNia.Mobile.Models;
+using VelraNia.Mobile.Services.AppSettings;
 using VelraNia.Mobile.Services.Authentication;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.Services.Jobs;
+using VelraNia.Mobile.UI.Helpers;
 using Xunit;
 
 namespace VelraNia.Mobile.Tests
@@ -99,6 +102,30 @@ namespace VelraNia.Mobile.Tests
             Assert.True(saved);
             Assert.False(stored.IsSynced);
             Assert.Equal(stored.Id, service.GetCustomerByLocalId(stored.Id).Id);
+        }
+
+        [Fact]
+        public void TheDeviceLanguageIsChosenUntilAnotherIsAndThenSpeaksTheDeviceCulture()
+        {
+            var culture = (CultureInfo.CurrentCulture, CultureInfo.CurrentUICulture, CultureInfo.DefaultThreadCurrentCulture, CultureInfo.DefaultThreadCurrentUICulture);
+            var settings = new SettingsService(new MemoryKeyValueStore()) { DeviceCultureInfo = "de-DE" };
+            var languages = new CultureHelper(settings);
+            try
+            {
+                settings.SetCultureInfo("de-DE", false);
+                Assert.Equal(string.Empty, languages.GetLanguages().Single(l => l.IsActive).Name);
+
+                settings.SetCultureInfo("en", true);
+                Assert.Equal("en", languages.GetLanguages().Single(l => l.IsActive).Name);
+
+                settings.SetCultureInfo(string.Empty, true);
+                Assert.Equal(string.Empty, languages.GetLanguages().Single(l => l.IsActive).Name);
+                Assert.Equal("de-DE", CultureInfo.CurrentCulture.Name);
+            }
+            finally
+            {
+                (CultureInfo.CurrentCulture, CultureInfo.CurrentUICulture, CultureInfo.DefaultThreadCurrentCulture, CultureInfo.DefaultThreadCurrentUICulture) = culture;
+            }
         }
     }
 }

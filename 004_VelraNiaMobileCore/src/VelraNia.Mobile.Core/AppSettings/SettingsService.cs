@@ -21,7 +21,7 @@ namespace VelraNia.Mobile.Services.AppSettings
 
         public ListSortingSetting SortingSetting => GetSetting(ListSortingSetting.KeyName, ListSortingSetting.CreateDefault());
 
-        public string SavedCultureInfo => _keyValueStore.GetString(SavedCultureInfoKey) ?? DeviceCultureInfo;
+        public string SavedCultureInfo => _keyValueStore.GetString(SavedCultureInfoKey);
 
         public string DeviceCultureInfo { get; set; }
 
@@ -38,7 +38,8 @@ namespace VelraNia.Mobile.Services.AppSettings
         }
 
         /// <summary>
-        /// Uses the given culture, or the one the user saved before when this one is not to be saved.
+        /// Uses the given culture, or the one the user saved before when this one is not to be saved; where none is
+        /// saved, or the device settings are (an empty name), the device's culture.
         /// </summary>
         public void SetCultureInfo(string cultureName, bool save)
         {
@@ -47,7 +48,8 @@ namespace VelraNia.Mobile.Services.AppSettings
                 _keyValueStore.Set(SavedCultureInfoKey, cultureName);
             }
 
-            var culture = CultureInfo.GetCultureInfo(_keyValueStore.GetString(SavedCultureInfoKey) ?? cultureName);
+            var savedCultureInfo = SavedCultureInfo;
+            var culture = CultureInfo.GetCultureInfo(string.IsNullOrEmpty(savedCultureInfo) ? DeviceCultureInfo ?? cultureName : savedCultureInfo);
             CultureInfo.DefaultThreadCurrentCulture = culture;
             CultureInfo.DefaultThreadCurrentUICulture = culture;
             CultureInfo.CurrentCulture = culture;
