@@ -270,6 +270,19 @@ namespace VelraNia.Mobile.Tests
             Assert.Contains(JArray.Parse(_app.GetFromServer("clockevents/get")), c => (string)c["Notes"] == "Left early for the inspection");
         }
 
+        [Fact]
+        public void ACrewMemberWhoMayNotEditTimeIsNotLetAddTime()
+        {
+            _app.SignIn();
+            _app.Menu("opt_timeSheets");
+            _app.WaitUntil(() => _app.Find<View>("fabAddBtn") != null);
+            _app.Tap("fabAddBtn");
+
+            Assert.IsType<MainActivity>(_app.CurrentActivity);
+            Assert.Equal(LocalizedStrings.YoureNotPermittedToPerformThisAction, _app.Dialog?.Message);
+            _app.Do(() => _app.Dialog.PerformButtonClick((int)DialogButtonType.Positive));
+        }
+
         private string WeekShown()
         {
             _app.WaitUntil(() => _app.Find<TextView>("selectedWeek")?.Text is string week && week != LocalizedStrings.LoadingDotDotDot);

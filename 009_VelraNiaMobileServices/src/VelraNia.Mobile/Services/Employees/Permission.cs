@@ -21,6 +21,6 @@ namespace VelraNia.Mobile.Services.Employees
 
     public static class Feature
     {
-        public const int Timesheets = CSPermittedActionType.ViewTime;
+        public const int Timesheets = CSPermittedActionType.EditTime;
     }
 }
