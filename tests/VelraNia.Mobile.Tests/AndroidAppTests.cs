@@ -409,6 +409,25 @@ namespace VelraNia.Mobile.Tests
             Assert.Equal(requested, _app.Text("requestedHoursValue"));
         }
 
+        [Fact]
+        public void TheTimeOffListShowsTheStatusItsHeadingNamesWhenComingBackFromANewRequest()
+        {
+            _app.SignIn();
+            _app.Menu("opt_timeoffs");
+            _app.WaitUntil(() => _app.Find<View>("requestTypeValue") != null);
+            _app.Tap("requestTypeValue");
+            _app.Do(() => _app.Dialog.PerformItemClick(1)); // Approved: the sample's "Family visit"
+            _app.Menu("timeoff_request");
+            _app.Tap("rbFullDays");
+            _app.Tap("btn_action");
+            _app.Tap("btn_action");
+            _app.Tap("btn_action");
+            _app.WaitUntil(() => _app.Find<View>("policyConDate") != null);
+
+            Assert.Equal(LocalizedStrings.PendingRequests, _app.Text("requestTypeValue"));
+            Assert.DoesNotContain("Family visit", Texts("policyConDescription"));
+        }
+
         private void OpenJobsTabOfTheSearch()
         {
             _app.Menu("toolbar_timeclock_search");

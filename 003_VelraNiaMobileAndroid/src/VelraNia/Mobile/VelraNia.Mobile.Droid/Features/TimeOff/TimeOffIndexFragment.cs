@@ -90,7 +90,6 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
                     {
                         dialog.Dismiss();
                         _policyIndex = e.Which;
-                        _requestStatus = CSTimeOffRequestStatus.Pending;
                         Activity.InvalidateOptionsMenu();
                         ShowPolicy();
                     })
@@ -128,6 +127,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
             try
             {
                 var policy = _policies[_policyIndex];
+                _requestStatus = CSTimeOffRequestStatus.Pending;
                 var requests = await GetRequests(policy);
 
                 _requestTypeSubscription?.Dispose();
