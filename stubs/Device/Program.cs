@@ -33,7 +33,10 @@ namespace VelraNia.Stubs.Device
   type <id> <text>        put text into the field with that id
   menu <id>               choose a menu item (popup menu, navigation drawer or options menu)
   row <list id> <n>       tap row n (from 0) of a list, or choose item n of a drop-down
+  row #<k> <n>            tap row n of the list without an id that the screen prints as #k
   dialog <button|n|hh:mm> press a dialog button (positive, negative, neutral), choose item n, or set a time picker
+  dialog <yyyy-mm-dd>     set the date picker shown
+  number <id> <value>     set the number picker with that id to a value it shows
   back                    press the back button
   up                      press the toolbar's up button
   search <id> <text>      type into a search box (a view, or the search of an options-menu item)
@@ -133,7 +136,9 @@ namespace VelraNia.Stubs.Device
 					break;
 				case "row":
 					var rowParts = parts[2].Split(' ');
-					var list = FindView<View>(parts[1]);
+					var list = parts[1].StartsWith('#')
+						? UnnamedLists().ElementAtOrDefault(int.Parse(parts[1].Substring(1))) ?? throw new InvalidOperationException($"No list {parts[1]} on the screen.")
+						: FindView<View>(parts[1]);
 					var position = int.Parse(rowParts[0]);
 					if (list is RecyclerView recycler)
 						recycler.PerformRowClick(position);
@@ -144,10 +149,19 @@ namespace VelraNia.Stubs.Device
 					var dialog = AndroidHost.Dialogs.LastOrDefault() as AlertDialog ?? throw new InvalidOperationException("No dialog is shown.");
 					if (dialog is TimePickerDialog picker && TimeSpan.TryParse(parts[1], out var time))
 						picker.PickTime(time.Hours, time.Minutes);
+					else if (dialog is DatePickerDialog datePicker && DateTime.TryParseExact(parts[1], "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
+						datePicker.PickDate(date.Year, date.Month - 1, date.Day);
 					else if (int.TryParse(parts[1], out var item))
 						dialog.PerformItemClick(item);
 					else
 						dialog.PerformButtonClick((int)Enum.Parse<DialogButtonType>(parts[1], true));
+					break;
+				case "number":
+					var numberPicker = FindView<NumberPicker>(parts[1]);
+					var shown = numberPicker.DisplayedValues == null ? int.Parse(parts[2]) - numberPicker.MinValue : Array.IndexOf(numberPicker.DisplayedValues, parts[2]);
+					if (shown < 0 || shown > numberPicker.MaxValue - numberPicker.MinValue)
+						throw new InvalidOperationException($"The number picker {parts[1]} shows no {parts[2]}.");
+					numberPicker.SetValueByUser(numberPicker.MinValue + shown);
 					break;
 				case "back":
 					AndroidHost.PressBack();
@@ -242,6 +256,9 @@ namespace VelraNia.Stubs.Device
 			return roots.SelectMany(r => r.Descendants()).Where(v => v.IsShown);
 		}
 
+		/// <summary>The lists on the screen that have no id, in the order of their place on it.</summary>
+		private static List<RecyclerView> UnnamedLists() => AllViews().OfType<RecyclerView>().Where(v => v.Id <= 0).ToList();
+
 		private static T FindView<T>(string idName) where T : View
 		{
 			var id = ResourceTable.GetId("id", idName);
@@ -310,7 +327,7 @@ namespace VelraNia.Stubs.Device
 		{
 			foreach (var view in root.Descendants().Where(v => v.IsShown))
 			{
-				var id = view.Id > 0 ? ResourceTable.GetName(view.Id) : null;
+				var id = view.Id > 0 ? ResourceTable.GetName(view.Id) : view is RecyclerView unnamed ? $"#{UnnamedLists().IndexOf(unnamed)}" : null;
 				var text = (view as TextView)?.Text;
 				if (view is NavigationView navigation)
 				{
@@ -325,7 +342,8 @@ namespace VelraNia.Stubs.Device
 				}
 				if (id == null && string.IsNullOrEmpty(text))
 					continue;
-				var state = view is CompoundButton check ? (check.Checked ? " [x]" : " [ ]") : string.Empty;
+				var state = view is CompoundButton check ? (check.Checked ? " [x]" : " [ ]")
+					: view is NumberPicker number ? $" [{number.DisplayedValues?.ElementAtOrDefault(number.Value - number.MinValue) ?? number.Value.ToString()}]" : string.Empty;
 				var rows = view is RecyclerView list ? $" ({list.GetAdapter()?.ItemCount ?? 0} rows)" : string.Empty;
 				Console.WriteLine($"{view.GetType().Name} {id}{state}{rows}" + (string.IsNullOrEmpty(text) ? string.Empty : $" \"{text}\""));
 			}
