@@ -90,8 +90,10 @@ namespace VelraNia.Stubs.Server
 			}
 		}
 
-		// A posted ScheduleEventPostModel becomes one ScheduleModel per employee, repeated every Recurrence.Days days
-		// (Cycle times, or until Recurrence.EndsOn) when DoesRepeat. An update changes the one shift, or when it still
+		// A posted ScheduleEventPostModel becomes one ScheduleModel per employee on its first day and, when DoesRepeat, on
+		// each day of its Recurrence up to EndsOn: Cycle (RepeatCycle) 1 every day, 4 the same day of each month, 64 the
+		// Days (flags, 1 Sunday to 64 Saturday) of every other week (from Sunday), else (weekly, weekdays) the Days of each
+		// week. An update changes the one shift, or when it still
 		// repeats the shifts of its series (from this one on when UpdateFutureOnly).
 		private List<JsonObject> SaveSchedule(JsonObject posted, bool update, bool futureOnly)
 		{
@@ -119,18 +121,25 @@ namespace VelraNia.Stubs.Server
 				return affected;
 			}
 			var recurrence = posted["Recurrence"] as JsonObject;
-			var repeat = Json.Bool(posted["DoesRepeat"]) && recurrence != null && (Json.Int(recurrence["Days"]) ?? 0) > 0;
-			var every = repeat ? Json.Int(recurrence["Days"]).Value : 0;
-			var endsOn = repeat ? Json.Date(recurrence["EndsOn"]) ?? DateTime.MaxValue : DateTime.MinValue;
-			var cycles = repeat ? Math.Min(Json.Int(recurrence["Cycle"]) is int c && c > 0 ? c : 52, 366) : 1;
+			var repeat = Json.Bool(posted["DoesRepeat"]) && recurrence != null;
+			var cycle = repeat ? Json.Int(recurrence["Cycle"]) : null;
+			var days = repeat && Json.Int(recurrence["Days"]) is int flags && flags > 0 ? flags : 1 << (int)start.DayOfWeek;
+			var endsOn = repeat ? Json.Date(recurrence["EndsOn"]) ?? start : start;
+			DateTime WeekOf(DateTime day) => day.Date.AddDays(-(int)day.DayOfWeek);
+			bool Repeats(DateTime day) => cycle switch
+			{
+				1 => true,
+				4 => day.Day == start.Day,
+				64 => (days & 1 << (int)day.DayOfWeek) != 0 && (WeekOf(day) - WeekOf(start)).Days / 7 % 2 == 0,
+				_ => (days & 1 << (int)day.DayOfWeek) != 0,
+			};
+			var shiftStarts = Enumerable.Range(0, Math.Max(0, (endsOn.Date - start.Date).Days) + 1).Select(i => start.AddDays(i)).Where(s => s == start || Repeats(s)).ToList();
 			int? seriesId = repeat ? _store.NextId("ScheduleEvents", "ScheduleEventRecurrenceId") : null;
 			var created = new List<JsonObject>();
 			foreach (var employeeId in employees)
 			{
-				for (var i = 0; i < cycles; i++)
+				foreach (var s in shiftStarts)
 				{
-					var s = start.AddDays(i * every);
-					if (i > 0 && s.Date > endsOn.Date) break;
 					var schedule = new JsonObject
 					{
 						["ScheduleEventRecurrenceId"] = seriesId,

@@ -334,8 +334,8 @@ namespace VelraNia.Mobile.Tests
             => JObject.Parse(_app.GetFromServer($"schedule/employee/1?WeekIndex={weekIndex}"))["Schedules"].Select(s => (string)s["Start"]).ToList();
 
         // The app's schedule service makes the admin a weekly series on the first two days of the week that many weeks
-        // ahead (the server stand-in repeats it every Recurrence.Days = 1 day, Cycle = 2 times); the schedule shows that
-        // week and the second shift's details.
+        // ahead (the sample company's week starts on Monday), ending with that week; the schedule shows that week and the
+        // second shift's details.
         private void OpenTheSecondShiftOfANewSeries(int weekIndex)
         {
             var weekStart = (DateTime)JObject.Parse(_app.GetFromServer($"schedule/employee/1?WeekIndex={weekIndex}"))["WeekStart"];
@@ -343,7 +343,7 @@ namespace VelraNia.Mobile.Tests
             {
                 SelectedEmployeeIds = new[] { 1 }, SelectedJobId = 101, StartDate = weekStart.Date, EndDate = weekStart.Date,
                 StartTime = TimeSpan.FromHours(8), EndTime = TimeSpan.FromHours(12),
-                DoesRepeat = true, Cycle = RepeatCycle.Weekly, RepeatDays = RepeatDaysFlags.Sunday, RepeatEndsOn = weekStart.Date.AddDays(6)
+                DoesRepeat = true, Cycle = RepeatCycle.Weekly, RepeatDays = RepeatDaysFlags.Monday | RepeatDaysFlags.Tuesday, RepeatEndsOn = weekStart.Date.AddDays(6)
             }).Result;
             Assert.Equal(2, created.Data.Count());
             _app.Menu("opt_timeSheets");
