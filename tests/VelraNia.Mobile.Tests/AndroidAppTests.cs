@@ -270,6 +270,19 @@ namespace VelraNia.Mobile.Tests
             Assert.Contains(JArray.Parse(_app.GetFromServer("clockevents/get")), c => (string)c["Notes"] == "Left early for the inspection");
         }
 
+        [Fact]
+        public void ACrewMemberWhoMayNotEditTimeIsNotLetAddTime()
+        {
+            _app.SignIn();
+            _app.Menu("opt_timeSheets");
+            _app.WaitUntil(() => _app.Find<View>("fabAddBtn") != null);
+            _app.Tap("fabAddBtn");
+
+            Assert.IsType<MainActivity>(_app.CurrentActivity);
+            Assert.Equal(LocalizedStrings.YoureNotPermittedToPerformThisAction, _app.Dialog?.Message);
+            _app.Do(() => _app.Dialog.PerformButtonClick((int)DialogButtonType.Positive));
+        }
+
         private string WeekShown()
         {
             _app.WaitUntil(() => _app.Find<TextView>("selectedWeek")?.Text is string week && week != LocalizedStrings.LoadingDotDotDot);
@@ -321,8 +334,8 @@ namespace VelraNia.Mobile.Tests
             => JObject.Parse(_app.GetFromServer($"schedule/employee/1?WeekIndex={weekIndex}"))["Schedules"].Select(s => (string)s["Start"]).ToList();
 
         // The app's schedule service makes the admin a weekly series on the first two days of the week that many weeks
-        // ahead (the server stand-in repeats it every Recurrence.Days = 1 day, Cycle = 2 times); the schedule shows that
-        // week and the second shift's details.
+        // ahead (the sample company's week starts on Monday), ending with that week; the schedule shows that week and the
+        // second shift's details.
         private void OpenTheSecondShiftOfANewSeries(int weekIndex)
         {
             var weekStart = (DateTime)JObject.Parse(_app.GetFromServer($"schedule/employee/1?WeekIndex={weekIndex}"))["WeekStart"];
@@ -330,7 +343,7 @@ namespace VelraNia.Mobile.Tests
             {
                 SelectedEmployeeIds = new[] { 1 }, SelectedJobId = 101, StartDate = weekStart.Date, EndDate = weekStart.Date,
                 StartTime = TimeSpan.FromHours(8), EndTime = TimeSpan.FromHours(12),
-                DoesRepeat = true, Cycle = RepeatCycle.Weekly, RepeatDays = RepeatDaysFlags.Sunday, RepeatEndsOn = weekStart.Date.AddDays(6)
+                DoesRepeat = true, Cycle = RepeatCycle.Weekly, RepeatDays = RepeatDaysFlags.Monday | RepeatDaysFlags.Tuesday, RepeatEndsOn = weekStart.Date.AddDays(6)
             }).Result;
             Assert.Equal(2, created.Data.Count());
             _app.Menu("opt_timeSheets");
@@ -394,6 +407,25 @@ namespace VelraNia.Mobile.Tests
 
             Assert.NotEqual(requested, withTheRequest);
             Assert.Equal(requested, _app.Text("requestedHoursValue"));
+        }
+
+        [Fact]
+        public void TheTimeOffListShowsTheStatusItsHeadingNamesWhenComingBackFromANewRequest()
+        {
+            _app.SignIn();
+            _app.Menu("opt_timeoffs");
+            _app.WaitUntil(() => _app.Find<View>("requestTypeValue") != null);
+            _app.Tap("requestTypeValue");
+            _app.Do(() => _app.Dialog.PerformItemClick(1)); // Approved: the sample's "Family visit"
+            _app.Menu("timeoff_request");
+            _app.Tap("rbFullDays");
+            _app.Tap("btn_action");
+            _app.Tap("btn_action");
+            _app.Tap("btn_action");
+            _app.WaitUntil(() => _app.Find<View>("policyConDate") != null);
+
+            Assert.Equal(LocalizedStrings.PendingRequests, _app.Text("requestTypeValue"));
+            Assert.DoesNotContain("Family visit", Texts("policyConDescription"));
         }
 
         private void OpenJobsTabOfTheSearch()
