@@ -658,6 +658,19 @@ namespace VelraNia.Mobile.Tests
         }
 
         [Fact]
+        public void AFollowedJobOpensWithUnfollowAndTappingItUnfollows()
+        {
+            string FollowItem() => _app.CurrentActivity.Menu.FindItem(Resource.Id.menu_job_details_follow).TitleFormatted.ToString();
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            OpenSearchResult("Alder", 1);
+
+            Assert.Equal(LocalizedStrings.Unfollow, FollowItem());
+            _app.Menu("menu_job_details_follow");
+            Assert.Equal(LocalizedStrings.Follow, FollowItem());
+            BackToTimeClock();
+        }
+
+        [Fact]
         public void AJobsCommentsAreListedAndOneIsEditedThenDeletedFromItsMenu()
         {
             _app.SignIn("dana.admin@example.com", "Harbor-admin-1");

@@ -91,7 +91,21 @@ namespace AndroidX.Fragment.App
 		public View View { get; internal set; }
 		public string Tag { get; internal set; }
 		public int Id => ContainerId;
-		public bool HasOptionsMenu { get; set; }
+		private bool _hasOptionsMenu;
+
+		/// <summary>Setting it on a fragment added and shown invalidates the activity's options menu.</summary>
+		public bool HasOptionsMenu
+		{
+			get => _hasOptionsMenu;
+			set
+			{
+				if (_hasOptionsMenu == value)
+					return;
+				_hasOptionsMenu = value;
+				if (IsAdded && !IsHidden)
+					Activity?.InvalidateOptionsMenu();
+			}
+		}
 		public bool RetainInstance { get; set; }
 		public bool IsAdded => Manager != null && State > 0;
 		public bool IsHidden { get; internal set; }
@@ -313,6 +327,7 @@ namespace AndroidX.Fragment.App
 		private readonly List<FragmentTransaction> _pending = new List<FragmentTransaction>();
 		private readonly List<IOnBackStackChangedListener> _listeners = new List<IOnBackStackChangedListener>();
 		private int _nextId;
+		private bool _needMenuInvalidate;
 
 		internal FragmentManager(FragmentActivity activity) { _activity = activity; }
 		internal FragmentManager(Fragment parent) { ParentFragment = parent; }
@@ -507,9 +522,14 @@ namespace AndroidX.Fragment.App
 				foreach (var listener in _listeners.ToList())
 					listener.OnBackStackChanged();
 			var activity = HostActivity;
-			if (activity != null)
+			if (_needMenuInvalidate && activity != null)
 				AndroidHost.BuildOptionsMenu(activity);
+			_needMenuInvalidate = false;
 		}
+
+		/// <summary>Whether the fragment or one of its children has an options menu: adding, showing, hiding or removing it
+		/// rebuilds the activity's menu.</summary>
+		private static bool HasMenu(Fragment fragment) => fragment.HasOptionsMenu || fragment.ChildrenOrNull?._added.Any(HasMenu) == true;
 
 		private void AddFragment(Fragment fragment, int containerId, string tag)
 		{
@@ -521,12 +541,14 @@ namespace AndroidX.Fragment.App
 			fragment.IsRemoving = false;
 			_added.Add(fragment);
 			MoveToState(fragment, HostState);
+			_needMenuInvalidate |= HasMenu(fragment);
 		}
 
 		private void RemoveFragment(Fragment fragment, bool keepInstance)
 		{
 			if (!_added.Remove(fragment))
 				return;
+			_needMenuInvalidate |= HasMenu(fragment);
 			fragment.IsRemoving = true;
 			MoveToState(fragment, keepInstance ? Math.Min(fragment.State, Created) : 0);
 			if (!keepInstance)
@@ -538,6 +560,7 @@ namespace AndroidX.Fragment.App
 			if (fragment.IsHidden == hidden)
 				return;
 			fragment.IsHidden = hidden;
+			_needMenuInvalidate |= HasMenu(fragment);
 			if (fragment.View != null)
 				fragment.View.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
 			fragment.OnHiddenChanged(hidden);
