@@ -671,6 +671,23 @@ namespace VelraNia.Mobile.Tests
         }
 
         [Fact]
+        public void AContactAddedFromAJobsContactsTabIsPostedForTheJobsCustomerAndListedThere()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            OpenSearchResult("Alder", 1);
+            _app.Do(() => _app.Find<TabLayout>("tabsControl").Tabs.Single(t => t.Text == "CONTACTS").Select());
+            TapText("Contact");
+            _app.Type("customer_contact_edit_first_name", "Noor");
+            _app.Type("customer_contact_edit_last_name", "Haddad");
+            _app.Menu("menu_save");
+            _app.WaitUntil(() => Texts("contact_name").Contains("Noor Haddad"));
+
+            Assert.Contains("Noor Haddad", Texts("contact_name"));
+            Assert.Contains(JObject.Parse(_app.GetFromServer("customer/get/201"))["Contacts"], c => (string)c["LastName"] == "Haddad" && c["JobIds"].Values<int>().Contains(101));
+            BackToTimeClock();
+        }
+
+        [Fact]
         public void AJobsCommentsAreListedAndOneIsEditedThenDeletedFromItsMenu()
         {
             _app.SignIn("dana.admin@example.com", "Harbor-admin-1");

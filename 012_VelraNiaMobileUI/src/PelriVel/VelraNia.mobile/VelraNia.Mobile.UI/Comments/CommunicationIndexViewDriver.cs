@@ -249,6 +249,7 @@ namespace VelraNia.Mobile.UI.Comments
                 if (_communicationIndexViewModels.AssociationType == CommentAssociationType.Job)
                 {
                     var job = _jobService.GetJob(_communicationIndexViewModels.AssociationId.Value);
+                    _jobService.FillCustomer(job);
                     localCustomerId = job.LocalCustomerId ?? 0;
                     serverJobId = job.JobId;
                 }
