@@ -257,6 +257,7 @@ namespace VelraNia.Stubs.Server
 						if (stored == null) continue;
 						var contacts = c["Contacts"] as JsonArray;
 						c.Remove("Contacts");
+						c.Remove("RemoteIndividualContactId");
 						_store.Update(stored, c, "CustomerId");
 						if (contacts != null) MergeContacts(stored, contacts.OfType<JsonObject>());
 						ids.Add(stored["CustomerId"]?.DeepClone());

@@ -645,6 +645,22 @@ namespace VelraNia.Mobile.Tests
         }
 
         [Fact]
+        public void AnEditedCustomerIsHandedOutWithoutTheEditingDevicesOwnContactId()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            OpenSearchResult("Marsh", 3);
+            _app.Menu("customer_details_edit");
+            _app.Type("IndividualStreetAddress", "9 Heron Court");
+            _app.Menu("SaveMenuButton");
+            _app.WaitUntil(() => (string)JObject.Parse(_app.GetFromServer("customer/get/202"))["Street"] == "9 Heron Court");
+
+            var customer = JObject.Parse(_app.GetFromServer("customer/get/202"));
+            Assert.Equal(("9 Heron Court", 402), ((string)customer["Street"], (int)customer["IndividualContactId"]));
+            Assert.Null((int?)customer["RemoteIndividualContactId"]);
+            BackToTimeClock();
+        }
+
+        [Fact]
         public void AJobsDetailsShowItsCustomerAndContactsAndAQuoteCreatedFromItKeepsTheCustomer()
         {
             _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
