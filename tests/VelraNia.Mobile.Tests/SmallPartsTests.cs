@@ -12,6 +12,7 @@ using VelraNia.Mobile.Core;
 using VelraNia.Mobile.Geofencing;
 using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Storage;
+using VelraNia.Mobile.UI.Extensions;
 using VelraNia.Mobile.Weather;
 using Xunit;
 
@@ -220,6 +221,15 @@ namespace VelraNia.Mobile.Tests
             using var server = new LocalHttpServer(r => (404, ""));
             var result = await new WeatherService(server.BaseUrl).GetForcastAsync(1, 2);
             Assert.False(result.IsSuccess);
+        }
+    }
+
+    public class UnicodeExtensionTests
+    {
+        [Fact]
+        public void ACursorAtTheEndOfTheTextIsFoundAfterItsLastTextElement()
+        {
+            Assert.Equal(Tuple.Create(7, 7), "Sills \U0001F44D".GetSelection(8, 8));
         }
     }
 }

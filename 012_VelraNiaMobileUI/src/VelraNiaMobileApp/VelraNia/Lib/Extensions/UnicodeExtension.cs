@@ -39,12 +39,12 @@ namespace VelraNia.Mobile.UI.Extensions
                     position++;
                 }
 
-                if (enumerator.ElementIndex == startIndex)
+                if (text.Length == startIndex)
                 {
                     rStartIndex = position;
                 }
 
-                if (enumerator.ElementIndex == endIndex)
+                if (text.Length == endIndex)
                 {
                     rEndIndex = position;
                 }
