@@ -416,6 +416,7 @@ namespace VelraNia.Mobile.Tests
             Assert.Contains("Alder Street duplex", names);
             Assert.DoesNotContain("", names);
             Assert.NotNull(rows.Last().ItemView.FindViewById<Button>(ResourceTable.GetId("id", "AddJobButton")));
+            Assert.Null(_app.Find<View>("search_results_message_txt"));
             _app.Do(AndroidHost.PressBack);
         }
 
