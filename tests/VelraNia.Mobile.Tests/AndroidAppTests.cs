@@ -448,6 +448,7 @@ namespace VelraNia.Mobile.Tests
             Assert.Contains("Alder Street duplex", names);
             Assert.DoesNotContain("", names);
             Assert.NotNull(rows.Last().ItemView.FindViewById<Button>(ResourceTable.GetId("id", "AddJobButton")));
+            Assert.Null(_app.Find<View>("search_results_message_txt"));
             _app.Do(AndroidHost.PressBack);
         }
 
@@ -677,6 +678,22 @@ namespace VelraNia.Mobile.Tests
         }
 
         [Fact]
+        public void AnEditedCustomerIsHandedOutWithoutTheEditingDevicesOwnContactId()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            OpenSearchResult("Marsh", 3);
+            _app.Menu("customer_details_edit");
+            _app.Type("IndividualStreetAddress", "9 Heron Court");
+            _app.Menu("SaveMenuButton");
+            _app.WaitUntil(() => (string)JObject.Parse(_app.GetFromServer("customer/get/202"))["Street"] == "9 Heron Court");
+
+            var customer = JObject.Parse(_app.GetFromServer("customer/get/202"));
+            Assert.Equal(("9 Heron Court", 402), ((string)customer["Street"], (int)customer["IndividualContactId"]));
+            Assert.Null((int?)customer["RemoteIndividualContactId"]);
+            BackToTimeClock();
+        }
+
+        [Fact]
         public void AJobsDetailsShowItsCustomerAndContactsAndAQuoteCreatedFromItKeepsTheCustomer()
         {
             _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
@@ -686,6 +703,36 @@ namespace VelraNia.Mobile.Tests
             Assert.Contains("CONTACTS", _app.Find<Google.Android.Material.Tabs.TabLayout>("tabsControl").Tabs.Select(t => t.Text));
             _app.Menu("menu_job_details_create_quote");
             Assert.Equal("Alder Street Holdings", _app.Text("qaeCustomerNameTextView"));
+            BackToTimeClock();
+        }
+
+        [Fact]
+        public void AFollowedJobOpensWithUnfollowAndTappingItUnfollows()
+        {
+            string FollowItem() => _app.CurrentActivity.Menu.FindItem(Resource.Id.menu_job_details_follow).TitleFormatted.ToString();
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            OpenSearchResult("Alder", 1);
+
+            Assert.Equal(LocalizedStrings.Unfollow, FollowItem());
+            _app.Menu("menu_job_details_follow");
+            Assert.Equal(LocalizedStrings.Follow, FollowItem());
+            BackToTimeClock();
+        }
+
+        [Fact]
+        public void AContactAddedFromAJobsContactsTabIsPostedForTheJobsCustomerAndListedThere()
+        {
+            _app.SignIn("dana.admin@example.com", "Harbor-admin-1");
+            OpenSearchResult("Alder", 1);
+            _app.Do(() => _app.Find<TabLayout>("tabsControl").Tabs.Single(t => t.Text == "CONTACTS").Select());
+            TapText("Contact");
+            _app.Type("customer_contact_edit_first_name", "Noor");
+            _app.Type("customer_contact_edit_last_name", "Haddad");
+            _app.Menu("menu_save");
+            _app.WaitUntil(() => Texts("contact_name").Contains("Noor Haddad"));
+
+            Assert.Contains("Noor Haddad", Texts("contact_name"));
+            Assert.Contains(JObject.Parse(_app.GetFromServer("customer/get/201"))["Contacts"], c => (string)c["LastName"] == "Haddad" && c["JobIds"].Values<int>().Contains(101));
             BackToTimeClock();
         }
 
