@@ -30,6 +30,7 @@ namespace VelraNia.Stubs.Device
 		private const string Help = @"commands:
   screen                  print the current screen
   tap <id>                tap the view with that id
+  tap <text>              tap the view without an id that shows that text (a button made in code)
   type <id> <text>        put text into the field with that id
   menu <id>               choose a menu item (popup menu, navigation drawer or options menu)
   row <list id> <n>       tap row n (from 0) of a list, or choose item n of a drop-down
@@ -119,7 +120,9 @@ namespace VelraNia.Stubs.Device
 				case "screen":
 					break;
 				case "tap":
-					FindView<View>(parts[1]).PerformClick();
+					var label = string.Join(' ', parts.Skip(1));
+					var unnamed = ResourceTable.GetId("id", parts[1]) == 0 ? AllViews().OfType<TextView>().FirstOrDefault(v => v.Id <= 0 && v.Text == label && v.Enabled) : null;
+					(unnamed ?? FindView<View>(parts[1])).PerformClick();
 					break;
 				case "type":
 					FindView<TextView>(parts[1]).Text = parts.Length > 2 ? parts[2] : string.Empty;
