@@ -15,8 +15,8 @@ using Xunit;
 
 namespace VelraNia.Mobile.Tests
 {
-    // The app's container whose Web API clients call a local server: it hands out one job
-    // and stores the clock events posted to it under server ids from 900 on.
+    // The app's container whose Web API clients call a local server: it hands out one job and one clock event in
+    // progress (its break ended on the server), and stores the clock events posted to it under server ids from 900 on.
     public class ServerAppContainer : AppContainer
     {
         public ServerAppContainer() : this(new LocalHttpServer(Answer))
@@ -35,6 +35,10 @@ namespace VelraNia.Mobile.Tests
             if (request.PathAndQuery.StartsWith("/api/mobile/v2/job/syncpackage"))
             {
                 return (200, "{ \"SyncDate\": \"2026-03-02T10:00:00Z\", \"Inserts\": [ { \"JobId\": 77, \"Name\": \"Barn\", \"JobNumber\": \"J-77\", \"IsActive\": true } ], \"Updates\": [], \"Deletes\": [] }");
+            }
+            if (request.PathAndQuery.StartsWith("/api/mobile/v2/clockevents/get/inprogress"))
+            {
+                return (200, "[ { \"ClockEventId\": 950, \"EmployeeId\": 302, \"JobId\": 77, \"TaskId\": 5, \"Start\": \"2026-03-02T08:00:00+00:00\", \"Breaks\": [ { \"ClockEventBreakId\": 960, \"ClockEventId\": 950, \"Start\": \"2026-03-02T09:00:00Z\", \"End\": \"2026-03-02T09:15:00Z\" } ] } ]");
             }
             if (request.PathAndQuery.StartsWith("/api/mobile/v2/sync/clockevents/post/clockevents"))
             {
@@ -95,6 +99,20 @@ namespace VelraNia.Mobile.Tests
             var queue = await synchronizer.SyncQueueEvent.FirstAsync();
             Assert.Empty(queue.ClockEvents);
             Assert.Equal(SyncQueueEventType.QueueCompleted, queue.EventType);
+        }
+
+        [Fact]
+        public async Task TheBreakOfAClockEventInProgressStaysWhenTheServersCopyIsPulled()
+        {
+            var clockEvents = _app.Resolve<IDataAccess<ClockEvent>>();
+            var breakStart = new DateTime(2026, 3, 2, 9, 0, 0, DateTimeKind.Utc);
+            clockEvents.Insert(new ClockEvent { ClockEventId = 950, EmployeeId = 302, JobId = 77, TaskId = 5, Start = breakStart.AddHours(-1), IsSynced = true,
+                Breaks = new List<ClockEventBreak> { new ClockEventBreak { ClockEventBreakId = 960, Start = breakStart, IsSynced = true } } });
+
+            await Task.Run(() => _app.Resolve<ISynchronizer>().SyncClockEventsInProgress());
+
+            var stored = clockEvents.Get(x => x.ClockEventId == 950).Single();
+            Assert.Equal(breakStart.AddMinutes(15), Assert.Single(stored.Breaks).End);
         }
 
         [Fact]

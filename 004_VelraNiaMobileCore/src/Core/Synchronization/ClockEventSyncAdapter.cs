@@ -350,8 +350,10 @@ namespace VelraNia.Mobile.Core.Synchronization
                 }
                 else
                 {
-                    serverBreak.End = localBreak.End;
+                    serverBreak.End = serverBreak.End ?? localBreak.End;
                     serverBreak.IsSynced = true;
+                    serverBreak.Id = localBreak.Id;
+                    serverBreak.LocalClockEventId = localBreak.LocalClockEventId;
                     yield return serverBreak;
                 }
             }
