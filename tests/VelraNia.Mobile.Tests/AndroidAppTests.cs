@@ -85,7 +85,8 @@ namespace VelraNia.Mobile.Tests
             _app.Tap("clockin_clockinbutton");
             _app.Row("jobPicker_recyclerView", 1);
             _app.Row("recycler_view", 1);
-            _app.WaitUntil(() => ClockedIn()?.IsSynced == true);
+            // posted once its position is settled: with no fix on the device, after the 30 s the app waits for one
+            _app.WaitUntil(() => ClockedIn()?.IsSynced == true, 120);
 
             Assert.Equal("On the clock", _app.Text("timeclock_clockin_status_text"));
             Assert.Equal((101, 301), (ClockedIn().JobId, ClockedIn().TaskId));
@@ -154,7 +155,7 @@ namespace VelraNia.Mobile.Tests
             _app.Row("ktp_tasks", 1);
             _app.Type("NotesEditText", "Gate code 4410");
             _app.Tap("saveButton");
-            _app.WaitUntil(() => _app.GetFromServer($"clockevents/get/inprogress?employeeId={Luis}") != "[]");
+            _app.WaitUntil(() => _app.GetFromServer($"clockevents/get/inprogress?employeeId={Luis}") != "[]", 120);
 
             var onServer = Assert.Single(JArray.Parse(_app.GetFromServer($"clockevents/get/inprogress?employeeId={Luis}")));
             Assert.Equal((5, 101, 301), ((int)onServer["EventType"], (int)onServer["JobId"], (int)onServer["TaskId"]));

@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 using VelraNia.Mobile.Domain;
 using VelraNia.Mobile.Domains;
 using VelraNia.Mobile.Interfaces;
+using VelraNia.Mobile.Models;
 using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.Services.Jobs;
 using VelraNia.Mobile.Services.Synchronization;
@@ -99,6 +100,18 @@ namespace VelraNia.Mobile.Tests
             var queue = await synchronizer.SyncQueueEvent.FirstAsync();
             Assert.Empty(queue.ClockEvents);
             Assert.Equal(SyncQueueEventType.QueueCompleted, queue.EventType);
+        }
+
+        [Fact]
+        public async Task APendingStartPositionIsTakenFromTheDeviceBeforeTheClockEventIsPosted()
+        {
+            _app.Resolve<IDataAccess<ClockEvent>>().Insert(new ClockEvent { EmployeeId = 303, JobId = 77, TaskId = 6, Start = DateTime.UtcNow.AddMinutes(-5), IsFromThisDevice = true, StartPositionPending = true });
+
+            await Task.Run(() => _app.Resolve<ISynchronizer>().SyncClockEvents());
+
+            // location services are off on this device, which is the position's status
+            var posted = JArray.Parse(Encoding.UTF8.GetString(_app.Server.Requests.Last(r => r.Method == "POST").Body)).Single(e => (int)e["EmployeeId"] == 303);
+            Assert.Equal((int)PositionStatus.NotEnabled, (int)posted["StartPosition"]["PositionStatus"]);
         }
 
         [Fact]

@@ -391,6 +391,7 @@ namespace VelraNia.Mobile.Core.Synchronization
 
         public async Task<bool> SyncClockEvents()
         {
+            await _clockEventService.SetClockEventLocations();
             var queued = PublishSyncQueue(null);
             if (!IsReady())
             {
