@@ -520,6 +520,23 @@ namespace VelraNia.Mobile.Tests
         }
 
         [Fact]
+        public void TheAutomaticClockOutAfterTheMaximumTimeShowsItsNotification()
+        {
+            _app.SignIn();
+            ClockInIfNotClockedIn();
+            var handler = _app.Scope.Resolve<IEnumerable<Core.ApplicationHandler>>().OfType<Core.Handlers.ClockTimeoutHandler>().Single();
+            var timeClock = _app.Scope.Resolve<TimeTracking.ITimeClock>();
+            _app.WaitUntil(() => timeClock[Amy] is TimeTracking.States.ClockEventEmployeeState);
+
+            // what the handler's timer runs when the maximum time is up
+            var clockOut = typeof(Core.Handlers.ClockTimeoutHandler).GetMethod("ClockOut", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            ((System.Threading.Tasks.Task)clockOut.Invoke(handler, new object[] { timeClock[Amy] })).Wait();
+
+            Assert.Null(ClockedIn());
+            Assert.Contains(AndroidHost.Notifications.Values, n => n.Title == LocalizedStrings.ClockedOut && n.Text == "Your clock has expired. The maximum time allowed for a single clock in is 3 hours.");
+        }
+
+        [Fact]
         public void TheKioskPanelShowsTheServersForecastAtTheDevicesLocation()
         {
             _app.SignIn("yard.kiosk@example.com", "Harbor-kiosk-4");

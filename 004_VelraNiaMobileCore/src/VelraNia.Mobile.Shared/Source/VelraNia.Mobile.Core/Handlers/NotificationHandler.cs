@@ -89,7 +89,7 @@ namespace VelraNia.Mobile.Core.Handlers
             if (_employeeService.User == null) return;
             _reportingService.Event("Forced Clock Out");
 
-            if (message.Reason == ForceClockOutReason.LocationTrackingDisabledForDevice)
+            if (message.Reason == ForceClockOutReason.LocationTrackingDisabledForDevice || message.Reason == ForceClockOutReason.MaxClockInDurationReached)
             {
                 var forceClockMessage = GetForcedClockOutMessage(message);
                 if (forceClockMessage != null)
