@@ -18,6 +18,8 @@ using VelraNia.Mobile.Services.Customers;
 using VelraNia.Mobile.Services.Jobs;
 using VelraNia.Mobile.Services.Native;
 using VelraNia.Mobile.Services.Tasks;
+using VelraNia.Mobile.TimeTracking;
+using VelraNia.Mobile.TimeTracking.States;
 using VelraNia.Mobile.UI;
 using VelraNia.Mobile.UI.Customers.AddEditCustomers;
 using VelraNia.Mobile.Services;
@@ -36,6 +38,7 @@ using VelraNia.Mobile.UI.TimeTracking.JobAndTask;
 using VelraNia.Mobile.UI.TimeTracking.JobPicker;
 using VelraNia.Mobile.UI.TimeTracking.Models;
 using VelraNia.Mobile.UI.TimeTracking.TaskPicker;
+using VelraNia.Mobile.UI.TimeTracking.Timeline;
 using VelraNia.Mobile.UI.ViewModels;
 using VelraNia.Mobile.UI.Views;
 using VelraNia.Mobile.Views;
@@ -379,6 +382,35 @@ namespace VelraNia.Mobile.Tests
             await new SettingsIndexViewDriver(view).LoadSettings();
 
             Assert.Equal(new[] { LocalizedStrings.AppInfo, LocalizedStrings.UserSettings, LocalizedStrings.CompanySettings, "" }, view.Settings.Keys);
+        }
+
+        [Fact]
+        public async Task TheTimelineShowsARunningShiftAfterABreakInProgressAndTitlesATaskSwitch()
+        {
+            var job = new Job { JobId = 33, Name = "Porch", JobNumber = "J-33", IsActive = true };
+            var steps = new TaskCode { TaskId = 46, Name = "Steps", Code = "ST", IsActive = true };
+            var rails = new TaskCode { TaskId = 47, Name = "Rails", Code = "RA", IsActive = true };
+            _app.Resolve<IJobService>().SaveJob(job);
+            _app.Resolve<ITaskService>().SaveTask(steps);
+            _app.Resolve<ITaskService>().SaveTask(rails);
+            var timeClock = _app.Resolve<ITimeClock>();
+            await timeClock.ReloadAsync(ContextEventType.Login);
+            await timeClock.ClockIn(7, job, steps, ClockEvent.EventTypeMobile);
+            await timeClock.StartBreak((ClockedInState)timeClock[7]);
+            await timeClock.EndBreak((OnBreakState)timeClock[7]);
+            var (view, fake) = FakeView.Create<ITimelineView>();
+            using var container = Screen(view);
+
+            container.Resolve<ViewDriver<ITimelineView>>();
+            fake.Appear(view);
+            var shift = ((IEnumerable<TimelineJobItem>)fake.WaitFor(nameof(ITimelineView.LoadData))[0]).Single();
+            await timeClock.ClockIn(7, job, rails, ClockEvent.EventTypeMobile);
+            fake.Raise(nameof(IView.IsVisible), false);
+            fake.Raise(nameof(IView.IsVisible), true);
+            var switched = ((IEnumerable<TimelineJobItem>)fake.WaitFor(nameof(ITimelineView.LoadData), 2)[0]).Single();
+
+            Assert.Equal(LocalizedStrings.InProgress, shift.JobDurationDisplay);
+            Assert.StartsWith(LocalizedStrings.Switch, switched.Items.First().Description);
         }
 
         [Fact]

@@ -13,7 +13,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.Timeline
         EndBreak,
         Switch,
         GpsTrakGroup,
-        NewTask,
+        NewTask = Switch,
         WorkStart = ClockIn,
         End = ClockOut,
         WorkResume = EndBreak,

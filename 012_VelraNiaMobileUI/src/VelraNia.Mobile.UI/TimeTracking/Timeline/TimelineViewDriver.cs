@@ -154,7 +154,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.Timeline
 				{
 					var ceSwitches = pair.Value;
 					var dur = TimeSpan.FromTicks(ceSwitches.Sum(a => 
-						a.Duration.Ticks - a.BreaksDuration.Ticks));
+						a.End.HasValue ? a.Duration.Ticks - a.BreaksDuration.Ticks : 0));
 					retVal.Push(new TimelineJobItem(
 						GetChildDataItems(ceSwitches), 
 						ceSwitches[0].JobId, 
