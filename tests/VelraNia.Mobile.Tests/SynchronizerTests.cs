@@ -119,6 +119,7 @@ namespace VelraNia.Mobile.Tests
         {
             var clockEvents = _app.Resolve<IDataAccess<ClockEvent>>();
             var breakStart = new DateTime(2026, 3, 2, 9, 0, 0, DateTimeKind.Utc);
+            clockEvents.DeleteAll(clockEvents.Get(x => x.ClockEventId == 950).ToList());
             clockEvents.Insert(new ClockEvent { ClockEventId = 950, EmployeeId = 302, JobId = 77, TaskId = 5, Start = breakStart.AddHours(-1), IsSynced = true,
                 Breaks = new List<ClockEventBreak> { new ClockEventBreak { ClockEventBreakId = 960, Start = breakStart, IsSynced = true } } });
 
@@ -126,6 +127,21 @@ namespace VelraNia.Mobile.Tests
 
             var stored = clockEvents.Get(x => x.ClockEventId == 950).Single();
             Assert.Equal(breakStart.AddMinutes(15), Assert.Single(stored.Breaks).End);
+        }
+
+        [Fact]
+        public async Task ATaskSwitchInProgressKeepsItsPreviousClockEventWhenTheServersCopyIsPulled()
+        {
+            var clockEvents = _app.Resolve<IDataAccess<ClockEvent>>();
+            clockEvents.DeleteAll(clockEvents.Get(x => x.ClockEventId == 950).ToList());
+            clockEvents.Insert(new ClockEvent { ClockEventId = 950, EmployeeId = 302, JobId = 77, TaskId = 5, Start = new DateTime(2026, 3, 2, 8, 0, 0, DateTimeKind.Utc), IsSynced = true,
+                LocalPreviousClockEventId = 3, IsTaskSwitch = true });
+
+            await Task.Run(() => _app.Resolve<ISynchronizer>().SyncClockEventsInProgress());
+
+            var stored = clockEvents.Get(x => x.ClockEventId == 950).Single();
+            Assert.Equal(3, stored.LocalPreviousClockEventId);
+            Assert.True(stored.IsTaskSwitch);
         }
 
         [Fact]

@@ -91,6 +91,8 @@ namespace VelraNia.Mobile.Core.Synchronization
                     {
                         ce.IsFromThisDevice = local.IsFromThisDevice;
                         ce.LocalId = local.LocalId;
+                        ce.LocalPreviousClockEventId = local.LocalPreviousClockEventId;
+                        ce.IsTaskSwitch = local.IsTaskSwitch;
                         ce.Notes = local.Notes;
                         ce.End = local.End;
 
