@@ -391,8 +391,8 @@ namespace VelraNia.Mobile.Core.Synchronization
 
         public async Task<bool> SyncClockEvents()
         {
-            await _clockEventService.SetClockEventLocations();
             var queued = PublishSyncQueue(null);
+            await _clockEventService.SetClockEventLocations();
             if (!IsReady())
             {
                 return false;
