@@ -307,12 +307,12 @@ namespace Android.Runtime
 		}
 
 		/// <summary>Selects an item of the current activity's options menu, as a tap on it; false when the menu has no such
-		/// enabled item (whether a screen handled the tap is the app's business).</summary>
+		/// enabled and visible item (whether a screen handled the tap is the app's business).</summary>
 		public static bool SelectMenuItem(int itemId)
 		{
 			var activity = CurrentActivity;
 			var item = activity?.OptionsMenu?.FindItem(itemId);
-			if (item == null || !item.IsEnabled)
+			if (item == null || !item.IsEnabled || !item.IsVisible)
 				return false;
 			if (!activity.OnOptionsItemSelected(item))
 				activity.DispatchOptionsItemSelected(item);
