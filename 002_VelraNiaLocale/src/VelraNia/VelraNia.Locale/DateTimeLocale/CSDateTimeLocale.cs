@@ -192,7 +192,7 @@ namespace VelraNia.Locale.DateTimeLocale {
             var l = LocalDateTime;
             var r = to.LocalDateTime;
             if (l.Year != r.Year) {
-                return ShortMonthDay + separator + to.ShortMonthDay;
+                return LongDate + separator + to.LongDate;
             }
             if (l.Month != r.Month) {
                 return DateRangePickerSameYearLeft + separator + to.DateRangePickerSameYearRight;
