@@ -76,6 +76,11 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
                 {
                     kioskActivity.ExitKiosk();
                 }
+                else if (++_invalidAttempts >= MaxInvalidAttempts)
+                {
+                    _invalidAttempts = 0;
+                    kioskActivity.Push(KioskLockoutFragment.CreateInstance(LockoutSeconds));
+                }
 
                 return;
             }
