@@ -102,6 +102,8 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
             _pushObjectEventObs?.Dispose();
             _pushObjectEventObs = _pushObjectEventNotification.Queue.Subscribe(async state =>
             {
+                try
+                {
                 if (state.IsType(MobileAppObjectSyncType.Task))
                 {
                     var taskCodes = await Task.Run(async () =>
@@ -126,9 +128,19 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
                     
                     Activity?.RunOnUiThread(async () =>
                     {
-                        await _jobTaskPickerAdapter?.UpdateAdapterData(_availableTaskList, _recentTaskList);
-                        await _jobTaskPickerAdapter?.SetFilterFromSearchText(_currentSearch);
+                        var adapter = _jobTaskPickerAdapter;
+                        if (adapter == null)
+                        {
+                            return;
+                        }
+                        await adapter.UpdateAdapterData(_availableTaskList, _recentTaskList);
+                        await adapter.SetFilterFromSearchText(_currentSearch);
                     });
+                }
+                }
+                catch (Exception e)
+                {
+                    _reportingService.HandledException(e);
                 }
             });
         }
