@@ -50,7 +50,7 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
             _backButton = view.FindViewById<AppCompatButton>(Resource.Id.navigation_fragment_back_button);
             _endButton = view.FindViewById<AppCompatButton>(Resource.Id.navigation_fragment_end_button);
 
-            _showBackBtn = Arguments?.GetBoolean(ShouldShowBackButtonKey, false) ?? false;
+            SetShowBackBtn(Arguments?.GetBoolean(ShouldShowBackButtonKey, false) ?? false);
 
             _endButton.SetOnClickListener(this);
 
