@@ -211,11 +211,16 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
         {
             SetPinPadEnabled(false);
 
-            await listener.OnPinEnteredAsync(pin);
-            
-            ResetNumbers();
-            
-            SetPinPadEnabled(true);
+            try
+            {
+                await listener.OnPinEnteredAsync(pin);
+            }
+            finally
+            {
+                ResetNumbers();
+
+                SetPinPadEnabled(true);
+            }
         }
 
         private void Clear()
