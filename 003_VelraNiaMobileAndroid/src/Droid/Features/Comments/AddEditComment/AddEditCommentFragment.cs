@@ -299,7 +299,7 @@ namespace VelraNia.Mobile.Droid.Features.Comments
                             }));
             base.OnViewCreated(view, savedInstanceState);
 
-            _editText.Text = LocalizedStrings.AddAComment;
+            _editText.Text = string.Empty;
             _okayButton.Text = LocalizedStrings.Ok;
             var _textinput = view.FindViewById<TextInputLayout>(Resource.Id.comment_text_layout);
             _textinput.Hint = LocalizedStrings.AddAComment;
