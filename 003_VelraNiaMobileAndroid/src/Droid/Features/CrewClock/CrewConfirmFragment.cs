@@ -351,7 +351,7 @@ namespace VelraNia.Mobile.Droid.Features.CrewClock
                     var fragment = ChildFragmentManager.FindFragmentByTag(AttachmentTag);
                     if (fragment != null)
                     {
-                        _attachmentsFrag.Dispose();
+                        _attachmentsFrag?.Dispose();
                         _attachmentsFrag = null;
                     }
 
