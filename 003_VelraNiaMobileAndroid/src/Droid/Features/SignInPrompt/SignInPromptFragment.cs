@@ -131,11 +131,6 @@ namespace VelraNia.Mobile.Droid.Features.SignInPrompt
 
         private void PromptPermission()
         {
-            if (ActivityCompat.ShouldShowRequestPermissionRationale(Activity, Android.Manifest.Permission.AccessFineLocation))
-            {
-                _permissionGrantedSub.OnNext(false);
-                return;
-            }
             if ((int)Build.VERSION.SdkInt < (int)Android.OS.BuildVersionCodes.Q)
             {
                 _permissionActivityResultLauncher.Launch(Android.Manifest.Permission.AccessFineLocation);
@@ -193,6 +188,13 @@ namespace VelraNia.Mobile.Droid.Features.SignInPrompt
         public void OnMultiplePermissionCallback(object sender, Dictionary<string, bool> results)
         {
             if (results.IsNullOrEmpty()) return;
+
+            if (_isGPSTrakEnabled && Build.VERSION.SdkInt > BuildVersionCodes.Q && results.All(a => a.Value)
+                && ContextCompat.CheckSelfPermission(Activity, Android.Manifest.Permission.AccessBackgroundLocation) != Android.Content.PM.Permission.Granted)
+            {
+                _permissionActivityResultLauncher.Launch(Android.Manifest.Permission.AccessBackgroundLocation);
+                return;
+            }
 
             if(_isLocationRequired && _isGPSTrakEnabled)
             {
