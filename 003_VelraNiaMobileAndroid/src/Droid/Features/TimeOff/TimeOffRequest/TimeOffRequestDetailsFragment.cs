@@ -54,7 +54,8 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff.TimeOffRequest
             if (listener == null)
             {
                 _cancelListener = null;
-                CancelButton.Visibility = ViewStates.Gone;
+                if (CancelButton != null)
+                    CancelButton.Visibility = ViewStates.Gone;
                 return;
             }
             if (_cancelListener == null) _cancelListener = new WeakReference<IOnCancelTappedListener>(listener);
