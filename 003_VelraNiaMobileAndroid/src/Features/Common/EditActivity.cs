@@ -145,6 +145,13 @@ namespace VelraNia.Mobile.Droid.Common
 
 			if (_editFragment == null) return;
 
+			var restoredFragment = savedInstanceState != null
+				? SupportFragmentManager.FindFragmentById(Resource.Id.masterclock_edit_fragment_container) as EditFragment
+				: null;
+
+			if (restoredFragment != null)
+				_editFragment = restoredFragment;
+			else
 			SupportFragmentManager
 				.BeginTransaction()
 				.Replace(Resource.Id.masterclock_edit_fragment_container
