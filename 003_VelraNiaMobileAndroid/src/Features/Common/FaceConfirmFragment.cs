@@ -45,6 +45,10 @@ namespace VelraNia.Mobile.Droid.Common
 			return fragment;
 		}
 
+		public FaceConfirmFragment()
+		{
+		}
+
 		public FaceConfirmFragment(IReportingService reportingService)
 		{
 			_reportingService = reportingService;
@@ -107,7 +111,7 @@ namespace VelraNia.Mobile.Droid.Common
 			}
 			catch (Exception ex)
 			{
-				_reportingService.HandledException(ex);
+				_reportingService?.HandledException(ex);
 
 				var capture = new FaceCapture
 				{
