@@ -191,7 +191,7 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
                 }
                 EmployeeName.Text = employeeName;
                 
-                GradientDrawable initialsBackground = (GradientDrawable)EmployeeInitials.Background;
+                GradientDrawable initialsBackground = (GradientDrawable)EmployeeInitials.Background.Mutate();
                 if (!string.IsNullOrWhiteSpace(scheduleJob.EmployeeColor))
                 {
                     initialsBackground.SetTint((int)Color.ParseColor(scheduleJob.EmployeeColor));

@@ -214,6 +214,7 @@ namespace Android.Graphics.Drawables
 		public void SetTint(Color tintColor) => Tint = tintColor;
 		public void SetTint(int tintColor) => Tint = new Color(tintColor);
 		public void SetColorFilter(Color color, PorterDuff.Mode mode) => Tint = color;
+		public Drawable Mutate() => this;
 	}
 
 	public class ColorDrawable : Drawable
