@@ -93,7 +93,8 @@ namespace VelraNia.Mobile.Droid
                     restrictedToMinimumLevel: LogEventLevel.Information,
                     rollingInterval: RollingInterval.Day,
                     retainedFileCountLimit: 5,
-                    fileSizeLimitBytes: 500)
+                    fileSizeLimitBytes: 500,
+                    rollOnFileSizeLimit: true)
                 .WriteTo.AndroidLog(outputTemplate: "[{Level}] {Message:l}{NewLine:l}{Exception:l}")
                 .Enrich.WithProperty("SourceContext", "VelraNia")
                 .CreateLogger();
