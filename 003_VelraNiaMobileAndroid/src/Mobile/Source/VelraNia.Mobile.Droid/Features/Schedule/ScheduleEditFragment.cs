@@ -249,10 +249,12 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
             SetJob(_scheduleModel.SelectedJobId);
             SetTask(_scheduleModel.SelectedTaskId);
 
+            var endDate = _scheduleModel.EndDate;
+
             SetStartDate(_scheduleModel.StartDate);
             SetStartTime(_scheduleModel.StartTime);
 
-            SetEndDate(_scheduleModel.EndDate);
+            SetEndDate(endDate);
             SetEndTime(_scheduleModel.EndTime);
 
             SetRepeatCycle(_scheduleModel.Cycle);
@@ -467,6 +469,10 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
             public const int FutureInSeries = 3;
 
             private readonly Action<int> _selectionMade;
+
+            public UpdateDialog()
+            {
+            }
 
             public UpdateDialog(Action<int> selectionMade)
             {
