@@ -159,6 +159,9 @@ namespace VelraNia.Mobile.Droid.Common
 
             alert.SetCancelable(false);
             alert.SetTitle("Add Task");
+            alert.SetButton((int)DialogButtonType.Negative, "Cancel", (s, e) => { });
+            alert.SetButton((int)DialogButtonType.Positive, "Add", (s, e) => { });
+            alert.Show();
 
             global::Android.Views.InputMethods.InputMethodManager inputMethodManager1 = (global::Android.Views.InputMethods.InputMethodManager)Activity.Application.GetSystemService(Context.InputMethodService);
             inputMethodManager1.ShowSoftInput(taskName, ShowFlags.Forced);
@@ -291,8 +294,20 @@ namespace VelraNia.Mobile.Droid.Common
 
         private async void RefreshItems()
         {
+            if (_jobTaskPickerAdapter1 == null)
+            {
+                _swipeRefreshLayout.Refreshing = false;
+                SetupAsync();
+                return;
+            }
+
             var tasksList = await Task.Run(async () => await TaskService.GetSortedTasksAvailableForJob(_jobId));
-            _jobTaskPickerAdapter1.UpdateAdapterData(tasksList.availableTasks, tasksList.selectedTasks);
+            IEnumerable<TaskCode> availableTasks = tasksList.availableTasks;
+            if (_jobId == 0)
+            {
+                availableTasks = await Task.Run(async () => await TaskService.GetTasksAsync());
+            }
+            _jobTaskPickerAdapter1.UpdateAdapterData(availableTasks, tasksList.selectedTasks);
             _swipeRefreshLayout.Refreshing = false;
         }
 
