@@ -69,6 +69,7 @@ namespace VelraNia.Mobile.Droid.Handlers
                     
                     account = new Account(user.Email, "velrania.com");
                     accountManager.AddAccountExplicitly(account, null, null);
+                    registered = SyncUtils.IsSyncRegistered(account);
                 }
 
                 if (!registered)
