@@ -130,7 +130,7 @@ namespace VelraNia.Mobile.Droid.Comments
         
         public override void OnError(string message)
         {
-            Activity.RunOnUiThread(() =>
+            Activity?.RunOnUiThread(() =>
             {
                 Toast.MakeText(Context, message, ToastLength.Short).Show();
             });
