@@ -12,13 +12,34 @@ namespace VelraNia.Mobile.Droid.Comments
 {
     public class CommentIndexOptionsFragment : DialogFragment
     {
-        private readonly bool _editable;
-        private readonly int _selectedCommentId;
+        private const string EditableKey = "editable";
+        private const string SelectedCommentIdKey = "selectedCommentId";
+
+        private bool _editable;
+        private int _selectedCommentId;
+
+        public CommentIndexOptionsFragment()
+        {
+        }
 
         public CommentIndexOptionsFragment(bool editable, int selectedCommentId)
         {
             _editable = editable;
             _selectedCommentId = selectedCommentId;
+            var args = new Bundle();
+            args.PutBoolean(EditableKey, editable);
+            args.PutInt(SelectedCommentIdKey, selectedCommentId);
+            Arguments = args;
+        }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            if (Arguments != null)
+            {
+                _editable = Arguments.GetBoolean(EditableKey, _editable);
+                _selectedCommentId = Arguments.GetInt(SelectedCommentIdKey, _selectedCommentId);
+            }
         }
 
         private readonly Subject<(int, string)> _onCommentOptionValueTapped = new Subject<(int, string)>();
