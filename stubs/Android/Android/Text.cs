@@ -210,10 +210,22 @@ namespace Android.Text.Style
 	{
 		public abstract void OnClick(View widget);
 	}
+
+	public abstract class MetricAffectingSpan : Java.Lang.Object
+	{
+		public abstract void UpdateDrawState(TextPaint tp);
+		public abstract void UpdateMeasureState(TextPaint tp);
+	}
 }
 
 namespace Android.Text
 {
+	public class TextPaint : Java.Lang.Object
+	{
+		public Android.Graphics.Typeface Typeface { get; private set; }
+
+		public Android.Graphics.Typeface SetTypeface(Android.Graphics.Typeface typeface) => Typeface = typeface;
+	}
 }
 
 namespace Android.Text.Util
