@@ -17,6 +17,10 @@ using MediaStore = Android.Provider.MediaStore;
 
 namespace Android.Content
 {
+	public class ActivityNotFoundException : Java.Lang.Throwable
+	{
+	}
+
 	public enum FileCreationMode
 	{
 		Private = 0,

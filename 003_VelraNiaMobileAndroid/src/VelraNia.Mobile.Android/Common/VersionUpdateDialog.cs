@@ -48,7 +48,13 @@ namespace VelraNia.Mobile.Droid.Common
         {
             var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("market://details?id=" + context.PackageName));
             intent.AddFlags(ActivityFlags.NewTask);
-            context.StartActivity(intent);
+            try
+            {
+                context.StartActivity(intent);
+            }
+            catch (ActivityNotFoundException)
+            {
+            }
         }
     }
 }
