@@ -71,7 +71,7 @@ namespace VelraNia.Mobile.Data
                 if (!string.IsNullOrEmpty(key))
                 {
                     var geofence = _geofenceDataAccess.Find(_ => _.Identifier == key);
-                    return ToModel(geofence);
+                    return geofence != null ? ToModel(geofence) : null;
                 }
                 return null;
             });

@@ -40,7 +40,7 @@ namespace VelraNia.Mobile.Data
         public GeofenceModel GetStoredGeofence(string key)
         {
             Geofence geofence = _velraNiaDb.GetGeofence(key);
-            return ToModel(geofence);
+            return geofence != null ? ToModel(geofence) : null;
         }
 
         public void ClearAllGeofences()
