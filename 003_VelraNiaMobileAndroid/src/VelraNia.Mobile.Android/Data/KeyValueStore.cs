@@ -56,7 +56,7 @@ namespace VelraNia.Mobile.Data
 			if (key == null) { throw new ArgumentNullException(nameof(key)); }
 
 			var value = CrossSettings.Current.GetValueOrDefault(key, string.Empty);
-			if (value == null) { value = string.Empty; }
+			if (string.IsNullOrEmpty(value)) { return defaultValue; }
 
 			return JsonConvert.DeserializeObject<T>(value);
 		}
