@@ -90,7 +90,13 @@ namespace VelraNia.Support.Droid.Customer
 			{
 				var uri = Android.Net.Uri.Parse("smsto:" + phoneNumber);
 				var it = new Intent(Intent.ActionSendto, uri);
-				Activity.StartActivity(it);
+				try
+				{
+					Activity.StartActivity(it);
+				}
+				catch (ActivityNotFoundException)
+				{
+				}
 			});
 		}
 

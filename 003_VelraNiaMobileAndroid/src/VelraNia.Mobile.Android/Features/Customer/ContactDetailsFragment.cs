@@ -91,7 +91,13 @@ namespace VelraNia.Mobile.Droid.Customer
             {
                 var uri = Uri.Parse($"smsto:{phoneNumber}");
                 var intent = new Intent(Intent.ActionSendto, uri);
-                Activity.StartActivity(intent);
+                try
+                {
+                    Activity.StartActivity(intent);
+                }
+                catch (ActivityNotFoundException)
+                {
+                }
             });
         }
         
