@@ -64,7 +64,7 @@ namespace VelraNia.Mobile.Droid.Customer
 
         public override void OnError(string message)
         {
-            Activity.RunOnUiThread(() => { Toast.MakeText(Context, message, ToastLength.Short).Show(); });
+            Activity?.RunOnUiThread(() => { Toast.MakeText(Context, message, ToastLength.Short).Show(); });
         }
 
         public bool RefreshData()
