@@ -133,9 +133,17 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
 		
 		private async void GetInitialWeather()
 		{
-			var initial = await KioskService.GetWeatherForNow();
-			CurrentWeather = initial;
-			GetListener()?.OnWeatherChanged(initial);
+			try
+			{
+				var initial = await KioskService.GetWeatherForNow();
+				CurrentWeather = initial;
+				GetListener()?.OnWeatherChanged(initial);
+			}
+			catch (Exception ex)
+			{
+				ReportingService.HandledException(ex);
+				Logger.Error(ex, "KioskWeatherService.GetInitialWeather");
+			}
 		}
 
 		private async void StartPolling()
