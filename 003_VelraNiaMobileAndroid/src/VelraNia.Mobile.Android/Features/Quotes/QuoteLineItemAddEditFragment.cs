@@ -254,8 +254,11 @@ namespace VelraNia.Mobile.Droid.Features.Quotes
                 Task.Run(async () =>
                 {
                     await Task.Delay(MillisecondsDelay);
-                    BindToModel();
-                    _onSaveTapped.OnNext(_quoteLineItem);
+                    Activity?.RunOnUiThread(() =>
+                    {
+                        BindToModel();
+                        _onSaveTapped.OnNext(_quoteLineItem);
+                    });
                 });
             }
             return false;
