@@ -233,6 +233,7 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
                 {
                     // User canceled
                     Utils.DeleteUri(Context, _cameraOutputUri);
+                    DismissAttachmentProgress();
                     return;
                 }
                 _cameraOutputUri = Utils.ScanMediaFromFileIfOldVersion(Context, _file, _cameraOutputUri);
