@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Android.Content;
 using Android.Net;
@@ -19,19 +20,22 @@ namespace VelraNia.Mobile.Droid.Implementations.FileResolution.Resolvers
             if (OpenCursor())
             {
                 var documentId = DocumentsContract.GetDocumentId(Uri);
+                var isDownloadId = long.TryParse(documentId, NumberStyles.None, CultureInfo.InvariantCulture, out _);
 
                 documentId = Regex.Replace(documentId, "[^0-9]", ""); // trim to be safe
 
-                var contentUri = ContentUris.WithAppendedId(
-                    Uri.Parse("content://downloads/my_downloads"),
-                    long.Parse(documentId));
+                var contentUri = isDownloadId
+                    ? ContentUris.WithAppendedId(
+                        Uri.Parse("content://downloads/my_downloads"),
+                        long.Parse(documentId))
+                    : null;
 
                 var projection = new []
                 {
                     MediaStore.Images.Media.InterfaceConsts.Data
                 };
 
-                var res = Context.ContentResolver.Query(contentUri, projection, null, null, null);
+                var res = contentUri == null ? null : Context.ContentResolver.Query(contentUri, projection, null, null, null);
 
                 string filePath = null;
                 if (res != null && res.MoveToFirst())
