@@ -300,6 +300,7 @@ namespace VelraNia.Mobile.Droid
 
             if (progressSpinner != null)
             {
+                progressSpinner.Dismiss();
                 progressSpinner.Dispose();
             }
             progressSpinner = Common.Dialogs.IndeterminateProgress(this, message);
@@ -371,6 +372,7 @@ namespace VelraNia.Mobile.Droid
                             tcs.SetResult(results);
                         }
                     }).Create();
+            alert.DismissEvent += (s, e) => tcs.TrySetResult(cancelText);
             alert.Window.SetBackgroundDrawableResource(Resource.Drawable.grey_rounded_corner);
             alert.Show();
             return tcs.Task;
