@@ -177,6 +177,7 @@ namespace VelraNia.Mobile.Droid.Common
 
         public override bool OnPrepareOptionsMenu(IMenu menu)
         {
+            menu.Clear();
             MenuInflater.Inflate(Resource.Menu.SearchAndDone, menu);
 
             var searchItem = menu.FindItem(Resource.Id.mnuSearch);
@@ -197,6 +198,11 @@ namespace VelraNia.Mobile.Droid.Common
             switch (item.ItemId)
             {
                 case Resource.Id.mnuMultiDone:
+                    if (_recyclerAdapter == null)
+                    {
+                        return true;
+                    }
+
                     var empIds =
                         _recyclerAdapter.SelectedItems
                             .Where(a => a.Item1 == EmployeePickerMultiRecyclerAdapter.EmployeePickerMultiSelectionType.Employee)
@@ -246,7 +252,7 @@ namespace VelraNia.Mobile.Droid.Common
 
         bool SearchView.IOnQueryTextListener.OnQueryTextChange(string newText)
         {
-            _recyclerAdapter.SetFilterFromSearchText(newText);
+            _recyclerAdapter?.SetFilterFromSearchText(newText);
             return true;
         }
 
