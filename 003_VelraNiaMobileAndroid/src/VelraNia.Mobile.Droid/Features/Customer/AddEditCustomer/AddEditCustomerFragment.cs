@@ -380,6 +380,7 @@ namespace VelraNia.Mobile.Droid.Features.Customer.AddEditCustomer
 					IsPrimary = true,
 					Phones = new System.Collections.Generic.List<ContactPhone> { new ContactPhone { Type = ContactPhoneType.Home } }
 				};
+				_customer.Contacts.Add(_contact);
 
 				if (_customer.Type == CustomerType.Individual)
 				{
