@@ -321,6 +321,7 @@ namespace VelraNia.Mobile.Droid.Features.Quotes
 
                 if(_quote.SectionList != null && _quote.SectionList.Count > 0)
                 {
+                    _lineItemsRecyclerView.Visibility = ViewStates.Visible;
                     var flatLineItems = _quote.SectionList.SelectMany(s => s.LineItemList);
                     var adapter = new QuoteAddEditLineItemAdapter();
                     adapter.SetLineItems(flatLineItems);
