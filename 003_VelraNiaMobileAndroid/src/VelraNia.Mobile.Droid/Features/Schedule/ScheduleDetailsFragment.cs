@@ -442,7 +442,7 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
         {
             AlertDialog progress = null;
             
-            if (!_networkStatus.GetInternetReachability() && _jobService.ShouldRequestJobIfNotExists(_schedule.JobId, out var loadJobTask))
+            if (_networkStatus.GetInternetReachability() && _jobService.ShouldRequestJobIfNotExists(_schedule.JobId, out var loadJobTask))
             {
                 progress = Dialogs.IndeterminateProgress(Activity, LocalizedStrings.RetrievingJobInformationPleaseWait);
                 progress.Show();
@@ -579,6 +579,10 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
             private TextView _allFollowingBody { get; set; }
             private TextView _allShifts { get; set; }
             private TextView _allShiftsBody { get; set; }
+            
+            public DeleteDialog()
+            {
+            }
             
             public DeleteDialog(Action<int> onSelected)
             {
