@@ -506,7 +506,7 @@ namespace VelraNia.Mobile.Droid.Implementations
                         await StopHighAccuracyBackgroundUpdates();
                     }
                     
-                    _geofenceIdentifierHashSet = geofenceHashSet;
+                    _geofenceIdentifierHashSet = status == GeofenceStatusCodes.Success ? geofenceHashSet : new HashSet<string>();
                     return HandleStatus(status, ActionType.Refresh);
                 }
 
