@@ -93,7 +93,10 @@ namespace VelraNia.Mobile.Droid.Services.Notifications
             resultIntent.AddFlags(ActivityFlags.ClearTop);
             resultIntent.AddFlags(ActivityFlags.NewTask);
 
-            PendingIntent resultPendingIntent = PendingIntent.GetActivity(Application.Context, 0, resultIntent, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
+            //Setup random ID here for now
+            int rndId = new Random().Next(1, int.MaxValue);
+
+            PendingIntent resultPendingIntent = PendingIntent.GetActivity(Application.Context, rndId, resultIntent, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
 
             var icon = Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop ? Resource.Drawable.ic_shark_clock_white_notifcation : Resource.Mipmap.ic_cs_launcher;
 
@@ -103,9 +106,6 @@ namespace VelraNia.Mobile.Droid.Services.Notifications
                 .SetSmallIcon(icon)
                 .SetContentIntent(resultPendingIntent)
                 .SetAutoCancel(true);
-
-            //Setup random ID here for now
-            int rndId = new Random().Next(1, int.MaxValue);
 
             var notification = notificationBuilder.Build();
             notificationManager.Notify(rndId, notification);
