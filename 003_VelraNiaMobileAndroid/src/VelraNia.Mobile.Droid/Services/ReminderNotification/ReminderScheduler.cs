@@ -153,6 +153,10 @@ namespace VelraNia.Mobile.Droid.Services.ReminderNotifications
                         {
                             totalMill = (long)(now - obs.Start).TotalMilliseconds;
                         }
+                        else
+                        {
+                            return false;
+                        }
 
                         break;
                 }
