@@ -25,6 +25,7 @@ namespace VelraNia.Mobile.Droid.Common
         // int is just a unique id we generate for each job.
         private Dictionary<int, Job> _jobs = new Dictionary<int, Job>();
         private string _currentSearch = string.Empty;
+        private int _searchVersion;
 
         public JobPickerAdapter(IEnumerable<Job> jobs, IOnJobSelectedListener JobPickerListener, bool isFragment)
         {
@@ -94,20 +95,25 @@ namespace VelraNia.Mobile.Droid.Common
         public async Task SetFilterFromSearchText(string search)
         {
             _currentSearch = search?.ToLower()?.Trim() ?? string.Empty;
-            if (string.IsNullOrWhiteSpace(_currentSearch))
+            var currentSearch = _currentSearch;
+            var version = ++_searchVersion;
+            if (string.IsNullOrWhiteSpace(currentSearch))
             {
                 await AssembleItems(_baseJobs);
             }
             else
             {
-                var filteredJobs = await Task.Run(() => _baseJobs.Where(x => (x.Name + " " + x.JobNumber).ToLower().Contains(_currentSearch)).ToList());
+                var filteredJobs = await Task.Run(() => _baseJobs.Where(x => (x.Name + " " + x.JobNumber).ToLower().Contains(currentSearch)).ToList());
+                if (version != _searchVersion)
+                    return;
                 await AssembleItems(filteredJobs);
             }
         }
 
         private async Task AssembleItems(IEnumerable<Job> jobs)
         {
-            _jobs = await Task.Run(() =>
+            var version = _searchVersion;
+            var assembled = await Task.Run(() =>
             {
                 if (!jobs.IsNullOrEmpty())
                 {
@@ -119,6 +125,9 @@ namespace VelraNia.Mobile.Droid.Common
                     return new Dictionary<int, Job>();
                 }
             });
+            if (version != _searchVersion)
+                return;
+            _jobs = assembled;
 
             NotifyDataSetChanged();
         }
