@@ -42,7 +42,7 @@ namespace VelraNia.Mobile.Droid.Common
         private IJobService JobService { get; set; }
         private IEnumerable<Job> availableJobs;
         public Job JobAdded { get; set; }
-        private int _employeeId;
+        private int _employeeId = -1;
         private IOnJobSelectedListener JobPickerListener;
 
         public override void OnAttach(Context context)
@@ -77,7 +77,6 @@ namespace VelraNia.Mobile.Droid.Common
         {
             var rootView = inflater.Inflate(Resource.Layout.fragment_job_select, container, false);
             HasOptionsMenu = true;
-            _employeeId = -1;
             var appCompat = (AppCompatActivity)Activity;
             appCompat.SupportActionBar.Title = "Select a Job";
             _swipeRefreshLayout = rootView.FindViewById<SwipeRefreshLayout>(Resource.Id.swipe_refresh);
@@ -254,10 +253,20 @@ namespace VelraNia.Mobile.Droid.Common
 
         private async void RefreshItems()
         {
-            IEnumerable<Job> recentJobs;
-            (availableJobs, recentJobs) = await JobService.GetSortedJobsForEmployee(App.User.EmployeeId);
-            _jobTaskPickerAdapter.UpdateAdapterData(availableJobs, recentJobs);
-            _swipeRefreshLayout.Refreshing = false;
+            try
+            {
+                IEnumerable<Job> recentJobs;
+                (availableJobs, recentJobs) = await JobService.GetSortedJobsForEmployee(_employeeId);
+                _jobTaskPickerAdapter?.UpdateAdapterData(availableJobs, recentJobs);
+            }
+            catch (System.Exception ex)
+            {
+                App.Reporting.HandledException(ex);
+            }
+            finally
+            {
+                _swipeRefreshLayout.Refreshing = false;
+            }
         }
 
         bool SearchView.IOnQueryTextListener.OnQueryTextChange(string newText)
