@@ -16,6 +16,9 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
     {
         private readonly string _notes;
         private readonly KioskActivity _kioskActivity;
+        private const string NotesKey = "notes";
+
+        private string Notes => _notes ?? Arguments?.GetString(NotesKey);
 
         private LinearLayout saveButton;
         private LinearLayout cancelButton;
@@ -34,10 +37,17 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
             return Droid.Resource.Layout.fragment_kiosk_note_edit;
         }
 
+        public KioskNoteEditFragment()
+        {
+        }
+
         public KioskNoteEditFragment(string notes, KioskActivity kioskActivity)
         {
             _notes = notes;
             _kioskActivity = kioskActivity;
+            var args = new Bundle();
+            args.PutString(NotesKey, notes);
+            Arguments = args;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -63,7 +73,7 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
             saveButton.SetOnClickListener(this);
             cancelButton.SetOnClickListener(this);
 
-            notesText.Text = _notes;
+            notesText.Text = Notes;
             notesText.LinksClickable = true;
             notesText.AutoLinkMask = MatchOptions.All;
             notesText.MovementMethod = Android.Text.Method.LinkMovementMethod.Instance;
@@ -126,9 +136,9 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
             else if (v.Id == Droid.Resource.Id.cancelButton)
             {
                 notesText.DismissKeyboard(Activity);
-                notesText.Text = _notes;
+                notesText.Text = Notes;
             }
-            _kioskActivity.Pop();
+            (_kioskActivity ?? (KioskActivity)Activity).Pop();
         }
 
         public override bool OnBackButtonPressed()
