@@ -200,7 +200,7 @@ namespace VelraNia.Mobile.Droid.Common
         {
             if(job != null)
             {
-                _baseItems = await Task.Run(() => _baseItems.Append(new Item
+                _baseItems = await Task.Run(() => (_baseItems ?? new List<Item>()).Append(new Item
                 {
                     Id = job.JobId,
                     SubTitle = job.JobNumberTrim,
@@ -221,9 +221,10 @@ namespace VelraNia.Mobile.Droid.Common
         {
             if (task != null)
             {
-                _baseItems = await Task.Run(() => _baseItems.Append(new Item
+                _baseItems = await Task.Run(() => (_baseItems ?? new List<Item>()).Append(new Item
                 {
                     Id = task.TaskId,
+                    SubTitle = task.CodeTrim,
                     Title = task.NameTrim,
                     Data = task,
                     ItemType = Item.JobTaskPickerItemType.Task,
@@ -402,11 +403,12 @@ namespace VelraNia.Mobile.Droid.Common
 
             if (!items.IsNullOrEmpty() || !recentItems.IsNullOrEmpty())
             {
+                items = items ?? Enumerable.Empty<Item>();
                 _items = await Task.Run(() =>
                 {
                     var itemNum = 0;
                     var newItems = new Dictionary<int, Item>();
-                    if (recentItems.Any())
+                    if (!recentItems.IsNullOrEmpty())
                     {
 
                         newItems.Add(itemNum++, new Item { IsHeader = true, Title = LocalizedStrings.RecentlyUsed });
@@ -450,7 +452,7 @@ namespace VelraNia.Mobile.Droid.Common
             else
             {
                 var (baseItems, baseRecentItems) = await Task.Run(() => (_baseItems.Where(x => (x.Title + " " + x.SubTitle).ToLower().Contains(_currentSearch)).ToList(),
-                                                                         _baseRecentItems.Where(x => (x.Title + " " + x.SubTitle).ToLower().Contains(_currentSearch)).ToList()));
+                                                                         (_baseRecentItems ?? new List<Item>()).Where(x => (x.Title + " " + x.SubTitle).ToLower().Contains(_currentSearch)).ToList()));
                 await AssembleItems(baseItems, baseRecentItems);
             }
         }
