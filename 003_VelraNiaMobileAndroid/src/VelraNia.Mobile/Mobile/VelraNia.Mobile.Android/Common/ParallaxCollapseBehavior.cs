@@ -14,6 +14,11 @@ namespace VelraNia.Mobile.Droid.Common
         {
         }
 
+        public override bool LayoutDependsOn(CoordinatorLayout parent, Java.Lang.Object child, View dependency)
+        {
+            return IsBottomSheet(dependency);
+        }
+
         public override bool OnDependentViewChanged(CoordinatorLayout parent, Java.Lang.Object child, View dependency)
         {
             if (IsBottomSheet(dependency))
