@@ -112,6 +112,18 @@ namespace Google.Android.Material.FloatingActionButton
 
 		public void Show() => Visibility = ViewStates.Visible;
 		public void Hide() => Visibility = ViewStates.Gone;
+
+		public void Hide(OnVisibilityChangedListener listener)
+		{
+			Hide();
+			listener?.OnHidden(this);
+		}
+
+		public abstract class OnVisibilityChangedListener : Java.Lang.Object
+		{
+			public virtual void OnShown(FloatingActionButton fab) { }
+			public virtual void OnHidden(FloatingActionButton fab) { }
+		}
 	}
 }
 

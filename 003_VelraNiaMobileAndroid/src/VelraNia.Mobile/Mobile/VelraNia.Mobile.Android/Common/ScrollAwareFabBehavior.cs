@@ -29,7 +29,7 @@ namespace VelraNia.Mobile.Droid.Common
             {
                 if (fab.IsShown)
                 {
-                    fab.Hide();
+                    fab.Hide(new HideListener());
                     return;
                 }
             }
@@ -40,6 +40,15 @@ namespace VelraNia.Mobile.Droid.Common
                 {
                     fab.Show();
                 }
+            }
+        }
+
+        private class HideListener : FloatingActionButton.OnVisibilityChangedListener
+        {
+            public override void OnHidden(FloatingActionButton fab)
+            {
+                base.OnHidden(fab);
+                fab.Visibility = ViewStates.Invisible;
             }
         }
     }
