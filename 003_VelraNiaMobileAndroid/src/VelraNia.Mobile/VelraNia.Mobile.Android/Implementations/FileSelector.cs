@@ -73,8 +73,14 @@ namespace VelraNia.Mobile.Droid.Implementations
 
         public async void OpenFile(FileSource fileSource)
         {
-            var viewIntent = await GetViewIntent(fileSource);
-            CrossCurrentActivity.Current.Activity.StartActivity(viewIntent);
+            try
+            {
+                var viewIntent = await GetViewIntent(fileSource);
+                CrossCurrentActivity.Current.Activity.StartActivity(viewIntent);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         private static string GetApplicationType(string fileExtension)
@@ -95,8 +101,7 @@ namespace VelraNia.Mobile.Droid.Implementations
         {
             if (string.IsNullOrWhiteSpace(fileSource.LocalSourcePath))
             {
-                var intent = new Intent(Intent.ActionView).SetType(GetApplicationType(Path.GetExtension(fileSource.FileName)))
-                                                          .SetData(global::Android.Net.Uri.Parse(fileSource.RemoteSourceUrl));
+                var intent = new Intent(Intent.ActionView).SetDataAndType(global::Android.Net.Uri.Parse(fileSource.RemoteSourceUrl), GetApplicationType(Path.GetExtension(fileSource.FileName)));
 
                 if (intent.ResolveActivity(global::Android.App.Application.Context.PackageManager) != null)
                 {
@@ -118,7 +123,12 @@ namespace VelraNia.Mobile.Droid.Implementations
 
                     tempFile.DeleteOnExit(); //Not sure why Android doesn't delete the file when the app closes
 
-                    if (!tempFile.Exists()) //Don't need to download the file if they've opened it more than once
+                    if (tempFile.Exists())
+                    {
+                        tempFile.Delete();
+                    }
+
+                    if (!tempFile.Exists())
                     {
                         var bytes = await _webApi.GetByteArrayAsync(fileSource.RemoteSourceUrl);
 
@@ -130,7 +140,7 @@ namespace VelraNia.Mobile.Droid.Implementations
                     }
 
                     var uri = FileContentProvider.GetFileUri(tempFile);
-                    var uriIntent = new Intent(Intent.ActionView).SetType(GetApplicationType(Path.GetExtension(fileSource.FileName))).AddFlags(ActivityFlags.GrantReadUriPermission).SetData(uri);
+                    var uriIntent = new Intent(Intent.ActionView).SetDataAndType(uri, GetApplicationType(Path.GetExtension(fileSource.FileName))).AddFlags(ActivityFlags.GrantReadUriPermission);
 
                     return Intent.CreateChooser(uriIntent, LocalizedStrings.SelectAppToViewAttachment);
                     //We know there's no app available for the file, downloaded it, and have it "temporarily" stored on the device.
@@ -141,7 +151,7 @@ namespace VelraNia.Mobile.Droid.Implementations
             {
                 var file = new Java.IO.File(fileSource.LocalSourcePath);
                 var uri = FileContentProvider.GetFileUri(file);
-                var intent = new Intent(Intent.ActionView).SetType(GetApplicationType(Path.GetExtension(fileSource.FileName))).SetFlags(ActivityFlags.GrantReadUriPermission).SetData(uri);
+                var intent = new Intent(Intent.ActionView).SetDataAndType(uri, GetApplicationType(Path.GetExtension(fileSource.FileName))).SetFlags(ActivityFlags.GrantReadUriPermission);
                 return Intent.CreateChooser(intent, LocalizedStrings.SelectAppToViewAttachment);
             }
         }
