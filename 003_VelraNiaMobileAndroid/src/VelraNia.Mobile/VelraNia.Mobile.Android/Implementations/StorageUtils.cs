@@ -248,6 +248,12 @@ namespace VelraNia.Mobile.Droid.Implementations
             var bitmap = BitmapFactory.DecodeByteArray(fileBytes, 0, fileBytes.Length);
             var rotatedBitmap = Bitmap.CreateBitmap(bitmap, 0, 0, bitmap.Width, bitmap.Height, matrix, true);
 
+            if (!rotatedBitmap.Equals(bitmap))
+            {
+                bitmap.Recycle();
+                bitmap.Dispose();
+            }
+
             return rotatedBitmap;
         }
     }
