@@ -119,6 +119,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.Notes
 
         public override void OnResume(){
             base.OnResume();
+            if (_backTappedObs == null) _backTappedObs = ((MainActivity)Activity).BackPressListener.Subscribe(OnBackNav);
             if (!String.IsNullOrEmpty(_notes_temp_text)){
                 _notesTextView.Text = _notes_temp_text;
             }
