@@ -140,8 +140,8 @@ namespace VelraNia.Mobile.Droid.Navigation
                     if (activity.SupportFragmentManager.BackStackEntryCount > realCount)
                     {
                         var flag = inclusive ? FragmentManager.PopBackStackInclusive : 0;
-                        var entry = activity.SupportFragmentManager.FindFragmentById(fragmentId);
-                        if (entry != null)
+                        var entry = HasBackStackEntry(activity.SupportFragmentManager, fragmentId);
+                        if (entry)
                         {
                             try
                             {
@@ -231,6 +231,19 @@ namespace VelraNia.Mobile.Droid.Navigation
                     _navigationHelperLock.Release();
                 });
             }
+        }
+
+        private static bool HasBackStackEntry(FragmentManager manager, int id)
+        {
+            for (var i = 0; i < manager.BackStackEntryCount; i++)
+            {
+                if (manager.GetBackStackEntryAt(i).Id == id)
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
 
         public static void PopIfPending(AppCompatActivity activity = null)
