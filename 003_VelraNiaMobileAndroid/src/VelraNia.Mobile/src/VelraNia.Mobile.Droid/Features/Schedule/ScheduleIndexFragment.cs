@@ -134,19 +134,20 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
                 case Resource.Id.notify:
                     new NotifyDialog(async (time, push, email) =>
                     {
+                        Context appContext = Context.ApplicationContext;
                         AlertDialog progress = Dialogs.IndeterminateProgress(Context, LocalizedStrings.SendNotifications);
                         try
                         {
                             progress.Show();
                             await _scheduleService.SendScheduleChangeNotifications(time, email, push);
                             progress.Dismiss();
-                            Toast.MakeText(Context, LocalizedStrings.NotificationsSent, ToastLength.Long).Show();
+                            Toast.MakeText(appContext, LocalizedStrings.NotificationsSent, ToastLength.Long).Show();
                         }
                         catch (Exception ex)
                         {
                             _reportingService.HandledException(ex);
                             progress.Dismiss();
-                            Toast.MakeText(Context, LocalizedStrings.WereSorryButAnErrorHasOccurred, ToastLength.Short).Show();
+                            Toast.MakeText(appContext, LocalizedStrings.WereSorryButAnErrorHasOccurred, ToastLength.Short).Show();
                         }
                     }).Show(FragmentManager, "NOT");
                     return true;
@@ -336,6 +337,10 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
             private RadioButton _lastWeek;
             private CheckBox _push;
             private CheckBox _email;
+
+            public NotifyDialog()
+            {
+            }
 
             public NotifyDialog(OnConfirmDelegate onConfirm)
             {
