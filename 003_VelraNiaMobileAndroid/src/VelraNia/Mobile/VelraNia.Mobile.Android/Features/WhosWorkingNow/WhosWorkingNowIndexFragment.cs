@@ -65,8 +65,15 @@ namespace VelraNia.Mobile.Droid.Features.WhosWorkingNow
 
         private async void OnViewDetailsRequested(object sender, WhosWorkingNowEmployeeModel employee)
         {
-            var details = _viewFactory.GetView<IMentionDetailsView>(new MentionDetailsParam { Employee = await _employeeService.GetEmployeeAsync(employee.EmployeeId) }) as CommentIndexMentionDetailsFragment;
-            details.Show(ChildFragmentManager, "Employee Details");
+            try
+            {
+                var details = _viewFactory.GetView<IMentionDetailsView>(new MentionDetailsParam { Employee = await _employeeService.GetEmployeeAsync(employee.EmployeeId) }) as CommentIndexMentionDetailsFragment;
+                details.Show(ChildFragmentManager, "Employee Details");
+            }
+            catch (Exception e)
+            {
+                _reportingService.HandledException(e);
+            }
         }
 
         private async void SetData()
