@@ -63,6 +63,10 @@ namespace VelraNia.Mobile.Droid.Features.WhosWorkingNow
                 {
                     vh.FrameColor.SetBackgroundColor(Color.ParseColor(wwnEmployeeModel.Color));
                 }
+                else
+                {
+                    vh.FrameColor.SetBackgroundColor(Color.Transparent);
+                }
 
                 // Set duration timer
                 var begin = Android.OS.SystemClock.ElapsedRealtime();

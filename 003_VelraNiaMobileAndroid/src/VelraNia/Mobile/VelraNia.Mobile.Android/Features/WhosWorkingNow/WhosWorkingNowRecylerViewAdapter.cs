@@ -59,6 +59,10 @@ namespace VelraNia.Mobile.Droid.Features.WhosWorkingNow
                 {
                     vh.FrameColor.SetBackgroundColor(Color.ParseColor(wwnEmployeeModel.Color));
                 }
+                else
+                {
+                    vh.FrameColor.SetBackgroundResource(Resource.Color.transparent);
+                }
 
                 var b = SystemClock.ElapsedRealtime();
                 var t = wwnEmployeeModel.CurrentState.IsOnBreak() ? wwnEmployeeModel.BreakDuration : wwnEmployeeModel.DurationFromNow;
