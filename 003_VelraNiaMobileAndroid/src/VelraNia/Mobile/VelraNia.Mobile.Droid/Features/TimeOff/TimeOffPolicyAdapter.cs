@@ -196,7 +196,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
                             _items.Remove(i);
                         }
 
-                        NotifyItemRangeRemoved(1, oldCount);
+                        NotifyItemRangeRemoved(1, oldCount - 1);
 
                         _requestStatus = cSTimeOffRequestStatus;
                         var updatedHeader = (TimeOffManageHeader)_items[newCount];
@@ -228,12 +228,15 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
                     };
 
                     _items[newCount] = content;
-                    NotifyItemInserted(_items.Count);
+                    if (requestType != RequestType.Refresh)
+                    {
+                        NotifyItemInserted(newCount);
+                    }
 
                     newCount += 1;
                 }
             }
-            else
+            else if (requestType != RequestType.Add)
             {
                 var empty = new TimeOffManageEmpty
                 {
@@ -249,7 +252,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
                 switch (requestType)
                 {
                     case RequestType.Refresh:
-                        NotifyItemRangeInserted(1, oldCount);
+                        NotifyItemRangeInserted(1, _items.Count - 1);
                         break;
                 }
             }
