@@ -132,6 +132,7 @@ namespace VelraNia.Mobile.Droid.Common
 
 		public override bool OnPrepareOptionsMenu(IMenu menu)
 		{
+			menu.Clear();
 			this.MenuInflater.Inflate(Resource.Menu.EmployeePicker, menu);
 			var searchView = (AndroidX.AppCompat.Widget.SearchView)MenuItemCompat.GetActionView(menu.FindItem(Resource.Id.menu_employee_picker_search));
 			searchView.SetOnQueryTextListener(this);
@@ -149,6 +150,10 @@ namespace VelraNia.Mobile.Droid.Common
 			switch (item.ItemId)
 			{
 				case Resource.Id.menu_employee_picker_attach:
+					if (_recyclerAdapter == null)
+					{
+						return true;
+					}
 
 					var empIds = _recyclerAdapter.SelectedItems.Where(x => x.type == EmployeePickerRecyclerAdapter.SelectionType.Employee).Select(x => x.item) ?? Enumerable.Empty<int>();
 					var groupIds = _recyclerAdapter.SelectedItems.Where(x => x.type == EmployeePickerRecyclerAdapter.SelectionType.Group).Select(x => x.item);
@@ -183,7 +188,7 @@ namespace VelraNia.Mobile.Droid.Common
 		//---------------------------------------------------------
 		bool AndroidX.AppCompat.Widget.SearchView.IOnQueryTextListener.OnQueryTextChange(string newText)
 		{
-			_recyclerAdapter.SetFilterFromSearchText(newText);
+			_recyclerAdapter?.SetFilterFromSearchText(newText);
 			return true;
 		}
 
