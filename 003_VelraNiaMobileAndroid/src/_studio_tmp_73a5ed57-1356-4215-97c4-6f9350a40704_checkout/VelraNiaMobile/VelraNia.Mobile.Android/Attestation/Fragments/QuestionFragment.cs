@@ -42,7 +42,7 @@ namespace VelraNia.Mobile.Droid.Attestation
             _advance.Text = _advanceText;
             _advance.Visibility = _advanceEnabled ? ViewStates.Visible : ViewStates.Invisible;
             _advance.Enabled = _advanceEnabled;
-            _advance.Text = UI.LocalizedStrings.Next;
+            _advance.Text = _advanceText ?? UI.LocalizedStrings.Next;
         }
 
         void IQuestionView.SetQuestionText(string questionText)
