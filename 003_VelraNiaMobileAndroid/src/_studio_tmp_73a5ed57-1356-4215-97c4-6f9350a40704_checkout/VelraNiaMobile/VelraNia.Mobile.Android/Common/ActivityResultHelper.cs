@@ -63,7 +63,7 @@ namespace VelraNia.Mobile.Droid.Common
             if (result is ArrayMap arrayMap)
             {
                 foreach (var key in arrayMap.KeySet()) {
-                    if (key is string keyString)
+                    if (key is Java.Lang.Object keyString)
                     {
                         if (arrayMap.Get(keyString) is Java.Lang.Boolean boolean)
                         {
@@ -86,7 +86,7 @@ namespace VelraNia.Mobile.Droid.Common
             {
                 foreach (var key in hashMapResult.KeySet())
                 {
-                    if (key is string keyString)
+                    if (key is Java.Lang.Object keyString)
                     {
                         if (hashMapResult.Get(keyString) is Java.Lang.Boolean boolean)
                         {
@@ -99,7 +99,7 @@ namespace VelraNia.Mobile.Droid.Common
             {
                 foreach (var key in abstractMapResult.KeySet())
                 {
-                    if (key is string keyString)
+                    if (key is Java.Lang.Object keyString)
                     {
                         if (abstractMapResult.Get(keyString) is Java.Lang.Boolean boolean)
                         {
