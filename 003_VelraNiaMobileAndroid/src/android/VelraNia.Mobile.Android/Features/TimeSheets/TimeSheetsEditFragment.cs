@@ -823,6 +823,11 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
                             })
                         .Show();
                 }
+                else
+                {
+                    _reportingService.HandledException(ex);
+                    ErrorAlert(Context, LocalizedStrings.WereSorryButThereWasAnErrorWhileTryingToSaveYourTime).Show();
+                }
             }
             catch (Exception ex)
             {
@@ -891,21 +896,29 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
 
         private async void SetupEmployees()
         {
-            if (_isEdit)
+            try
             {
-                var employee = await _employeeService.GetEmployeeAsync(_clockEvent.EmployeeId);
-                if (employee != null)
+                if (_isEdit)
                 {
-                    _selectedEmployeesFragment.SetItems(new[] { employee }, null);
+                    var employee = await _employeeService.GetEmployeeAsync(_clockEvent.EmployeeId);
+                    if (employee != null)
+                    {
+                        _selectedEmployeesFragment.SetItems(new[] { employee }, null);
+                    }
+                }
+                else
+                {
+                    var employees = await _employeeService.GetEmployeesAsync(_selectedEmployees);
+                    if (!employees.IsNullOrEmpty())
+                    {
+                        _selectedEmployeesFragment.SetItems(employees, null);
+                    }
                 }
             }
-            else
+            catch (Exception e)
             {
-                var employees = await _employeeService.GetEmployeesAsync(_selectedEmployees);
-                if (!employees.IsNullOrEmpty())
-                {
-                    _selectedEmployeesFragment.SetItems(employees, null);
-                }
+                _reportingService.HandledException(e);
+                Toast.MakeText(Context, LocalizedStrings.SorryAnErrorOccurred, ToastLength.Short).Show();
             }
         }
 
