@@ -26,6 +26,8 @@ namespace VelraNia.Mobile.Droid.Common
 
         private Dictionary<int, ListItemModel> _items = new Dictionary<int, ListItemModel>();
         private string _currentSearchText = string.Empty;
+        private readonly HashSet<int> _selectedEmployeeIds = new HashSet<int>();
+        private readonly HashSet<int> _selectedGroupIds = new HashSet<int>();
 
         #endregion
 
@@ -471,17 +473,18 @@ namespace VelraNia.Mobile.Droid.Common
         public async Task SetFilterFromSearchText(string searchText)
         {
             _currentSearchText = searchText?.ToLower()?.Trim() ?? string.Empty;
+            SyncSelection();
 
             if (String.IsNullOrWhiteSpace(_currentSearchText))
             {
                 if (_baseGroups.IsNullOrEmpty())
                 {
-                    await AssembleItems(_baseEmployees, SelectedItems.Where(x => x.Type == EmployeePickerMultiSelectionType.Employee).Select(x => x.Id).ToHashSet());
+                    await AssembleItems(_baseEmployees, new HashSet<int>(_selectedEmployeeIds));
                 }
                 else
                 {
-                    var employeeIds = SelectedItems.Where(x => x.Type == EmployeePickerMultiSelectionType.Employee).Select(x => x.Id).ToHashSet();
-                    var groupIds = SelectedItems.Where(x => x.Type == EmployeePickerMultiSelectionType.Group).Select(x => x.Id).ToHashSet();
+                    var employeeIds = new HashSet<int>(_selectedEmployeeIds);
+                    var groupIds = new HashSet<int>(_selectedGroupIds);
                     await AssembleItems(_baseEmployees, _baseGroups, employeeIds, groupIds);
                 }
 
@@ -493,12 +496,12 @@ namespace VelraNia.Mobile.Droid.Common
 
             if (_baseGroups.IsNullOrEmpty())
             {
-                await AssembleItems(filteredEmployee, SelectedItems.Where(x => x.Type == EmployeePickerMultiSelectionType.Employee).Select(x => x.Id).ToHashSet());
+                await AssembleItems(filteredEmployee, new HashSet<int>(_selectedEmployeeIds));
             }
             else
             {
-                var employeeIds = SelectedItems.Where(x => x.Type == EmployeePickerMultiSelectionType.Employee).Select(x => x.Id).ToHashSet();
-                var groupIds = SelectedItems.Where(x => x.Type == EmployeePickerMultiSelectionType.Group).Select(x => x.Id).ToHashSet();
+                var employeeIds = new HashSet<int>(_selectedEmployeeIds);
+                var groupIds = new HashSet<int>(_selectedGroupIds);
                 await AssembleItems(filteredEmployee, filteredGroups, employeeIds, groupIds);
             }
         }
@@ -506,6 +509,23 @@ namespace VelraNia.Mobile.Droid.Common
         #endregion
 
         #region Private Methods
+
+        private void SyncSelection()
+        {
+            foreach (var item in _items.Values)
+            {
+                if (item is EmployeeItem employeeItem)
+                {
+                    if (employeeItem.IsChecked) _selectedEmployeeIds.Add(employeeItem.EmployeeId);
+                    else _selectedEmployeeIds.Remove(employeeItem.EmployeeId);
+                }
+                else if (item is GroupItem groupItem)
+                {
+                    if (groupItem.IsChecked) _selectedGroupIds.Add(groupItem.GroupId);
+                    else _selectedGroupIds.Remove(groupItem.GroupId);
+                }
+            }
+        }
 
         private void ToggleSelection(SelectAllItem selectAllItem)
         {
