@@ -115,9 +115,11 @@ namespace VelraNia.Mobile.Tests
         public void ANewClockEventForTheSameEmployeeStartJobAndTaskIsNotStoredTwice()
         {
             _db.ClockEvents.Insert(LocalDatabase.Shift(105));
-            _db.ClockEvents.Insert(LocalDatabase.Shift(105));
+            var again = LocalDatabase.Shift(105);
+            again.Notes = "second copy";
+            _db.ClockEvents.Insert(again);
 
-            Assert.Single(_db.ClockEvents.GetBase(_ => _.EmployeeId == 105));
+            Assert.Equal("second copy", Assert.Single(_db.ClockEvents.GetBase(_ => _.EmployeeId == 105)).Notes);
         }
 
         [Fact]

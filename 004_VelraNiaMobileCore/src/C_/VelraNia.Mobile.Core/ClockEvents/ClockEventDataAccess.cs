@@ -311,7 +311,8 @@ namespace VelraNia.Mobile.Core.ClockEvents
                         if (!existingQueue.IsNullOrEmpty())
                         {
                             localId = existingQueue.ElementAt(0).LocalId;
-                            clockEventDictionary.Add(localId, existingQueue.FirstOrDefault());
+                            clockEvent.LocalId = localId;
+                            clockEventDictionary[localId] = existingQueue.FirstOrDefault();
                         }
                         else
                         {
@@ -361,7 +362,7 @@ namespace VelraNia.Mobile.Core.ClockEvents
                             childItem.LocalClockEventId = localClockEventId;
                         }
 
-                        clockEventBreakTable.Add(localClockEventId, item.Breaks);
+                        clockEventBreakTable[localClockEventId] = item.Breaks;
                     }
 
                     // Handle Locations
@@ -372,7 +373,7 @@ namespace VelraNia.Mobile.Core.ClockEvents
                             childItem.LocalClockEventId = localClockEventId;
                         }
 
-                        clockEventLocationTable.Add(localClockEventId, item.Locations);
+                        clockEventLocationTable[localClockEventId] = item.Locations;
                     }
 
                     // Handle Attachments
@@ -383,7 +384,7 @@ namespace VelraNia.Mobile.Core.ClockEvents
                             childItem.LocalClockEventId = localClockEventId;
                         }
 
-                        clockEventAttachmentTable.Add(localClockEventId, item.Attachments);
+                        clockEventAttachmentTable[localClockEventId] = item.Attachments;
                     }
 
                     // Handle FaceAttachments
@@ -394,7 +395,7 @@ namespace VelraNia.Mobile.Core.ClockEvents
                             childItem.LocalClockEventId = localClockEventId;
                         }
 
-                        clockEventFaceAttachmentTable.Add(localClockEventId, item.FaceAttachments);
+                        clockEventFaceAttachmentTable[localClockEventId] = item.FaceAttachments;
                     }
 
                     // Handle TimeChanges
@@ -405,7 +406,7 @@ namespace VelraNia.Mobile.Core.ClockEvents
                             childItem.LocalClockEventId = localClockEventId;
                         }
 
-                        clockEventTimeChangeTable.Add(localClockEventId, item.TimeChanges);
+                        clockEventTimeChangeTable[localClockEventId] = item.TimeChanges;
                     }
 
                     // Handle Exceptions
@@ -416,7 +417,7 @@ namespace VelraNia.Mobile.Core.ClockEvents
                             childItem.LocalClockEventId = localClockEventId;
                         }
 
-                        clockExceptionTable.Add(localClockEventId, item.Exceptions);
+                        clockExceptionTable[localClockEventId] = item.Exceptions;
                     }
 
                     // Handle Attestation Responses
@@ -427,7 +428,7 @@ namespace VelraNia.Mobile.Core.ClockEvents
                             childItem.LocalClockEventId = localClockEventId;
                         }
 
-                        responseTable.Add(localClockEventId, item.AttestationResponses);
+                        responseTable[localClockEventId] = item.AttestationResponses;
                     }
                 }
             }
