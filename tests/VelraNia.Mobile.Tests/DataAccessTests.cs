@@ -161,6 +161,31 @@ namespace VelraNia.Mobile.Tests
         }
     }
 
+    public class ContactDataAccessTests : IClassFixture<LocalDatabase>
+    {
+        private readonly LocalDatabase _db;
+
+        public ContactDataAccessTests(LocalDatabase db)
+        {
+            _db = db;
+        }
+
+        [Fact]
+        public void AContactLinkedAgainToAJobItWasUnlinkedFromListsThatJob()
+        {
+            var jobContacts = _db.Plain<JobContact>();
+            var contacts = new ContactDataAccess(_db.Database, _db.Plain<ContactPhone>(), jobContacts);
+            var contact = new Contact { ContactId = 77, FirstName = "Ann", JobIds = new List<int>() };
+            contacts.Insert(contact);
+            jobContacts.Insert(new JobContact { JobId = 7, ContactId = contact.Id, IsDeleted = true });
+
+            contact.JobIds = new List<int> { 7 };
+            contacts.Update(contact);
+
+            Assert.Equal(new[] { 7 }, jobContacts.Get(_ => _.ContactId == contact.Id && _.IsDeleted == false).Select(_ => _.JobId));
+        }
+    }
+
     public class JobDataAccessTests : IClassFixture<LocalDatabase>
     {
         private readonly LocalDatabase _db;

@@ -329,13 +329,13 @@ namespace VelraNia.Mobile.Core
                     HashSet<int> uiJobIdHashSet = uiJobIds.ToHashSet();
                     foreach (JobContact dbJobContact in dbJobContactList)
                     {
-                        if (uiJobIdHashSet.Contains(dbJobContact.JobId)) continue;
+                        if (uiJobIdHashSet.Contains(dbJobContact.JobId) && dbJobContact.IsDeleted == false) continue;
 
                         jobContactListToDelete.Add(dbJobContact);
                     }
 
                     // Lets look for JobContacts that need to be created
-                    HashSet<int> dbJobIdHashSet = dbJobContactList.Select(a => a.JobId).ToHashSet();
+                    HashSet<int> dbJobIdHashSet = dbJobContactList.Where(a => a.IsDeleted == false).Select(a => a.JobId).ToHashSet();
                     foreach (int jobId in uiJobIds)
                     {
                         if (dbJobIdHashSet.Contains(jobId)) continue;
