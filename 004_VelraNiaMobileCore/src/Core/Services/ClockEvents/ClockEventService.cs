@@ -249,7 +249,7 @@ namespace VelraNia.Mobile.Services.ClockEvents
 
                 if (serverClockEvent is null)
                 {
-                    var clockEventsWithLocalCE = _clockEventDataAccess.Get(_ => _.EmployeeId == employeeId && _.End == null).ToList();
+                    var clockEventsWithLocalCE = _clockEventDataAccess.Get(_ => _.EmployeeId == employeeId && _.End == null && _.IsSynced).ToList();
 
                     if (!clockEventsWithLocalCE.IsNullOrEmpty())
                     {
