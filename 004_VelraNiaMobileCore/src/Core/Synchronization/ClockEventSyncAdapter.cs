@@ -65,7 +65,7 @@ namespace VelraNia.Mobile.Core.Synchronization
         {
             try
             {
-                WaitMutex();
+                await Lock.WaitAsync();
 
                 var ceWebApiPackage = await _clockEventApi.GetInProgress();
                 if (!ceWebApiPackage.IsSuccess)
@@ -143,7 +143,7 @@ namespace VelraNia.Mobile.Core.Synchronization
         {
             try
             {
-                WaitMutex();
+                await Lock.WaitAsync();
 
                 var clockEventsToSync = _ceDataAccess.Get(x => x.IsSynced == false).ToArray();
                 if (clockEventsToSync.Length == 0)
