@@ -26,7 +26,8 @@ namespace VelraNia.Mobile.Core.Synchronization
 
         void ISyncScope<T>.Wait()
         {
-            _mut.WaitOne(TimeSpan.FromSeconds(30));
+            if (!_mut.WaitOne(TimeSpan.FromSeconds(30)))
+                throw new TimeoutException("Timed out waiting for the synchronization mutex.");
         }
     }
 }
