@@ -26,11 +26,11 @@ namespace VelraNia.Mobile.Core.Synchronization
         {
             if (!CanPull) throw new NotSupportedException();
 
+            _scope.Wait();
+
             try
             {
-                _scope.Wait();
-
-                var result = await ExecutePullInScope(lastSyncDate);
+                var result = ExecutePullInScope(lastSyncDate).GetAwaiter().GetResult();
 
                 _scope.Release();
 
@@ -47,10 +47,10 @@ namespace VelraNia.Mobile.Core.Synchronization
         {
             if (!CanPush) throw new NotSupportedException();
 
+            _scope.Wait();
             try
             {
-                _scope.Wait();
-                var result = await ExecutePushInScope(lastSyncDate);
+                var result = ExecutePushInScope(lastSyncDate).GetAwaiter().GetResult();
                 _scope.Release();
 
                 return result;
