@@ -56,20 +56,20 @@ namespace VelraNia.Mobile.Core.Attachments
                     if (source.File.Length > MAX_SIZE_BYTES)
                     {
                         OnAttachmentError?.Invoke(this, new AttachmentErrorEventArgs(ErrorCodes.SizeToLarge));
-                        return;
+                        break;
                     }
 
                     if (!ContentTypes.IsSupported(fileSelection.FileName))
                     {
                         OnAttachmentError?.Invoke(this, new AttachmentErrorEventArgs(ErrorCodes.UnsupportedContentType));
-                        return;
+                        break;
                     }
 
                     var contentType = ContentTypes.Get(fileSelection.FileName);
                     if (!contentType.VerifySignature(source.File))
                     {
                         OnAttachmentError?.Invoke(this, new AttachmentErrorEventArgs(ErrorCodes.CorruptedFile));
-                        return;
+                        break;
                     }
 
                     var resp = await _storageManager.UploadBlobAsync(source);
