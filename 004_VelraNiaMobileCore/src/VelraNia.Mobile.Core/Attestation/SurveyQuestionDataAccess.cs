@@ -162,8 +162,8 @@ namespace VelraNia.Mobile.Core.Attestation
 
                 foreach (var surveyQuestion in surveyQuestionList)
                 {
-                    var surveyQuestionId = surveyQuestion.Id;
-                    questionDictionary.Add(surveyQuestionId,surveyQuestion.Question);
+                    if (surveyQuestion.Question != null)
+                        questionDictionary[surveyQuestion.QuestionId] = surveyQuestion.Question;
                 }
             }
 
