@@ -149,14 +149,14 @@ namespace VelraNia.Mobile.Tests
         }
 
         [Fact]
-        public void DeletingOneBreakDeletesEveryBreakOfItsClockEvent()
+        public void DeletingOneBreakKeepsTheOtherBreaksOfItsClockEvent()
         {
             var shift = LocalDatabase.Shift(108, breakMinutes: new[] { 30, 90 });
             _db.ClockEvents.Insert(shift);
 
             _db.Breaks.Delete(shift.Breaks[0]);
 
-            Assert.Empty(_db.Breaks.Get(_ => _.LocalClockEventId == shift.LocalId));
+            Assert.Equal(new[] { shift.Breaks[1].Start }, _db.Breaks.Get(_ => _.LocalClockEventId == shift.LocalId).Select(_ => _.Start));
             Assert.NotNull(_db.ClockEvents.Find(_ => _.LocalId == shift.LocalId));
         }
     }

@@ -48,7 +48,7 @@ namespace VelraNia.Mobile.Core.ClockEvents
                     var clockEventBreakListToDelete = localClockEventIdInClauseLimitReached ? GetBase(_ => localClockEventIdHashSet.Contains(_.LocalClockEventId)).ToNullSafeList() : GetBase().EmptyIfNull().Where(a => localClockEventIdHashSet.Contains(a.LocalClockEventId)).ToList();
                     if (!clockEventBreakListToDelete.IsNullOrEmpty())
                     {
-                        resultCount += base.DeleteAll(clockEventBreakListToDelete);
+                        resultCount += base.DeleteAll(clockEventBreakList);
                     }
                 }
             }
