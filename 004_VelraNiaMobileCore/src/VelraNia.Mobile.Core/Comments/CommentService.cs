@@ -465,6 +465,7 @@ namespace VelraNia.Mobile.Core.Comments
 
                  await SyncSendComments();
 
+                 var semaphoreReleased = false;
                  try
                  {
                      await _commentWebApiSemaphore.WaitAsync();
@@ -480,6 +481,7 @@ namespace VelraNia.Mobile.Core.Comments
                      var attachmentResults = ProcessAttachmentSyncPackage(attachmentSyncPackage);
 
                      ReleaseSemaphore(_commentWebApiSemaphore);
+                     semaphoreReleased = true;
 
                      //Follower status just locally update the comment follwer with newly fetch information.
                      var followingResults = await SyncFollowing();
@@ -496,7 +498,8 @@ namespace VelraNia.Mobile.Core.Comments
                  }
                  finally
                  {
-                     ReleaseSemaphore(_commentWebApiSemaphore);
+                     if (!semaphoreReleased)
+                         ReleaseSemaphore(_commentWebApiSemaphore);
                  }
 
                  return returnValue;
@@ -735,6 +738,9 @@ namespace VelraNia.Mobile.Core.Comments
 
                         foreach (var commentFollower in commentFollowerSendList)
                         {
+                            if (!commentFollower.AssociationId.HasValue)
+                                continue;
+
                             if (commentFollower.IsDeleted)
                             {
                                 var flag = await _commentWebApi.UpdateFollowAsync(commentFollower.AssociationType, commentFollower.AssociationId.Value, false);
