@@ -311,7 +311,7 @@ namespace VelraNia.Mobile.Core
 				// Update individual contact to fix the individualContactId value missing bug
 				foreach (var customer in individualContactCustomerList)
 				{
-					var foundContact = customer.Contacts.FirstOrDefault(a => customer.ServerIndividualContactId == a.ContactId);
+					var foundContact = customer.Contacts?.FirstOrDefault(a => customer.ServerIndividualContactId == a.ContactId);
 
 					if (foundContact != null)
 					{
