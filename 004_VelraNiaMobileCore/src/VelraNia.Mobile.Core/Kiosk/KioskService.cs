@@ -38,7 +38,7 @@ namespace VelraNia.Mobile.Core.Kiosk
 
         public Task<WeatherModel> GetWeatherForNow()
         {
-            var timeSinceLastUpdate = DateTime.Now - _keyValueStore.GetDateTime("last-api-retrieval", default(DateTime));
+            var timeSinceLastUpdate = DateTime.UtcNow - _keyValueStore.GetDateTime("last-api-retrieval", default(DateTime));
             return timeSinceLastUpdate > MinimumRetrievalInterval ? GetAndUpdateWeather() : GetStoredWeather();
         }
 
@@ -54,7 +54,7 @@ namespace VelraNia.Mobile.Core.Kiosk
                 var response = await ws.GetForcastAsync(location.Latitude, location.Longitude);
                 if (!response.IsSuccess)
                 {
-                    return null;
+                    return await GetStoredWeather();
                 }
 
                 var now = DateTime.Now;
@@ -98,7 +98,7 @@ namespace VelraNia.Mobile.Core.Kiosk
         {
             var currentDaily = (daily ?? Enumerable.Empty<DailyForecastData>())
                 .OrderBy(x => x.Date)
-                .FirstOrDefault(x => x.Date > now);
+                .FirstOrDefault(x => x.Date >= now.Date);
             var currentHourly = (hourly ?? Enumerable.Empty<HourlyForecastData>())
                 .OrderBy(x => x.Date)
                 .FirstOrDefault(x => x.Date > now);
