@@ -136,7 +136,7 @@ namespace VelraNia.Mobile.Core.Reminders
 		{
 			lock (_opLock)
 			{
-				var result = _reminderDataAccess.Get().ToArray();
+				var result = _reminderDataAccess.Get(r => r.IsScheduled).ToArray();
 				return GetChildren(result).ToList();
 			}
 		}
