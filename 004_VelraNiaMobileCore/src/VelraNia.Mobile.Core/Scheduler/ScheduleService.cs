@@ -352,6 +352,7 @@ namespace VelraNia.Mobile.Core.Scheduler
                 else
                 {
                     model.ScheduleEventRecurrenceId = null;
+                    postModel.ScheduleEventRecurrenceId = null;
                 }
 
                 if (!model.SelectedGroupIds.IsNullOrEmpty())
