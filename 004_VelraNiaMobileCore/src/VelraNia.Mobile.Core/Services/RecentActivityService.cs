@@ -165,7 +165,7 @@ namespace VelraNia.Mobile.Core
                 var recentIdHashSet =   recentIdList.ToHashSet();
 
                 updateList.AddRange(    maxRecords
-                                        .Where(a => recentIdHashSet.Contains(a.AssociationId.Value) )
+                                        .Where(a => a.AssociationId.HasValue && recentIdHashSet.Contains(a.AssociationId.Value) )
                                         .ToList() );
             }
 
@@ -174,7 +174,7 @@ namespace VelraNia.Mobile.Core
                 var recentGuidHashSet = recentGuidList.ToHashSet();
 
                 updateList.AddRange( maxRecords
-                                    .Where(a => recentGuidHashSet.Contains(a.AssociationGuid.Value))
+                                    .Where(a => a.AssociationGuid.HasValue && recentGuidHashSet.Contains(a.AssociationGuid.Value))
                                     .ToList());
             }
 
