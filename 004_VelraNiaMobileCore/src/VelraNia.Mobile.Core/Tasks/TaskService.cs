@@ -495,7 +495,8 @@ namespace VelraNia.Mobile.Core.Tasks
 							.GetBase(_ => _.LastUsed != null && _.TaskId == taskId)
 							.ToDictionary(a => a.TaskId, a => a.LastUsed);
 						var tastCodes = MergeLastUsedForTasks(lastUsedDictionary, new List<TaskModel> { taskModel });
-						_taskCodeDataAccess.UpdateAll(tastCodes);
+						if (localTask != null) _taskCodeDataAccess.UpdateAll(tastCodes);
+						else _taskCodeDataAccess.InsertAll(tastCodes);
 						localTask = GetTaskById(taskId);
 					}
 					else
