@@ -177,9 +177,9 @@ namespace FluentCache.Strategies
 			return this;
 		}
 
-		/// <summary>The cached value is kept while <paramref name="isValid"/> answers true for it, and retrieved again otherwise.</summary>
-		public CacheStrategyAsync<T> InvalidateIf(Func<CachedValue<T>, bool> isValid)
-			=> Validate(cached => isValid(cached) ? CacheValidationResult.Valid : CacheValidationResult.Invalid);
+		/// <summary>The cached value is retrieved again when <paramref name="invalidate"/> answers true for it, and kept otherwise.</summary>
+		public CacheStrategyAsync<T> InvalidateIf(Func<CachedValue<T>, bool> invalidate)
+			=> Validate(cached => invalidate(cached) ? CacheValidationResult.Invalid : CacheValidationResult.Valid);
 
 		public async Task<T> GetValueAsync()
 		{

@@ -45,7 +45,7 @@ namespace VelraNia.Mobile.Core.TimeOff
                  {
                      return _timeOffApi.GetEmployeeTimeOffPolicies(employeeId);
                  })
-                 .InvalidateIf((cache) => cache.Value != null && forceReload == false)
+                 .InvalidateIf((cache) => cache.Value != null && forceReload == true)
                  .ExpireAfter(TimeSpan.FromSeconds(30))
                  .GetValueAsync();
             return result.ToTimeOffEmployeePolicyUIModel();
@@ -76,7 +76,7 @@ namespace VelraNia.Mobile.Core.TimeOff
                  {
                      return _timeOffApi.GetTimeOffRequests(policyId, (int)rt, empId, pgN, c);
                  })
-                 .InvalidateIf((p) => p.Value != null && forceReload == false)
+                 .InvalidateIf((p) => p.Value != null && forceReload == true)
                  .ExpireAfter(TimeSpan.FromSeconds(30))
                  .GetValueAsync();
             return result.ToTimeOffRequestsUIModel();
