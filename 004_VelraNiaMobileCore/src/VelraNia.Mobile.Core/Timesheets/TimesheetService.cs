@@ -56,10 +56,10 @@ namespace VelraNia.Mobile.Core.Timesheets
                 .RetrieveUsingAsync(() => _timeSheetApi.GetTimeSheetAsync(employeeId, weekIndex))
                 .InvalidateIf(cachedValue =>
                 {
-                    if (forceReload) return false;
-                    if (cachedValue.Value == null) return false;
+                    if (forceReload) return true;
+                    if (cachedValue.Value == null) return true;
 
-                    return true;
+                    return false;
                 })
                 .ExpireAfter(TimeSpan.FromSeconds(30))
                 .GetValueAsync();
