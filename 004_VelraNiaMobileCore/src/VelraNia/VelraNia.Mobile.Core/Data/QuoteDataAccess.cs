@@ -521,6 +521,10 @@ namespace VelraNia.Mobile.Core
                             }
                             else
                             {
+                                if (quoteAttachment.Id == 0)
+                                {
+                                    quoteAttachment.Id = existingquoteAttachmentList.First(a => a.AttachmentId == quoteAttachment.AttachmentId).Id;
+                                }
                                 updateList.Add(quoteAttachment);
                             }
                         }
