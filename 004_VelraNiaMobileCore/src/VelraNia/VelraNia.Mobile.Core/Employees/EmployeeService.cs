@@ -257,7 +257,7 @@ namespace VelraNia.Mobile.Core.Employees
 
         public async Task<bool> IsPermitted(int actionType, int employeeId)
         {
-            if (employeeId == User.EmployeeId)
+            if (employeeId == User?.EmployeeId)
             {
                 switch (actionType)
                 {
@@ -592,6 +592,7 @@ namespace VelraNia.Mobile.Core.Employees
                 }
 
                 var returnedEmployee = _employeeDomainMapper.MapToEntity(employeeModel);
+                returnedEmployee.Password = loggedInEmployee.Password;
 
                 _employeeDataAccess.Update(returnedEmployee);
 
