@@ -49,7 +49,15 @@ namespace VelraNia.Mobile.Core.Handlers
             {
                 // We hear about sync state changes that we were not the source of
                 // locally this could be the foreground app or another app
-                await _timeClock.ReloadAsync(ContextEventType.Synced);
+                try
+                {
+                    await _timeClock.ReloadAsync(ContextEventType.Synced);
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(ex, "PostStateChangedHandler.ClockEventStateSynced");
+                    _reportingService.HandledException(ex);
+                }
             };
         }
 
