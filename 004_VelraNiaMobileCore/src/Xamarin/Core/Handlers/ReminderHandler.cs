@@ -244,6 +244,7 @@ namespace VelraNia.Mobile.Core.Handlers
                     {
                         // We only want schedule if not scheduled because scheduling could change
                         // the scheduled CONTENT or 'when-it-will-be-scheduled' content
+                        isScheduled = reminder.IsScheduled;
                         if (!reminder.IsScheduled)
                         {
                             isScheduled = _schedulingService.ScheduleReminderNotification(reminder);
