@@ -106,7 +106,7 @@ namespace VelraNia.Mobile.Core.Versioning
                     _logger.Warning("No current version info was retrieved from the server. Platform is not supported.");
                     return new AppVersion(-1, -1);
                 }
-            }).InvalidateIf(c => c.Value is object)
+            }).InvalidateIf(c => c.Value == null)
               .ExpireAfter(TimeSpan.FromDays(1))
               .GetValueAsync();
         }
