@@ -453,6 +453,7 @@ namespace VelraNia.Mobile.Core
                         }
                         else
                         {
+                            if (attachment.Id == 0) attachment.Id = oldAttachmentList.First(a => a.AttachmentId == attachment.AttachmentId).Id;
                             invoiceAttachmentUpdatedList.Add(attachment);
                         }
                     }
