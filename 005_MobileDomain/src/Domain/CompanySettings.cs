@@ -36,7 +36,8 @@ namespace VelraNia.Mobile.Domain
         this.TimeRounding != data.TimeRounding ||
         this.AutoBreakMinutes != data.AutoBreakMinutes ||
         this.AutoBreakThreshold != data.AutoBreakThreshold ||
-        this.SignupStep != data.SignupStep;
+        this.SignupStep != data.SignupStep ||
+        this.JobStagesEnabled != data.JobStagesEnabled;
     }
   }
 }
