@@ -105,12 +105,12 @@ namespace VelraNia.Mobile.Domain
 
         public decimal BalanceDue => TransactionList != null && !TransactionList.IsNullOrEmpty() ? 
             Total - TransactionList.Where(b => b.Status == 1 && !b.DateDeleted.HasValue).Sum(b => b.Amount) : 
-            decimal.Zero;
+            Total;
         public decimal PayableBalance => TransactionList != null && !TransactionList.IsNullOrEmpty() ? 
             Total - TransactionList.Where(b => (b.Status == 1 || 
                                                 b.Status == 0) &&
                                                 !b.DateDeleted.HasValue).Sum(b => b.Amount) : 
-            decimal.Zero;
+            Total;
 
         public bool AreDifferent(Invoice data)
         {
@@ -119,6 +119,7 @@ namespace VelraNia.Mobile.Domain
                    CustomerId != data.CustomerId ||
                    InvoiceDisplayId != data.InvoiceDisplayId ||
                    IssueDate?.WithoutMilliSeconds() != data.IssueDate?.WithoutMilliSeconds() ||
+                   DueDate?.WithoutMilliSeconds() != data.DueDate?.WithoutMilliSeconds() ||
                    Status != data.Status ||
                    StatusChangeDate.WithoutMilliSeconds() != data.StatusChangeDate.WithoutMilliSeconds() ||
                    DiscountType != data.DiscountType ||
