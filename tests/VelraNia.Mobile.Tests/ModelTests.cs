@@ -105,6 +105,13 @@ namespace VelraNia.Mobile.Tests
         }
 
         [Fact]
+        public void CompanySettingsAndPermissionsAreDifferentWhenOnlyJobStagesOrInvoiceEditingChange()
+        {
+            Assert.True(new CompanySettings { JobStagesEnabled = true }.AreDifferent(new CompanySettings()));
+            Assert.True(new EmployeePermission { EditInvoices = true }.AreDifferent(new EmployeePermission()));
+        }
+
+        [Fact]
         public void DomainTablesMapToSqliteColumnsAndKeys()
         {
             using (var db = new SQLiteConnection(":memory:"))

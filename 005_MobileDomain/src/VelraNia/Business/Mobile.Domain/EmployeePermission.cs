@@ -99,6 +99,7 @@ namespace VelraNia.Mobile.Domain
                 this.ViewQuotes != data.ViewQuotes ||
                 this.EditQuotes != data.EditQuotes ||
                 this.ViewInvoices != data.ViewInvoices ||
+                this.EditInvoices != data.EditInvoices ||
                 this.RestrictEmployeeIds.Count != data.RestrictEmployeeIds.Count || 
                 !this.RestrictEmployeeIds.All(data.RestrictEmployeeIds.Contains) ||
                 this.RestrictGroupIds.Count != data.RestrictGroupIds.Count || 
