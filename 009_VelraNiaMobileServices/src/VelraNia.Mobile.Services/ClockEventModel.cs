@@ -97,9 +97,9 @@ namespace VelraNia.Mobile.UI.Models
                     ClockEventBreakId = x.ClockEventBreakId,
                     ClockEventId = x.ClockEventId,
                     End = x.End.UtcDateTime,
-                    EndPosition = EndPosition.ToPositionModel(),
+                    EndPosition = x.EndPosition.ToPositionModel(),
                     Start = x.Start.UtcDateTime,
-                    StartPosition = StartPosition.ToPositionModel(),
+                    StartPosition = x.StartPosition.ToPositionModel(),
                     IsPaid = x.IsPaid,
                     Minutes = x.Minutes
                 });
