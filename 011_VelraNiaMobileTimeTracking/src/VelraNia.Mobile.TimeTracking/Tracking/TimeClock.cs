@@ -78,7 +78,14 @@ namespace VelraNia.Mobile.TimeTracking
             {
                 if (state.IsType(pushObjectEventList))
                 {
-                    await ReloadAsync(ContextEventType.ClockEventStateSynced);
+                    try
+                    {
+                        await ReloadAsync(ContextEventType.ClockEventStateSynced);
+                    }
+                    catch (Exception ex)
+                    {
+                        _logger.Error(ex, "Reload after push object event failed.");
+                    }
                 }
             });
         }
