@@ -121,8 +121,8 @@ namespace VelraNia.Mobile.UI.Attestation
             {
                 var view = ViewFactory.GetView<IFirstTimeView>();
 
-                view.ContinueTap.Subscribe(s => { tcs.SetResult(true); });
-                view.CancelTap.Subscribe(s => { tcs.SetResult(false); });
+                view.ContinueTap.Subscribe(s => { tcs.TrySetResult(true); });
+                view.CancelTap.Subscribe(s => { tcs.TrySetResult(false); });
 
                 _keyValueStore.Set(key, true);
 
