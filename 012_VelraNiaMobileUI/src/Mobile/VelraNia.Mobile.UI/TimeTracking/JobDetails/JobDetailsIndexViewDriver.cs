@@ -416,17 +416,25 @@ namespace VelraNia.Mobile.UI.TimeTracking.JobDetails
 			if (_networkStatus.GetInternetReachability())
 			{
 				View?.ShowLoading(null);
-				_reportingService.Event("Job Stage Updated");
-				var job = _jobService.GetJob(_serverJob.JobId);
-				job.JobStage = stage;
-				job.JobStageId = stage != null ? stage.JobStageId : 0;
-				if (await _jobService.UpdateJobStage(job))
+				try
 				{
-					_serverJob.JobStage = stage;
-					View?.SetJobStage(stage == null ? string.Empty : stage.Name);
+					_reportingService.Event("Job Stage Updated");
+					var job = _jobService.GetJob(_serverJob.JobId);
+					job.JobStage = stage;
+					job.JobStageId = stage != null ? stage.JobStageId : 0;
+					if (await _jobService.UpdateJobStage(job))
+					{
+						_serverJob.JobStage = stage;
+						View?.SetJobStage(stage == null ? string.Empty : stage.Name);
+					}
+					else
+					{
+						View?.OnError(LocalizedStrings.SorryAnErrorOccurredWhileUpdatingTheJobStage);
+					}
 				}
-				else
+				catch (Exception ex)
 				{
+					_reportingService.HandledException(ex);
 					View?.OnError(LocalizedStrings.SorryAnErrorOccurredWhileUpdatingTheJobStage);
 				}
 				View?.HideLoading();
