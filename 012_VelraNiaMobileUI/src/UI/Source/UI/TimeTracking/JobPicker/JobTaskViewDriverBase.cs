@@ -71,7 +71,19 @@ namespace VelraNia.Mobile.UI.TimeTracking
         {
             _searchTextChange?.Dispose();
 
-            _searchTextChange = view.SearchTextChanged.Subscribe(async text => await OnSearchTextChangedAsync(text));
+            _searchTextChange = view.SearchTextChanged.Subscribe(async text =>
+            {
+                try
+                {
+                    await OnSearchTextChangedAsync(text);
+                }
+                catch (Exception e)
+                {
+                    _reporting.HandledException(e);
+
+                    View?.OnError(ErrorText);
+                }
+            });
 
             _dataRefreshed?.Dispose();
 
