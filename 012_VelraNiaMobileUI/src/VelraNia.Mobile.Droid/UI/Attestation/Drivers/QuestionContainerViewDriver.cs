@@ -150,7 +150,7 @@ namespace VelraNia.Mobile.UI.Attestation.Drivers {
 
 			MoveCurrentPosition(containerView, first ? 0 : 1);
 			if (_currentQuestionPosition.Equals(_questions.Length - 1)) {
-				SetCompleteButtonVisible(newResponse.State == UserResponse.ResponseState.Satisfied);
+				SetCompleteButtonVisible(ValidateUserResponses(_questions, _responsesByQuestionId.Values));
 			}
 
 			ToggleAdvanceControl(nextQuestionView, nextQuestion, newResponse);
@@ -185,8 +185,8 @@ namespace VelraNia.Mobile.UI.Attestation.Drivers {
 				view.SetAdvanceEnabled(true);
 			} else if (newResponse != null &&
 				newResponse.State == UserResponse.ResponseState.Satisfied) {
-
-				view.SetAdvanceEnabled(false);
+				view.SetAdvanceButtonText(LocalizedStrings.Skip);
+				view.SetAdvanceEnabled(true);
 			} else {
 				view.SetAdvanceButtonText(LocalizedStrings.Skip);
 				view.SetAdvanceEnabled(true);
