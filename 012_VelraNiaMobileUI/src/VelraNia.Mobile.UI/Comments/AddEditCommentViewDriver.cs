@@ -409,6 +409,8 @@ namespace VelraNia.Mobile.UI.Comments
 
         private async Task OnOkButtonTapped()
         {
+            try
+            {
             await Task.Run(async () =>
             {
                 if (!(_getUser.Invoke() is AuthenticatedUser user))
@@ -453,6 +455,13 @@ namespace VelraNia.Mobile.UI.Comments
                 View?.HideLoadingDialog();
                 View?.PopView();
             });
+            }
+            catch (Exception ex)
+            {
+                View?.HideLoadingDialog();
+                View?.OnError(LocalizedStrings.SorryButAnErrorHasOccurred);
+                _reportingService.HandledException(ex);
+            }
         }
 
         private async Task OnMentionUserFromUserListSelected(int employeeId)
