@@ -154,6 +154,8 @@ namespace VelraNia.Mobile.UI.Comments
         {
             var currentUser = _getUser();
             var comment = await _commentService.GetComment(commentId);
+            if (comment == null)
+                return;
             if (comment.EmployeeId == currentUser.EmployeeId)
             {
                 View?.ShowCommentOption(commentId, new List<string> { "edit", "delete" });
