@@ -62,6 +62,8 @@ namespace VelraNia.Mobile.UI.CrewClock
 
         int[] _selectedEmpArray;
 
+        volatile bool _reloadCrewList;
+
         string _lastSearchString = string.Empty;
 
         readonly ISynchronizer _synchornizer;
@@ -106,7 +108,7 @@ namespace VelraNia.Mobile.UI.CrewClock
             {
                 if (state.IsType(pushObjectEventList))
                 {
-                    CrewMemberSubjectsList = null;
+                    _reloadCrewList = true;
                     await CreateCrewMemberList();
                     await OnClockEventContextChanged(new ContextEventPackage(_timeClock.CurrentContext, ContextEventType.GeofenceNotification));
                     await OnSearchTextChanged(_lastSearchString);
@@ -778,7 +780,7 @@ namespace VelraNia.Mobile.UI.CrewClock
                     await _synchornizer.SyncClockEventsInProgress();
                 });
 
-                CrewMemberSubjectsList = null;
+                _reloadCrewList = true;
                 await CreateCrewMemberList();
                 await OnSearchTextChanged(_lastSearchString);
                 View?.HideLoading();
@@ -842,10 +844,11 @@ namespace VelraNia.Mobile.UI.CrewClock
         {
             await Task.Run(async () =>
             {
-                if (CrewMemberSubjectsList == null)
+                if (CrewMemberSubjectsList == null || _reloadCrewList)
                 {
-                    CrewMemberSubjectsList = await SetupCrewSubjectsAsync();
-                    CrewMemObservablesList = CrewMemberSubjectsList.Select(a => new CrewMemberObservables
+                    _reloadCrewList = false;
+                    var subjects = await SetupCrewSubjectsAsync();
+                    CrewMemObservablesList = subjects.Select(a => new CrewMemberObservables
                     {
                         EmpID = a.EmpID,
                         StartTimeDisplayObs = a.StartTimeDisplaySub,
@@ -854,6 +857,7 @@ namespace VelraNia.Mobile.UI.CrewClock
                         IsSelectedObs = a.IsSelectedSub,
                         EmployeeStateObs = a.EmployeeStateSub
                     }).ToList();
+                    CrewMemberSubjectsList = subjects;
                 }
                 await AssembleListGroup(CrewMemObservablesList);
             });
