@@ -94,7 +94,7 @@ namespace VelraNia.Mobile.UI.Customers
         {
             _primaryContact = _customerService.GetContactByLocalId(_contactLocalId);
 
-            _customer = _customerService.GetCustomerByLocalId(_primaryContact.CustomerId);
+            _customer = _primaryContact != null ? _customerService.GetCustomerByLocalId(_primaryContact.CustomerId) : null;
 
             List<ContactDetailsItem> viewModel = new List<ContactDetailsItem>();
             if (_primaryContact != null)
