@@ -56,9 +56,16 @@ namespace VelraNia.Mobile.UI.Drivers
 
             view.OnPickerTypeSelected(_currentViewItemTab);
 
-            var items = await GetItems(_currentViewItemTab.Title, null);
+            try
+            {
+                var items = await GetItems(_currentViewItemTab.Title, null);
 
-            view.OnPickerSetChanged(items, _currentViewItemTab);
+                view.OnPickerSetChanged(items, _currentViewItemTab);
+            }
+            catch (Exception ex)
+            {
+                ReportError(ex);
+            }
         }
 
         protected override void OnViewAppeared(IPickerView view)
