@@ -26,6 +26,7 @@ namespace VelraNia.Mobile.UI.Drivers
         private IDisposable _deleteSub;
         private IDisposable _triggerTypeSub;
         private IDisposable _triggerUpdateSub;
+        private Func<IDisposable> _subscribeTrigger;
 
         private Reminder _reminder;
         private BehaviorTrigger _cachedBt;
@@ -102,6 +103,9 @@ namespace VelraNia.Mobile.UI.Drivers
 
             _triggerTypeSub?.Dispose();
             _triggerTypeSub = view.ReminderTypeChanged.Subscribe(v => ReminderTriggerChanged(v));
+
+            _triggerUpdateSub?.Dispose();
+            _triggerUpdateSub = _subscribeTrigger?.Invoke();
         }
 
         protected override void OnViewDisappeared(IReminderEditView view)
@@ -184,7 +188,8 @@ namespace VelraNia.Mobile.UI.Drivers
                     var actionDriver = _getActionViewDriver(_cachedBt);
 
                     _triggerUpdateSub?.Dispose();
-                    _triggerUpdateSub = actionDriver.Trigger.Subscribe(OnReminderTriggerUpdated);
+                    _subscribeTrigger = () => actionDriver.Trigger.Subscribe(OnReminderTriggerUpdated);
+                    _triggerUpdateSub = _subscribeTrigger();
 
                     SetChildView(actionDriver.View, TriggerContainerKey);
                     break;
@@ -203,7 +208,8 @@ namespace VelraNia.Mobile.UI.Drivers
                     var calendarDriver = _getCalendarViewDriver(_cachedCt);
 
                     _triggerUpdateSub?.Dispose();
-                    _triggerUpdateSub = calendarDriver.Trigger.Subscribe(OnReminderTriggerUpdated);
+                    _subscribeTrigger = () => calendarDriver.Trigger.Subscribe(OnReminderTriggerUpdated);
+                    _triggerUpdateSub = _subscribeTrigger();
 
                     SetChildView(calendarDriver.View, TriggerContainerKey);
                     break;
