@@ -165,13 +165,13 @@ namespace VelraNia.Mobile.Drivers
 					};
 
 					yield return new CompanySetting(LocalizedStrings.SettingsIndexViewRequireLocationServicesForClockInTitle, ValueToString(authUser.Permissions?.LocationServicesRequired ?? false),
-						LocalizedStrings.SettingsIndexViewDriverRequireLocationInfo,  string.Format(LocalizedStrings.LocationServiceRequirementIsBoolean, ValueToString(authUser?.Permissions.LocationServicesRequired ?? false)), LocalizedStrings.CompanySettings)
+						LocalizedStrings.SettingsIndexViewDriverRequireLocationInfo,  string.Format(LocalizedStrings.LocationServiceRequirementIsBoolean, ValueToString(authUser?.Permissions?.LocationServicesRequired ?? false)), LocalizedStrings.CompanySettings)
 					{
 						Callback = View.OnCompanySettingsTapped
 					};
 
 					yield return new CompanySetting(LocalizedStrings.GPSTrack, ValueToString(authUser?.Permissions?.GpsTrakEnabled ?? false),
-						LocalizedStrings.SettingsIndexViewDriverGPSTrackInfo, string.Format(LocalizedStrings.GpsTrackIsBoolean, ValueToString(authUser?.Permissions.GpsTrakEnabled ?? false)), LocalizedStrings.CompanySettings)
+						LocalizedStrings.SettingsIndexViewDriverGPSTrackInfo, string.Format(LocalizedStrings.GpsTrackIsBoolean, ValueToString(authUser?.Permissions?.GpsTrakEnabled ?? false)), LocalizedStrings.CompanySettings)
 					{
 						Callback = View.OnCompanySettingsTapped
 					};
