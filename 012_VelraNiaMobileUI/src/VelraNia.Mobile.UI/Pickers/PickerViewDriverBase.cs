@@ -96,7 +96,17 @@ namespace VelraNia.Mobile.UI.Pickers
         {
             if (_searchTextChange == null)
             {
-                _searchTextChange = view.SearchTextChanged.Subscribe(async text => await OnSearchTextChangedAsync(text));
+                _searchTextChange = view.SearchTextChanged.Subscribe(async text =>
+                {
+                    try
+                    {
+                        await OnSearchTextChangedAsync(text);
+                    }
+                    catch (Exception ex)
+                    {
+                        _reportingService.HandledException(ex);
+                    }
+                });
             }
 
             _dataRefreshed?.Dispose();
@@ -114,7 +124,14 @@ namespace VelraNia.Mobile.UI.Pickers
                     {
                         Data = new List<T>();
                         
-                        await OnSearchTextChangedAsync(_oldSearchText);
+                        try
+                        {
+                            await OnSearchTextChangedAsync(_oldSearchText);
+                        }
+                        catch (Exception ex)
+                        {
+                            _reportingService.HandledException(ex);
+                        }
                     } 
                 });
             }
