@@ -232,6 +232,8 @@ namespace VelraNia.Mobile.UI.Quotes
         {
             if (_quote.SectionList.IsNullOrEmpty())
             {
+                if (_quote.SectionList == null)
+                    _quote.SectionList = new List<QuoteSection>();
                 var newSection = new QuoteSection();
                 newSection.Reset();
                 newSection.Order = _quote.SectionList.MaxOrDefault(a => Math.Max(a.LineItemList.MaxOrDefault(i => i.Order), a.Order)) + 1;
