@@ -154,6 +154,9 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
             {
                 case QuoteDetailsOptions.UpdateStatus:
 
+                    if (_quote == null)
+                        break;
+
                     if (_quote.Customer == null)
                     {
                         var statusCustomerParam = new CustomerPickerParam(
