@@ -32,6 +32,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.JobAdd
         private IDisposable _customerEditObs;
         private IDisposable _deleteCustomerObs;
         private Customer _customer;
+        private bool _customerRemoved;
         private Quote _quote;
 
         private readonly JobTaskAddViewParam _viewParams;
@@ -80,7 +81,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.JobAdd
         
         protected override void OnViewAppeared(IJobAddView view)
         {
-            if (_customer == null)
+            if (_customer == null && !_customerRemoved)
             {
                 if (_viewParams.Job?.Customer != null)
                 {
@@ -320,6 +321,8 @@ namespace VelraNia.Mobile.UI.TimeTracking.JobAdd
             }
             else 
             {
+                _customer = null;
+                _customerRemoved = true;
                 View?.ShowCustomerPickerPlaceHolder(true);
                 View?.ShowCustomerData(false, null);
             }
@@ -351,6 +354,8 @@ namespace VelraNia.Mobile.UI.TimeTracking.JobAdd
         {
             if(onUserConfirmation) 
             {
+                _customer = null;
+                _customerRemoved = true;
                 View?.ShowCustomerPickerPlaceHolder(true);
                 View?.ShowCustomerData(false, null);
             }
