@@ -40,7 +40,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
             _cancelTapped = view.CancelTapped.Subscribe(CancelTapped);
 
             _optionTapped?.Dispose();
-            _optionTapped = view.QuoteStatusSelected.Subscribe(async obj => await QuoteStatusSelectedAsync(obj));
+            _optionTapped = view.QuoteStatusSelected.Subscribe(async obj => { try { await QuoteStatusSelectedAsync(obj); } catch (Exception) { View?.HideLoading(); } });
             View?.SetQuoteStatusList(_quoteStatuses);
         }
 
@@ -64,7 +64,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
             bool hasChanged = _quote.Status != state;
             if (hasChanged)
             {
-                if (_quote.Status == QuoteStatusType.Sent)
+                if (state == QuoteStatusType.Sent)
                 {
                     if (!_quote.IssueDate.HasValue)
                         _quote.IssueDate = DateTime.UtcNow;
