@@ -478,7 +478,7 @@ namespace VelraNia.Mobile.UI.Helpers
                         var customer = _customerService.GetCustomerByServerId(associationId.Value);
                         if (customer != null && !customer.Contacts.IsNullOrEmpty())
                         {
-                            items = customer.Contacts;
+                            items = customer.Contacts.Where(a => !a.DateDeleted.HasValue);
                         }
                         break;
                     case CommentAssociationType.Equipment:
