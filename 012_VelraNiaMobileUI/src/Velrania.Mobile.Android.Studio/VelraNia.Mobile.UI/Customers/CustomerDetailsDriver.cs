@@ -176,7 +176,7 @@ namespace VelraNia.Mobile.UI.Customers
                 _addContactTapped = view.OnAddContactTapped
                     .Subscribe(_ =>
                     {
-                        OnAddContactTapped(_customerParamz.CustomerId.Value);
+                        OnAddContactTapped(_customer.Id);
                     });
             }
 
@@ -227,7 +227,7 @@ namespace VelraNia.Mobile.UI.Customers
             _pushObjectEventObs = _pushObjectEventObservable.Queue
                 .Subscribe(async state =>
                 {
-                    if (state.IsType(MobileAppObjectSyncType.Customer, _customer.CustomerId.Value))
+                    if (_customer.CustomerId.HasValue && state.IsType(MobileAppObjectSyncType.Customer, _customer.CustomerId.Value))
                     {
                         await GetCustomerFromLocalOrServer();
                         await SetDefaults(_customer);
@@ -288,6 +288,12 @@ namespace VelraNia.Mobile.UI.Customers
             if (!_networkStatus.GetInternetReachability())
             {
                 View?.OnError(LocalizedStrings.CannotAddJobWhileOffline);
+                return;
+            }
+
+            if (!_customerParamz.CustomerId.HasValue)
+            {
+                View?.ShowNotSynced(true);
                 return;
             }
 
