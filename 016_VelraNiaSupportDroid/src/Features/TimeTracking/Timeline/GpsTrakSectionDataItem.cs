@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using VelraNia.Mobile.Domain;
+using VelraNia.Mobile.Droid.Features.TimeTracking.Timeline;
 using VelraNia.Mobile.UI.TimeTracking.Timeline;
 
 using GpsTrakItem = VelraNia.Mobile.UI.TimeTracking.Timeline.GpsTrakItem;

@@ -1,3 +1,4 @@
+using VelraNia.Mobile.Droid.Features.TimeTracking.Timeline;
 using VelraNia.Mobile.UI.TimeTracking.Timeline;
 
 namespace VelraNia.Support.Droid.Features.TimeTracking.Timeline
