@@ -418,6 +418,7 @@ namespace VelraNia.Mobile.Droid.Implementations
         {
           Log.Information("CSGeofenceService.Refresh - Max limit reached, re-registering based on closest geofences");
           fencesToRefresh = GetClosestGeofences(MAX_COUNT, _currentLat, _currentLon, currentFences);
+          await _geofenceClient.RemoveGeofencesAsync(_pendingIntent);
           await BeginLowAccuracyBackgroundUpdates();
         }
         else
@@ -603,8 +604,6 @@ namespace VelraNia.Mobile.Droid.Implementations
         return;
       }
 
-      await _semaphore.WaitAsync();
-      
       try
       {
         (bool isPermitted, bool _) = CheckStatus();
@@ -614,12 +613,10 @@ namespace VelraNia.Mobile.Droid.Implementations
           await _locationProviderClient.RequestLocationUpdatesAsync(_backgroundLocationRequest, _pendingIntent);
           _locationsUpdating = true;
         }
-        ReleaseSemaphore();        
       }
       catch (Exception e)
       {
         Error(new GeofenceException($"An error occurred while starting background location updates", e));
-        ReleaseSemaphore();
         App.Reporting.HandledException(e);
       }
     }
@@ -631,19 +628,14 @@ namespace VelraNia.Mobile.Droid.Implementations
         return;
       }
 
-      await _semaphore.WaitAsync();
-
       try
       {
         await _locationProviderClient.RemoveLocationUpdatesAsync(_pendingIntent);
         _locationsUpdating = false;
-        _locationProviderClient.Dispose();
-        ReleaseSemaphore();
       }
       catch (Exception e)
       {
         Error(new GeofenceException($"An error occurred while trying to stop background location updates", e));
-        ReleaseSemaphore();
         App.Reporting.HandledException(e);
       }
     }
