@@ -19,7 +19,8 @@ namespace VelraNia.Mobile
             var clockDiff = m_BootTime == DateTime.MinValue ? TimeSpan.Zero : m_BootTime - bootTime;
             m_BootTime = bootTime;
 
-            if (clockDiff < m_ClockDiffThreshold || now - m_ClockDiffLastLogged < m_ClockDiffLogInterval)
+            var sinceLastLogged = now - m_ClockDiffLastLogged;
+            if (clockDiff < m_ClockDiffThreshold || (sinceLastLogged >= TimeSpan.Zero && sinceLastLogged < m_ClockDiffLogInterval))
             {
                 return;
             }
