@@ -52,7 +52,7 @@ namespace VelraNia.Support.Droid.Features.TimeTracking.JobAndTask
 
             this.Navigation.MainToolbar.Visibility = ViewStates.Gone;
             
-            _toolbar.SetNavigationOnClickListener(new OnClickListener(v => { Navigation.Pop(1); }));
+            _toolbar.SetNavigationOnClickListener(new VelraNia.Mobile.Droid.Common.OnClickListener(v => { Navigation.Pop(1); }));
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
