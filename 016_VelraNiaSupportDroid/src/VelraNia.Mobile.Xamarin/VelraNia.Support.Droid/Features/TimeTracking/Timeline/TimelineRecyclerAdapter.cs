@@ -60,6 +60,8 @@ namespace VelraNia.Support.Droid.Features.TimeTracking.Timeline
         public void SetData(IReadOnlyCollection<TimelineJobItem> data)
         {
             DataItems = FlattenItems(data);
+            SelectedPosition = -1;
+            CurrentSection = null;
         }
 
         /// <summary>
