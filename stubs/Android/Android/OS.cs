@@ -225,6 +225,7 @@ namespace Android.OS
 		public void PutString(string key, string value) => _values[key] = value;
 		public void PutBoolean(string key, bool value) => _values[key] = value;
 		public void PutInt(string key, int value) => _values[key] = value;
+		public void PutByte(string key, sbyte value) => _values[key] = value;
 		public void PutLong(string key, long value) => _values[key] = value;
 		public void PutDouble(string key, double value) => _values[key] = value;
 		public void PutFloat(string key, float value) => _values[key] = value;
@@ -237,6 +238,7 @@ namespace Android.OS
 		public bool GetBoolean(string key) => GetBoolean(key, false);
 		public bool GetBoolean(string key, bool defaultValue) => GetValue(key) is bool b ? b : defaultValue;
 		public int GetInt(string key) => GetInt(key, 0);
+		public sbyte GetByte(string key) => GetValue(key) is sbyte b ? b : (sbyte)0;
 		public int GetInt(string key, int defaultValue) => GetValue(key) is int i ? i : defaultValue;
 		public int[] GetIntArray(string key) => GetValue(key) as int[];
 		public string[] GetStringArray(string key) => GetValue(key) as string[];

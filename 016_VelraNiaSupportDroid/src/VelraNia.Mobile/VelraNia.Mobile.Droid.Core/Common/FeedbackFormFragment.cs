@@ -10,21 +10,32 @@ using VelraNia.Support.Droid;
 
 namespace VelraNia.Mobile.Droid.Common
 {
-    public class FeedbackFormFragment : DialogFragment
+    public class FeedbackFormFragment : AndroidX.Fragment.App.DialogFragment
     {
         public byte FeedbackType = 0;
 
         [Inject]
         public VelraNia.Mobile.WebApi.IFeedbackApi FeedbackApi { get; set; }
 
+        public FeedbackFormFragment()
+        {
+        }
+
         public FeedbackFormFragment(byte feedbackType)
         {
             FeedbackType = feedbackType;
+            var args = new Bundle();
+            args.PutByte("feedbackType", (sbyte)feedbackType);
+            Arguments = args;
         }
 
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            if (Arguments != null && Arguments.ContainsKey("feedbackType"))
+            {
+                FeedbackType = (byte)Arguments.GetByte("feedbackType");
+            }
             ServiceInjector.InjectProperties(this);
            
         }
