@@ -333,6 +333,8 @@ namespace Android.App
 			public Builder(Context context) { _dialog = new AlertDialog(context); }
 			protected Builder(AlertDialog dialog) { _dialog = dialog; }
 
+			public Context Context => _dialog.Context;
+
 			public Builder SetTitle(string title) { _dialog.SetTitle(title); return this; }
 			public Builder SetMessage(string message) { _dialog.Message = message; return this; }
 			public Builder SetCancelable(bool cancelable) { _dialog.SetCancelable(cancelable); return this; }

@@ -14,7 +14,7 @@ using VelraNia.Mobile.Droid.Common;
 
 namespace VelraNia.Mobile.Droid.Common 
 {
-    public class FeedbackScoreFragment : DialogFragment
+    public class FeedbackScoreFragment : AndroidX.Fragment.App.DialogFragment
     {
         public static Button CurrentButton = null;
         public const int FeedbackDecision = 8;
@@ -161,7 +161,7 @@ namespace VelraNia.Mobile.Droid.Common
             alert.SetPositiveButton("Write a Review", (senderAlert, args) =>
             {
                 Intent intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("market://details?id=com.phonegap.velrania"));
-                StartActivity(intent);
+                alert.Context.StartActivity(intent);
             });
             alert.SetNegativeButton("No Thanks", (senderAlert, args) =>
             {
