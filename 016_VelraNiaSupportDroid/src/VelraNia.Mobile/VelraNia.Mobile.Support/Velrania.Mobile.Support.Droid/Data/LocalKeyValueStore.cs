@@ -31,7 +31,7 @@ namespace VelraNia.Mobile.Data
             }
 
             var value = CrossSettings.Current.GetValueOrDefault(key, string.Empty);
-            return JsonConvert.DeserializeObject<T>(value ?? string.Empty);
+            return string.IsNullOrEmpty(value) ? defaultValue : JsonConvert.DeserializeObject<T>(value);
         }
 
         public void Set(string key, bool value) => CrossSettings.Current.AddOrUpdateValue(key, value);
