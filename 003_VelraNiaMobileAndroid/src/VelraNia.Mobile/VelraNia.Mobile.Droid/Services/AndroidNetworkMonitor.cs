@@ -24,8 +24,7 @@ namespace VelraNia.Mobile.Droid.Services
 
         public override void OnReceive(Context context, Intent intent)
         {
-            var networkInfo = intent.Extras.Get("networkInfo") as NetworkInfo;
-            _networkSubject.OnNext(this.GetStatus(networkInfo));
+            _networkSubject.OnNext(this.GetStatus(context));
         }
 
         IDisposable IObservable<NetworkStatus>.Subscribe(IObserver<NetworkStatus> observer)
@@ -73,13 +72,13 @@ namespace VelraNia.Mobile.Droid.Services
 
         protected override void Dispose(bool disposing)
         {
-            base.Dispose(disposing);
-
             if (disposing)
             {
                 this._networkSubject?.Dispose();
                 Application.Context.UnregisterReceiver(this);
             }
+
+            base.Dispose(disposing);
         }
     }
 }

@@ -26,8 +26,7 @@ namespace VelraNia.Mobile.Droid.Services
 
         public override void OnReceive(Context context, Intent intent)
         {
-            var networkInfo = intent.Extras.Get("networkInfo") as NetworkInfo;
-            _networkSubject.OnNext(GetStatus(networkInfo));
+            _networkSubject.OnNext(GetStatus(context));
         }
 
         IDisposable IObservable<NetworkStatus>.Subscribe(IObserver<NetworkStatus> observer)
@@ -37,12 +36,12 @@ namespace VelraNia.Mobile.Droid.Services
 
         protected override void Dispose(bool disposing)
         {
-            base.Dispose(disposing);
             if (disposing)
             {
                 _networkSubject?.Dispose();
                 Application.Context.UnregisterReceiver(this);
             }
+            base.Dispose(disposing);
         }
 
 
