@@ -71,8 +71,14 @@ namespace VelraNia.Mobile.Droid.Implementations
 
         public async void OpenFile(FileSource fileSource)
         {
-            var viewIntent = await GetViewIntent(fileSource);
-            CrossCurrentActivity.Current.Activity.StartActivity(viewIntent);
+            try
+            {
+                var viewIntent = await GetViewIntent(fileSource);
+                CrossCurrentActivity.Current.Activity.StartActivity(viewIntent);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         private static string GetApplicationType(string fileExtension)
@@ -93,8 +99,7 @@ namespace VelraNia.Mobile.Droid.Implementations
             if (string.IsNullOrWhiteSpace(fileSource.LocalSourcePath))
             {
                 var fallbackIntent = new Intent(Intent.ActionView)
-                    .SetType(GetApplicationType(Path.GetExtension(fileSource.FileName)))
-                    .SetData(Uri.Parse(fileSource.RemoteSourceUrl));
+                    .SetDataAndType(Uri.Parse(fileSource.RemoteSourceUrl), GetApplicationType(Path.GetExtension(fileSource.FileName)));
 
                 if (fallbackIntent.ResolveActivity(Android.App.Application.Context.PackageManager) != null)
                 {
@@ -109,6 +114,10 @@ namespace VelraNia.Mobile.Droid.Implementations
 
                 var file = new File(dir, Path.GetFileName(fileSource.FileName));
                 file.DeleteOnExit();
+                if (file.Exists())
+                {
+                    file.Delete();
+                }
                 if (!file.Exists())
                 {
                     var bytes = await App.WebApi.GetByteArrayAsync(fileSource.RemoteSourceUrl);
@@ -120,17 +129,16 @@ namespace VelraNia.Mobile.Droid.Implementations
                 }
                 Uri uri = ContentProviders.FileContentProvider.GetFileUri(file);
                 var tempIntent = new Intent(Intent.ActionView)
-                    .SetType(GetApplicationType(Path.GetExtension(fileSource.FileName)))
-                    .SetData(uri);
+                    .SetDataAndType(uri, GetApplicationType(Path.GetExtension(fileSource.FileName)))
+                    .AddFlags(ActivityFlags.GrantReadUriPermission);
 
                 return Intent.CreateChooser(tempIntent, "Select App to View Attachment");
             }
 
             Uri localUri = ContentProviders.FileContentProvider.GetFileUri(new File(fileSource.LocalSourcePath));
             var intent = new Intent(Intent.ActionView)
-                .SetType(GetApplicationType(Path.GetExtension(fileSource.FileName)))
-                .SetFlags(ActivityFlags.GrantReadUriPermission)
-                .SetData(localUri);
+                .SetDataAndType(localUri, GetApplicationType(Path.GetExtension(fileSource.FileName)))
+                .SetFlags(ActivityFlags.GrantReadUriPermission);
 
             return Intent.CreateChooser(intent, "Select App to View Attachment");
         }
