@@ -121,11 +121,10 @@ namespace VelraNia.Mobile.Droid.Implementations
             {
                 if (fileType.IsResizable)
                 {
-                    var opt = new BitmapFactory.Options { InJustDecodeBounds = true }; // don't load image in memory
-                    if (ImageDimension.ShouldResize(maxDimension, opt.OutWidth, opt.OutHeight))
+                    if (ImageDimension.ShouldResize(maxDimension, sourceBitmap.Width, sourceBitmap.Height))
                     {
                         var newDimensions =
-                            ImageDimension.GetDownsizedDimensions(maxDimension, opt.OutWidth, opt.OutHeight);
+                            ImageDimension.GetDownsizedDimensions(maxDimension, sourceBitmap.Width, sourceBitmap.Height);
 
                         using (var resizedBitmap = Bitmap.CreateScaledBitmap(sourceBitmap, newDimensions.Width,
                             newDimensions.Height, false))
@@ -237,8 +236,15 @@ namespace VelraNia.Mobile.Droid.Implementations
             }
 
             var image = BitmapFactory.DecodeByteArray(fileBytes, 0, fileBytes.Length);
-           
-            return Bitmap.CreateBitmap(image, 0, 0, image.Width, image.Height, matrix, true);
+            var rotatedImage = Bitmap.CreateBitmap(image, 0, 0, image.Width, image.Height, matrix, true);
+
+            if (!rotatedImage.Equals(image))
+            {
+                image.Recycle();
+                image.Dispose();
+            }
+
+            return rotatedImage;
         }
     }
 }
