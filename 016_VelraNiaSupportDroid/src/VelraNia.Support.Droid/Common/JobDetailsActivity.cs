@@ -584,7 +584,13 @@ namespace VelraNia.Mobile.Droid.Common
                     var dialog = Dialogs.SimpleAlert(this, 
                                                      "Permission Needed", 
                                                      "VelraNia needs storage permission to be able to download attachments.", 
-                                                     "Ok");
+                                                     "Ok",
+                                                     () => {
+                                                         _pendingAttachmentToView = attachment;
+                                                         ActivityCompat.RequestPermissions(this, 
+                                                                                           new string[] { Manifest.Permission.ReadExternalStorage, Manifest.Permission.WriteExternalStorage }, 
+                                                                                           RequestStoragePermission);
+                                                     });
                     dialog.Show();
                 } 
                 else 
