@@ -78,6 +78,7 @@ namespace VelraNia.Support.Droid.Customer
 			Navigation.MainToolbar.Visibility = ViewStates.Gone;
 			(Activity as AppCompatActivity).SetSupportActionBar(_toolbar);
 
+			_backNavObs?.Dispose();
 			_backNavObs = Navigation.BackPressListener.Subscribe(continueBack =>
 			{
 				if (continueBack is bool)
