@@ -46,7 +46,7 @@ namespace VelraNia.Mobile.Droid.Features.Notifications
 
         public override void OnError(string message)
         {
-            Activity.RunOnUiThread(() => Dialogs.SimpleAlert(Context, "Error", message, "Ok").Show());
+            Activity?.RunOnUiThread(() => Dialogs.SimpleAlert(Context, "Error", message, "Ok").Show());
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
