@@ -114,7 +114,7 @@ namespace VelraNia.Mobile.Droid.Common
         {
             base.OnInflate(context, attrs, savedInstanceState);
 
-            var attr = Context.ObtainStyledAttributes(attrs, Resource.Styleable.AttachmentsFragment);
+            var attr = context.ObtainStyledAttributes(attrs, Resource.Styleable.AttachmentsFragment);
             IsEditable = attr.GetBoolean(Resource.Styleable.AttachmentsFragment_isEditable, false);
             attr.Recycle();
         }
