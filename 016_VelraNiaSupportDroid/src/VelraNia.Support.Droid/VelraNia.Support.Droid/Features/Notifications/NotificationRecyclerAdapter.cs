@@ -177,7 +177,7 @@ namespace VelraNia.Mobile.Droid.Features.Notifications
             this.Initials.Text = commentNotification.UserIntial;
             this.Time.Text = commentNotification.Time;
 
-            var gradientDrawableShape = (GradientDrawable)Initials.Background;
+            var gradientDrawableShape = (GradientDrawable)Initials.Background.Mutate();
             if (string.IsNullOrEmpty(commentNotification.Color))
             {
                 gradientDrawableShape.SetTint(ContextCompat.GetColor(ItemView.Context, Resource.Color.velrania_blue));
