@@ -44,9 +44,20 @@ namespace VelraNia.Support.Droid.Features.TimeTracking.Notes
         [Inject]
         private IActivityNavigation Navigation { get; set; }
 
+        public override void OnStart()
+        {
+            base.OnStart();
+
+            if (_backTappedObs == null)
+            {
+                _backTappedObs = Navigation.BackPressListener.Subscribe(OnBackNav);
+            }
+        }
+
         public override void OnStop()
         {
             _backTappedObs?.Dispose();
+            _backTappedObs = null;
 
             var imm = (InputMethodManager)Activity.Application.GetSystemService(Context.InputMethodService);
             imm.HideSoftInputFromWindow(_notesTextView.WindowToken, 0);
