@@ -109,7 +109,7 @@ namespace VelraNia.Support.Droid.Comments
 
         public override void OnError(string message)
         {
-            base.Activity.RunOnUiThread(() =>
+            base.Activity?.RunOnUiThread(() =>
             {
                 Toast.MakeText(Context, message, ToastLength.Short).Show();
             });
