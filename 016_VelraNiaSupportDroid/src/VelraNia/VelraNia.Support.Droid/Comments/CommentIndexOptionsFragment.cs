@@ -21,10 +21,18 @@ namespace VelraNia.Support.Droid.Comments
         private bool _editable;
         private int _selectedCommentId;
 
+        public CommentIndexOptionsFragment()
+        {
+        }
+
         public CommentIndexOptionsFragment(bool editable, int selectedCommentId)
         {
             _editable = editable;
             _selectedCommentId = selectedCommentId;
+            var args = new Bundle();
+            args.PutBoolean("editable", editable);
+            args.PutInt("selectedCommentId", selectedCommentId);
+            Arguments = args;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -35,6 +43,12 @@ namespace VelraNia.Support.Droid.Comments
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
+
+            if (Arguments != null)
+            {
+                _editable = Arguments.GetBoolean("editable");
+                _selectedCommentId = Arguments.GetInt("selectedCommentId");
+            }
 
             _optionsContainer = view.FindViewById<ViewGroup>(Resource.Id.comment_index_options);
             for (var i = 0; i < _optionsContainer.ChildCount; i++)
