@@ -213,6 +213,7 @@ namespace Android.Graphics.Drawables
 		public virtual void Draw(Canvas canvas) { }
 		public void SetTint(Color tintColor) => Tint = tintColor;
 		public void SetTint(int tintColor) => Tint = new Color(tintColor);
+		public void SetTintList(Android.Content.Res.ColorStateList tint) => Tint = tint == null ? null : new Color(tint.Colors[0]);
 		public void SetColorFilter(Color color, PorterDuff.Mode mode) => Tint = color;
 		public Drawable Mutate() => this;
 	}

@@ -111,7 +111,9 @@ namespace VelraNia.Support.Droid.Comments
                     commentIndexCommentRecyclerViewHolder.Avatar.Text = comment.EmployeeAvatar;
 
                     if (!string.IsNullOrEmpty(comment.EmployeeColor))
-                        ((GradientDrawable) commentIndexCommentRecyclerViewHolder.Avatar.Background).SetTint((int) Color.ParseColor(comment.EmployeeColor));
+                        ((GradientDrawable) commentIndexCommentRecyclerViewHolder.Avatar.Background.Mutate()).SetTint((int) Color.ParseColor(comment.EmployeeColor));
+                    else
+                        commentIndexCommentRecyclerViewHolder.Avatar.Background.Mutate().SetTintList(null);
 
                     commentIndexCommentRecyclerViewHolder.Avatar.SetOnClickListener(new OnClickListener(_ => _onAvatarTapped.OnNext(comment.EmployeeId)));
                     commentIndexCommentRecyclerViewHolder.Name.Text = comment.EmployeeName;
@@ -146,7 +148,7 @@ namespace VelraNia.Support.Droid.Comments
                     var viewableFiles = new List<CommentAttachment>();
                     var nonViewableFiles = new List<CommentAttachment>();
 
-                    foreach (var attachment in comment.Attachments.Where(a => a != null && a.Attachment != null && !a.DateDeleted.HasValue).EmptyIfNull().OrderByDescending(a => a.Attachment.DateCreated))
+                    foreach (var attachment in comment.Attachments.EmptyIfNull().Where(a => a != null && a.Attachment != null && !a.DateDeleted.HasValue).OrderByDescending(a => a.Attachment.DateCreated))
                         if(attachment?.Attachment != null)
                             if (attachment.Attachment.Type == FileContentType.FileType.Image)
                                 viewableFiles.Add(attachment);

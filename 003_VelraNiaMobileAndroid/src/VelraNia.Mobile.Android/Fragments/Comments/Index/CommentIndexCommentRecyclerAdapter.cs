@@ -112,8 +112,12 @@ namespace VelraNia.Mobile.Droid.Comments
                     holder.Avatar.Text = comment.EmployeeAvatar;
                     if (!string.IsNullOrEmpty(comment.EmployeeColor))
                     {
-                        GradientDrawable bgShape = (GradientDrawable)holder.Avatar.Background;
+                        GradientDrawable bgShape = (GradientDrawable)holder.Avatar.Background.Mutate();
                         bgShape.SetTint((int)Color.ParseColor(comment.EmployeeColor));
+                    }
+                    else
+                    {
+                        holder.Avatar.Background.Mutate().SetTintList(null);
                     }
                     holder.Avatar.SetOnClickListener(new OnClickListener((a) => _onAvatarTapped.OnNext(comment.EmployeeId)));
                     holder.Name.Text = comment.EmployeeName;
