@@ -561,11 +561,11 @@ namespace VelraNia.Support.Droid.Comments
 
         public void CheckPermissions()
         {
-            var writeExternalStoragePermission = ContextCompat.CheckSelfPermission(
+            var writeExternalStoragePermission = Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.R ? Permission.Granted : ContextCompat.CheckSelfPermission(
                 Context,
                 Android.Manifest.Permission.WriteExternalStorage);
             
-            var readExternalStoragePermission = ContextCompat.CheckSelfPermission(
+            var readExternalStoragePermission = Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Tiramisu ? Permission.Granted : ContextCompat.CheckSelfPermission(
                 Context,
                 Android.Manifest.Permission.ReadExternalStorage);
 

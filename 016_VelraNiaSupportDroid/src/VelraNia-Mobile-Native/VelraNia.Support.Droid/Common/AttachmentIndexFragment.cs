@@ -138,8 +138,8 @@ namespace VelraNia.Mobile.Droid.Common
 
         public void CheckPermissions()
         {
-            var permissionWriteStorage = ContextCompat.CheckSelfPermission(Context, global::Android.Manifest.Permission.WriteExternalStorage);
-            var permissionReadStorage = ContextCompat.CheckSelfPermission(Context, global::Android.Manifest.Permission.ReadExternalStorage);
+            var permissionWriteStorage = IsPermissionRequired(global::Android.Manifest.Permission.WriteExternalStorage) ? ContextCompat.CheckSelfPermission(Context, global::Android.Manifest.Permission.WriteExternalStorage) : Permission.Granted;
+            var permissionReadStorage = IsPermissionRequired(global::Android.Manifest.Permission.ReadExternalStorage) ? ContextCompat.CheckSelfPermission(Context, global::Android.Manifest.Permission.ReadExternalStorage) : Permission.Granted;
             var permissionCamera = ContextCompat.CheckSelfPermission(Context, global::Android.Manifest.Permission.Camera);
 
             if (permissionWriteStorage == Permission.Granted
@@ -151,6 +151,13 @@ namespace VelraNia.Mobile.Droid.Common
             }
 
             _permissionStatusResult.OnNext(false);
+        }
+
+        private static bool IsPermissionRequired(string permission)
+        {
+            if (permission == global::Android.Manifest.Permission.WriteExternalStorage) return Build.VERSION.SdkInt < BuildVersionCodes.R;
+            if (permission == global::Android.Manifest.Permission.ReadExternalStorage) return Build.VERSION.SdkInt < BuildVersionCodes.Tiramisu;
+            return true;
         }
 
         public void GoBack()
@@ -260,7 +267,7 @@ namespace VelraNia.Mobile.Droid.Common
         {
             if (requestCode == RequestPermissionRequestCode)
             {
-                if (grantResults.All(a => a == Permission.Granted))
+                if (grantResults.Select((a, i) => a == Permission.Granted || !IsPermissionRequired(permissions[i])).All(g => g))
                 {
                     Activity.RunOnUiThread(() =>
                     {

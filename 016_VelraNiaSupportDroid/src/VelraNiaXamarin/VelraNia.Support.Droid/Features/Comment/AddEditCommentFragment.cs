@@ -140,14 +140,20 @@ namespace VelraNia.Support.Droid.Features.Comment {
         }
 
         public void CheckPermissions() {
-            var writeStoragePermission = ContextCompat.CheckSelfPermission(Context, Manifest.Permission.WriteExternalStorage);
-            var readStoragePermission = ContextCompat.CheckSelfPermission(Context, Manifest.Permission.ReadExternalStorage);
+            var writeStoragePermission = IsPermissionRequired(Manifest.Permission.WriteExternalStorage) ? ContextCompat.CheckSelfPermission(Context, Manifest.Permission.WriteExternalStorage) : Permission.Granted;
+            var readStoragePermission = IsPermissionRequired(Manifest.Permission.ReadExternalStorage) ? ContextCompat.CheckSelfPermission(Context, Manifest.Permission.ReadExternalStorage) : Permission.Granted;
             var cameraPermission = ContextCompat.CheckSelfPermission(Context, Manifest.Permission.Camera);
             if (writeStoragePermission == Permission.Granted && readStoragePermission == Permission.Granted && cameraPermission == Permission.Granted) {
                 _attachmentPermissionStatusResult.OnNext(true);
             } else {
                 _attachmentPermissionStatusResult.OnNext(false);
             }
+        }
+
+        private static bool IsPermissionRequired(string permission) {
+            if (permission == Manifest.Permission.WriteExternalStorage) return Build.VERSION.SdkInt < BuildVersionCodes.R;
+            if (permission == Manifest.Permission.ReadExternalStorage) return Build.VERSION.SdkInt < BuildVersionCodes.Tiramisu;
+            return true;
         }
 
         public void HideAttachmentText() {
@@ -271,7 +277,7 @@ namespace VelraNia.Support.Droid.Features.Comment {
         }
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) {
-            if (requestCode == RequestPermissionRequestCode && grantResults.All(a => a == Permission.Granted)) {
+            if (requestCode == RequestPermissionRequestCode && grantResults.Select((a, i) => a == Permission.Granted || !IsPermissionRequired(permissions[i])).All(g => g)) {
                 _attachmentPermissionStatusResult.OnNext(true);
                 switch (_attachmentPermissionType) {
                     case AttachmentPermissionType.Camera: {
