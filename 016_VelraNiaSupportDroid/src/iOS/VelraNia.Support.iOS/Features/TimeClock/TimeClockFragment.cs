@@ -206,7 +206,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeClock
 
         public void LoadAttachments(IEnumerable<AttachmentModel> attachments)
         {
-            Activity.RunOnUiThread(() =>
+            Activity?.RunOnUiThread(() =>
             {
                 try
                 {
@@ -507,7 +507,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.TimeClock
 
         public void SetTaskName(string taskName)
         {
-            Activity.RunOnUiThread(() =>
+            Activity?.RunOnUiThread(() =>
             {
                 _taskNameTimeClockText.Text = taskName;
             });
