@@ -347,7 +347,7 @@ namespace VelraNia.Support.Droid.Features.CrewClock
 
 					if (ChildFragmentManager.FindFragmentByTag(AttachmentTag) != null)
 					{
-						_attachmentsFrag.Dispose();
+						_attachmentsFrag?.Dispose();
 						_attachmentsFrag = null;
 					}
 
