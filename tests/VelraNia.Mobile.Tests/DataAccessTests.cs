@@ -115,9 +115,11 @@ namespace VelraNia.Mobile.Tests
         public void ANewClockEventForTheSameEmployeeStartJobAndTaskIsNotStoredTwice()
         {
             _db.ClockEvents.Insert(LocalDatabase.Shift(105));
-            _db.ClockEvents.Insert(LocalDatabase.Shift(105));
+            var again = LocalDatabase.Shift(105);
+            again.Notes = "second copy";
+            _db.ClockEvents.Insert(again);
 
-            Assert.Single(_db.ClockEvents.GetBase(_ => _.EmployeeId == 105));
+            Assert.Equal("second copy", Assert.Single(_db.ClockEvents.GetBase(_ => _.EmployeeId == 105)).Notes);
         }
 
         [Fact]
@@ -147,15 +149,40 @@ namespace VelraNia.Mobile.Tests
         }
 
         [Fact]
-        public void DeletingOneBreakDeletesEveryBreakOfItsClockEvent()
+        public void DeletingOneBreakKeepsTheOtherBreaksOfItsClockEvent()
         {
             var shift = LocalDatabase.Shift(108, breakMinutes: new[] { 30, 90 });
             _db.ClockEvents.Insert(shift);
 
             _db.Breaks.Delete(shift.Breaks[0]);
 
-            Assert.Empty(_db.Breaks.Get(_ => _.LocalClockEventId == shift.LocalId));
+            Assert.Equal(new[] { shift.Breaks[1].Start }, _db.Breaks.Get(_ => _.LocalClockEventId == shift.LocalId).Select(_ => _.Start));
             Assert.NotNull(_db.ClockEvents.Find(_ => _.LocalId == shift.LocalId));
+        }
+    }
+
+    public class ContactDataAccessTests : IClassFixture<LocalDatabase>
+    {
+        private readonly LocalDatabase _db;
+
+        public ContactDataAccessTests(LocalDatabase db)
+        {
+            _db = db;
+        }
+
+        [Fact]
+        public void AContactLinkedAgainToAJobItWasUnlinkedFromListsThatJob()
+        {
+            var jobContacts = _db.Plain<JobContact>();
+            var contacts = new ContactDataAccess(_db.Database, _db.Plain<ContactPhone>(), jobContacts);
+            var contact = new Contact { ContactId = 77, FirstName = "Ann", JobIds = new List<int>() };
+            contacts.Insert(contact);
+            jobContacts.Insert(new JobContact { JobId = 7, ContactId = contact.Id, IsDeleted = true });
+
+            contact.JobIds = new List<int> { 7 };
+            contacts.Update(contact);
+
+            Assert.Equal(new[] { 7 }, jobContacts.Get(_ => _.ContactId == contact.Id && _.IsDeleted == false).Select(_ => _.JobId));
         }
     }
 
