@@ -1,5 +1,5 @@
 // Stand-in for the FluentCache package (not served by any registry here): a real in-memory cache behind the
-// fluent chain that the 004 services call: cache.WithKey(..).WithRegion(..)[.WithParameters(..)]
+// fluent chain that the core services call: cache.WithKey(..).WithRegion(..)[.WithParameters(..)]
 // .RetrieveUsingAsync(..).ExpireAfter(..).Validate(..)/.InvalidateIf(..).GetValueAsync(), and .ClearValue().
 using System;
 using System.Collections.Concurrent;
