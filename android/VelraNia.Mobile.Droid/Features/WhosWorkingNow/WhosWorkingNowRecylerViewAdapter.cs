@@ -64,9 +64,9 @@ namespace VelraNia.Mobile.Droid.Features.WhosWorkingNow
                     vh.FrameColor.SetBackgroundResource(Resource.Color.transparent);
                 }
 
-                var b = SystemClock.ElapsedRealtime();
-                var t = wwnEmployeeModel.CurrentState.IsOnBreak() ? wwnEmployeeModel.BreakDuration : wwnEmployeeModel.DurationFromNow;
-                vh.Duration.Base = b - (long)t.TotalMilliseconds;
+                var begin = SystemClock.ElapsedRealtime();
+                var timeSpan = wwnEmployeeModel.CurrentState.IsOnBreak() ? wwnEmployeeModel.BreakDuration : wwnEmployeeModel.DurationFromNow;
+                vh.Duration.Base = begin - (long)timeSpan.TotalMilliseconds;
                 vh.Duration.Start();
 
                 if (!wwnEmployeeModel.CurrentState.ClockEvent.Attachments.IsNullOrEmpty())

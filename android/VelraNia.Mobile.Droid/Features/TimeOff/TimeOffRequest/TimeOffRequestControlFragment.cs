@@ -118,9 +118,9 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff.TimeOffRequest
 
                     if (_onControlSelected == null) return;
 
-                    if (_onControlSelected.TryGetTarget(out var l2))
+                    if (_onControlSelected.TryGetTarget(out var listener))
                     {
-                        l2.OnControlSelected(_currentControlStatus);
+                        listener.OnControlSelected(_currentControlStatus);
                     }
 
                     break;

@@ -37,9 +37,9 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff.TimeOffRequest
 
                     if (_cancelListener == null) break;
 
-                    if (_cancelListener.TryGetTarget(out var l3))
+                    if (_cancelListener.TryGetTarget(out var listener))
                     {
-                        l3.OnCancelTapped();
+                        listener.OnCancelTapped();
                     }
                     break;
 
