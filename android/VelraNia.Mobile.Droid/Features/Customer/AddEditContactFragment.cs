@@ -165,8 +165,8 @@ namespace VelraNia.Mobile.Droid.Features.Customer
             phoneLabel.Text = LocalizedStrings.Phone;
             _addPhoneButton.Text = LocalizedStrings.AddPhone;
 
-            TextView phoneNumberLabel = view.FindViewById<TextView>(Resource.Id.customer_contact_edit_label_email);
-            phoneNumberLabel.Text = LocalizedStrings.Email;
+            TextView emailLabel = view.FindViewById<TextView>(Resource.Id.customer_contact_edit_label_email);
+            emailLabel.Text = LocalizedStrings.Email;
 
             TextView notesLabel = view.FindViewById<TextView>(Resource.Id.customer_contact_edit_label_notes);
             notesLabel.Text = LocalizedStrings.Notes;

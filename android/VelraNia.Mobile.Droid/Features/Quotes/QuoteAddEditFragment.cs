@@ -116,9 +116,9 @@ namespace VelraNia.Mobile.Droid.Features.Quotes
 
             _lineItemsRecyclerView = view.FindViewById<RecyclerView>(Resource.Id.qaeLineItemRecyclerView);
 
-            var adapter = new LinearLayoutManager(Context) { Orientation = LinearLayoutManager.Vertical };
-            _lineItemsRecyclerView.SetLayoutManager(adapter);
-            _lineItemsRecyclerView.AddItemDecoration(new DividerItemDecoration(Context, adapter.Orientation));
+            var layoutManager = new LinearLayoutManager(Context) { Orientation = LinearLayoutManager.Vertical };
+            _lineItemsRecyclerView.SetLayoutManager(layoutManager);
+            _lineItemsRecyclerView.AddItemDecoration(new DividerItemDecoration(Context, layoutManager.Orientation));
 
             var lineItemButton = view.FindViewById<Button>(Resource.Id.qaeAddLineItemTextView);
             lineItemButton.SetOnClickListener(new OnClickListener(v =>
@@ -130,8 +130,8 @@ namespace VelraNia.Mobile.Droid.Features.Quotes
             _totalTextView = view.FindViewById<TextView>(Resource.Id.qaeTotalTextView);
 
             //Set Localizations
-            var headerLinearLayout = view.FindViewById<TextView>(Resource.Id.qaeCustomerHeaderTextView);
-            headerLinearLayout.Text = LocalizedStrings.QuoteFor;
+            var headerTextView = view.FindViewById<TextView>(Resource.Id.qaeCustomerHeaderTextView);
+            headerTextView.Text = LocalizedStrings.QuoteFor;
             customerEditTextView.Text = LocalizedStrings.EditCustomerDetails;
 
             var idHeaderTextView = view.FindViewById<TextView>(Resource.Id.qaeIdHeaderTextView);

@@ -44,11 +44,11 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
-            var index = _items[position];
+            var item = _items[position];
             switch (holder)
             {
                 case HeaderView headerItem:
-                    var headerContent = (TimeOffManageHeader)index;
+                    var headerContent = (TimeOffManageHeader)item;
                     if (!_empPolicy.Policy.UnlimitedPto)
                     {
                         headerItem.AvailableHours.Text = headerContent.AvailableHours <= 1.0M
@@ -70,7 +70,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
                     headerItem.IconText.Text = headerItem.IconText.Resources.GetString(_empPolicy.Policy.Type.GetIconId());
                     break;
                 case RequestView requestItem:
-                    var policyContent = (TimeOffManageContent)index;
+                    var policyContent = (TimeOffManageContent)item;
                     if (policyContent.Start.Date == policyContent.End.Date)
                     {
                         requestItem.RequestDate.Text = new CSDateTimeLocale(policyContent.Start, App.User.DateTimeFormat, false, false).FormattedAs(_smallDateFormat);
@@ -142,8 +142,8 @@ namespace VelraNia.Mobile.Droid.Features.TimeOff
 
         public override int GetItemViewType(int position)
         {
-            var index = _items[position];
-            return index.Type;
+            var item = _items[position];
+            return item.Type;
         }
 
         public void RefreshRequestData(IEnumerable<TimeOffRequestModel> timeOffRequests, CSTimeOffRequestStatus reqStatus)

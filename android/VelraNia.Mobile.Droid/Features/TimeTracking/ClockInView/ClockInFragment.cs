@@ -70,13 +70,13 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.ClockInView
                 if ((int) Build.VERSION.SdkInt >= 29)
                 {
                     var backgroundLocation = true;
-                    var coarseLocation =
+                    var backgroundLocationPermission =
                         ContextCompat.CheckSelfPermission(Context,
                             Android.Manifest.Permission.AccessBackgroundLocation);
 
                     if (gpsTrakLocRequired)
                     {
-                        backgroundLocation = coarseLocation == Permission.Granted;
+                        backgroundLocation = backgroundLocationPermission == Permission.Granted;
                     }
                     
                     _locationPermissionStatus.OnNext(

@@ -18,8 +18,8 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.Quotes.QuotesStages
 {
     public class QuoteSendFragment : DrivenFragment, IQuoteSendView
     {
-        private readonly Subject<(QuoteSend quoteSend, string quoteId)>
-            _quoteSendTappedSub = new Subject<(QuoteSend quoteSend, string quoteId)>();
+        private readonly Subject<(QuoteSend quoteSend, string recipients)>
+            _quoteSendTappedSub = new Subject<(QuoteSend quoteSend, string recipients)>();
         private readonly Subject<bool> _cancelTapped = new Subject<bool>();
         private bool _hasChanges;
 
@@ -135,7 +135,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.Quotes.QuotesStages
                 Subject = subjectTextView.Text
             };
 
-            _quoteSendTappedSub.OnNext((quoteSend: quote, quoteId: emailRecipentsTextView.Text));
+            _quoteSendTappedSub.OnNext((quoteSend: quote, recipients: emailRecipentsTextView.Text));
         }
 
         public void ShowDiscardChangesAlert(string header, string body, string cancel, string ok, System.Action<bool> action)
