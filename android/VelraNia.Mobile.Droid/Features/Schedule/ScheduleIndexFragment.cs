@@ -87,8 +87,8 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
 
             _reportingService.Event("Schedule Page Viewed");
 
-            _canView = await _employeeService.IsPermitted(2);
-            _canEdit = await _employeeService.IsPermitted(3);
+            _canView = await _employeeService.IsPermitted(CSPermittedActionType.ViewSchedule);
+            _canEdit = await _employeeService.IsPermitted(CSPermittedActionType.EditSchedule);
             _canResolved = true;
         }
 
@@ -103,8 +103,8 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
         {
             if (!_canResolved)
             {
-                _canView = await _employeeService.IsPermitted(2);
-                _canEdit = await _employeeService.IsPermitted(3);
+                _canView = await _employeeService.IsPermitted(CSPermittedActionType.ViewSchedule);
+                _canEdit = await _employeeService.IsPermitted(CSPermittedActionType.EditSchedule);
                 _canResolved = true;
             }
             
@@ -171,8 +171,8 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
 
             if (!_canResolved)
             {
-                _canView = await _employeeService.IsPermitted(2);
-                _canEdit = await _employeeService.IsPermitted(3);
+                _canView = await _employeeService.IsPermitted(CSPermittedActionType.ViewSchedule);
+                _canEdit = await _employeeService.IsPermitted(CSPermittedActionType.EditSchedule);
                 _canResolved = true;
             }
 
@@ -250,7 +250,7 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
                 return;
             }
 
-            if (_employeeService.User.EmployeeId != employee.EmployeeId && !await _employeeService.IsPermitted(2, employee.EmployeeId))
+            if (_employeeService.User.EmployeeId != employee.EmployeeId && !await _employeeService.IsPermitted(CSPermittedActionType.ViewSchedule, employee.EmployeeId))
             {
                 employee = _employeeService.User;
 
@@ -317,7 +317,7 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
             }
 
             _pager.Adapter = new ScheduleIndexViewPagerAdapter(this, employeeId, _canEdit, _currentPickerItem, jobId);
-            _pager.SetCurrentItem(_currentPagePosition ?? 2, false);
+            _pager.SetCurrentItem(_currentPagePosition ?? ScheduleIndexViewPagerAdapter.PageStartIndex, false);
         }
 
         private class NotifyDialog : DialogFragment, View.IOnClickListener,

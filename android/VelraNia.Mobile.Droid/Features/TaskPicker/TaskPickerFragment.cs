@@ -75,7 +75,7 @@ namespace VelraNia.Mobile.Droid.Features.TaskPicker
 		{
 			RecyclerView recyclerView = view.FindViewById<RecyclerView>(Resource.Id.recycler_view);
 			recyclerView.SetLayoutManager(new LinearLayoutManager(Context));
-			recyclerView.AddItemDecoration(new global::AndroidX.RecyclerView.Widget.DividerItemDecoration(Context, 1));
+			recyclerView.AddItemDecoration(new global::AndroidX.RecyclerView.Widget.DividerItemDecoration(Context, DividerItemDecoration.Vertical));
 			_searchView = view.FindViewById<global::AndroidX.AppCompat.Widget.SearchView>(Resource.Id.search_view);
 			_searchView.QueryHint = LocalizedStrings.SearchTasksDotDotDot;
 			_searchView.SetOnQueryTextListener(this);

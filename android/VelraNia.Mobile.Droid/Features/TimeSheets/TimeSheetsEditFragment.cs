@@ -810,7 +810,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeSheets
             catch (CSResponseException ex)
             {
                 progress.Dismiss();
-                if ((int)ex.StatusCode == 400)
+                if (ex.StatusCode == System.Net.HttpStatusCode.BadRequest)
                 {
                     SimpleAlert(
                             context: Context,
