@@ -71,25 +71,25 @@ namespace VelraNia.Mobile.Droid.Features.CrewClock
         private IStorageUtils _storageUtils { get; set; }
 
         IObservable<object> ICrewClockConfirmView.AddNotesTapped =>
-            (Subject<object>)_confirmViewSubjects.EditNotesTapSub;
+            _confirmViewSubjects.EditNotesTapSub;
 
         IObservable<string> ICrewClockConfirmView.NotesAdded => _confirmViewSubjects.NotesAddedSub;
 
         IObservable<object> ICrewClockConfirmView.AddAttachmentsTapped =>
-            (Subject<object>)_confirmViewSubjects.AddAttachmentsTapSub;
+            _confirmViewSubjects.AddAttachmentsTapSub;
 
-        IObservable<object> ICrewClockConfirmView.ConfirmTapped => (Subject<object>)_confirmViewSubjects.ConfirmTapSub;
+        IObservable<object> ICrewClockConfirmView.ConfirmTapped => _confirmViewSubjects.ConfirmTapSub;
 
         IObservable<AttachmentModel> ICrewClockConfirmView.OnAttachmentTapped => _confirmViewSubjects.OnAttachmentTapped;
 
         IObservable<object> ICrewClockConfirmView.TakePictureTapped =>
-            (Subject<object>)_confirmViewSubjects.TakePictureTapped;
+            _confirmViewSubjects.TakePictureTapped;
 
         IObservable<object> ICrewClockConfirmView.AddFilesTapped =>
-            (Subject<object>)_confirmViewSubjects.AddFilesTapped;
+            _confirmViewSubjects.AddFilesTapped;
 
         IObservable<object> ICrewClockConfirmView.OpenGalleryTapped =>
-            (Subject<object>)_confirmViewSubjects.OpenGalleryTapped;
+            _confirmViewSubjects.OpenGalleryTapped;
 
         IObservable<IEnumerable<FileSelectionResult>> ICrewClockConfirmView.OnAttachmentAdded =>
             _confirmViewSubjects.OnAttachmentAdded;
@@ -151,7 +151,7 @@ namespace VelraNia.Mobile.Droid.Features.CrewClock
             {
                 Activity.RunOnUiThread(() =>
                 {
-                    ((Subject<object>)_confirmViewSubjects.AddAttachmentsTapSub).OnNext(this);
+                    _confirmViewSubjects.AddAttachmentsTapSub.OnNext(this);
                 });
             }
         }
@@ -182,16 +182,16 @@ namespace VelraNia.Mobile.Droid.Features.CrewClock
 
             _clockInButton.SetOnClickListener(new OnClickListener(v =>
             {
-                ((Subject<object>)_confirmViewSubjects.ConfirmTapSub).OnNext(v);
+                _confirmViewSubjects.ConfirmTapSub.OnNext(v);
             }));
 
             addAttachmentText.SetOnClickListener(
-                new OnClickListener(v => { ((Subject<object>)_confirmViewSubjects.AddAttachmentsTapSub).OnNext(this); })
+                new OnClickListener(v => { _confirmViewSubjects.AddAttachmentsTapSub.OnNext(this); })
             );
 
             _notesEditLabel.SetOnClickListener(new OnClickListener(v =>
             {
-                ((Subject<object>)_confirmViewSubjects.EditNotesTapSub).OnNext(v);
+                _confirmViewSubjects.EditNotesTapSub.OnNext(v);
             }));
 
             SetupAddAttachmentBottomSheet();
@@ -291,17 +291,17 @@ namespace VelraNia.Mobile.Droid.Features.CrewClock
 
                 takePictureTextView.SetOnClickListener(new OnClickListener(tv =>
                 {
-                    ((Subject<object>)_confirmViewSubjects.TakePictureTapped).OnNext(this);
+                    _confirmViewSubjects.TakePictureTapped.OnNext(this);
                 }));
 
                 openGalleryTextView.SetOnClickListener(new OnClickListener(tv =>
                 {
-                    ((Subject<object>)_confirmViewSubjects.OpenGalleryTapped).OnNext(this);
+                    _confirmViewSubjects.OpenGalleryTapped.OnNext(this);
                 }));
 
                 addFilesTextView.SetOnClickListener(new OnClickListener(tv =>
                 {
-                    ((Subject<object>)_confirmViewSubjects.AddFilesTapped).OnNext(this);
+                    _confirmViewSubjects.AddFilesTapped.OnNext(this);
                 }));
 
                 takePictureTextView.Text = LocalizedStrings.TakePicture;

@@ -82,7 +82,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.Timeline
 
             SetupMap();
 
-            var recycler = view.FindViewById<RecyclerView>(Resource.Id.timeline_recycler_view) as RecyclerView;
+            var recycler = view.FindViewById<RecyclerView>(Resource.Id.timeline_recycler_view);
 
             // Setup adapter
             _adapter = new TimelineRecyclerAdapter(_itemTapSub, _gpsTrakSectionTapSub, _gpsTrakItemTapSub, _himltTapSub) { RemovePolylines = () => RemoveExistingLines() };
