@@ -60,11 +60,11 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.Quotes.QuotesStages
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            var finish = Resource.Id.send;
+            var send = Resource.Id.send;
 
             var id = item.ItemId;
 
-            if (id == finish)
+            if (id == send)
             {
                 OnSendTapped();
             }
