@@ -607,15 +607,15 @@ namespace VelraNia.Mobile.Droid.Implementations
 
         private async Task<bool> HasGeofenceClientConnection()
         {
-            bool iisbNITIALIZED = !IsInitialized;
+            bool notInitialized = !IsInitialized;
 
-            if (iisbNITIALIZED)
+            if (notInitialized)
             {
                 bool success = await StartServices();
-                iisbNITIALIZED = !success;
+                notInitialized = !success;
             }
 
-            if (iisbNITIALIZED || _geofenceClient == null)
+            if (notInitialized || _geofenceClient == null)
             {
                 return false;
             }
