@@ -25,9 +25,9 @@ namespace VelraNia.Mobile.Droid.Attestation
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container,
             Bundle savedInstanceState)
         {
-            var injectee = inflater.Inflate(Resource.Layout.fragment_attestation_question, container, false);
+            var view = inflater.Inflate(Resource.Layout.fragment_attestation_question, container, false);
 
-            return injectee;
+            return view;
         }
 
         protected override void OnViewReady(View view, Bundle savedInstanceState)
