@@ -1318,9 +1318,9 @@ namespace VelraNia.Mobile.Droid
             {
                 _drawer?.CloseDrawers();
 
-                var hasLaunchedOnce = !_keyValueStore.GetBoolean("HasLaunchedOnce", false); ;
+                var isFirstLaunch = !_keyValueStore.GetBoolean("HasLaunchedOnce", false); ;
 
-                if (hasLaunchedOnce)
+                if (isFirstLaunch)
                 {
                     SupportActionBar.Hide();
                     _drawer?.SetDrawerLockMode(DrawerLayout.LockModeLockedClosed);
@@ -1356,12 +1356,12 @@ namespace VelraNia.Mobile.Droid
                     SupportFragmentManager.BeginTransaction().Remove(loginFragment).CommitNow();
                 }
 
-                var TermsDetailsFragment = SupportFragmentManager.FindFragmentByTag(
+                var permissionDetailsFragment = SupportFragmentManager.FindFragmentByTag(
                     "permission_details");
 
-                if (TermsDetailsFragment != null)
+                if (permissionDetailsFragment != null)
                 {
-                    SupportFragmentManager.BeginTransaction().Remove(TermsDetailsFragment).CommitNow();
+                    SupportFragmentManager.BeginTransaction().Remove(permissionDetailsFragment).CommitNow();
                 }
 
                 if (SupportFragmentManager.BackStackEntryCount > 0 && _currentMenuRoot != null)
