@@ -48,13 +48,13 @@ namespace VelraNia.Mobile.Droid.Common
             return ErrorAlert(context, LocalizedStrings.SorryButAnErrorHasOccurred);
         }
 
-        public static AlertDialog AlertWithContinuation(Context context, string title, string message, Action continuation, string button2 = null)
+        public static AlertDialog AlertWithContinuation(Context context, string title, string message, Action continuation, string buttonText = null)
         {
             return new AlertDialog.Builder(context)
                 .SetTitle(title)
                 .SetMessage(message)
                 .SetCancelable(false)
-                .SetPositiveButton(button2 ?? LocalizedStrings.Ok, (s, e) => continuation?.Invoke())
+                .SetPositiveButton(buttonText ?? LocalizedStrings.Ok, (s, e) => continuation?.Invoke())
                 .Create();
         }
 

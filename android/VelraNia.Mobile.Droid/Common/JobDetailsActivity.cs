@@ -297,7 +297,7 @@ namespace VelraNia.Mobile.Droid.Common
                                 _bottomSheetBehavior.RemoveBottomSheetCallback(_bottomSheetCallback);
                                 Finish();
                             },
-                            button2: LocalizedStrings.Close).Show();
+                            buttonText: LocalizedStrings.Close).Show();
             _progress.Visibility = ViewStates.Gone;
             _bottomSheet.Visibility = ViewStates.Gone;
         }
