@@ -72,11 +72,11 @@ namespace VelraNia.Mobile.Droid.Common
                     }
                 }
             }
-            else if (result is Android.Runtime.JavaDictionary result2)
+            else if (result is Android.Runtime.JavaDictionary javaDictionaryResult)
             {
-                foreach (var key in result2.Keys)
+                foreach (var key in javaDictionaryResult.Keys)
                 {
-                    if (result2[key] is bool boolValue)
+                    if (javaDictionaryResult[key] is bool boolValue)
                     {
                         javaDictionary.Add(key.ToString(), boolValue);
                     }

@@ -231,16 +231,16 @@ namespace VelraNia.Mobile.Droid.Common
             }
 
             var newStr = string.Join("\n", lines);
-            var string2 = new SpannableString(newStr);
+            var spannable = new SpannableString(newStr);
 
             if (newStr.LastIndexOf(readMore) >= 0)
             {
                 var startIndex = newStr.LastIndexOf(readMore);
 
-                string2.SetSpan(new ForegroundColorSpan(Utils.GetResourceColor(context, Resource.Color.gray_60)), startIndex, startIndex + readMore.Length, SpanTypes.ExclusiveExclusive);
+                spannable.SetSpan(new ForegroundColorSpan(Utils.GetResourceColor(context, Resource.Color.gray_60)), startIndex, startIndex + readMore.Length, SpanTypes.ExclusiveExclusive);
             }
 
-            return string2;
+            return spannable;
         }
 
         public static SpannableString GetReadLessString(Context context, string str)

@@ -386,9 +386,9 @@ namespace VelraNia.Mobile.Droid.Services.ReminderNotifications
         {
             var now = DateTime.Now;
             now = now.Date;
-            var now2 = now.Add(originalTriggerDate.TimeOfDay);
+            var triggerTimeToday = now.Add(originalTriggerDate.TimeOfDay);
 
-            return this.GetDaysOfWeekFromFlags(flags).Select(dow => this.GetNextOccurrance(now2, dow));
+            return this.GetDaysOfWeekFromFlags(flags).Select(dow => this.GetNextOccurrance(triggerTimeToday, dow));
         }
 
         private IEnumerable<DayOfWeek> GetDaysOfWeekFromFlags(RepeatDaysFlags flags)
