@@ -393,9 +393,9 @@ namespace VelraNia.Mobile.Droid.Common
                     marker.HideInfoWindow();
                 }
 
-                if (_geocodeResults.TryGetValue(_currentLocationIndex, out var index))
+                if (_geocodeResults.TryGetValue(_currentLocationIndex, out var markerResult))
                 {
-                    index.Marker.ShowInfoWindow();
+                    markerResult.Marker.ShowInfoWindow();
                 }
             }
         }
@@ -549,7 +549,7 @@ namespace VelraNia.Mobile.Droid.Common
                 _jobDetailsActivityWeak = new WeakReference<JobDetailsActivity>(parent);
             }
 
-            public override void OnSlide(View bottomSheet, float newState)
+            public override void OnSlide(View bottomSheet, float slideOffset)
             {
                 if (_jobDetailsActivityWeak == null)
                 {
@@ -558,11 +558,11 @@ namespace VelraNia.Mobile.Droid.Common
 
                 if (_jobDetailsActivityWeak.TryGetTarget(out var parent))
                 {
-                    parent._bottomSheetArrow.Rotation = newState * 180; 
+                    parent._bottomSheetArrow.Rotation = slideOffset * 180; 
                 }
             }
 
-            public override void OnStateChanged(View p0, int p1)
+            public override void OnStateChanged(View bottomSheet, int newState)
             {
                 if (_jobDetailsActivityWeak == null)
                 {
@@ -571,7 +571,7 @@ namespace VelraNia.Mobile.Droid.Common
 
                 if(_jobDetailsActivityWeak.TryGetTarget(out var parent))
                 {
-                    if (p1 == BottomSheetBehavior.StateCollapsed)
+                    if (newState == BottomSheetBehavior.StateCollapsed)
                     {
                         if (parent.ShouldShowFabOnBottomSheetCollapse())
                         {
