@@ -44,8 +44,8 @@ namespace VelraNia.Mobile.Droid.Comments
             var viewHolder = holder as CommentIndexImageRecyclerAdapterViewHolder;
             var commentAttachment = _commentAttachments[position];
             var attachment = commentAttachment.Attachment;
-            var screenWidth = viewHolder.Image.Context.Resources.DisplayMetrics.HeightPixels;
-            var imageSizePixels = (int)(screenWidth * _imageScreenPercentage);
+            var screenHeight = viewHolder.Image.Context.Resources.DisplayMetrics.HeightPixels;
+            var imageSizePixels = (int)(screenHeight * _imageScreenPercentage);
             viewHolder.Image.SetMinimumWidth(imageSizePixels);
             viewHolder.Image.SetMinimumHeight(imageSizePixels);
             viewHolder.Image.SetMaxWidth(imageSizePixels);

@@ -140,8 +140,8 @@ namespace VelraNia.Mobile.Droid.Navigation
                     if (activity.SupportFragmentManager.BackStackEntryCount > realCount)
                     {
                         var flag = inclusive ? FragmentManager.PopBackStackInclusive : 0;
-                        var entry = HasBackStackEntry(activity.SupportFragmentManager, fragmentId);
-                        if (entry)
+                        var hasEntry = HasBackStackEntry(activity.SupportFragmentManager, fragmentId);
+                        if (hasEntry)
                         {
                             try
                             {
