@@ -939,7 +939,7 @@ namespace VelraNia.Mobile.Droid
             var permission = emp.Permissions;
             var shouldShowWhosWorkingNow = permission?.ViewWhosWorking ?? false;
             var shouldShowCrewClock = permission?.MobileCrewManage ?? false;
-            var shouldShowKiosk = permission?.KioskRole == 1;
+            var shouldShowKiosk = permission?.KioskRole == EmployeePermission.KioskRoleAdmin;
             var shouldShowTimeOff = permission?.UsesTimeOff ?? false;
             var shouldShowQuote = permission?.ViewQuotes ?? false;
             var shouldShowInvoice =
@@ -1157,7 +1157,7 @@ namespace VelraNia.Mobile.Droid
 
                     break;
                 }
-                case 2000:
+                case FileSelector.FILE_PICK_RC:
                     {
                         if (resultCode == Result.Ok)
                         {
