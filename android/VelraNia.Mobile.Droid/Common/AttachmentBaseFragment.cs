@@ -184,7 +184,7 @@ namespace VelraNia.Mobile.Droid.Common
                 }
                 catch (Exception ex)
                 {
-                    OnAttachmentError(this, new AttachmentErrorEventArgs(1000, ex));
+                    OnAttachmentError(this, new AttachmentErrorEventArgs(AttachmentService.ErrorCodes.ExceptionCaught, ex));
                 }
                 finally
                 {
@@ -229,7 +229,7 @@ namespace VelraNia.Mobile.Droid.Common
             intent.SetType("*/*");
             intent.AddCategory(Intent.CategoryOpenable);
             intent.PutExtra(Intent.ExtraAllowMultiple, true);
-            StartActivityForResult(Intent.CreateChooser(intent, "Select a File"), 1);
+            StartActivityForResult(Intent.CreateChooser(intent, "Select a File"), UploadFileRequestCode);
         }
 
         protected void AddFile()
@@ -294,7 +294,7 @@ namespace VelraNia.Mobile.Droid.Common
             DismissAttachmentProgress();
             switch (args.ErrorCode)
             {
-                case 1000:
+                case AttachmentService.ErrorCodes.ExceptionCaught:
                     // Give a little more visibility for exceptions with unknown statuses here
                     Reporting.HandledException(args.Exception);
                     Toast.MakeText(Context,
@@ -302,14 +302,14 @@ namespace VelraNia.Mobile.Droid.Common
                         .Show();
                     break;
 
-                case 1001:
+                case AttachmentService.ErrorCodes.SizeToLarge:
                     Dialogs.SimpleAlert(Context, "Size Too Large", "The selected attachment size is too large. The maximum size to upload from mobile is 25mb.", "Ok").Show();
                     break;
-                case 1002:
+                case AttachmentService.ErrorCodes.NoNetworkAvailable:
                     Dialogs.SimpleAlert(Context, "No Network Available", "A network connection is required to upload an attachment.", "Ok").Show();
                     break;
-                case 1003:
-                case 1004:
+                case AttachmentService.ErrorCodes.UnsupportedContentType:
+                case AttachmentService.ErrorCodes.CorruptedFile:
                     Dialogs.SimpleAlert(Context, "Unsupported File Type", "Sorry, but this file type is not supported", "Ok").Show();
                     break;
             }
