@@ -102,9 +102,9 @@ namespace VelraNia.Mobile.Droid.Services.ReminderNotifications
 
             switch (trigger.RecurrenceType)
             {
-                case 0:
+                case CalendarTrigger.RecurrenceTypeDaily:
                     return this.CancelAlarm(reminder);
-                case 1:
+                case CalendarTrigger.RecurrenceTypeWeekly:
                     var notificationDates = this.GetDatesFromRepeatFlags(trigger.RepeatDays, trigger.TriggerDate);
                     foreach (var triggerDate in notificationDates)
                     {
@@ -217,9 +217,9 @@ namespace VelraNia.Mobile.Droid.Services.ReminderNotifications
             {
                 switch (trigger.RecurrenceType)
                 {
-                    case 0:
+                    case CalendarTrigger.RecurrenceTypeDaily:
                         return this.ScheduleDailyTrigger(trigger, getPendingIntent);
-                    case 1:
+                    case CalendarTrigger.RecurrenceTypeWeekly:
                         List<DateTime> notificationDates = this.GetDatesFromRepeatFlags(trigger.RepeatDays, trigger.TriggerDate).EmptyIfNull().ToList();
                         if (notificationDates.Count == 0)
                         {
