@@ -64,7 +64,7 @@ namespace VelraNia.Mobile.Droid.Comments
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             Dialog.Window.SetGravity(GravityFlags.Top | GravityFlags.CenterHorizontal);
-            Dialog.Window.Attributes.Width = -1;
+            Dialog.Window.Attributes.Width = ViewGroup.LayoutParams.MatchParent;
 
             return inflater.Inflate(Resource.Layout.CommentIndexMentionDetailView, container, false);
         }

@@ -584,7 +584,7 @@ namespace VelraNia.Mobile.Droid.Common
                 var data = new Dictionary<int, ListItemModel>();
 
                 var groupSections = groups
-                    .GroupBy(x => x.GroupType == 0 ? LocalizedStrings.Departments : LocalizedStrings.Locations)
+                    .GroupBy(x => x.GroupType == Group.Department ? LocalizedStrings.Departments : LocalizedStrings.Locations)
                     .OrderBy(x => x.Key);
 
                 foreach (var section in groupSections)

@@ -38,7 +38,7 @@ namespace VelraNia.Mobile.Droid.Common
         private NotesAndAttachmentsViewPagerAdapter _pagerAdapter;
         private NotesFragment _notesFragment;
 
-        public static Intent GetIntent(Context context, string notes, IEnumerable<Attachment> attachments, int startingView = 0, ActivityType activityType = ActivityType.NotesAndAttachment)
+        public static Intent GetIntent(Context context, string notes, IEnumerable<Attachment> attachments, int startingView = NotesView, ActivityType activityType = ActivityType.NotesAndAttachment)
         {
             var intent = new Intent(context, typeof(NotesAndAttachmentsActivity));
             
@@ -141,7 +141,7 @@ namespace VelraNia.Mobile.Droid.Common
                         {
                             if (doesStay)
                             {
-                                _pager.SetCurrentItem(0, true);
+                                _pager.SetCurrentItem(NotesView, true);
                             }
                             else
                             {
