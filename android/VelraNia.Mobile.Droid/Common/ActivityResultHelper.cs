@@ -145,7 +145,7 @@ namespace VelraNia.Mobile.Droid.Common
 
             var callback = new ActivityMultiplePermissionResultCallbackDelegate(callbackHandler);
 
-            var launcher = fragment.RegisterForActivityResult(contract, (ActivityMultiplePermissionResultCallbackDelegate)callback);
+            var launcher = fragment.RegisterForActivityResult(contract, callback);
 
             return launcher;
         }
@@ -156,7 +156,7 @@ namespace VelraNia.Mobile.Droid.Common
 
             var callback = new ActivityMultiplePermissionResultCallbackDelegate(callbackHandler);
 
-            var launcher = appCompatActivity.RegisterForActivityResult(contract, (ActivityMultiplePermissionResultCallbackDelegate)callback);
+            var launcher = appCompatActivity.RegisterForActivityResult(contract, callback);
 
             return launcher;
         }

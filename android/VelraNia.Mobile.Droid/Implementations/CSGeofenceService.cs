@@ -548,7 +548,7 @@ namespace VelraNia.Mobile.Droid.Implementations
             {
                 GeofencingRequest geofencingRequest = new GeofencingRequest.Builder()
                     .AddGeofences(geofenceList)
-                    .SetInitialTrigger((int)GeofencingRequest.InitialTriggerDwell)
+                    .SetInitialTrigger(GeofencingRequest.InitialTriggerDwell)
                     .Build();
                 try
                 {
