@@ -168,8 +168,7 @@ namespace VelraNia.Mobile.Droid
             var fm = SupportFragmentManager;
             var lastItemPos = fm.BackStackEntryCount - 1;
             if (lastItemPos < 0) return null;
-            var bsEntry = fm.GetBackStackEntryAt(lastItemPos);
-            return bsEntry;
+            return fm.GetBackStackEntryAt(lastItemPos);
         }
 
         private string GetToolbarTitleFromBackStackItem(string bsItemName)

@@ -32,9 +32,7 @@ namespace VelraNia.Mobile.Droid.Attestation
             if (chooseSubject == null)
                 throw new ArgumentNullException();
 
-            var result = new SingleSelectResponseAdapter(chooseSubject);
-
-            return result;
+            return new SingleSelectResponseAdapter(chooseSubject);
         }
 
         private class ChoiceItem

@@ -29,9 +29,7 @@ namespace VelraNia.Mobile.Droid.Comments
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
             var view = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.CommentIndexAttachmentItem, parent, false);
-            var viewHolder = new CommentIndexImageRecyclerAdapterViewHolder(view);
-
-            return viewHolder;
+            return new CommentIndexImageRecyclerAdapterViewHolder(view);
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

@@ -177,24 +177,19 @@ namespace VelraNia.Mobile.Droid.Customer
         }
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            int followItemId = Resource.Id.customer_details_follow;
-            int editItemId = Resource.Id.customer_details_edit;
-            int jobItemId = Resource.Id.customer_details_create_job;
-            int quoteItemId = Resource.Id.customer_details_create_quote;
-
-            if (item.ItemId == followItemId)
+            if (item.ItemId == Resource.Id.customer_details_follow)
             {
                 _onFollowTapped.OnNext(this);
             }
-            else if (item.ItemId == editItemId)
+            else if (item.ItemId == Resource.Id.customer_details_edit)
             {
                 _onEditCustomerTapped.OnNext(this);
             }
-            else if (item.ItemId == jobItemId)
+            else if (item.ItemId == Resource.Id.customer_details_create_job)
             {
                 _onCreateJobTapped.OnNext(this);
             }
-            else if (item.ItemId == quoteItemId)
+            else if (item.ItemId == Resource.Id.customer_details_create_quote)
             {
                 _onCreateQuoteTapped.OnNext(this);
             }
@@ -291,7 +286,7 @@ namespace VelraNia.Mobile.Droid.Customer
         {
             Activity?.RunOnUiThread(() =>
             {
-                var followItem = _menu?.FindItem(Resource.Id.customer_details_follow)
+                _menu?.FindItem(Resource.Id.customer_details_follow)
                     ?.SetTitle(text);
             });
         }

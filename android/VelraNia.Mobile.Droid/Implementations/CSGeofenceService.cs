@@ -521,9 +521,8 @@ namespace VelraNia.Mobile.Droid.Implementations
         private PendingIntent GetPendingIntent()
         {
             Intent intent = new Intent(global::Android.App.Application.Context, typeof(GeofenceTransitionIntentService));
-            PendingIntent pendingIntent = PendingIntent.GetService(global::Android.App.Application.Context, 0, intent,
+            return PendingIntent.GetService(global::Android.App.Application.Context, 0, intent,
                 PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Mutable);
-            return pendingIntent;
         }
 
         private void HandleRegionEntered(GeofenceModel geofence)

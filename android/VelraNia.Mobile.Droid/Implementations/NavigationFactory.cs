@@ -8,8 +8,7 @@ namespace VelraNia.Mobile.Droid.Implementations
 	{
 		IActivityNavigation IAndroidNavigationFactory.GetNavigation()
 		{
-			var currentActivity = CrossCurrentActivity.Current.Activity as MainActivity;
-			return currentActivity;
+			return CrossCurrentActivity.Current.Activity as MainActivity;
 		}
 	}
 }

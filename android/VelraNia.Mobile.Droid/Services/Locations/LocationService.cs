@@ -109,8 +109,7 @@ namespace VelraNia.Mobile.Droid.Services.Locations
             using (var scope = _lifetimeScope.BeginLifetimeScope())
             {
                 var accumulator = scope.Resolve<ILocationAccumulator>();
-                var result = await accumulator.GetLocation(maxWaitTime);
-                return result;
+                return await accumulator.GetLocation(maxWaitTime);
             }
         }
 
