@@ -56,8 +56,8 @@ namespace VelraNia.Mobile.Droid.Attestation
 
             var questionsJson = Intent.GetStringExtra(QuestionsKey);
             _questions = JsonConvert.DeserializeObject<IEnumerable<UIQuestion>>(questionsJson);
-            var p = new QuestionContainerParams(Target, _questions, switching);
-            _containerFrag = _viewFactory.GetView<IQuestionContainerView>(p) as QuestionContainerFragment;
+            var containerParams = new QuestionContainerParams(Target, _questions, switching);
+            _containerFrag = _viewFactory.GetView<IQuestionContainerView>(containerParams) as QuestionContainerFragment;
 
             // Start with the container, it will transition to the first question view
             SupportFragmentManager.BeginTransaction().Replace(Resource.Id.attestation_frag_container, _containerFrag).Commit();

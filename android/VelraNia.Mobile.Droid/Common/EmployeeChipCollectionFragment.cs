@@ -173,12 +173,12 @@ namespace VelraNia.Mobile.Droid.Common
 			public void SetItems(IEnumerable<Employee> employees, IEnumerable<Group> groups)
 			{
 				_items = new Dictionary<int, Model>();
-				var x = 0;
+				var index = 0;
 
 				if (!groups.IsNullOrEmpty())
 				{
 					foreach (var group in groups)
-						_items.Add(x++, new GroupModel
+						_items.Add(index++, new GroupModel
 						{
 							GroupId = group.GroupId,
 							Name = group.Name.Trim()
@@ -188,7 +188,7 @@ namespace VelraNia.Mobile.Droid.Common
 				if (!employees.IsNullOrEmpty())
 				{
 					foreach (var employee in employees)
-						_items.Add(x++, new EmployeeModel
+						_items.Add(index++, new EmployeeModel
 						{
 							Color = employee.Color,
 							EmployeeId = employee.EmployeeId,
