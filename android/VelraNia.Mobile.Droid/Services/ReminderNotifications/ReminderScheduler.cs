@@ -138,9 +138,9 @@ namespace VelraNia.Mobile.Droid.Services.ReminderNotifications
                 switch ((BehaviorState)trigger.BehaviorState)
                 {
                     case BehaviorState.ClockedIn:
-                        if (currentEmployeeState is ClockedInState iss)
+                        if (currentEmployeeState is ClockedInState clockedInState)
                         {
-                            totalMill = (long)(now - iss.Start).TotalMilliseconds;
+                            totalMill = (long)(now - clockedInState.Start).TotalMilliseconds;
                         }
                         else
                         {
@@ -149,9 +149,9 @@ namespace VelraNia.Mobile.Droid.Services.ReminderNotifications
 
                         break;
                     case BehaviorState.OnBreak:
-                        if (currentEmployeeState is OnBreakState obs)
+                        if (currentEmployeeState is OnBreakState onBreakState)
                         {
-                            totalMill = (long)(now - obs.Start).TotalMilliseconds;
+                            totalMill = (long)(now - onBreakState.Start).TotalMilliseconds;
                         }
                         else
                         {
