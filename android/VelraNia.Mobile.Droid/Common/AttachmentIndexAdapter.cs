@@ -25,13 +25,13 @@ namespace VelraNia.Mobile.Droid.Common
         {
             var viewHolder = holder as AttachmentViewHolder;
             var attachment = Attachments[position];
-            var imageSizeDp = DpToPx(viewHolder.ThumbnailIcon.Context, 64);
+            var imageSizePixels = DpToPx(viewHolder.ThumbnailIcon.Context, 64);
             
             if (attachment.FileType == FileContentType.FileType.Image)
             {
                 Picasso.With(viewHolder.ThumbnailIcon.Context)
                     .Load(attachment.ImageUrl)
-                    .Resize(imageSizeDp, imageSizeDp)
+                    .Resize(imageSizePixels, imageSizePixels)
                     .CenterCrop()
                     .Placeholder(Resource.Drawable.ic_attach_file_black_24dp)
                     .Into(viewHolder.ThumbnailIcon);
@@ -39,11 +39,11 @@ namespace VelraNia.Mobile.Droid.Common
             else
             {
                 var resource = Utils.GetThumbnailImageResource(attachment.FileType);
-                imageSizeDp = DpToPx(viewHolder.ThumbnailIcon.Context, 32);
+                imageSizePixels = DpToPx(viewHolder.ThumbnailIcon.Context, 32);
 
                 Picasso.With(viewHolder.ThumbnailIcon.Context)
                     .Load(resource)
-                 .Resize(imageSizeDp, imageSizeDp)
+                 .Resize(imageSizePixels, imageSizePixels)
                     .CenterCrop()
                     .Placeholder(Resource.Drawable.ic_attach_file_black_24dp)
                     .Into(viewHolder.ThumbnailIcon);

@@ -48,8 +48,8 @@ namespace VelraNia.Mobile.Droid.GpsTrak
         {
             if (_isRunning)
             {
-                var serviceToStart = new Intent(context, typeof(GpsTrakBackgroundService));
-                context.StopService(serviceToStart);
+                var serviceToStop = new Intent(context, typeof(GpsTrakBackgroundService));
+                context.StopService(serviceToStop);
                 _isRunning = false;
             }
         }
