@@ -21,7 +21,7 @@ namespace VelraNia.Mobile.UI.Attachments {
 
 			// Drivers
 			builder.Register((ctx, paramz) => {
-				var tkId = paramz.TypedAs<Int32>();
+				var localClockEventId = paramz.TypedAs<Int32>();
 				var view = ctx.Resolve<IAttachmentIndexView>();
 				var attachmentService = ctx.Resolve<IAttachmentServiceV2>();
 				var currentUser = ctx.Resolve<Func<Domain.Authentication.User>>();
@@ -30,7 +30,7 @@ namespace VelraNia.Mobile.UI.Attachments {
 				var timeClock = ctx.Resolve<ITimeClock>();
 				var networkStatus = ctx.Resolve<Interfaces.INetworkStatus>();
 
-				return new AttachmentIndexViewDriver(tkId, view, attachmentService, currentUser, timeClock, reportingService, attachmentsHelper, networkStatus);
+				return new AttachmentIndexViewDriver(localClockEventId, view, attachmentService, currentUser, timeClock, reportingService, attachmentsHelper, networkStatus);
 			}).As<Mobile.Drivers.ViewDriver<IAttachmentIndexView>>().ExternallyOwned();
 
 			// Drivers

@@ -49,22 +49,22 @@ namespace VelraNia.Mobile.UI.Customers
 
             builder.Register((ctx, paramz) =>
             {
-                var siteId = paramz.TypedAs<int>();
+                var contactLocalId = paramz.TypedAs<int>();
                 var view = ctx.Resolve<IContactDetails>();
-                var siteService = ctx.Resolve<ICustomerService>();
+                var customerService = ctx.Resolve<ICustomerService>();
                 var emplService = ctx.Resolve<IEmployeeService>();
-                return new ContactDetailsViewDriver(siteId, view, siteService, emplService);
+                return new ContactDetailsViewDriver(contactLocalId, view, customerService, emplService);
             }).As<ViewDriver<IContactDetails>>().ExternallyOwned();
 
             builder.Register((ctx, paramz) =>
             {
 
                 var view = ctx.Resolve<ICustomerPickerView>();
-                var paramx = paramz.TypedAs<CustomerPickerParam>();
+                var param = paramz.TypedAs<CustomerPickerParam>();
                 var reportingService = ctx.Resolve<IReportingService>();
                 var networkStatus = ctx.Resolve<INetworkStatus>();
                 var pushObjectEventNotification = ctx.Resolve<IPushObjectEventNotification>();
-                return new CustomerPickerViewDriver(view,reportingService,  networkStatus, paramx, pushObjectEventNotification);
+                return new CustomerPickerViewDriver(view,reportingService,  networkStatus, param, pushObjectEventNotification);
             }).As<PickerViewDriverBase<ICustomerPickerView, CustomerPickerItem>>().ExternallyOwned();
 
             builder.Register((ctx, paramz) =>

@@ -266,7 +266,7 @@ namespace VelraNia.Mobile.UI.Notification
                             notificationList.AddRange(todaysNotificationlist);
                         }
 
-                        var data_avail = data.EmptyIfNull()
+                        var earlierNotificationList = data.EmptyIfNull()
                             .Where(a => a.DateCreated.ToLocalTime().Date < DateTime.Now.Date)
                             .Select(a =>
                             {
@@ -284,10 +284,10 @@ namespace VelraNia.Mobile.UI.Notification
                             .Where(a => a != null)
                             .ToList();
 
-                        if (!data_avail.IsNullOrEmpty())
+                        if (!earlierNotificationList.IsNullOrEmpty())
                         {
                             notificationList.Add(new HeaderNotificationItem(LocalizedStrings.Earlier));
-                            notificationList.AddRange(data_avail);
+                            notificationList.AddRange(earlierNotificationList);
                         }
                     }
                 }
@@ -366,9 +366,9 @@ namespace VelraNia.Mobile.UI.Notification
             return new JobNotificationDataItem(comment.AssociationId.Value, GetJobColor(comment.AssociationId.Value), GetJobName(comment.AssociationId.Value), commentAttachment, comment.DateCreated.ToLocalTime().GetPrettyElapsedTime(), comment);
         }
 
-        private NotificationDataItem CreateCommentNotificationData(Comment nData)
+        private NotificationDataItem CreateCommentNotificationData(Comment comment)
         {
-            return new CommentNotificationDataItem(nData.AssociationId, nData.AssociationGuid, nData.EmployeeColor, nData.EmployeeName, _commentService.GetCommentPlainText(nData.MessageParts), nData.DateCreated.ToLocalTime().GetPrettyElapsedTime(), nData.EmployeeAvatar, nData);
+            return new CommentNotificationDataItem(comment.AssociationId, comment.AssociationGuid, comment.EmployeeColor, comment.EmployeeName, _commentService.GetCommentPlainText(comment.MessageParts), comment.DateCreated.ToLocalTime().GetPrettyElapsedTime(), comment.EmployeeAvatar, comment);
         }
 
         private string GetJobName(int jobAssociationId)

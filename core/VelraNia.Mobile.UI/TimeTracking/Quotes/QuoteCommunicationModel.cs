@@ -9,13 +9,13 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
 {
     public class QuoteCommunicationModel : ICommunicationIndexViewsModel
     {
-        private readonly int? avt;
+        private readonly int? _associationId;
 
         public CommentAssociationType AssociationType { get; }
 
         public int? AssociationId
         {
-            get { return avt; }
+            get { return _associationId; }
         }
 
         public Guid? AssociationGuid { get; }
@@ -33,7 +33,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
         public QuoteCommunicationModel(IViewFactory viewFactory, QuoteSummaryEntityParam entity)
         {
             AssociationType = CommentAssociationType.Quote;
-            avt = null;
+            _associationId = null;
             AssociationGuid = entity.Quote.QuoteId;
 
             var communicationTabList = new List<CommunicationTab>();

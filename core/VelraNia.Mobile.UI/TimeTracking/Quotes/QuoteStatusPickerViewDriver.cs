@@ -101,8 +101,8 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
                     View?.PopView();
                 });
 
-                var vie = _viewFactory.GetView<IQuoteRequestedChangesEditView>(viewParams);
-                View?.NavigateToView(vie, "ChangesRequested", LocalizedStrings.ChangesRequested);
+                var view = _viewFactory.GetView<IQuoteRequestedChangesEditView>(viewParams);
+                View?.NavigateToView(view, "ChangesRequested", LocalizedStrings.ChangesRequested);
             }
             else
             {

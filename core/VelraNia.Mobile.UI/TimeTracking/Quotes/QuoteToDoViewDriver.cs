@@ -262,8 +262,8 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
                     else
                     {
                         var editParam = new QuoteAddEditViewParam(_quote, false, false);
-                        var view1 = _viewFactory.GetView<IQuoteAddEditView>(editParam);
-                        View?.NavigateToView(view1, "quote_add_edit", LocalizedStrings.EditQuote);
+                        var view = _viewFactory.GetView<IQuoteAddEditView>(editParam);
+                        View?.NavigateToView(view, "quote_add_edit", LocalizedStrings.EditQuote);
                     }
                     break;
             }

@@ -161,9 +161,9 @@ namespace VelraNia.Mobile.UI.TimeTracking.TimeClock
                         .Interval(TimeSpan.FromSeconds(TimerSeconds))
                         .Subscribe((_) =>
                         {
-                            if (_currentEmployeeState is ClockEventEmployeeState eees)
+                            if (_currentEmployeeState is ClockEventEmployeeState cees)
                             {
-                                View?.SetTimerText(GetTimerText(eees));
+                                View?.SetTimerText(GetTimerText(cees));
                             }
                         });
                 }
@@ -175,9 +175,9 @@ namespace VelraNia.Mobile.UI.TimeTracking.TimeClock
                         Observable.Interval(TimeSpan.FromSeconds(15))
                             .Subscribe((_) =>
                             {
-                                if (_currentEmployeeState is ClockEventEmployeeState eees)
+                                if (_currentEmployeeState is ClockEventEmployeeState cees)
                                 {
-                                    SetDailyTotal(eees);
+                                    SetDailyTotal(cees);
                                 }
                             });
                 }
@@ -299,13 +299,13 @@ namespace VelraNia.Mobile.UI.TimeTracking.TimeClock
             }
             
             var state = evt.Context[u.EmployeeId];
-            if (state is ClockEventEmployeeState eecees)
+            if (state is ClockEventEmployeeState cees)
             {
                 _currentEmployeeState = state;
 
                 StartTimerSubscription();
                 
-                switch (eecees)
+                switch (cees)
                 {
                     case ClockedInState _:
             
@@ -321,13 +321,13 @@ namespace VelraNia.Mobile.UI.TimeTracking.TimeClock
                     case ContextEventType.ClockOut: //Clock Out
                     case ContextEventType.ClockIn:
                         _dailyDuration = null;
-                        await SetInitialClockState(eecees);
+                        await SetInitialClockState(cees);
                         break;
                     case ContextEventType.InitialLoad:
                     case ContextEventType.ClockedInChange:
                     case ContextEventType.OnBreakChange:
                     case ContextEventType.ClockedOutChange:
-                        await SetInitialClockState(eecees);
+                        await SetInitialClockState(cees);
                         break;
                     case ContextEventType.TaskLocationSynced:
                     {
@@ -338,8 +338,8 @@ namespace VelraNia.Mobile.UI.TimeTracking.TimeClock
                     case ContextEventType
                         .TimeAdjusted:
                     case ContextEventType.TimeChange:
-                        View?.SetTimerText(GetTimerText(eecees));
-                        SetDailyTotal(eecees);
+                        View?.SetTimerText(GetTimerText(cees));
+                        SetDailyTotal(cees);
                         break;
                 }
             }
