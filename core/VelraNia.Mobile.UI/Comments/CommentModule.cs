@@ -78,18 +78,18 @@ namespace VelraNia.Mobile.UI.Comments
             {
                 var view = ctx.Resolve<ICommentAttachmentIndexView>();
                 var commentService = ctx.Resolve<ICommentService>();
-                var newAttachments = entityParams.TypedAs<CommentEntityParams>();
+                var commentParams = entityParams.TypedAs<CommentEntityParams>();
                 var jobService = ctx.Resolve<IJobService>();
                 var activeUserFactory = ctx.Resolve<Func<Domain.Authentication.User>>();
                 var employeeService = ctx.Resolve<IEmployeeService>();
                 var domainMapper = ctx.Resolve<IDomainMapper<Domain.Attachment, AttachmentModel>>();
 
-                if (!newAttachments.AssociationType.Equals(CommentAssociationType.Job))
+                if (!commentParams.AssociationType.Equals(CommentAssociationType.Job))
                 {
                     jobService = null;
                 }
 
-                return new CommentAttachmentIndexViewDriver(view, newAttachments.AssociationType, newAttachments.AssociationId, newAttachments.AssociationGuid, commentService, jobService, activeUserFactory, employeeService, domainMapper, newAttachments.AttachmentList, newAttachments.AttachmentDeleted);
+                return new CommentAttachmentIndexViewDriver(view, commentParams.AssociationType, commentParams.AssociationId, commentParams.AssociationGuid, commentService, jobService, activeUserFactory, employeeService, domainMapper, commentParams.AttachmentList, commentParams.AttachmentDeleted);
             }).As<ViewDriver<ICommentAttachmentIndexView>>()
                .ExternallyOwned();
 

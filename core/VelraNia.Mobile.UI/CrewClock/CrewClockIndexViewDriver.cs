@@ -234,8 +234,8 @@ namespace VelraNia.Mobile.UI.CrewClock
                 {
                     bool select = !mem.IsSelected;
                     var compareList = CrewMemberSubjectsList.Where(a => employeeId == a.EmpID);
-                    foreach (var list in compareList)
-                        list.IsSelected = select;
+                    foreach (var member in compareList)
+                        member.IsSelected = select;
                 }
             });
         }

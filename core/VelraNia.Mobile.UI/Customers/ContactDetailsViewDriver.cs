@@ -101,10 +101,10 @@ namespace VelraNia.Mobile.UI.Customers
             {
                 var mobileNumber = _primaryContact.Phones?.FirstOrDefault(a => a.Type == ContactPhoneType.Mobile);
                 var anyContact = !_primaryContact.Phones.IsNullOrEmpty();
-                var callEnable = mobileNumber != null;
+                var textEnable = mobileNumber != null;
                 viewModel.Add(new ContactDetailsHeaderItem(_primaryContact.FullName, _primaryContact.Role,
                     _customer.Type == CustomerType.Business ? _customer.BusinessName : string.Empty,
-                    _primaryContact.Email, callEnable, anyContact));
+                    _primaryContact.Email, textEnable, anyContact));
 
                 if (!string.IsNullOrEmpty(_primaryContact.Notes))
                     viewModel.Add(new ContactDetailsNotesItem(_primaryContact.Notes));

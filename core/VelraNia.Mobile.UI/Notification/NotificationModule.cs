@@ -28,7 +28,7 @@ namespace VelraNia.Mobile.UI.Notification
                     var attestationHelper = ctx.Resolve<IAttestationHelper>();
                     var synchronizer = ctx.Resolve<ISynchronizer>();
                     var networkStatus = ctx.Resolve<INetworkStatus>();
-                    var quoteListService = ctx.Resolve<ICommunicationTabService>();
+                    var communicationTabService = ctx.Resolve<ICommunicationTabService>();
                     var customerService = ctx.Resolve<ICustomerService>();
                     var viewFactory = ctx.Resolve<IViewFactory>();
                     var quoteService = ctx.Resolve<IQuoteService>();
@@ -36,7 +36,7 @@ namespace VelraNia.Mobile.UI.Notification
                     return new NotificationViewDriver(view, CommentService, jobService, reportingService, getUser,
                       keyValueStore,
                                                       timeClock, attestationHelper, synchronizer, networkStatus,
-                          quoteListService, customerService, viewFactory, quoteService);
+                          communicationTabService, customerService, viewFactory, quoteService);
                 })
                         .As<ViewDriver<INotificationView>>()
                         .ExternallyOwned();

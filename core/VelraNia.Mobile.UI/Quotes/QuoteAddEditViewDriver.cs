@@ -73,8 +73,8 @@ namespace VelraNia.Mobile.UI.Quotes
             _addLineItemTappedDisposable = view.OnAddLineItemTapped.Subscribe(OnAddLineItemTapped);
 
             View?.SetQuote(_quote);
-            var isEdit = _quote.Id == 0;
-            if (isEdit)
+            var isCreate = _quote.Id == 0;
+            if (isCreate)
             {
                 View?.SetTitle(LocalizedStrings.CreateQuote);
                 View?.SetCanRemoveCustomer(!_creatingQuoteFromJobDetails);
@@ -142,12 +142,12 @@ namespace VelraNia.Mobile.UI.Quotes
                 View?.HideLoading();
                 return;
             }
-            int _quoteId = quote.Id;
+            int quoteId = quote.Id;
             bool isSuccess = await _quoteService.SaveQuote(quote,true);
             if (isSuccess)
             {
                 string networkstatus = _networkStatus.GetInternetReachability() ? "online" : "offline";
-                string result = _quoteId == 0 ? "Quote Created" : "Quote Edited";
+                string result = quoteId == 0 ? "Quote Created" : "Quote Edited";
                 _reportingService.Event(result, new Dictionary<string, string> { { "Network Status", networkstatus } });
             }
             View?.PopView(_isPushedFromCustomerPicker);

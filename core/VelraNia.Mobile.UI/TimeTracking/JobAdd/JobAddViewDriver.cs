@@ -224,11 +224,11 @@ namespace VelraNia.Mobile.UI.TimeTracking.JobAdd
                 {
                     if(_viewParams.Job.LocalCustomerId != null)
                     {
-                        var customerIds = _customerService.GetJobContactByJobId
+                        var contactIds = _customerService.GetJobContactByJobId
                             (_viewParams.Job.JobId).EmptyIfNull().Select(a=>a.ContactId).ToList();
-                        if (!customerIds.IsNullOrEmpty())
+                        if (!contactIds.IsNullOrEmpty())
                         {
-                            await _customerService.DeleteJobContacts(customerIds, _viewParams.Job.JobId);
+                            await _customerService.DeleteJobContacts(contactIds, _viewParams.Job.JobId);
                         }
                     }
 

@@ -49,7 +49,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.JobDetails
 		private IDisposable _stageSelectedObs;
 		private IDisposable _onFollowTapped;
 		private IDisposable _commentUpdatedObs;
-		private IDisposable _contactTapObs;
+		private IDisposable _customerTapObs;
 		private IDisposable _editTapObs;
 		private IDisposable _createQuoteTapObs;
 		private IDisposable _pushObjectEventObs;
@@ -167,8 +167,8 @@ namespace VelraNia.Mobile.UI.TimeTracking.JobDetails
 				_mapReadyObs?.Dispose();
 				_mapReadyObs = view.MapReady.Subscribe(async isReady => await OnMapReady(isReady));
 
-				_contactTapObs?.Dispose();
-				_contactTapObs = view.CustomerTapped.Subscribe(OnCustomerTapped);
+				_customerTapObs?.Dispose();
+				_customerTapObs = view.CustomerTapped.Subscribe(OnCustomerTapped);
 
 				_permissionResultObs?.Dispose();
 				_permissionResultObs = view.PermissionResult.Subscribe(OnPermissionResult);
@@ -257,8 +257,8 @@ namespace VelraNia.Mobile.UI.TimeTracking.JobDetails
 			_onFollowTapped?.Dispose();
 			_onFollowTapped = null;
 
-			_contactTapObs?.Dispose();
-			_contactTapObs = null;
+			_customerTapObs?.Dispose();
+			_customerTapObs = null;
 
 			_editTapObs?.Dispose();
 			_editTapObs = null;
