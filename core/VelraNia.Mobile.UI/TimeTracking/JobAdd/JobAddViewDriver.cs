@@ -183,7 +183,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.JobAdd
         {
             try
             {
-                ((IJobTaskAddView < JobModel >) View )? .ShowLoading(LocalizedStrings.SavingJob);
+                View?.ShowLoading(LocalizedStrings.SavingJob);
                 if (_viewParams.Job != null)
                 {
                     jobModel.JobColor = _viewParams.Job.Color;
