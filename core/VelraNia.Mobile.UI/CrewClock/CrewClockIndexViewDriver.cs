@@ -637,14 +637,12 @@ namespace VelraNia.Mobile.UI.CrewClock
                 var clockedInStates = await Task.Run(async () =>
                 {
                     var memberIds = new HashSet<int>(crewMemSubs.Select(x => x.EmpID));
-                    var result = await _timeClock.ContextEvent
+                    return await _timeClock.ContextEvent
                         .FirstOrDefaultAsync()
                         .SelectMany(x => x.Context.CurrentState)
                         .Where(x => memberIds.Contains(x.Employee.EmployeeId))
                         .OfType<ClockedInState>()
                         .ToArray();
-                    
-                   return result;
                 });
 
                 View?.ShowLoading(LocalizedStrings.StartingBreak);
@@ -668,14 +666,12 @@ namespace VelraNia.Mobile.UI.CrewClock
                 var onBreakStates = await Task.Run(async () =>
                 {
                     var memberIds = new HashSet<int>(crewMemSubs.Select(x => x.EmpID));
-                    var result = await _timeClock.ContextEvent
+                    return await _timeClock.ContextEvent
                         .FirstOrDefaultAsync()
                         .SelectMany(x => x.Context.CurrentState)
                         .Where(x => memberIds.Contains(x.Employee.EmployeeId))
                         .OfType<OnBreakState>()
                         .ToArray();
-                    
-                   return result;
                 });
 
                 View?.ShowLoading(LocalizedStrings.EndingBreak);
