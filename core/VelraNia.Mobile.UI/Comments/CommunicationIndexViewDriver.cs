@@ -86,7 +86,7 @@ namespace VelraNia.Mobile.UI.Comments
                 view.SetButtonView(_buttonView);
 
             var selected = false;
-            if (_tabService.CurrentTabId != 0)
+            if (_tabService.CurrentTabId != CommunicationTabId.Default)
             {
                 foreach (var communicationTab in _communicationIndexViewModels?.TabMapping)
                 {

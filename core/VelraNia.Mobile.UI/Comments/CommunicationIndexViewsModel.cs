@@ -62,7 +62,7 @@ namespace VelraNia.Mobile.UI.Comments
 
 			var commentEntityParams = new CommentEntityParams(associationType, associationId, associationGuid, (int?) record);
 			
-			var commentTabItem = new CommunicationTab(1, LocalizedStrings.Comments.ToUpper(),
+			var commentTabItem = new CommunicationTab(CommunicationTabId.Comments, LocalizedStrings.Comments.ToUpper(),
 				viewFactory.GetView<ICommentIndexView>(commentEntityParams),
 				new List<CommunicationButton>{new CommunicationButton(LocalizedStrings.Comment, "plus")}, true);
 			
@@ -72,11 +72,11 @@ namespace VelraNia.Mobile.UI.Comments
 					_contactEntityParams.ContactSelected(selectedContact), null, () => Task.FromResult(false),
 				string.Empty, PickerType.CustomerContact);
 			
-			var contactTabItem = new CommunicationTab(2, LocalizedStrings.Contacts.ToUpper(),
+			var contactTabItem = new CommunicationTab(CommunicationTabId.Contacts, LocalizedStrings.Contacts.ToUpper(),
 				viewFactory.GetPickerView<IContactsListView, ContactPickerItem>(contactListViewParams), 
 				(canAddContact) ? new List<CommunicationButton>{new CommunicationButton(LocalizedStrings.Contact, "plus")} : new List<CommunicationButton>(), false);
 			
-			var attachmentTabItem = new CommunicationTab(3, LocalizedStrings.Attachments.ToUpper(),
+			var attachmentTabItem = new CommunicationTab(CommunicationTabId.Attachments, LocalizedStrings.Attachments.ToUpper(),
 				viewFactory.GetView<ICommentAttachmentIndexView>(commentEntityParams), 
 				new List<CommunicationButton> {new CommunicationButton(LocalizedStrings.Attachment, "plus")}, false);
 			
@@ -86,7 +86,7 @@ namespace VelraNia.Mobile.UI.Comments
 				selectedJob => _jobEntityParams.JobSelected(selectedJob), null, () => Task.FromResult(true), true, false,
 				string.Empty, PickerType.JobSearch);
 
-			var jobTabItem = new CommunicationTab(4, LocalizedStrings.Jobs.ToUpper(),
+			var jobTabItem = new CommunicationTab(CommunicationTabId.Jobs, LocalizedStrings.Jobs.ToUpper(),
 				viewFactory.GetPickerView<IJobSearchIndexView, JobPickerItem>(searchJobParam), 
 				new List<CommunicationButton>(), false);
 			
@@ -109,7 +109,7 @@ namespace VelraNia.Mobile.UI.Comments
 				selectedQuote => _quoteEntityParams?.QuoteSelected?.Invoke(selectedQuote), null, () => Task.FromResult(true), true, false,
 				string.Empty, PickerType.QuotePicker);
 
-			var quoteTabItem = new CommunicationTab(5, LocalizedStrings.Quotes.ToUpper(),
+			var quoteTabItem = new CommunicationTab(CommunicationTabId.Quotes, LocalizedStrings.Quotes.ToUpper(),
 				viewFactory.GetPickerView<IQuotePickerView, QuotePickerItem>(searchQuoteParam),
 				new List<CommunicationButton>(), false);
 
@@ -120,7 +120,7 @@ namespace VelraNia.Mobile.UI.Comments
 				null,
 				() => Task.FromResult(true), true, false, string.Empty, PickerType.InvoicePicker);
 
-			var invoiceTabItem = new CommunicationTab(8, LocalizedStrings.Invoices,
+			var invoiceTabItem = new CommunicationTab(CommunicationTabId.Invoices, LocalizedStrings.Invoices,
 				viewFactory.GetPickerView<IInvoicePickerView, InvoicePickerItem>(searchInvoiceParam),
 				new List<CommunicationButton>(), false);
 

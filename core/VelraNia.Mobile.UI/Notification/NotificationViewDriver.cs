@@ -14,6 +14,7 @@ using VelraNia.Mobile.Services.DataPersistence;
 using VelraNia.Mobile.Services.Jobs;
 using VelraNia.Mobile.TimeTracking;
 using VelraNia.Mobile.TimeTracking.States;
+using VelraNia.Mobile.UI.Comments;
 using VelraNia.Mobile.UI.Customers;
 using VelraNia.Mobile.UI.Helpers;
 using VelraNia.Mobile.UI.Notification.Model;
@@ -205,7 +206,7 @@ namespace VelraNia.Mobile.UI.Notification
                     var quote = _quoteService.GetQuoteByServerGuid(commentNotificationDataItem.Comment.AssociationGuid.Value);
                     if (quote is not null)
                     {
-                        var quoteDetailsViewParam = new QuoteDetailsViewParam(quote.Id, 1);
+                        var quoteDetailsViewParam = new QuoteDetailsViewParam(quote.Id, CommunicationTabId.Comments);
                         var quoteDetailsView = _viewFactory.GetView<IQuoteDetailsView>(quoteDetailsViewParam);
                         View.NavigateToView(quoteDetailsView, "quote_details_view", LocalizedStrings.QuoteDetails);
                     }

@@ -50,7 +50,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
                 }
             }
             var check = false;
-            if (_tabService.CurrentTabId != 0)
+            if (_tabService.CurrentTabId != CommunicationTabId.Default)
             {
                 foreach (var tab in _viewsModel?.TabMapping)
                 {

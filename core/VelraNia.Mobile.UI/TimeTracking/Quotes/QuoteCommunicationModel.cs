@@ -37,10 +37,10 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
             AssociationGuid = entity.Quote.QuoteId;
 
             var communicationTabList = new List<CommunicationTab>();
-            var quoteSummaryTab = new CommunicationTab(6, LocalizedStrings.Summary.ToUpper(), viewFactory.GetView<IQuoteSummaryView>(entity), new List<CommunicationButton>() { }, true);
+            var quoteSummaryTab = new CommunicationTab(CommunicationTabId.Summary, LocalizedStrings.Summary.ToUpper(), viewFactory.GetView<IQuoteSummaryView>(entity), new List<CommunicationButton>() { }, true);
             communicationTabList.Add(quoteSummaryTab);
 
-            var quoteReqChangesTab = new CommunicationTab(7, LocalizedStrings.RequestedChanges.ToUpper(), viewFactory.GetView<IQuoteRequestedChangesView>(entity), new List<CommunicationButton>() { }, false);
+            var quoteReqChangesTab = new CommunicationTab(CommunicationTabId.RequestedChanges, LocalizedStrings.RequestedChanges.ToUpper(), viewFactory.GetView<IQuoteRequestedChangesView>(entity), new List<CommunicationButton>() { }, false);
             communicationTabList.Add(quoteReqChangesTab);
 
             var commentsParams = new CommentEntityParams(AssociationType,
@@ -51,7 +51,7 @@ namespace VelraNia.Mobile.UI.TimeTracking.Quotes
                 null,
                 null);
 
-            var commentsTab = new CommunicationTab(1, LocalizedStrings.Comments.ToUpper(), viewFactory.GetView<ICommentIndexView>(commentsParams),
+            var commentsTab = new CommunicationTab(CommunicationTabId.Comments, LocalizedStrings.Comments.ToUpper(), viewFactory.GetView<ICommentIndexView>(commentsParams),
                 new List<CommunicationButton>()
                 {
                     new CommunicationButton(LocalizedStrings.Comment, "plus")
