@@ -183,7 +183,7 @@ namespace VelraNia.Mobile.UI.Drivers
 
         private bool GetWeekDaysIsVisible(CalendarTrigger trigger)
         {
-            return trigger.RecurrenceType == 1;
+            return trigger.RecurrenceType == CalendarTrigger.RecurrenceTypeWeekly;
         }
 
         private string GetWeeklyDaysText(CalendarTrigger trigger)
@@ -215,11 +215,11 @@ namespace VelraNia.Mobile.UI.Drivers
         {
             var map = new Dictionary<int, string>
             {
-                { -1, LocalizedStrings.None },
-                { 0, LocalizedStrings.Daily },
-                { 1, LocalizedStrings.Weekly },
+                { CalendarTrigger.RecurrenceTypeNone, LocalizedStrings.None },
+                { CalendarTrigger.RecurrenceTypeDaily, LocalizedStrings.Daily },
+                { CalendarTrigger.RecurrenceTypeWeekly, LocalizedStrings.Weekly },
             };
-            return map.TryGetValue(trigger.RecurrenceType, out var name) ? name : map[-1];
+            return map.TryGetValue(trigger.RecurrenceType, out var name) ? name : map[CalendarTrigger.RecurrenceTypeNone];
         }
 
         private string GetTriggerDateText(CalendarTrigger trigger)

@@ -85,14 +85,14 @@ namespace VelraNia.Mobile.UI.Helpers
         {
             switch (ct.RecurrenceType)
             {
-                case -1:
+                case CalendarTrigger.RecurrenceTypeNone:
                     return ct.TriggerDate.ToString("MMM d, yyyy @h:mm tt", CultureInfo.InvariantCulture);
 
-                case 0:
+                case CalendarTrigger.RecurrenceTypeDaily:
                     return string.Format(LocalizedStrings.DailyAtTime,
                         ct.TriggerDate.ToString("h:mm tt", CultureInfo.InvariantCulture));
 
-                case 1:
+                case CalendarTrigger.RecurrenceTypeWeekly:
                     return string.Format(LocalizedStrings.WeeklyStringAtTime,
                         GetWeeklyDaysText(ct),
                         ct.TriggerDate.ToString("h:mm tt", CultureInfo.InvariantCulture));
