@@ -63,9 +63,9 @@ namespace VelraNia.Mobile.UI.Extensions
             return string.Format("{0}:{1:00} {2}", hour, dateTime.Minute, suffix);
         }
 
-        public static string GetDayOfWeekString(this DayOfWeek dayOfWeek, int type = 0)
+        public static string GetDayOfWeekString(this DayOfWeek dayOfWeek, int type = DayOfWeekFormat.Full)
         {
-            if (type == 0)
+            if (type == DayOfWeekFormat.Full)
             {
                 switch (dayOfWeek)
                 {
@@ -85,7 +85,7 @@ namespace VelraNia.Mobile.UI.Extensions
                         return LocalizedStrings.Saturday;
                 }
             }
-            else if (type == 1)
+            else if (type == DayOfWeekFormat.Short)
             {
                 switch (dayOfWeek)
                 {
