@@ -43,7 +43,7 @@ namespace VelraNia.Mobile.UI.JobAndCustomerSearch
             _keyValueStore = keyValueStore;
 
             if (!_keyValueStore.ContainsKey("selected_search_tab"))
-                _keyValueStore.Set("selected_search_tab", 0);
+                _keyValueStore.Set("selected_search_tab", AllTabIndex);
 
             SetView(view);
         }
