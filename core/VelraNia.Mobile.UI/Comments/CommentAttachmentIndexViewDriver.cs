@@ -149,7 +149,7 @@ namespace VelraNia.Mobile.UI.Comments
             if (_employee != null)
             {
                 var isAttachmentOwner = await _commentService.IsEmployeeOwnerOfAttachment(_employee.EmployeeId, attachment.AttachmentId);
-                isdelete = _employee.Role == 0 || isAttachmentOwner || !_attachmentList.IsNullOrEmpty();
+                isdelete = _employee.Role == CSRole.Administrator || isAttachmentOwner || !_attachmentList.IsNullOrEmpty();
             }
             View?.ShowAttachmentDetails(parameters, isdelete);
         }

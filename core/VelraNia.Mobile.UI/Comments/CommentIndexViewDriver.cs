@@ -160,7 +160,7 @@ namespace VelraNia.Mobile.UI.Comments
             {
                 View?.ShowCommentOption(commentId, new List<string> { "edit", "delete" });
             }
-            else if ((await _employeeService.GetEmployeeAsync(currentUser.EmployeeId)).Role == 0)
+            else if ((await _employeeService.GetEmployeeAsync(currentUser.EmployeeId)).Role == D.CSRole.Administrator)
             {
                 View?.ShowCommentOption(commentId, new List<string> { "delete" });
             }
@@ -240,7 +240,7 @@ namespace VelraNia.Mobile.UI.Comments
 
                         if (employee != null)
                         {
-                            isdelete = employee.Role == 0;
+                            isdelete = employee.Role == D.CSRole.Administrator;
                             if (!isdelete)
                             {
                                 isdelete = await _commentService.IsEmployeeOwnerOfAttachment(employee.EmployeeId, attModel.AttachmentId).ConfigureAwait(false);
