@@ -208,11 +208,11 @@ namespace VelraNia.Mobile.Drivers
 		{
 			switch (timeRounding)
 			{
-				case 0:
+				case CompanySettings.TimeRoundingNone:
 					return LocalizedStrings.TimeRoundingIsDisabled;
-				case 1:
+				case CompanySettings.TimeRoundingNearestFive:
 					return LocalizedStrings.SettingsIndexViewTimeRoundingNearestFive;
-				case 2:
+				case CompanySettings.TimeRoundingNearestFifteen:
 					return LocalizedStrings.SettingsIndexViewTimeRoundingNearestFifteen;
 				default:
 					throw new NotImplementedException(LocalizedStrings.DontKnowTimeRoundingValue);
