@@ -45,7 +45,7 @@ namespace VelraNia.Mobile.UI.Comments
                  var commentService = ctx.Resolve<ICommentService>();
                  var activeUserFactory = ctx.Resolve<Func<Domain.Authentication.User>>();
                  var reportingService = ctx.Resolve<IReportingService>();
-                 var commuincationTabService = ctx.Resolve<ICommunicationTabService>();
+                 var communicationTabService = ctx.Resolve<ICommunicationTabService>();
                  var jobService = ctx.Resolve<IJobService>();
                  var customerService = ctx.Resolve<ICustomerService>();
                  return new CommunicationIndexViewDriver(view, viewModel, associationType,
@@ -53,7 +53,7 @@ namespace VelraNia.Mobile.UI.Comments
                                                          commentService,
                                                          viewFactory, activeUserFactory,
                                                          reportingService,
-                                                         commuincationTabService,
+                                                         communicationTabService,
                                                          jobService,
                                                          customerService);
              }).As<ViewDriver<ICommunicationIndexView>>()
@@ -69,8 +69,8 @@ namespace VelraNia.Mobile.UI.Comments
                  var activeUserFactory = ctx.Resolve<Func<Domain.Authentication.User>>();
                  var keyValueStore = ctx.Resolve<IKeyValueStore>();
                  var domainMapper = ctx.Resolve<IDomainMapper<Domain.Attachment, AttachmentModel>>();
-                 var commuincationTabService = ctx.Resolve<ICommunicationTabService>();
-                 return new CommentIndexViewDriver(view, p, commentService, employeeService, viewFactory, activeUserFactory, keyValueStore, commuincationTabService, domainMapper);
+                 var communicationTabService = ctx.Resolve<ICommunicationTabService>();
+                 return new CommentIndexViewDriver(view, p, commentService, employeeService, viewFactory, activeUserFactory, keyValueStore, communicationTabService, domainMapper);
              }).As<ViewDriver<ICommentIndexView>>()
                .ExternallyOwned();
 

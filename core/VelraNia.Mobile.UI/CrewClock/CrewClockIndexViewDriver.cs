@@ -66,7 +66,7 @@ namespace VelraNia.Mobile.UI.CrewClock
 
         string _lastSearchString = string.Empty;
 
-        readonly ISynchronizer _synchornizer;
+        readonly ISynchronizer _synchronizer;
         readonly INetworkStatus _networkService;
         readonly IReportingService _reportingService;
         readonly ITimeClock _timeClock;
@@ -77,7 +77,7 @@ namespace VelraNia.Mobile.UI.CrewClock
         
         public CrewClockIndexViewDriver(ICrewClockIndexView view, ISynchronizer sync, INetworkStatus network, IReportingService reporting, ITimeClock timeClock, IEmployeeService employeeService, IPickerHelper pickerHelper, IPushObjectEventNotification pushObjectEventNotification)
         {
-            _synchornizer = sync;
+            _synchronizer = sync;
             _networkService = network;
             _reportingService = reporting;
             _timeClock = timeClock;
@@ -720,7 +720,7 @@ namespace VelraNia.Mobile.UI.CrewClock
                 () => _pickerHelper.GetJobItems(true, PickerType.JobPicker),
                 jobItem => ShowTaskPicker(jobItem.Job),
                 null,
-                () => _synchornizer.SyncJobs(),
+                () => _synchronizer.SyncJobs(),
                 true,
                 string.Empty,
                 PickerType.JobPicker
@@ -736,7 +736,7 @@ namespace VelraNia.Mobile.UI.CrewClock
                 () => _pickerHelper.GetTaskItems(job, true),
                 taskItem => DisplayCrewConfirmPage(job, taskItem.Task),
                 null,
-                () => _synchornizer.SyncTasks(),
+                () => _synchronizer.SyncTasks(),
                 string.Empty,
                 PickerType.TaskPicker
             );
@@ -772,8 +772,8 @@ namespace VelraNia.Mobile.UI.CrewClock
                 View?.ShowLoading(LocalizedStrings.SyncingCrew);
                 await Task.Run(async () =>
                 {
-                    await _synchornizer.SyncEmployees();
-                    await _synchornizer.SyncClockEventsInProgress();
+                    await _synchronizer.SyncEmployees();
+                    await _synchronizer.SyncClockEventsInProgress();
                 });
 
                 _reloadCrewList = true;
