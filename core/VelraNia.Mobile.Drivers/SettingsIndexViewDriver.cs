@@ -51,8 +51,7 @@ namespace VelraNia.Mobile.Drivers
 
 			if (currentUser != null && currentUser.IsAuthenticated)
 			{
-				var cs = await _employeeService.GetCompanySettings();
-				companySettings = cs ?? new CompanySettings();
+				companySettings = await _employeeService.GetCompanySettings() ?? new CompanySettings();
 			}
 
 			var unsyncedClockEventsCount = _clockEventService.GetClockEventsUnsynced().Count();
