@@ -18,12 +18,12 @@ namespace VelraNia.Mobile.Core.TimeOff
         {
             builder.Register(ctx =>
             {
-                var isNewApi = ctx.Resolve<ITimeOffApi>();
-                var oldApi = ctx.Resolve<IReportingService>();
+                var timeOffApi = ctx.Resolve<ITimeOffApi>();
+                var reportingService = ctx.Resolve<IReportingService>();
                 var cache = ctx.Resolve<Func<ICache>>();
                 var userDel = ctx.Resolve<Func<Domain.Authentication.User>>();
 
-                return new TimeOffService(isNewApi, oldApi, cache, userDel);
+                return new TimeOffService(timeOffApi, reportingService, cache, userDel);
             }).As<ITimeOffService>();
 
 
