@@ -18,7 +18,7 @@ namespace VelraNia.Mobile.Core.Authentication
 {
     public class AuthenticatorSupport : IAuthenticatorSupport
     {
-        private const int TwoHoursInSeconds = 2 * 3600 * 1000;
+        private const int TwoHoursInMilliseconds = 2 * 3600 * 1000;
         private readonly IWebApi _webApi;
         private readonly IAuthApi _authApi;
         private readonly ISynchronizer _synchronizer;
@@ -112,7 +112,7 @@ namespace VelraNia.Mobile.Core.Authentication
                 };
                 await _syncSettingsService.SaveSettingsAsync(settings);
 
-                await _synchronizer.SyncAll(default(SyncMode), TwoHoursInSeconds);
+                await _synchronizer.SyncAll(default(SyncMode), TwoHoursInMilliseconds);
 
                 // A clock event could have been saved remotely that is in progress
                 // We need to download that record at this point.
