@@ -103,10 +103,10 @@ namespace VelraNia.Mobile.Core
             foreach (Contact contact in contactList)
             {
                 // Phones
-                contact.Phones = contactPhoneTable.TryGetValue(contact.Id, out List<ContactPhone> temp1) ? temp1 : new List<ContactPhone>();
+                contact.Phones = contactPhoneTable.TryGetValue(contact.Id, out List<ContactPhone> phoneList) ? phoneList : new List<ContactPhone>();
 
                 // JobIds
-                contact.JobIds = jobContactTable.TryGetValue(contact.Id, out List<int> temp2) ? temp2 : new List<int>();
+                contact.JobIds = jobContactTable.TryGetValue(contact.Id, out List<int> jobIdList) ? jobIdList : new List<int>();
 
                 yield return contact;
             }

@@ -6,27 +6,27 @@ namespace VelraNia.Mobile.Data
     {
         public static CrewMemberModel ToCrewMemberModel(this CrewMember source)
         {
-            var sFormat = new CrewMemberModel { DateTimeFormatInt = source.DateTimeFormatInt, Elapsed = source.Elapsed, Email = source.Email, EmployeeId = source.EmployeeId, FirstName = source.FirstName, IsClockedIn = source.IsClockedIn, IsSelected = source.IsSelected, LastName = source.LastName, Password = source.Password, StartTime = source.StartTime, IsOnBreak = source.IsOnBreak, BreakStartTime = source.BreakStartTime, BreaksDuration = source.BreaksDuration };
+            var crewMemberModel = new CrewMemberModel { DateTimeFormatInt = source.DateTimeFormatInt, Elapsed = source.Elapsed, Email = source.Email, EmployeeId = source.EmployeeId, FirstName = source.FirstName, IsClockedIn = source.IsClockedIn, IsSelected = source.IsSelected, LastName = source.LastName, Password = source.Password, StartTime = source.StartTime, IsOnBreak = source.IsOnBreak, BreakStartTime = source.BreakStartTime, BreaksDuration = source.BreaksDuration };
 
             if (source.IsOnBreak)
             {
-                sFormat.Status = CrewMemberStatus.OnBreak;
+                crewMemberModel.Status = CrewMemberStatus.OnBreak;
             }
             else if (source.IsClockedIn)
             {
-                sFormat.Status = CrewMemberStatus.ClockedIn;
+                crewMemberModel.Status = CrewMemberStatus.ClockedIn;
             }
             else
             {
-                sFormat.Status = CrewMemberStatus.ClockedOut;
+                crewMemberModel.Status = CrewMemberStatus.ClockedOut;
             }
 
-            return sFormat;
+            return crewMemberModel;
         }
 
         public static CrewMember ToCrewMember(this CrewMemberModel source)
         {
-            var sFormat = new CrewMember
+            var crewMember = new CrewMember
             {
                 DateTimeFormatInt = source.DateTimeFormatInt,
                 Elapsed = source.Elapsed,
@@ -43,7 +43,7 @@ namespace VelraNia.Mobile.Data
                 BreaksDuration = source.BreaksDuration
             };
 
-            return sFormat;
+            return crewMember;
         }
     }
 }

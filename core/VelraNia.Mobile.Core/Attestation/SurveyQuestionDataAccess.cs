@@ -41,8 +41,8 @@ namespace VelraNia.Mobile.Core.Attestation
         {
             if (surveyQuestion is null)
                 return 0;
-            var temp = new List<SurveyQuestion> {surveyQuestion};
-            return SaveAllChildData(temp);
+            var surveyQuestionList = new List<SurveyQuestion> {surveyQuestion};
+            return SaveAllChildData(surveyQuestionList);
         }
 
         public override int InsertAll(IEnumerable<SurveyQuestion> surveyQuestionList)
@@ -54,8 +54,8 @@ namespace VelraNia.Mobile.Core.Attestation
         {
             if (surveyQuestion is null)
                 return 0;
-            var temp = new List<SurveyQuestion> {surveyQuestion};
-            return SaveAllChildData(temp);
+            var surveyQuestionList = new List<SurveyQuestion> {surveyQuestion};
+            return SaveAllChildData(surveyQuestionList);
         }
 
         public override int UpdateAll(IEnumerable<SurveyQuestion> surveyQuestionList)
@@ -67,8 +67,8 @@ namespace VelraNia.Mobile.Core.Attestation
         {
             if (surveyQuestion is null)
                 return 0;
-            var temp = new List<SurveyQuestion> {surveyQuestion};
-            return DeleteAllChildData(temp);
+            var surveyQuestionList = new List<SurveyQuestion> {surveyQuestion};
+            return DeleteAllChildData(surveyQuestionList);
         }
 
         public override int DeleteAll(IEnumerable<SurveyQuestion> surveyQuestionList)

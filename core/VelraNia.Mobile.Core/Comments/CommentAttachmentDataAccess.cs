@@ -20,14 +20,14 @@ namespace VelraNia.Mobile.Core.Comments
         
         public override IEnumerable<CommentAttachment> Get()
         {
-            var list1 = base.Get();
-            return GetAllChildData(list1);
+            var commentAttachmentList = base.Get();
+            return GetAllChildData(commentAttachmentList);
         }
         
         public override IEnumerable<CommentAttachment> Get(Expression<Func<CommentAttachment, bool>> predicate)
         {
-            var list1 = base.Get(predicate);
-            return GetAllChildData(list1);
+            var commentAttachmentList = base.Get(predicate);
+            return GetAllChildData(commentAttachmentList);
         }
         
         public override CommentAttachment Find(Expression<Func<CommentAttachment, bool>> predicate)

@@ -684,13 +684,13 @@ namespace VelraNia.Mobile.Core.Comments
 
                                 foreach (var item in oldCommentList)
                                 {
-                                    var brocommentId = item.CommentId;
-                                    var mangocommentId = commentIdToServerIdMap[brocommentId];
-                                    item.CommentId = mangocommentId;
+                                    var localCommentId = item.CommentId;
+                                    var serverCommentId = commentIdToServerIdMap[localCommentId];
+                                    item.CommentId = serverCommentId;
 
                                     foreach (CommentAttachment commentAttachment in item.Attachments)
                                     {
-                                        commentAttachment.CommentId = mangocommentId;
+                                        commentAttachment.CommentId = serverCommentId;
                                         commentAttachment.IsSynced = true;
                                     }
 
@@ -1057,11 +1057,11 @@ namespace VelraNia.Mobile.Core.Comments
                 if (typeMatch.Success)
                 {
                     var idComponent = mentionText.Substring(typeMatch.Index + 1, typeMatch.Length - 2);
-                    var idttt = idComponent.Split(":");
-                    if (idttt.Length == 2)
+                    var idParts = idComponent.Split(":");
+                    if (idParts.Length == 2)
                     {
-                        var type = _typeMap[idttt[0]];
-                        var id = int.Parse(idttt[1]);
+                        var type = _typeMap[idParts[0]];
+                        var id = int.Parse(idParts[1]);
                         switch (type)
                         {
                             case CommentMentionType.Employee:
