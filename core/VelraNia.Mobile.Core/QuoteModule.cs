@@ -50,9 +50,9 @@ namespace VelraNia.Mobile.Core
             builder.Register((ctx) =>
             {
                 var db = ctx.Resolve<IVelraNiaDatabase>();
-                var quoteSectionDataAccess = ctx.Resolve<IDataAccess<QuoteLineItem>>();
+                var quoteLineItemDataAccess = ctx.Resolve<IDataAccess<QuoteLineItem>>();
 
-                return new QuoteSectionDataAccess(db, quoteSectionDataAccess);
+                return new QuoteSectionDataAccess(db, quoteLineItemDataAccess);
             }).As<IDataAccess<QuoteSection>>();
 
             builder.Register(ctx =>
@@ -129,20 +129,20 @@ namespace VelraNia.Mobile.Core
 
             builder.Register(ctx =>
             {
-                var quoteMapper = ctx.Resolve<IDomainMapper<Attachment, AttachmentModel>>();
-                return new QuoteSendDomainMapper(quoteMapper);
+                var attachmentMapper = ctx.Resolve<IDomainMapper<Attachment, AttachmentModel>>();
+                return new QuoteSendDomainMapper(attachmentMapper);
             }).As<IDomainMapper<QuoteSend, QuoteSendModel>>();
 
             builder.Register(ctx =>
             {
-                var quoteMapper = ctx.Resolve<IDomainMapper<Attachment, AttachmentModel>>();
-                return new QuoteAttachmentDomainMapper(quoteMapper);
+                var attachmentMapper = ctx.Resolve<IDomainMapper<Attachment, AttachmentModel>>();
+                return new QuoteAttachmentDomainMapper(attachmentMapper);
             }).As<IDomainMapper<QuoteAttachment, QuoteAttachmentModel>>();
 
             builder.Register(ctx =>
             {
-                var quoteMapper = ctx.Resolve<IDomainMapper<Attachment, AttachmentModel>>();
-                return new InvoiceAttachmentDomainMapper(quoteMapper);
+                var attachmentMapper = ctx.Resolve<IDomainMapper<Attachment, AttachmentModel>>();
+                return new InvoiceAttachmentDomainMapper(attachmentMapper);
             }).As<IDomainMapper<InvoiceAttachment, InvoiceAttachmentModel>>();
 
             builder.Register(ctx => new QuoteEmailDomainMapper()).As<IDomainMapper<QuoteEmail, QuoteEmailModel>>();

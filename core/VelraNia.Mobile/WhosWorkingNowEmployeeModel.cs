@@ -76,10 +76,10 @@ namespace VelraNia.Mobile
 
 				if (employeeClockState is OnBreakState && !employeeClockState.ClockEvent.Breaks.IsNullOrEmpty())
 				{
-					var allBreaks = employeeClockState.ClockEvent.Breaks.FirstOrDefault(a => !a.End.HasValue);
-					if (allBreaks != null)
+					var openBreak = employeeClockState.ClockEvent.Breaks.FirstOrDefault(a => !a.End.HasValue);
+					if (openBreak != null)
 					{
-						Start = allBreaks.Start;
+						Start = openBreak.Start;
 					}
 				}
 
@@ -153,24 +153,24 @@ namespace VelraNia.Mobile
 
 			if (!clockEvent.Breaks.IsNullOrEmpty())
 			{
-				var allBreaks = clockEvent.Breaks.OrderByDescending(a => a.Start).FirstOrDefault();
+				var lastBreak = clockEvent.Breaks.OrderByDescending(a => a.Start).FirstOrDefault();
 
-				if (allBreaks != null)
+				if (lastBreak != null)
 				{
-					if (allBreaks.Start.ToLocalTime() > lastTime)
+					if (lastBreak.Start.ToLocalTime() > lastTime)
 					{
-						if (allBreaks.StartPositionStatus == PositionStatus.PositionFound)
+						if (lastBreak.StartPositionStatus == PositionStatus.PositionFound)
 						{
-							if (allBreaks.StartLat.HasValue)
+							if (lastBreak.StartLat.HasValue)
 							{
-								if (allBreaks.StartLong.HasValue)
+								if (lastBreak.StartLong.HasValue)
 								{
-									if (allBreaks.StartAccuracy.HasValue)
+									if (lastBreak.StartAccuracy.HasValue)
 									{
-										latitude = allBreaks.StartLat.Value;
-										longitude = allBreaks.StartLong.Value;
-										accuracy = allBreaks.StartAccuracy.Value;
-										lastTime = allBreaks.Start.ToLocalTime();
+										latitude = lastBreak.StartLat.Value;
+										longitude = lastBreak.StartLong.Value;
+										accuracy = lastBreak.StartAccuracy.Value;
+										lastTime = lastBreak.Start.ToLocalTime();
 									}
 								}
 							}
@@ -178,23 +178,23 @@ namespace VelraNia.Mobile
 					}
 				}
 
-				if (allBreaks != null)
+				if (lastBreak != null)
 				{
-					if (allBreaks.End.HasValue)
+					if (lastBreak.End.HasValue)
 					{
-						if (allBreaks.End.Value.ToLocalTime() > lastTime)
+						if (lastBreak.End.Value.ToLocalTime() > lastTime)
 						{
-							if (allBreaks.EndPositionStatus == PositionStatus.PositionFound)
+							if (lastBreak.EndPositionStatus == PositionStatus.PositionFound)
 							{
-								if (allBreaks.EndLat.HasValue)
+								if (lastBreak.EndLat.HasValue)
 								{
-									if (allBreaks.EndLong.HasValue)
+									if (lastBreak.EndLong.HasValue)
 									{
-										if (allBreaks.EndAccuracy.HasValue)
+										if (lastBreak.EndAccuracy.HasValue)
 										{
-											latitude = allBreaks.EndLat.Value;
-											longitude = allBreaks.EndLong.Value;
-											accuracy = allBreaks.EndAccuracy.Value;
+											latitude = lastBreak.EndLat.Value;
+											longitude = lastBreak.EndLong.Value;
+											accuracy = lastBreak.EndAccuracy.Value;
 										}
 									}
 								}

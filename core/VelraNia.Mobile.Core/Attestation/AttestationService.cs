@@ -346,24 +346,24 @@ namespace VelraNia.Mobile.Core.Attestation
 
         private HashSet<int> CleanSurveyJobLink()
         {
-            var surveyGroupLinkList = _surveyJobLinkDataAccess.GetBase().ToList();
+            var surveyJobLinkList = _surveyJobLinkDataAccess.GetBase().ToList();
 
-            var referencedJobIdHashSet = surveyGroupLinkList.Select(a => a.JobId).ToHashSet();
+            var referencedJobIdHashSet = surveyJobLinkList.Select(a => a.JobId).ToHashSet();
             var jobIdHashSet = _jobDataAccess.GetBase(@_ => referencedJobIdHashSet.Contains(@_.JobId)).Select(a => a.JobId).ToHashSet();
 
             var surveyIdHashSetDictionary = new Dictionary<int, HashSet<int>>();
             var deleteList = new List<SurveyJobLink>();
-            foreach (var surveyGroupLink in surveyGroupLinkList)
+            foreach (var surveyJobLink in surveyJobLinkList)
             {
-                var jobId = surveyGroupLink.JobId;
-                var surveyId = surveyGroupLink.SurveyId;
+                var jobId = surveyJobLink.JobId;
+                var surveyId = surveyJobLink.SurveyId;
                 if (jobIdHashSet.Contains(jobId))
                 {
                     if (surveyIdHashSetDictionary.TryGetValue(surveyId, out var surveyIdHashSet))
                     {
                         if (surveyIdHashSet.Contains(jobId))
                         {
-                            deleteList.Add(surveyGroupLink);
+                            deleteList.Add(surveyJobLink);
                         }
                         else
                         {
@@ -377,7 +377,7 @@ namespace VelraNia.Mobile.Core.Attestation
                 }
                 else
                 {
-                    deleteList.Add(surveyGroupLink);
+                    deleteList.Add(surveyJobLink);
                 }
             }
 

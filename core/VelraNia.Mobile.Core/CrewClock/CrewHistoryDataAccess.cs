@@ -312,11 +312,11 @@ namespace VelraNia.Mobile.Core.CrewClock
                     //  If there are fewer ids than the in-clause limit, then query with an in-clause.
                     //  Otherwise, load all records and filter them in memory.
                     
-                    var useTimePointIdHashSet = crewHistoryIdHashSet.Count < _crewMemberHistoryDataAccess.InClauseLimit();
+                    var useInClause = crewHistoryIdHashSet.Count < _crewMemberHistoryDataAccess.InClauseLimit();
 
                     //  Remove all crew member history child data for the crew history records.
                     
-                    var crewMemberList = useTimePointIdHashSet
+                    var crewMemberList = useInClause
                         ? _crewMemberHistoryDataAccess.GetBase(_ => crewHistoryIdHashSet.Contains(_.CrewHistoryId)).ToNullSafeList()
                         : _crewMemberHistoryDataAccess.GetBase().EmptyIfNull().Where(a => crewHistoryIdHashSet.Contains(a.CrewHistoryId)).ToList();
 
@@ -327,7 +327,7 @@ namespace VelraNia.Mobile.Core.CrewClock
 
                     //  Remove the crew history records themselves.
 
-                    var crewHistoryListToDelete = useTimePointIdHashSet
+                    var crewHistoryListToDelete = useInClause
                         ? GetBase(_ => crewHistoryIdHashSet.Contains(_.CrewHistoryId)).ToNullSafeList()
                         : GetBase().EmptyIfNull().Where(a => crewHistoryIdHashSet.Contains(a.CrewHistoryId)).ToList();
 

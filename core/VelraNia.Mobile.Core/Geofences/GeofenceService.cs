@@ -95,12 +95,12 @@ namespace VelraNia.Mobile.Core.Geofences
                 return Enumerable.Empty<GeofenceModel>();
             }
 
-            var employeeTimeEntriesFromInserts = !package.Inserts.IsNullOrEmpty() ? package.Inserts.Where(a => a != null && a.Geofence != null).Select(a => a.Geofence).ToList()
+            var geofencesFromInserts = !package.Inserts.IsNullOrEmpty() ? package.Inserts.Where(a => a != null && a.Geofence != null).Select(a => a.Geofence).ToList()
                 : Enumerable.Empty<GeofenceModel>();
-            var employeeTimeEntriesFromUpdates = !package.Updates.IsNullOrEmpty() ? package.Updates.Where(a => a != null && a.Geofence != null)
+            var geofencesFromUpdates = !package.Updates.IsNullOrEmpty() ? package.Updates.Where(a => a != null && a.Geofence != null)
                 .Select(a => a.Geofence).ToList() : Enumerable.Empty<GeofenceModel>();
 
-            return employeeTimeEntriesFromInserts.Concat(employeeTimeEntriesFromUpdates).Distinct();
+            return geofencesFromInserts.Concat(geofencesFromUpdates).Distinct();
         }
 
         private IEnumerable<string> GetGeofenceKeysToRemove(SyncPackage<JobModel> package, IEnumerable<GeofenceModel> currentGeofenceModelList)

@@ -159,15 +159,15 @@ namespace VelraNia.Mobile.Core.Jobs
                 var attachmentUpdateList = new List<Attachment>();
                 foreach (var pair in attachmentDictionary)
                 {
-                    var personId = pair.Key;
-                    var person = pair.Value;
-                    if (!existingAttachments.TryGetValue(personId, out var existingattachment)) // Insert
+                    var attachmentId = pair.Key;
+                    var attachment = pair.Value;
+                    if (!existingAttachments.TryGetValue(attachmentId, out var existingattachment)) // Insert
                     {
-                        attachmentInsertList.Add(person);
+                        attachmentInsertList.Add(attachment);
                     }
-                    else if (person.AreDifferent(existingattachment)) // Update
+                    else if (attachment.AreDifferent(existingattachment)) // Update
                     {
-                        attachmentUpdateList.Add(person);
+                        attachmentUpdateList.Add(attachment);
                     }
                 }
                 if (!attachmentInsertList.IsNullOrEmpty())

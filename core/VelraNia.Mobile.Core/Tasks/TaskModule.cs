@@ -36,9 +36,9 @@ namespace VelraNia.Mobile.Core.Tasks
             {
                 var velraNiaDatabase = ctx.Resolve<IVelraNiaDatabase>();
                 var taskRestrictionGroupDataAccess = ctx.Resolve<IDataAccess<TaskRestrictionGroup>>();
-                var employeeRestrictionGroupDataAccess = ctx.Resolve<IDataAccess<TaskRestrictionEmployee>>();
+                var taskRestrictionEmployeeDataAccess = ctx.Resolve<IDataAccess<TaskRestrictionEmployee>>();
 
-                return new TaskDataAccess(velraNiaDatabase, taskRestrictionGroupDataAccess, employeeRestrictionGroupDataAccess);
+                return new TaskDataAccess(velraNiaDatabase, taskRestrictionGroupDataAccess, taskRestrictionEmployeeDataAccess);
             }).As<IDataAccess<TaskCode>>();
         }
     }

@@ -6,7 +6,7 @@ namespace VelraNia.Mobile.Core.Authentication
 {
     public interface IAuthenticatorSupport
     {
-        Task<(Employee Employee, string JobTitle)> FinalizeLogin(EmployeeModel empModel);
+        Task<(Employee Employee, string ErrorMessage)> FinalizeLogin(EmployeeModel empModel);
 
         void PurgeData();
     }
