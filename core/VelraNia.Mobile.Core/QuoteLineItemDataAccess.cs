@@ -103,12 +103,12 @@ namespace VelraNia.Mobile.Core {
         private IEnumerable<QuoteLineItem> GetAllChildData(IEnumerable<QuoteLineItem>  quoteLineItemList) {
             var quoteLineIdHashSet = quoteLineItemList.Select(a => a.Id).ToHashSet();
 
-            var performLocalFilter = quoteLineIdHashSet.Count < _quoteLineItemTaxDataAccess.InClauseLimit();
-            var quoteLineItemTaxTable = performLocalFilter ?
+            var useInClause = quoteLineIdHashSet.Count < _quoteLineItemTaxDataAccess.InClauseLimit();
+            var quoteLineItemTaxTable = useInClause ?
                 _quoteLineItemTaxDataAccess.Get(_ => quoteLineIdHashSet.Contains(_.LocalLineItemId)).ToSafeDictionaryOfLists(a => a.LocalLineItemId) :
                 _quoteLineItemTaxDataAccess.Get().EmptyIfNull().Where(a => quoteLineIdHashSet.Contains(a.LocalLineItemId)).ToSafeDictionaryOfLists(a => a.LocalLineItemId);
 
-            var quoteLineItemClockEventTable = performLocalFilter ?
+            var quoteLineItemClockEventTable = useInClause ?
                 _quoteLineItemClockEventDataAccess.Get(_ => quoteLineIdHashSet.Contains(_.LocalLineItemId)).ToSafeDictionaryOfLists(a => a.LocalLineItemId) :
                 _quoteLineItemClockEventDataAccess.Get().EmptyIfNull().Where(a => quoteLineIdHashSet.Contains(a.LocalLineItemId)).ToSafeDictionaryOfLists(a => a.LocalLineItemId);
 
@@ -300,9 +300,9 @@ namespace VelraNia.Mobile.Core {
             if (!quoteLineItemList.IsNullOrEmpty()) {
                 var quoteLineItemIdHashSet = quoteLineItemList.Select(a => a.Id).ToHashSet();
                 if (!quoteLineItemIdHashSet.IsNullOrEmpty()) {
-                    var performLocalFilter = quoteLineItemIdHashSet.Count < _quoteLineItemTaxDataAccess.InClauseLimit();
+                    var useInClause = quoteLineItemIdHashSet.Count < _quoteLineItemTaxDataAccess.InClauseLimit();
 
-                    var deleteQuoteLineItemTaxs = performLocalFilter ?
+                    var deleteQuoteLineItemTaxs = useInClause ?
                         _quoteLineItemTaxDataAccess.GetBase(_ => quoteLineItemIdHashSet.Contains(_.LocalLineItemId)).ToNullSafeList() :
                         _quoteLineItemTaxDataAccess.GetBase().EmptyIfNull().Where(a => quoteLineItemIdHashSet.Contains(a.LocalLineItemId)).ToList();
 
@@ -310,7 +310,7 @@ namespace VelraNia.Mobile.Core {
                         _quoteLineItemTaxDataAccess.DeleteAll(deleteQuoteLineItemTaxs);
                     }
 
-                    var deleteQuoteLineItemClockEvents = performLocalFilter ?
+                    var deleteQuoteLineItemClockEvents = useInClause ?
                         _quoteLineItemClockEventDataAccess.GetBase(_ => quoteLineItemIdHashSet.Contains(_.LocalLineItemId)).ToNullSafeList() :
                         _quoteLineItemClockEventDataAccess.GetBase().EmptyIfNull().Where(a => quoteLineItemIdHashSet.Contains(a.LocalLineItemId)).ToList();
 
@@ -318,7 +318,7 @@ namespace VelraNia.Mobile.Core {
                         _quoteLineItemClockEventDataAccess.DeleteAll(deleteQuoteLineItemClockEvents);
                     }
 
-                    var deleteQuoteLineItems = performLocalFilter ?
+                    var deleteQuoteLineItems = useInClause ?
                         base.GetBase(_ => quoteLineItemIdHashSet.Contains(_.Id)).ToNullSafeList() :
                         base.GetBase().EmptyIfNull().Where(a => quoteLineItemIdHashSet.Contains(a.Id)).ToList();
 

@@ -120,8 +120,8 @@ namespace VelraNia.Mobile.Core.ClockEvents
                 var attachmentIdHashSet = clockEventAttachmentList.Select(a => a.AttachmentId).ToHashSet();
                 if (!attachmentIdHashSet.IsNullOrEmpty())
                 {
-                    var attachmentIdInClauseLimitReached = attachmentIdHashSet.Count < _attachmentDataAccess.InClauseLimit();
-                    attachmentTable = attachmentIdInClauseLimitReached ? _attachmentDataAccess.GetBase(_ => attachmentIdHashSet.Contains(_.AttachmentId)).ToNullSafeDictionary(a => a.AttachmentId) : _attachmentDataAccess.GetBase().EmptyIfNull().Where(a => attachmentIdHashSet.Contains(a.AttachmentId)).ToDictionary(a => a.AttachmentId);
+                    var useInClause = attachmentIdHashSet.Count < _attachmentDataAccess.InClauseLimit();
+                    attachmentTable = useInClause ? _attachmentDataAccess.GetBase(_ => attachmentIdHashSet.Contains(_.AttachmentId)).ToNullSafeDictionary(a => a.AttachmentId) : _attachmentDataAccess.GetBase().EmptyIfNull().Where(a => attachmentIdHashSet.Contains(a.AttachmentId)).ToDictionary(a => a.AttachmentId);
                 }
             }
 
@@ -145,8 +145,8 @@ namespace VelraNia.Mobile.Core.ClockEvents
                 // 1. Save clock event attachments
                 var idHashSet = clockEventAttachmentList.Select(a => a.Id).ToHashSet();
 
-                var idInClauseLimitReached = idHashSet.Count < _attachmentDataAccess.InClauseLimit();
-                var savedClockEventAttachment = idInClauseLimitReached ? GetBase(_ => idHashSet.Contains(_.Id)).ToNullSafeDictionary(a => a.Id) : GetBase().EmptyIfNull().Where(a => idHashSet.Contains(a.Id)).ToDictionary(a => a.Id);
+                var useInClause = idHashSet.Count < _attachmentDataAccess.InClauseLimit();
+                var savedClockEventAttachment = useInClause ? GetBase(_ => idHashSet.Contains(_.Id)).ToNullSafeDictionary(a => a.Id) : GetBase().EmptyIfNull().Where(a => idHashSet.Contains(a.Id)).ToDictionary(a => a.Id);
                 var insertClockEventAttachmentList = new List<ClockEventAttachment>();
                 var updateClockEventAttachmentList = new List<ClockEventAttachment>();
                 var attachmentIdRemoveHashSet = new HashSet<Guid>();
@@ -203,8 +203,8 @@ namespace VelraNia.Mobile.Core.ClockEvents
                 // 2. Update Attachments
                 var idHashSet = attachmentTable.Select(a => a.Value.AttachmentId).ToHashSet();
 
-                var idInClauseLimitReached = idHashSet.Count < attachmentDataAccess.InClauseLimit();
-                var savedAttachments = idInClauseLimitReached ? attachmentDataAccess.GetBase(_ => idHashSet.Contains(_.AttachmentId)).ToNullSafeDictionary(a => a.AttachmentId) : attachmentDataAccess.GetBase().EmptyIfNull().Where(a => idHashSet.Contains(a.AttachmentId)).ToDictionary(a => a.AttachmentId);
+                var useInClause = idHashSet.Count < attachmentDataAccess.InClauseLimit();
+                var savedAttachments = useInClause ? attachmentDataAccess.GetBase(_ => idHashSet.Contains(_.AttachmentId)).ToNullSafeDictionary(a => a.AttachmentId) : attachmentDataAccess.GetBase().EmptyIfNull().Where(a => idHashSet.Contains(a.AttachmentId)).ToDictionary(a => a.AttachmentId);
                 var insertAttachmentList = new List<Attachment>();
                 var updateAttachmentList = new List<Attachment>();
                 foreach (var kvp in attachmentTable)
@@ -247,14 +247,14 @@ namespace VelraNia.Mobile.Core.ClockEvents
                 var attachmentIdHashSet = clockEventAttachmentList.Select(a => a.AttachmentId).ToHashSet();
                 if (!attachmentIdHashSet.IsNullOrEmpty())
                 {
-                    var attachmentIdInClauseLimitReached = attachmentIdHashSet.Count < _attachmentDataAccess.InClauseLimit();
-                    var attachmentList = attachmentIdInClauseLimitReached ? _attachmentDataAccess.GetBase(_ => attachmentIdHashSet.Contains(_.AttachmentId)).ToNullSafeList() : _attachmentDataAccess.GetBase().EmptyIfNull().Where(a => attachmentIdHashSet.Contains(a.AttachmentId)).ToList();
+                    var useInClause = attachmentIdHashSet.Count < _attachmentDataAccess.InClauseLimit();
+                    var attachmentList = useInClause ? _attachmentDataAccess.GetBase(_ => attachmentIdHashSet.Contains(_.AttachmentId)).ToNullSafeList() : _attachmentDataAccess.GetBase().EmptyIfNull().Where(a => attachmentIdHashSet.Contains(a.AttachmentId)).ToList();
                     if (!attachmentList.IsNullOrEmpty())
                     {
                         _ = _attachmentDataAccess.DeleteAll(attachmentList);
                     }
 
-                    var clockEventAttachmentListToDelete = attachmentIdInClauseLimitReached ? GetBase(_ => attachmentIdHashSet.Contains(_.AttachmentId)).ToNullSafeList() : GetBase().EmptyIfNull().Where(a => attachmentIdHashSet.Contains(a.AttachmentId)).ToList();
+                    var clockEventAttachmentListToDelete = useInClause ? GetBase(_ => attachmentIdHashSet.Contains(_.AttachmentId)).ToNullSafeList() : GetBase().EmptyIfNull().Where(a => attachmentIdHashSet.Contains(a.AttachmentId)).ToList();
                     if (!clockEventAttachmentListToDelete.IsNullOrEmpty())
                     {
                         resultCount += base.DeleteAll(clockEventAttachmentListToDelete);

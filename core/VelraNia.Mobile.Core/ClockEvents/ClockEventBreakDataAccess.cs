@@ -44,8 +44,8 @@ namespace VelraNia.Mobile.Core.ClockEvents
                 var localClockEventIdHashSet = clockEventBreakList.Select(a => a.LocalClockEventId).ToHashSet();
                 if (!localClockEventIdHashSet.IsNullOrEmpty())
                 {
-                    var localClockEventIdInClauseLimitReached = localClockEventIdHashSet.Count < InClauseLimit;
-                    var clockEventBreakListToDelete = localClockEventIdInClauseLimitReached ? GetBase(_ => localClockEventIdHashSet.Contains(_.LocalClockEventId)).ToNullSafeList() : GetBase().EmptyIfNull().Where(a => localClockEventIdHashSet.Contains(a.LocalClockEventId)).ToList();
+                    var useInClause = localClockEventIdHashSet.Count < InClauseLimit;
+                    var clockEventBreakListToDelete = useInClause ? GetBase(_ => localClockEventIdHashSet.Contains(_.LocalClockEventId)).ToNullSafeList() : GetBase().EmptyIfNull().Where(a => localClockEventIdHashSet.Contains(a.LocalClockEventId)).ToList();
                     if (!clockEventBreakListToDelete.IsNullOrEmpty())
                     {
                         resultCount += base.DeleteAll(clockEventBreakList);
