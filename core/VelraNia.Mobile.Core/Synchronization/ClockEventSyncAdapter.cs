@@ -6,19 +6,17 @@ using VelraNia.Mobile.Services.Synchronization;
 using VelraNia.Mobile.TimeTracking;
 using VelraNia.Mobile.WebApi;
 
-using SystemMutex = System.Threading.SemaphoreSlim;
-using CollectionEx = System.Linq.Enumerable;
-
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace VelraNia.Mobile.Core.Synchronization
 {
     public class ClockEventSyncAdapter : IDomainSyncAdapter
     {
-        private static readonly SystemMutex Lock = new SystemMutex(1);
+        private static readonly SemaphoreSlim Lock = new SemaphoreSlim(1);
 
         private readonly IClockEventSyncAdapterSupport _support;
         private readonly IClockEventApi _clockEventApi;
@@ -325,7 +323,7 @@ namespace VelraNia.Mobile.Core.Synchronization
             IEnumerable<ClockEventAttachment> firstSet,
             IEnumerable<ClockEventAttachment> secondSet)
         {
-            return CollectionEx
+            return Enumerable
                 .Concat(firstSet.EmptyIfNull(), secondSet.EmptyIfNull())
                 .DistinctBy(a => a.AttachmentId)
                 .EmptyIfNull();
