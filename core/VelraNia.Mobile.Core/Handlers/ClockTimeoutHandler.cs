@@ -75,7 +75,7 @@ namespace VelraNia.Mobile.Core.Handlers
 			{
 				_logger.Information("Attempting to force clock out user after 23 1/2 hour segment.");
 				await _timeClock.ClockOut(cees);
-				var msg = new ForceClockedOutMessage(this, 1, cees.Employee.EmployeeId, cees.ClockEvent.ClockEventId);
+				var msg = new ForceClockedOutMessage(this, ForceClockedOutMessage.ReasonTimeout, cees.Employee.EmployeeId, cees.ClockEvent.ClockEventId);
 				_messageDispatcher.Post(msg);
 			}
 			catch (Exception e)

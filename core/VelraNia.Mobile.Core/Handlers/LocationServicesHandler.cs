@@ -74,7 +74,7 @@ namespace VelraNia.Mobile.Core.Handlers
 				if(cees != null && ShouldForceClockOut(cees))
 				{
 					await _timeClock.ClockOut(cees);
-					var msg = new ForceClockedOutMessage(this, 2, _employeeService.User.EmployeeId, cees.ClockEvent.ClockEventId);
+					var msg = new ForceClockedOutMessage(this, ForceClockedOutMessage.ReasonLocationServicesDisabled, _employeeService.User.EmployeeId, cees.ClockEvent.ClockEventId);
 					_messageDispatcher.Post(msg);
 				}
 			}
