@@ -152,7 +152,7 @@ namespace VelraNia.Mobile.Core.Reminders
                 ReminderId = clockInReminder.Id,
                 Enabled = false, //Dont enable until behavior set
                 Filters = FilterFlags.Clock,
-                RecurrenceType = 1,
+                RecurrenceType = CalendarTrigger.RecurrenceTypeWeekly,
                 RepeatDays = defaultFlags,
                 TriggerDate = DateTime.Now.Date.AddHours(8)
             };

@@ -52,11 +52,11 @@ namespace VelraNia.Mobile.Core.Reminders
 
                 case CalendarTriggerModel calendarModel:
 
-                    var triggerType = -1;
+                    var triggerType = CalendarTrigger.RecurrenceTypeNone;
                     if (calendarModel.TriggerDays.HasFlag(DayOfWeekFlags.AllDays))
                     {
                         // could be any day, setting all days.
-                        triggerType = 0;
+                        triggerType = CalendarTrigger.RecurrenceTypeDaily;
                     }
                     else if (calendarModel.TriggerDays.HasFlag(DayOfWeekFlags.Saturday) ||
                         calendarModel.TriggerDays.HasFlag(DayOfWeekFlags.Sunday) ||
@@ -67,7 +67,7 @@ namespace VelraNia.Mobile.Core.Reminders
                         calendarModel.TriggerDays.HasFlag(DayOfWeekFlags.Friday))
                     {
                         // trigger has specific days selected
-                        triggerType = 1;
+                        triggerType = CalendarTrigger.RecurrenceTypeWeekly;
                     }
 
                     return new CalendarTrigger
