@@ -41,7 +41,7 @@ namespace VelraNia.Mobile.Core.Employees
                                                           (Permissions.RestrictEmployeeIds != null && Permissions.RestrictEmployeeIds.Any() || Permissions.RestrictGroupIds != null && Permissions.RestrictGroupIds.Any());
 
         public bool UserHasManagerPermissions =>
-            UserIsLoggedIn() && (Permissions.ViewTimeSheets || Permissions.ViewSchedules || Permissions.ViewWhosWorking || Permissions.MobileCrewManage || ((byte)1).Equals(Permissions.KioskRole));
+            UserIsLoggedIn() && (Permissions.ViewTimeSheets || Permissions.ViewSchedules || Permissions.ViewWhosWorking || Permissions.MobileCrewManage || EmployeePermission.KioskRoleAdmin.Equals(Permissions.KioskRole));
         
 
         public EmployeeService(IDataAccess<Employee> employeeDataAccess, IDataAccess<EmployeePermission> employeePermissionDataAccess, 
@@ -166,7 +166,7 @@ namespace VelraNia.Mobile.Core.Employees
                         _employeeDataAccess.Get(_ => _.IsActive && _.DateDeleted == null) 
                         : _employeeDataAccess.Get(_ => _.IsActive && _.DateDeleted == null && _.KioskPin == pin)
                     )
-                    .Where(a => a.Permissions != null && (a.Permissions.KioskRole == 1 || a.Permissions.KioskRole == 2) );
+                    .Where(a => a.Permissions != null && (a.Permissions.KioskRole == EmployeePermission.KioskRoleAdmin || a.Permissions.KioskRole == EmployeePermission.KioskRoleUser) );
             });
         }
         
