@@ -278,11 +278,11 @@ namespace VelraNia.Mobile.Core.Handlers
             switch (employeeState)
             {
                 case ClockedInState _:
-                    return 0;
+                    return (int)BehaviorState.ClockedIn;
                 case ClockedOutState _:
-                    return 1;
+                    return (int)BehaviorState.ClockedOut;
                 case OnBreakState _:
-                    return 2;
+                    return (int)BehaviorState.OnBreak;
             }
             throw new ArgumentException($"Employee state {employeeState} not known.");
         }
