@@ -438,7 +438,7 @@ namespace VelraNia.Mobile.Data
                 DateTimeFormatInt = (int)model.DateTimeFormat,
                 Color = model.Color,
                 KioskPin = model.KioskPin,
-                Role = (byte)(int)model.Role,
+                Role = model.Role,
                 CompanyName = model.CompanyName,
                 CompanyId = model.CompanyId,
                 IsActive = model.IsActive,
@@ -744,7 +744,7 @@ namespace VelraNia.Mobile.Data
                 Name = model.Name,
                 Color = model.JobColor,
                 Description = model.Description,
-                RestrictionTypeTask = (CSRestrictionType)(int)model.RestrictionTypeTask,
+                RestrictionTypeTask = (CSRestrictionType)model.RestrictionTypeTask,
                 RestrictedTaskIds = model.RestrictTaskIdsList,
                 RestrictionTypeEmployee = (CSRestrictionType)(int)model.RestrictionTypeEmployee,
                 RestrictedEmployeeIds = model.RestrictEmployeeIdsList,
@@ -771,7 +771,7 @@ namespace VelraNia.Mobile.Data
                 RestrictedEmployeeIds = model.RestrictEmployeeIdsList,
                 RestrictionTypeEmployee = (CSRestrictionType)(int)model.RestrictionTypeEmployee,
                 RestrictedTaskIds = model.RestrictTaskIdsList,
-                RestrictionTypeTask = (CSRestrictionType)(int)model.RestrictionTypeTask,
+                RestrictionTypeTask = (CSRestrictionType)model.RestrictionTypeTask,
                 RestrictedGroupIds = model.RestrictGroupIds,
                 CustomerId = model.CustomerId
             };
