@@ -240,8 +240,7 @@ namespace VelraNia.Mobile.Data
             var query = "SELECT COUNT(1) from [" + tableName?.Replace("]", "]]") + "]";
             lock (Locker)
             {
-                var result = _database.ExecuteScalar<int>(query);
-                return result;
+                return _database.ExecuteScalar<int>(query);
             }
         }
 

@@ -31,8 +31,7 @@ namespace VelraNia.Mobile
 			get
 			{
 				var clockEvent = CurrentState.ClockEvent;
-				var duration = DateTime.UtcNow - (clockEvent.Start + BreakDuration);
-				return duration;
+				return DateTime.UtcNow - (clockEvent.Start + BreakDuration);
 			}
 		}
 

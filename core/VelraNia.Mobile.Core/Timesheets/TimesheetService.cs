@@ -66,8 +66,7 @@ namespace VelraNia.Mobile.Core.Timesheets
 
             var user = _userDel() as AuthenticatedUser;
             var format = user?.Employee != null ? user.Employee.DateTimeFormat : CSDateTimeFormat.mmddyyyy;
-            var model = cache.ToTimeSheetModel(format);
-            return model;
+            return cache.ToTimeSheetModel(format);
         }
 
         public async Task<ValidationResult> CreateTimeSheet(TimesheetEditModel editModel)
