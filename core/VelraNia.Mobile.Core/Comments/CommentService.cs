@@ -50,11 +50,11 @@ namespace VelraNia.Mobile.Core.Comments
 
         private readonly Func<User> _userFunc;
         private readonly Dictionary<string, CommentMentionType> _typeMap = new Dictionary<string, CommentMentionType> { { "E", CommentMentionType.Employee }, { "C", CommentMentionType.Client } };
-        private readonly Regex _mentionExpression = new Regex("\\@\\[(.*?)\\]\\([E,C]:[\\d]+\\)", RegexOptions.None, TimeSpan.FromSeconds(10));
-        private readonly Regex _mentionName = new Regex("\\@\\[(.*?)\\]", RegexOptions.None, TimeSpan.FromSeconds(10));
-        private readonly Regex _typeExpression = new Regex("\\([E,C]:[\\d]+\\)", RegexOptions.None, TimeSpan.FromSeconds(10));
-        private readonly Regex _orderedExpression = new Regex("^( )+([\\d]+|#). (.*?)$", RegexOptions.None, TimeSpan.FromSeconds(10));
-        private readonly Regex _unorderedExpression = new Regex("^( )+[-] (.*?)$", RegexOptions.None, TimeSpan.FromSeconds(10));
+        private readonly Regex _mentionExpression = new Regex(ExpressionMentionString, RegexOptions.None, TimeSpan.FromSeconds(10));
+        private readonly Regex _mentionName = new Regex(ExpressionMentionNameString, RegexOptions.None, TimeSpan.FromSeconds(10));
+        private readonly Regex _typeExpression = new Regex(ExpressionMentionTypeString, RegexOptions.None, TimeSpan.FromSeconds(10));
+        private readonly Regex _orderedExpression = new Regex(ExpressionOrderedString, RegexOptions.None, TimeSpan.FromSeconds(10));
+        private readonly Regex _unorderedExpression = new Regex(ExpressionUnorderedString, RegexOptions.None, TimeSpan.FromSeconds(10));
         private readonly Regex _allExpressions = new Regex("\\@\\[(.*?)\\]\\([E,C]:[\\d]+\\)|^( )+([\\d]+|#). (.*?)$|^( )+[-] (.*?)$", RegexOptions.Multiline, TimeSpan.FromSeconds(10));
         private readonly BehaviorSubject<bool> _commentAddedUpdatedEvent = new BehaviorSubject<bool>(false);
         private readonly INetworkStatus _networkStatus;
