@@ -24,7 +24,7 @@ namespace VelraNia.Mobile.Core.Handlers
 		private readonly INotificationService _notificationService;
 		private readonly ILocalizedStrings _localizedStrings;
 
-		public GeofenceHandler(ILogger logger, IReportingService reporting, IEmployeeService employeeHandler, IJobService jobHandler,
+		public GeofenceHandler(ILogger logger, IReportingService reporting, IEmployeeService employeeService, IJobService jobService,
 			ITimeClock timeClock,
 			INotificationService notificationService,
 			ILocalizedStrings localizedStrings
@@ -32,8 +32,8 @@ namespace VelraNia.Mobile.Core.Handlers
 		{
 			_logger = logger;
 			_reportingService = reporting;
-			_employeeService = employeeHandler;
-			_jobService = jobHandler;
+			_employeeService = employeeService;
+			_jobService = jobService;
 			_timeClock = timeClock;
 			_notificationService = notificationService;
 			_localizedStrings = localizedStrings;
@@ -82,9 +82,9 @@ namespace VelraNia.Mobile.Core.Handlers
 
 		public void HandleGeofenceError(object sender, GeofenceErrorEventArgs args)
 		{
-			var rethrow = args.Exception;
-			_reportingService.HandledException(rethrow);
-			this._logger.Error(rethrow, "Geofence Error");
+			var exception = args.Exception;
+			_reportingService.HandledException(exception);
+			this._logger.Error(exception, "Geofence Error");
 		}
 
 		private void SendArrivedNotification(EmployeeState userState, Geofence geofence, Job job)

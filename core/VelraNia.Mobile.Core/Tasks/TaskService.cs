@@ -137,11 +137,11 @@ namespace VelraNia.Mobile.Core.Tasks
 					await GetTasksAvailableForJobAndEmployees(job, employeeIdList, employeeJobInclusion)
 			);
 
-			var itemPermissionCount = _settingsService.SortingSetting.RecentItems;
-			if (itemPermissionCount == 0) return (sortedTasks, Enumerable.Empty<TaskCode>()); //disabled setting
+			var recentItems = _settingsService.SortingSetting.RecentItems;
+			if (recentItems == 0) return (sortedTasks, Enumerable.Empty<TaskCode>()); //disabled setting
 
 			var lastUsedEmployeeItems = _lastUsedEmployeeItemDataAccess.Get(_ => _.EmployeeId == currentEmployeeId && _.EntityType == "task");
-			var recentIds = lastUsedEmployeeItems.OrderByDescending(a => a.LastUsedDate).Select(a => a.EntityId).Take(itemPermissionCount).ToList();
+			var recentIds = lastUsedEmployeeItems.OrderByDescending(a => a.LastUsedDate).Select(a => a.EntityId).Take(recentItems).ToList();
 			var recentIdHashSet = recentIds.ToHashSet();
 
 			var recentTasks = sortedTasks.Where(a => recentIdHashSet.Contains(a.TaskId)).OrderBy(a => recentIds.IndexOf(a.TaskId)).ToList();
