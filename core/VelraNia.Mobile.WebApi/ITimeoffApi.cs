@@ -15,6 +15,6 @@ namespace VelraNia.Mobile.WebApi
         Task<TimeOffRequestModel> GetTimeOffRequest(int requestId);
 
         Task<Models.ApiResult<string>> PostTimeOffRequest(TimeOffRequestModel timeOffRequestModel);
-        Task<Models.ApiResult<string>> PostCancelTimeOffRequest(int timeOffPolicyNumber);
+        Task<Models.ApiResult<string>> PostCancelTimeOffRequest(int timeOffRequestId);
     }
 }

@@ -43,9 +43,9 @@ namespace VelraNia.Mobile.WebApi
             return _api.PostAsync<Models.ApiResult<string>>($"{V2_ROUTE}/requests/create", timeOffRequestModel);
         }
 
-        public Task<Models.ApiResult<string>> PostCancelTimeOffRequest(int timeOffPolicyNumber)
+        public Task<Models.ApiResult<string>> PostCancelTimeOffRequest(int timeOffRequestId)
         {
-            return _api.PostAsync<Models.ApiResult<string>>($"{V2_ROUTE}/requests/{timeOffPolicyNumber}/cancel", null);
+            return _api.PostAsync<Models.ApiResult<string>>($"{V2_ROUTE}/requests/{timeOffRequestId}/cancel", null);
         }
     }
 }

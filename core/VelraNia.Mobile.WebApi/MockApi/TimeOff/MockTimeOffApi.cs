@@ -28,7 +28,7 @@ namespace VelraNia.Mobile.WebApi.MockApi.TimeOff
             return Task.FromResult(MockDataForTimeOffApi.TimeOffRequestModels);
         }
 
-        public Task<ApiResult<string>> PostCancelTimeOffRequest(int timeOffPolicyNumber)
+        public Task<ApiResult<string>> PostCancelTimeOffRequest(int timeOffRequestId)
         {
             return Task.FromResult(new ApiResult<string>
             {
