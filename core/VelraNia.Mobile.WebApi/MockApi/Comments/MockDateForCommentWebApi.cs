@@ -85,7 +85,7 @@ namespace VelraNia.Mobile.WebApi.MockApi.Comments
 
 		public static CommentModel GetCommentModel(int id, int jobId, int employeeId, string message, int[] recipientEmployeeIdList, string[] attachmentIdList)
 		{
-			var x = new CommentModel
+			return new CommentModel
 			{
 				CommentId = id,
 				DateCreated = DateTime.UtcNow.AddDays(-id),
@@ -98,21 +98,17 @@ namespace VelraNia.Mobile.WebApi.MockApi.Comments
 				DateUpdated = null,
 				DateDeleted = null
 			};
-
-			return x;
 		}
 
 		public static CommentAttachmentModel GetCommentModelData(int id, int jobId, int employeeId,  string attachmentId)
 		{
-			var data = new CommentAttachmentModel
+			return new CommentAttachmentModel
 			{
 				CommentId = id,
 				EmployeeId = employeeId,
 				Attachment = MockDataForCommentWebApi.GetAttachmentModel(id + jobId, attachmentId),
 				DateDeleted = null
 			};
-			
-			return data;
 		}
 
 		public static AttachmentModel GetAttachmentModel(int id, string attachmentId)
@@ -177,20 +173,17 @@ namespace VelraNia.Mobile.WebApi.MockApi.Comments
 
 		public static CommentFollowerModel GetCommentFollowerData(int jobId = 1, int employeeId = 1)
 		{
-			var followerData = new CommentFollowerModel
+			return new CommentFollowerModel
 			{
 				AssociationId = jobId,
 				AssociationType = CommentAssociationType.Job,
 				EmployeeId = employeeId
 			};
-
-			return followerData;
 		}
 
 		public static Guid MakeGuid(int id)
 		{
-			var guid = Guid.Parse(string.Format("00000000-0000-0000-0000-{0,12:X12}", id));
-			return guid;
+			return Guid.Parse(string.Format("00000000-0000-0000-0000-{0,12:X12}", id));
 		}
 	}
 }

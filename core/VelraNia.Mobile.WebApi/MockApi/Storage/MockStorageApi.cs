@@ -26,8 +26,7 @@ namespace VelraNia.Mobile.WebApi.MockApi.Storage
 
         public Task<IEnumerable<AttachmentRefreshModel>> RefreshBlobUrl(IEnumerable<Guid> attachmentIdList)
         {
-            var emptyResult = Enumerable.Empty<AttachmentRefreshModel>();
-            return Task.FromResult(emptyResult);
+            return Task.FromResult(Enumerable.Empty<AttachmentRefreshModel>());
         }
     }
 }

@@ -58,12 +58,11 @@ namespace VelraNia.Mobile.WebApi.MockApi.TaskCode
 
         internal static SyncPackage<TaskModel> GetSyncPackageForTasks()
         {
-            var package = new SyncPackage<TaskModel>
+            return new SyncPackage<TaskModel>
             {
                 SyncDate = DateTime.Now,
                 Updates = _tasks.AsEnumerable()
             };
-            return package;
         }
     }
 }

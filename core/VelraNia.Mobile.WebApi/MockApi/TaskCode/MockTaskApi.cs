@@ -35,8 +35,7 @@ namespace VelraNia.Mobile.WebApi.MockApi.TaskCode
 
         public Task<TaskModel> GetTaskAsync(int taskId)
         {
-            var task = MockDataForTaskApi.GetTasks().FirstOrDefault();
-            return Task.FromResult(task);
+            return Task.FromResult(MockDataForTaskApi.GetTasks().FirstOrDefault());
         }
     }
 }
