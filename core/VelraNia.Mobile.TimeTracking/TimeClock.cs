@@ -116,7 +116,7 @@ namespace VelraNia.Mobile.TimeTracking
                         {
                             _employeeId = id;
                             var permission = employee.Permissions;
-                            if (permission != null && (permission.ViewWhosWorking || permission.MobileCrewManage || ((byte)1).Equals(permission.KioskRole)))
+                            if (permission != null && (permission.ViewWhosWorking || permission.MobileCrewManage || EmployeePermission.KioskRoleAdmin.Equals(permission.KioskRole)))
                             {
                                 var managedEmployees = await _employeeService.GetManagedEmployeesAsync();
                                 _employeeList = managedEmployees.ToList();
@@ -476,7 +476,7 @@ namespace VelraNia.Mobile.TimeTracking
                 {
                     if (faceCapture != null)
                     {
-                        var faceAttachment = MapFaceAttachments(faceCapture, ce.ClockEventId, ce.LocalId, captureAction: 0);
+                        var faceAttachment = MapFaceAttachments(faceCapture, ce.ClockEventId, ce.LocalId, captureAction: ClockEventFaceAttachment.CaptureActionClockIn);
                         faceCaptureList.Add(faceAttachment);
                     }
 
@@ -626,7 +626,7 @@ namespace VelraNia.Mobile.TimeTracking
 
                 if (faceCapture != null)
                 {
-                    var faceAttachment = MapFaceAttachments(faceCapture, ce.ClockEventId, ce.LocalId, captureAction: 1);
+                    var faceAttachment = MapFaceAttachments(faceCapture, ce.ClockEventId, ce.LocalId, captureAction: ClockEventFaceAttachment.CaptureActionClockOut);
                     faceAttachmentList.Add(faceAttachment);
                 }
                 clockEventList.Add(ce);
@@ -723,7 +723,7 @@ namespace VelraNia.Mobile.TimeTracking
                 LocalCapturePath = faceCapture.LocalPath,
                 LocalClockEventId = localId,
                 ServerClockEventId = serverId,
-                State = 0,
+                State = ClockEventFaceAttachment.StateNotProcessed,
                 CaptureAction = captureAction // 0 = clockin, 1 = clock out
             };
         }
