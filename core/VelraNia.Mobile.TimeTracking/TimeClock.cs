@@ -401,7 +401,7 @@ namespace VelraNia.Mobile.TimeTracking
 
                 var clocksList = new List<ClockEvent>();
                 var updateList = new List<ClockEvent>();
-                var currentEmployeeIdIfUser = (int)-1;
+                var currentEmployeeIdIfUser = -1;
 
                 User sessionUser = _getUser();
                 if (sessionUser.IsAuthenticated)
