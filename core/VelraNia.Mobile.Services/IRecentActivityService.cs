@@ -9,17 +9,17 @@ namespace VelraNia.Mobile.Services
     {
         public const int DEFAULT_COUNT = 3;
 
-        Task<IEnumerable<int>> GetRecentlyUsed(RecentActivityAssociationType type, int count = 3);
+        Task<IEnumerable<int>> GetRecentlyUsed(RecentActivityAssociationType type, int count = DEFAULT_COUNT);
 
-        Task<IEnumerable<Guid>> GetRecentlyUsedGuids(RecentActivityAssociationType type, int count = 3);
+        Task<IEnumerable<Guid>> GetRecentlyUsedGuids(RecentActivityAssociationType type, int count = DEFAULT_COUNT);
 
         Task<bool> SetRecentlyUsed(RecentActivityAssociationType type, IEnumerable<int> recentIdList);
 
         Task<bool> SetRecentlyUsed(RecentActivityAssociationType type, IEnumerable<Guid> recentGuidList);
 
-        Task<IEnumerable<int>> GetRecentlyViewed(RecentActivityAssociationType type, int count = 3);
+        Task<IEnumerable<int>> GetRecentlyViewed(RecentActivityAssociationType type, int count = DEFAULT_COUNT);
 
-        Task<IEnumerable<Guid>> GetRecentlyViewedGuids(RecentActivityAssociationType type, int count = 3);
+        Task<IEnumerable<Guid>> GetRecentlyViewedGuids(RecentActivityAssociationType type, int count = DEFAULT_COUNT);
 
         Task<bool> SetRecentlyViewed(RecentActivityAssociationType type, IEnumerable<int> recentIdList);
 
