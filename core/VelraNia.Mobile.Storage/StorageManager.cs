@@ -79,14 +79,12 @@ namespace VelraNia.Mobile.Storage
 
         public async Task<CloudBlockBlob> DownloadBlobAsync(string blobName)
         {
-            var blob = await _blobService.GetBlockBlobAsync(blobName);
-            return blob;
+            return await _blobService.GetBlockBlobAsync(blobName);
         }
 
         public CloudBlockBlob GetBlockBlob(string blobName)
         {
-            var blob = _blobService.GetBlockBlob(blobName);
-            return blob;
+            return _blobService.GetBlockBlob(blobName);
         }
 
         public async Task DeleteFileAsync(string blobName)
