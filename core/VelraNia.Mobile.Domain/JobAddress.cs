@@ -48,21 +48,21 @@ namespace VelraNia.Mobile.Domain
             {
                 if (_citStateZip is null)
                 {
-                    var list = new List<string>();
-                    var list2 = new List<string>();
+                    var cityStateZip = new List<string>();
+                    var stateZip = new List<string>();
                     if (!string.IsNullOrWhiteSpace(City))
-                        list.Add(City!.Trim());
+                        cityStateZip.Add(City!.Trim());
                     
                     if (!string.IsNullOrWhiteSpace(State))
-                        list2.Add(State!.Trim());
+                        stateZip.Add(State!.Trim());
                     
                     if (!string.IsNullOrWhiteSpace(PostalCode))
-                        list2.Add(PostalCode!.Trim());
+                        stateZip.Add(PostalCode!.Trim());
                     
-                    if(list2.Count > 0)
-                        list.Add(string.Join(Constants.Common.Space, list2));
+                    if(stateZip.Count > 0)
+                        cityStateZip.Add(string.Join(Constants.Common.Space, stateZip));
                     
-                    _citStateZip = string.Join(Constants.Common.CommaSpace, list);
+                    _citStateZip = string.Join(Constants.Common.CommaSpace, cityStateZip);
                 }
                 return _citStateZip;
             }
