@@ -75,11 +75,11 @@ namespace VelraNia.Mobile.Domain
                 {
                     if (IndividualContactId.HasValue)
                     {
-                        var contract = Contacts.FirstOrDefault(b => b.Id == IndividualContactId);
+                        var contact = Contacts.FirstOrDefault(b => b.Id == IndividualContactId);
 
-                        if (contract != null)
+                        if (contact != null)
                         {
-                            return contract.FullName;
+                            return contact.FullName;
                         }
                     }
                 }
