@@ -530,7 +530,7 @@ namespace VelraNia.Stubs.Server
 				{
 					foreach (var history in posted)
 					{
-						var stored = _store.Insert("QuoteStatusHistory", history, "QuoteStatusHistoryId");
+						_store.Insert("QuoteStatusHistory", history, "QuoteStatusHistoryId");
 						var q = _store.Find("Quotes", "QuoteId", Json.Str(history["QuoteId"]));
 						if (q != null && history["Status"] != null)
 						{

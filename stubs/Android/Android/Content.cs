@@ -647,14 +647,13 @@ namespace Android.Content.Res
 		private static string JavaFormat(string format, object[] args)
 		{
 			var next = 0;
-			var result = global::System.Text.RegularExpressions.Regex.Replace(format, @"%(?:(\d+)\$)?[-#+ 0,(]*\d*(?:\.\d+)?([sdfx%])", m =>
+			return global::System.Text.RegularExpressions.Regex.Replace(format, @"%(?:(\d+)\$)?[-#+ 0,(]*\d*(?:\.\d+)?([sdfx%])", m =>
 			{
 				if (m.Groups[2].Value == "%")
 					return "%";
 				var index = m.Groups[1].Success ? int.Parse(m.Groups[1].Value) - 1 : next++;
 				return index < args.Length ? Convert.ToString(args[index], global::System.Globalization.CultureInfo.CurrentCulture) : m.Value;
 			});
-			return result;
 		}
 
 		public sealed class Theme : Java.Lang.Object

@@ -34,8 +34,7 @@ namespace Android.Gms.Common
 
 		public Dialog GetErrorDialog(Activity activity, int errorCode, int requestCode)
 		{
-			var dialog = new AlertDialog.Builder(activity).SetMessage(GetErrorString(errorCode)).Create();
-			return dialog;
+			return new AlertDialog.Builder(activity).SetMessage(GetErrorString(errorCode)).Create();
 		}
 	}
 }
