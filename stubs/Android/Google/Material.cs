@@ -70,7 +70,7 @@ namespace Google.Android.Material.BottomSheet
 		public static BottomSheetBehavior From(View view)
 		{
 			if (!(view.LayoutParameters is CoordinatorLayout.LayoutParams lp))
-				view.LayoutParameters = lp = new CoordinatorLayout.LayoutParams(view.LayoutParameters ?? new ViewGroup.LayoutParams(-1, -2));
+				view.LayoutParameters = lp = new CoordinatorLayout.LayoutParams(view.LayoutParameters ?? new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
 			if (!(lp.Behavior is BottomSheetBehavior behavior))
 				lp.Behavior = behavior = new BottomSheetBehavior();
 			behavior._sheet = view;
