@@ -133,7 +133,7 @@ namespace VelraNia.Mobile.Droid.Comments
                         Linkify.AddLinks(holder.Text, MatchOptions.All);
                     }
 
-                    holder.More.Visibility = (comment.IsOwner || _employee.Role == 0) ? ViewStates.Visible : ViewStates.Invisible;
+                    holder.More.Visibility = (comment.IsOwner || _employee.Role == CSRole.Administrator) ? ViewStates.Visible : ViewStates.Invisible;
                     holder.More.SetOnClickListener(new OnClickListener((a) =>
                     {
                         PopupMenu menu = new PopupMenu(holder.ItemView.Context, holder.More);

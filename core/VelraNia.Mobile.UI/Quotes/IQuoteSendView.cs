@@ -6,7 +6,7 @@ namespace VelraNia.Mobile.UI.Quotes
 {
     public interface IQuoteSendView : IView
     {
-        public IObservable<(QuoteSend quoteSend, string pdfPath)> SendQuoteTapped { get; }
+        public IObservable<(QuoteSend quoteSend, string recipients)> SendQuoteTapped { get; }
 
         public IObservable<bool> CancelTapped { get; }
 

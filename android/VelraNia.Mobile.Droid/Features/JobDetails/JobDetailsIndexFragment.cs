@@ -392,7 +392,7 @@ namespace VelraNia.Mobile.Droid.Features.JobDetails
                         return;
                     }
 
-                    var quoteDetailsParam = new QuoteDetailsViewParam(selectedQuote.Quote.Id, 0);
+                    var quoteDetailsParam = new QuoteDetailsViewParam(selectedQuote.Quote.Id, CommunicationTabId.Default);
                     var quoteDetailsFragment = _viewFactory.GetView<IQuoteDetailsView>(quoteDetailsParam) as QuoteDetailsFragment;
                     NavigationHelper.Push(quoteDetailsFragment, "quote_details", LocalizedStrings.QuoteDetails);
                 });

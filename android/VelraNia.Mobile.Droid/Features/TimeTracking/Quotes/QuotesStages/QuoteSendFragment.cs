@@ -32,7 +32,7 @@ namespace VelraNia.Mobile.Droid.Features.TimeTracking.Quotes.QuotesStages
 
         private IDisposable _backtapDisp;
 
-        public IObservable<(QuoteSend quoteSend, string pdfPath)> SendQuoteTapped => _quoteSendTappedSub;
+        public IObservable<(QuoteSend quoteSend, string recipients)> SendQuoteTapped => _quoteSendTappedSub;
         public IObservable<bool> CancelTapped => _cancelTapped;
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) =>
