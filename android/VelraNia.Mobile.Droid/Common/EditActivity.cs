@@ -133,12 +133,12 @@ namespace VelraNia.Mobile.Droid.Common
 					ScheduleEditModel scheduleEditModel =
 						JsonConvert.DeserializeObject<ScheduleEditModel>(strInputData);
 
-					_editFragment = ScheduleEditFragment.CreateIntentForEdit(scheduleEditModel);
+					_editFragment = ScheduleEditFragment.CreateFragmentForEdit(scheduleEditModel);
 					toolbar.Title = LocalizedStrings.EditSchedule;
 					break;
 
 				case EditActivityType.ScheduleAdd:
-					_editFragment = ScheduleEditFragment.CreateIntentForAdd(selectedEmployees, selectedJobId);
+					_editFragment = ScheduleEditFragment.CreateFragmentForAdd(selectedEmployees, selectedJobId);
 					toolbar.Title = LocalizedStrings.AddSchedule;
 					break;
 			}

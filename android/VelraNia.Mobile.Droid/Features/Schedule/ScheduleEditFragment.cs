@@ -88,7 +88,7 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
         private bool _isEdit;
         private ScheduleEditModel _scheduleModel;
 
-        public static ScheduleEditFragment CreateIntentForAdd(int[] preSelectedEmployeeIds, int selectedJobId = 0)
+        public static ScheduleEditFragment CreateFragmentForAdd(int[] preSelectedEmployeeIds, int selectedJobId = 0)
         {
             var editModel = new ScheduleEditModel
             {
@@ -117,7 +117,7 @@ namespace VelraNia.Mobile.Droid.Features.Schedule
             return fragment;
         }
 
-        public static ScheduleEditFragment CreateIntentForEdit(ScheduleEditModel model)
+        public static ScheduleEditFragment CreateFragmentForEdit(ScheduleEditModel model)
         {
             var jsonString = Newtonsoft.Json.JsonConvert.SerializeObject(model);
 
