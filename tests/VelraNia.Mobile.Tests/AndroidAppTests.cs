@@ -744,6 +744,9 @@ namespace VelraNia.Mobile.Tests
             OpenSearchResult("Alder", 1);
             _app.Do(() => _app.Find<TabLayout>("tabsControl").Tabs.Single(t => t.Text == "CONTACTS").Select());
             TapText("Contact");
+            // the job's customer is a business: its contact has a job title, not a relationship
+            _app.WaitUntil(() => _app.Find<View>("customer_contact_edit_jobtitle") != null);
+            Assert.Equal((true, false), (_app.Find<View>("customer_contact_edit_jobtitle") != null, _app.Find<View>("customer_contact_edit_relationship") != null));
             _app.Type("customer_contact_edit_first_name", "Noor");
             _app.Type("customer_contact_edit_last_name", "Haddad");
             _app.Menu("menu_save");

@@ -216,8 +216,8 @@ namespace VelraNia.Mobile.Droid.Features.Customer
         {
             this.Activity?.RunOnUiThread(() =>
             {
-                _relationshipHeader.Visibility = show ? ViewStates.Visible : ViewStates.Gone;
-                _relationshipContainer.Visibility = show ? ViewStates.Visible : ViewStates.Gone;
+                _jobTitleHeader.Visibility = show ? ViewStates.Visible : ViewStates.Gone;
+                _jobTitleContainer.Visibility = show ? ViewStates.Visible : ViewStates.Gone;
             });
         }
 
@@ -225,8 +225,8 @@ namespace VelraNia.Mobile.Droid.Features.Customer
         {
             this.Activity?.RunOnUiThread(() =>
             {
-                _jobTitleHeader.Visibility = show ? ViewStates.Visible : ViewStates.Gone;
-                _jobTitleContainer.Visibility = show ? ViewStates.Visible : ViewStates.Gone;
+                _relationshipHeader.Visibility = show ? ViewStates.Visible : ViewStates.Gone;
+                _relationshipContainer.Visibility = show ? ViewStates.Visible : ViewStates.Gone;
             });
         }
 
