@@ -5,7 +5,7 @@ namespace VelraNia.Mobile.Weather
 {
     internal class CompositeDataModel    
     {
-        public int Offset { get; set; }
+        public double Offset { get; set; }
 
         public string TimeZone { get; set; }
 

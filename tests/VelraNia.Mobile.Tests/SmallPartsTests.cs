@@ -213,6 +213,12 @@ namespace VelraNia.Mobile.Tests
             Assert.Equal(("Rain", "\uF008", 41.5), (hour.Summary, hour.Icon, hour.Temperature));
             Assert.Equal(new DateTimeOffset(1969, 12, 31, 20, 0, 0, TimeSpan.FromHours(-5)), hour.Time);
             Assert.Equal((33.4, 50.1), (result.Data.Daily.Single().Low, result.Data.Daily.Single().High));
+
+            // a half-hour time zone
+            using var halfHourZone = new LocalHttpServer(r => (200, json.Replace("\"offset\":-5", "\"offset\":5.5")));
+            var halfHourResult = await new WeatherService(halfHourZone.BaseUrl).GetForcastAsync(22.5, 88.25);
+            Assert.True(halfHourResult.IsSuccess);
+            Assert.Equal(TimeSpan.FromHours(5.5), Assert.Single(halfHourResult.Data.Hourly).Time.Offset);
         }
 
         [Fact]
