@@ -103,6 +103,7 @@ namespace VelraNia.Mobile.Droid.Common
                                        _recyclerAdapter =  includeGroups ? await EmployeePickerMultiRecyclerAdapter.CreateForGroupAndEmployeeList(_multiSelectionEnabled, mustIncludeUser, preSelectedEmployees, preSelectedGroupIds, _employeeService)
                                                        : await EmployeePickerMultiRecyclerAdapter.CreateForEmployeeList(_multiSelectionEnabled, mustIncludeUser, preSelectedEmployees, _employeeService);
                                         
+                                       _recyclerAdapter.ItemsSelected += OnItemsSelected;
                                        RunOnUiThread(() => _recycler.SetAdapter(_recyclerAdapter));
                                     }
                                 });
