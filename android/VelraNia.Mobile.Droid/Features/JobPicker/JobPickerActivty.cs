@@ -70,6 +70,7 @@ namespace VelraNia.Mobile.Droid.Features.JobPicker
 
             var currentEmployeeId = Intent.GetIntExtra(EmployeeIdKey, DefaultEmployeeId);
             var employeeIdList = Intent.GetIntArrayExtra(EmployeeIdListKey);
+            var employeeJobInclusion = (EmployeeJobInclusion)Enum.Parse(typeof(EmployeeJobInclusion), Intent.GetStringExtra(EmployeeJobInclusionKey));
 
             var toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar);
             toolbar.Title = LocalizedStrings.SelectAJob;
@@ -89,7 +90,7 @@ namespace VelraNia.Mobile.Droid.Features.JobPicker
             var jobPickerParams = new JobPickerParams(
                     getItemsAsync: async () =>
                     {
-                        var allJobs = (await _jobService.GetSortedJobsForEmployees(currentEmployeeId, employeeIdList)).Item1;
+                        var allJobs = (await _jobService.GetSortedJobsForEmployees(currentEmployeeId, employeeIdList, employeeJobInclusion)).Item1;
                         return allJobs.Select(j => new JobPickerItem(j, PickerSectionType.Single, PickerType.Job));
                     },
                     selected: jobItem =>
