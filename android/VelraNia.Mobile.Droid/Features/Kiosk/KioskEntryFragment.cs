@@ -166,6 +166,7 @@ namespace VelraNia.Mobile.Droid.Features.Kiosk
             catch (Exception ex)
             {
                 _reportingService.HandledException(ex);
+                Toast.MakeText(Context, ex.Message, ToastLength.Long).Show();
             }
             finally
             {
